@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+[Serializable]
+public class AppUpperDataNFT
+{
+    public string id;
+    public string balance;
+    public string address;
+    public Texture2D thumbnail;
+    public string title;
+    public string description;
+    public JObject metadata;
+    public bool isOwned;
+    public bool sellable;
+
+    /// <summary>
+    /// Copies each field, including sellable. The thumbnail and metadata references are shared.
+    /// </summary>
+    public void SetNFTData(AppUpperDataNFT nft)
+    {
+        id = nft.id;
+        balance = nft.balance;
+        address = nft.address;
+        thumbnail = nft.thumbnail;
+        title = nft.title;
+        description = nft.description;
+        metadata = nft.metadata;
+        isOwned = nft.isOwned;
+        sellable = nft.sellable;
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Identifies the user to sign out.
+/// </summary>
+internal class LogoutForm
+{
+    public string userid;
+}

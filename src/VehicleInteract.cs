@@ -1,0 +1,57 @@
+using Opsive.UltimateCharacterController.Character;
+using Opsive.UltimateCharacterController.Utility;
+using UnityEngine;
+
+public class VehicleInteract : IPickUp
+{
+    [SerializeField]
+    private Transform PlayerPostion;
+    [SerializeField]
+    private Transform PlayerEndPostion;
+    [SerializeField]
+    private Vehicle2Wheel Vehicle;
+    public PlayerAvatar playerAvatar;   
+    void Start()
+    {
+        playerAvatar = FindObjectOfType<PlayerAvatar>();
+        PickuP_RB = null;
+    }
+    public override bool Interact(Interactor interactor)
+    {
+        // startStopVehicle always drops the avatar at the end position, so the parenting and
+        // placement below must come after it.
+        base.Interact(interactor);
+        startStopVehicle(true);
+
+        playerAvatar.AvatarController.transform.localEulerAngles = Vector3.zero;
+        interactor.CurrentHeldObject = this;
+        playerAvatar.AvatarController.transform.SetParent(transform);
+        playerAvatar.AvatarController.transform.position = PlayerPostion.position;
+        PickUp(interactor);
+
+        return true;
+    }
+
+    public override bool EndInteract(Interactor interactor)
+    {
+        Debug.Log("EndInteract");
+        OnFinish.Invoke();
+        startStopVehicle(false);
+        interactor.CurrentHeldObject = null;
+        
+        return true;
+    }
+
+    /// <summary>
+    /// Stopping uses the same path: the avatar is always reparented to its PlayerAvatar and moved
+    /// to PlayerEndPostion, so Interact must reparent afterwards to ride.
+    /// </summary>
+    public void startStopVehicle(bool starts)
+    {
+        Vehicle.StopStartVehicle(starts);
+        playerAvatar.SetForVehicle(!starts);
+        playerAvatar.AvatarController.transform.SetParent(playerAvatar.transform);
+        playerAvatar.AvatarController.transform.position = PlayerEndPostion.position;
+    }
+
+}
