@@ -1394,7 +1394,7 @@ public class AccountProfile : MonoBehaviour
         // The avatar image is used as the profile picture only when the player has avatar NFTs and
         // has not chosen the default picture. Otherwise the stored photo is loaded, and the flag
         // is switched on so the settings match what is shown.
-        if ( !PlayerData.UsingVersusXPFP && InventoryManager.Instance.AllAvatarNFTs.Count > 0 )
+        if ( !PlayerData.UsingSolriLiaPFP && InventoryManager.Instance.AllAvatarNFTs.Count > 0 )
         {
             LoadingPanel.instance.SetLoadingText("Avatar PFP");
             // The avatar picture waits until CurrentAvatar has metadata, because image_url is read
@@ -1409,9 +1409,9 @@ public class AccountProfile : MonoBehaviour
 
             yield return GetPhotos(UserData.userid, BlockchainApi.instance.BlockchainData.UserPhotosPath, ".jpeg", GetProfileTexture);
             
-            PlayerData.UsingVersusXPFP = true;
+            PlayerData.UsingSolriLiaPFP = true;
         }
-        SettingsSetter.instance.SetCurrentPFPType( PlayerData.UsingVersusXPFP );
+        SettingsSetter.instance.SetCurrentPFPType( PlayerData.UsingSolriLiaPFP );
 
         PlayerProfileUI.instance.SetPlayer();
         IsInit = true;

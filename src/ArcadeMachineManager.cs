@@ -312,7 +312,7 @@ public class ArcadeMachineManager : MonoBehaviour
     {
         int[] scores = new int[0];
 
-        if (GetComponentInChildren<ArcadeGameData>().GameMode == ArcadeGameData.ArcadeGameModes.AsteroidsX)
+        if (GetComponentInChildren<ArcadeGameData>().GameMode == ArcadeGameData.ArcadeGameModes.InvadersX)
         {
             scores = GameModeSettings.instance.ArcadeMachineModeSettings[0].ArcadeData.ScoreCount;
         }
@@ -328,7 +328,7 @@ public class ArcadeMachineManager : MonoBehaviour
     {
         int[] winPercentages = new int[0];
 
-        if (GetComponentInChildren<ArcadeGameData>().GameMode == ArcadeGameData.ArcadeGameModes.AsteroidsX)
+        if (GetComponentInChildren<ArcadeGameData>().GameMode == ArcadeGameData.ArcadeGameModes.InvadersX)
         {
             winPercentages = GameModeSettings.instance.ArcadeMachineModeSettings[0].ArcadeData.WinPercentage;
         }

@@ -120,7 +120,7 @@ public class ArcadeModeManager : SingletonBase<ArcadeModeManager>
     void SetColorHighlightMeshes()
     {
         // Environments other than these two leave both mesh sets as they are.
-        if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.VersusXRoom)
+        if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.Pool_Room)
         {
             SetActiveColorMeshes(VersusXColorMeshes);
             DisableColorMeshes(NeoTokyoColorMeshes);

@@ -47,6 +47,7 @@ public class BlockchainApi : MonoBehaviour
     public bool apiUpdateNftSuccess;
 
     public bool isNFTHold;
+    public bool handleThirdWebAccounts;
     public NftCollectionData GetNftCollectionData;
     public NftListGetData fetchedNftList;
     public JObject fetchedNftDetails;
@@ -591,105 +592,3 @@ public class BlockchainApi : MonoBehaviour
             }
     }
 }
-
-internal class CreateSPGameData
-{
-    public string BetAmounts;
-    public string CreatePlayer;
-    public string UserID;
-    public string TokenAddress;
-}
-
-internal class CreateMPGameData
-{
-    public string BetAmounts;
-    public string CreatePlayer;
-    public string JoinPlayer;
-    public string UserID_Creator;
-    public string UserID_Joiner;
-    public string GameID;
-    public string TokenAddress;
-}
-
-internal class SetSPGameResultData
-{
-    public string GameID;
-    public string UserID;
-    public string ReductionFee;
-    public string TokenAddress;
-    public string winAddress;
-    public string result;
-}
-
-internal class SetMPGameResultData
-{
-    public string GameID;
-    public string WinAddress;
-    public string UserID;
-    public string ReductionFee;
-    public string TokenAddress;
-}
-
-#region EarnSport Tokens
-internal class EarnSportData
-{
-    public string UserID;
-    public string Amounts;
-    public string Player;
-}
-
-internal class JoinTournamentData
-{
-    public string TournamentID;
-    public string Amount;
-    public string Player;
-    public string UserID;
-}
-#endregion
-
-#region EskArt NFTs
-internal class CreateNFTTransactionData
-{
-    public string walletAddress;
-    public string collection;
-    public string type;
-    public string name;
-}
-internal class CreateAvatarNFTData
-{
-    public string name;
-    public string description;
-    public string metadata;
-    public string is_default;
-    public string userAddress;
-}
-internal class CreateApparelNFTData
-{
-    public string name;
-    public string description;
-    public string metadata;
-    public string is_default;
-    public string userAddress;
-}
-
-internal class SetClothingNFTSellableData
-{
-    public string tokenId;
-    public string sellable;
-}
-
-internal class UpdateNFTMetadataData
-{
-    public string metadata;
-    public string nft_type;
-    public string is_default;
-    public string userAddress;
-    public string collectionAddress;
-    public string token_id;
-}
-
-internal class UploadToIPFSData
-{
-    public System.Collections.Generic.List<IMultipartFormSection> file;
-}
-#endregion

@@ -118,7 +118,7 @@ public class CasinoManager : MonoBehaviour
     public IEnumerator ActivateGameplayControls(CasinoGameMode gameMode)
     {
         //TURN ON GAME SELECT UI
-        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherLower)
+        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherOrLower)
         {
             LauncherManager.instance.HideHigherLowerUI(true);
         }
@@ -144,7 +144,7 @@ public class CasinoManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         //ACTIVATE GAMEPLAY CONTROLS
-        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherLower)
+        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherOrLower)
         {
             gameMode.GetComponent<HigherOrLower>().higherOrLowerChoiceUI.SetActive(true);
         }
@@ -172,7 +172,7 @@ public class CasinoManager : MonoBehaviour
         Camera = temp;
 
         //DEACTIVATE GAMEPLAY CONTROLS
-        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherLower)
+        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherOrLower)
         {
             gameMode.GetComponent<HigherOrLower>().higherOrLowerChoiceUI.SetActive(false);
         }
@@ -184,7 +184,7 @@ public class CasinoManager : MonoBehaviour
         gameMode.confirmWagerUI.SetActive(false);
 
         //DEACTIVATE GAME SELECT UI
-        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherLower)
+        if (gameMode.GameMode == CasinoGameMode.GameModes.HigherOrLower)
         {
             LauncherManager.instance.HideHigherLowerUI(false);
         }

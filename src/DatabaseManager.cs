@@ -353,7 +353,7 @@ public class DatabaseManager : MonoBehaviour
         });
     }
 
-    public IEnumerator GetArcadeMachineSettings(ArcadeMachineModes arcadeMode)
+    public IEnumerator GetArcadeMachineSettings(ArcadeGameData.ArcadeGameModes arcadeMode)
     {
         yield return new WaitUntil(() => db != null);
 

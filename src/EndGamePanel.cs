@@ -152,7 +152,7 @@ public class EndGamePanel : MonoBehaviour
     /// </summary>
     public async void Show(BallPool.BallPoolPlayer player, string endMessageOverride = "")
     {
-        if(TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.PlayerStatus.None)
+        if(TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
         {
             tournamentEndGamePanel = GameObject.Find("UI/MainCanvas/TournamentEndGamePanel").GetComponent<TournamentEndGamePanel>();
             tournamentEndGamePanel.Show(player);

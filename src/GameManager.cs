@@ -378,7 +378,7 @@ public class GameManager : MonoBehaviour
 
         if (ModeSelector.IsSpectating)
         {
-            shotController.ToggleAimLines(false);
+            shotController.ToggleAimLines(false, 0);
             foreach (GameObject ItemsToHide in SpectatorItemsToHide)
             {
                 ItemsToHide.SetActive(false);

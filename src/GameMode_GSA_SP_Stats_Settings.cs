@@ -30,6 +30,22 @@ public class PoolWagerOption
 
 }
 
+[System.Serializable]
+[FirestoreData]
+public class GolfWagerOption
+{
+    [FirestoreProperty]
+    public int DifficultyLevel { get; set; }
+    [FirestoreProperty]
+    public int Shots { get; set; }
+    [FirestoreProperty]
+    public float Distance { get; set; }
+    [FirestoreProperty]
+    public int Score { get; set; }
+    [FirestoreProperty]
+    public float Odds { get; set; }
+}
+
 [FirestoreData]
 public class CueSettingsdata
 {
@@ -370,10 +386,10 @@ public class GameModeSettings : MonoBehaviour
         }
 
         // Each arcade machine mode needs an entry in ArcadeMachineModeSettings at its enum index.
-        length = Enum.GetValues(typeof(ArcadeMachineModes)).Length;
+        length = Enum.GetValues(typeof(ArcadeGameData.ArcadeGameModes)).Length;
         for (int i = 0; i < length; i++)
         {
-            ArcadeMachineModes arcadeMode = (ArcadeMachineModes)i;
+            ArcadeGameData.ArcadeGameModes arcadeMode = (ArcadeGameData.ArcadeGameModes)i;
             SetArcadeMachineName(arcadeMode);
 
             yield return DatabaseManager.instance.GetArcadeMachineSettings(arcadeMode);
@@ -419,7 +435,7 @@ public class GameModeSettings : MonoBehaviour
             });
     }
 
-    private void SetArcadeMachineName(ArcadeMachineModes arcadeMode)
+    private void SetArcadeMachineName(ArcadeGameData.ArcadeGameModes arcadeMode)
     {
         // Relies on the array order matching the enum order.
         ArcadeMachineModeSettings[(int)arcadeMode].ArcadeTypeName = arcadeMode.ToString();

@@ -24,6 +24,16 @@ public class LauncherManager : MonoBehaviour
     /// reach the first one through this field.
     /// </summary>
     public static LauncherManager instance;
+    /// <summary>
+    /// The values of LauncherTrigger's gameIndex and modeIndex. Golf and pool number their modes
+    /// apart, so pool's Combo to Tournament share 2 to 6 with golf's modes.
+    /// </summary>
+    public enum GameType { AllGolf, Pool, Soccer, Racing, Bowling, SportsBar, CountryClub, NFTShop, Stage, Property }
+    public enum GameMode
+    {
+        Practice, Arcade, ShrinkingHoles, YardWide, HighHillForest_3rd, HighHillForest_9th, HighHillForest_13th,
+        Heretic_1st, Heretic_2nd, Heretic_3rd, Combo = 2, Colour, PerfectPotter, Multiplayer, Tournament
+    }
     private DownloadAssetBundle downloadAssetBundle;
     /// <summary>
     /// Holds the same component as downloadAssetBundle. Both are filled in Awake, so either can be

@@ -155,7 +155,7 @@ public class MultiplayerButton : MonoBehaviour
         // callbacks ran before the coroutines ended.
         hostLevelText.text = PlayerStats.PlayerLevel.ToString();
 
-        if(PlayerData.UsingVersusXPFP)
+        if(PlayerData.UsingSolriLiaPFP)
         {
             yield return StartCoroutine(AccountProfile.instance.GetPhotos(hostID, BlockchainApi.instance.BlockchainData.UserPhotosPath, ".jpeg", SetTex));
         }

@@ -82,7 +82,7 @@ public class NotificationManager : MonoBehaviour
 
             // Pool shows a control map only for these two environments; any other environment
             // shows nothing.
-            if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.Virtual_Abyss)
+            if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.Pool_Room)
                 DisplayControlMap(5);
 
             else if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.NeoTokyo_Room)

@@ -78,7 +78,7 @@ public class OpponentManager : MonoBehaviour
 
     /// <summary>
     /// Each fetch finishes before the next starts. Player data must come before the picture,
-    /// because UsingVersusXPFP selects the picture source. OpponentOnLoaded fires only after the
+    /// because UsingSolriLiaPFP selects the picture source. OpponentOnLoaded fires only after the
     /// picture request completes.
     /// </summary>
     public IEnumerator AddOppenent(string userid)
@@ -92,7 +92,7 @@ public class OpponentManager : MonoBehaviour
         Debug.Log("Getting Opponent's Player Data");
         yield return StartCoroutine(DatabaseManager.instance.FindOppenentData(userid, GetOpponentData));
 
-        if (CurrentOpponentData.UsingVersusXPFP == true)
+        if (CurrentOpponentData.UsingSolriLiaPFP == true)
         {
             Debug.Log("Getting Opponent's Versus-X PFP from Firebase");
             yield return StartCoroutine(AccountProfile.instance.GetPhotos(

@@ -61,7 +61,7 @@ public class PlayerUI : MonoBehaviour
         ballsImageAll.Clear();
 
         // Standard Game
-        if (ModeSelector.GameMode == GameModeSelected.standard && ModeSelector.MatchType != MatchTypeSelected.Practice)
+        if (ModeSelector.GameMode == GameModeSelected.Eight && ModeSelector.MatchType != MatchTypeSelected.Practice)
         {            
             SetEightBallUI();
         }
@@ -276,7 +276,7 @@ public class PlayerUI : MonoBehaviour
         }
 
         //Standard 8 Ball
-        if (ModeSelector.GameMode == GameModeSelected.standard && ModeSelector.MatchType != MatchTypeSelected.Practice)
+        if (ModeSelector.GameMode == GameModeSelected.Eight && ModeSelector.MatchType != MatchTypeSelected.Practice)
         {            
             for (int i = 0; i < ballsImage.Length; i++)
             {

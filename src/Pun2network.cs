@@ -592,7 +592,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
     [PunRPC]
     public void MatchWithPlayer()
     {
-        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.TournamentPlayerStatus.None)
+        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
             TournamentNetworkManager.Instance.MatchWithPlayer();
     }
     private IEnumerator JoinPlayersWhenTournamentStartedCO(Player newPlayer)
@@ -606,7 +606,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         if (SceneManager.GetActiveScene().name == "MetaverseHubBuilding")
             return;
         
-        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.TournamentPlayerStatus.None)
+        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
         {
             Debug.Log("OnPlayerEnteredRoom(() ; Start");
             Debug.Log(" Tournament Opponent Entered Room(() ; Start");
@@ -672,7 +672,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         PlayerConnectState = CurrentPlayerState.LeftRoom;
 
         //only cancel the game from landing page not from tournament page
-        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.TournamentPlayerStatus.None)
+        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
             return;
 
         Debug.Log("OnLeftRoom(() ; Start");
@@ -693,7 +693,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         CallNetworkState(NetworkState.PlayerDisconnected);
         //if we have Tournament status, we don't handle the leaving room.
         //we only handle the back button which leaves the game from the landing page
-        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.TournamentPlayerStatus.None)
+        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
             return;
         
         Debug.Log("OnPlayerLeftRoom(() ; Start");
@@ -1138,7 +1138,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         //if we have Tournament status, we don't handle the leaving room.
         //we only handle the back button which leaves the game from the landing page
-        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != TournamentNetworkManager.TournamentPlayerStatus.None)
+        if (TournamentNetworkManager.Instance != null && TournamentNetworkManager.Instance.PlayerTournamentStatus != PlayerTournamentStatus.NotInTournament)
             return;
 
         if (PhotonNetwork.NetworkClientState == ClientState.Joined || OnlineGameStarted == true)
@@ -1937,8 +1937,8 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
                     BallPool.BallPoolPlayer.players = new BallPool.BallPoolPlayer[2];
                     BallPool.BallPoolPlayer.playersCount = 2;
                 }
-                BallPool.BallPoolPlayer.players[0] = new BallPool.AightBallPoolPlayer(0, "PLAYER 1", 0, null, null);
-                BallPool.BallPoolPlayer.players[1] = new BallPool.AightBallPoolPlayer(1, "PLAYER2", 0, null, null);
+                BallPool.BallPoolPlayer.players[0] = new BallPool.AightBallPoolPlayer(0, "PLAYER 1", 0, null, null, 0, 0, 0);
+                BallPool.BallPoolPlayer.players[1] = new BallPool.AightBallPoolPlayer(1, "PLAYER2", 0, null, null, 0, 0, 0);
             }
             adapter.SetTurn(turnIdForSend);
         }

@@ -54,7 +54,7 @@ public class QuitGameManager : MonoBehaviour
         if (SceneManager.GetActiveScene().name == "Pool Hall Interior" || SceneManager.GetActiveScene().name == "NeoTokyoRoom") //NOCHANGE - In pool room
         {
             if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.NeoTokyo_Room) PlayerPrefs.SetInt("ActiveGame", -3); //NOCHANGE - In NeoTokyo environment
-            else if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.PoolHall_Room) PlayerPrefs.SetInt("ActiveGame", -7); //NOCHANGE - In Pool environment
+            else if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.Pool_Room) PlayerPrefs.SetInt("ActiveGame", -7); //NOCHANGE - In Pool environment
             Return("MetaverseHubBuilding");
         }
         else if (SceneManager.GetActiveScene().name == "AvatarCustomiser") {

@@ -377,7 +377,7 @@ public class SettingsPage : MonoBehaviour
 
     public void SetPFPOptions()
     {
-        if(SettingsSetter.isSolriLiaPFP)
+        if(SettingsSetter.isVersusXPFP)
         {
             PFPOptionText.text = "SolriLia";
         }
@@ -399,9 +399,9 @@ public class SettingsPage : MonoBehaviour
         }
         // The flag flips and is sent before the picture loads, so the sent value and the label
         // always agree.
-        SettingsSetter.isSolriLiaPFP = !SettingsSetter.isSolriLiaPFP;
-        StartCoroutine(SettingsSetter.SendIsSolriLiaPFPToFirebase());
-        if (SettingsSetter.isSolriLiaPFP)
+        SettingsSetter.isVersusXPFP = !SettingsSetter.isVersusXPFP;
+        StartCoroutine(SettingsSetter.SendIsVersusXPFPToFirebase());
+        if (SettingsSetter.isVersusXPFP)
         {
             PFPOptionText.text = "SolriLia";
             StartCoroutine(AccountProfile.instance.GetPhotos(AccountProfile.instance.UserData.userid, BlockchainApi.instance.BlockchainData.UserPhotosPath, ".jpeg", AccountProfile.instance.GetProfileTexture));

@@ -178,7 +178,7 @@ public class SettingsSetter : MonoBehaviour
     public static IEnumerator SendIsVersusXPFPToFirebase()
     {
         yield return new WaitUntil(() => AccountProfile.instance.IsInit);
-        AccountProfile.instance.PlayerData.UsingVersusXPFP = SettingsSetter.isVersusXPFP;
+        AccountProfile.instance.PlayerData.UsingSolriLiaPFP = SettingsSetter.isVersusXPFP;
         AccountProfile.instance.SavePlayerData();
     }
     #endregion

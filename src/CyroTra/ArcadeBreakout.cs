@@ -89,7 +89,7 @@ namespace CyroTra
         public float m_BrickExplosionMaxLife = 1.5f;
 
         /// <summary>
-        /// Set on the first launch and cleared only at START. The CLASSIC_10S clock runs only while
+        /// Set on the first launch and cleared only at START. The SCORE_ATTACK clock runs only while
         /// this is true.
         /// </summary>
         private bool m_HaveStarted = false;
@@ -354,7 +354,7 @@ namespace CyroTra
 
         void UpdateTimeOrLives()
         {
-            if (GAME_PLAY_MODE.CLASSIC_10S == m_eGamePlayMode)
+            if (GAME_PLAY_MODE.SCORE_ATTACK == m_eGamePlayMode)
             {
                 // The clock keeps running while a new ball sits on the paddle after a lost ball or
                 // a cleared level, because m_HaveStarted stays true.

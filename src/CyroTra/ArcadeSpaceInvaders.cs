@@ -728,7 +728,7 @@ namespace CyroTra
 
         private void UpdateTimeOrLives()
         {
-            if (m_eGamePlayMode == eGamePlayMode.BASED_ON_TIME)
+            if (m_eGamePlayMode == GAME_PLAY_MODE.SCORE_ATTACK)
             {
                 // The clock only runs in SPAWN and PLAY.
                 if ((MAIN_GAME_STATE.SPAWN == m_MainGameState) || (MAIN_GAME_STATE.PLAY == m_MainGameState))

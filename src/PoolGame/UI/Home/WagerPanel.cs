@@ -211,7 +211,7 @@ namespace PoolGame.UI.Home
 
             if (!GameModeSettings.instance.WageringEnabled)
             {
-                if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.EnvType.Metaverse_Pool)
+                if (GameEnvironmentManager.instance.currentPoolEnvironment == GameEnvironmentManager.PoolEnvironments.Pool_Room)
                 {
                     warningMessageText.SetText("Wagering is currently unavailable. You'll be able to wager here soon. Try Freeplay for now!");
                 }

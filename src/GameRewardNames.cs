@@ -1,0 +1,43 @@
+public enum GolfGameRewardNames
+{
+    WinMatch,
+    TGTargetRing1,
+    TGTargetRing2,
+    TGTargetRing3,
+    TGTargetRing4,
+    TGTargetRing5,
+    TGTargetFar,
+    DHHoleSize10,
+    DHHoleSize20,
+    DHHoleSize30,
+    DHHoleSize40,
+    DHHoleSize50,
+    DHHoleSize60,
+    DHHoleSize70,
+    DHHoleSize80,
+    DHHoleSize90,
+    DHHoleSize100,
+    YW50To100,
+    YW150To200,
+    YW250To300,
+    YW300Plus,
+    Par3HoleInOne,
+    Par3DistToHole05m,
+    Par3DistToHole1m,
+    Par3DistToHole3m,
+    Par3DistToHole6m,
+    Par3DistToHole13m
+}
+
+public enum PoolGameRewardNames
+{
+    WinMatch,
+    WinFrame,
+    PotOneBall,
+    Pot2BallsSameShot,
+    PotOneBallBreak,
+    PotMoreOneBallBreak,
+    PotBallPlant,
+    PotBallRow5,
+    PotLongBall
+}
