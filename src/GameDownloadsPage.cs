@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Lists pending downloads and keeps them saved under "PendingGameDownloads" so they survive a
 /// restart.
 /// </summary>
-public class GameDownloadsPage : MetaHub.UI.Home.HomeMenuPanel
+public class GameDownloadsPage : PoolGame.UI.Home.HomeMenuPanel
 {
     [Header("Buttons")]
     [SerializeField] private Button BackButton;

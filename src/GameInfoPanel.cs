@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Shows one library game and whether it is already on the device.
 /// </summary>
-public class GameInfoPanel : MetaHub.UI.Home.HomeMenuPanel
+public class GameInfoPanel : PoolGame.UI.Home.HomeMenuPanel
 {
     [Header("Buttons")]
     [SerializeField] private Button BackButton;

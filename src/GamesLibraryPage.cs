@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Builds a button for each library game when the library loads.
 /// </summary>
-public class GamesLibraryPage : MetaHub.UI.Home.HomeMenuPanel
+public class GamesLibraryPage : PoolGame.UI.Home.HomeMenuPanel
 {
     [Header("Buttons")]
     [SerializeField] private Button BackButton;

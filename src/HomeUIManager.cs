@@ -1,4 +1,5 @@
 using MetaHub.UI.Home;
+using PoolGame.UI.Home;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

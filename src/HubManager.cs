@@ -17,7 +17,7 @@ public class HubManager : MonoBehaviour
     [SerializeField] private List<GameInstallationData> AllGamesInstalled;
     [SerializeField] private List<string> localGameList;
     [SerializeField] private List<UnityEvent> localGameEvent;
-    [SerializeField] private List<GameDownloader> CurrentGamesDownloading;
+    [SerializeField] private List<GameDownloadUI> CurrentGamesDownloading;
     public List<GameImages> AllGameImages;
     [SerializeField] private string DeafultInstallPath;
     public List<FileInfo> SearchFiles;
@@ -198,6 +198,7 @@ public class HubManager : MonoBehaviour
         EventManager.StartGameDownload += NewGameInstallation;
         EventManager.NewGameInstallStarted += AddNewGameInstallation;
         EventManager.NewGameInstalled += CheckNewGameInstalled;
+        EventManager.LaunchGame += StartGameProccess.LaunchGame;
 
     }
 
@@ -207,6 +208,7 @@ public class HubManager : MonoBehaviour
         EventManager.StartGameDownload -= NewGameInstallation;
         EventManager.NewGameInstallStarted -= AddNewGameInstallation;
         EventManager.NewGameInstalled -= CheckNewGameInstalled;
+        EventManager.LaunchGame -= StartGameProccess.LaunchGame;
     }
 }
 

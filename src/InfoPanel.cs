@@ -1,4 +1,4 @@
-using MetaHub.UI.Home;
+using PoolGame.UI.Home;
 using UnityEngine;
 using UnityEngine.Localization.SmartFormat.Extensions;
 using UnityEngine.Localization.SmartFormat.PersistentVariables;

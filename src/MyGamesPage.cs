@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Lists installed games, filled at load and extended as installs finish.
 /// </summary>
-public class MyGamesPage : MetaHub.UI.Home.HomeMenuPanel
+public class MyGamesPage : PoolGame.UI.Home.HomeMenuPanel
 {
     [Header("Buttons")]
     [SerializeField] private Button BackButton;

@@ -30,6 +30,9 @@ namespace PoolGame.UI
         [field: SerializeField]
         public WagerPanel WagerPanel { get; private set; }
 
+        [field: SerializeField]
+        public MetaHub.UI.Home.MainMenuPanel mainMenuPanel { get; private set; }
+
         [field: Header("Settings")]
         [field: SerializeField]
         public FilterManager FilterManager { get; private set; }
