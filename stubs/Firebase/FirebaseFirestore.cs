@@ -1,0 +1,109 @@
+// Stand-in for Cloud Firestore (Firebase.Firestore): one in-memory document store for the process, with listeners and a JSON seed loader: only what src/ calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Firebase.Firestore
+{
+    public sealed class FirebaseFirestoreSettings
+    {
+        /// <summary>Kept for the caller; the store is in memory either way.</summary>
+        public bool PersistenceEnabled { get; set; } = true;
+    }
+
+    public sealed class FirebaseFirestore
+    {
+        static readonly Dictionary<FirebaseApp, FirebaseFirestore> instances = new Dictionary<FirebaseApp, FirebaseFirestore>();
+        // Document path -> fields. A stored map is never changed in place (writes store a new one), so snapshots can share it.
+        static readonly SortedDictionary<string, Dictionary<string, object>> documents = new SortedDictionary<string, Dictionary<string, object>>(StringComparer.Ordinal);
+        static readonly List<ListenerRegistration> listeners = new List<ListenerRegistration>();
+
+        public static FirebaseFirestore GetInstance(FirebaseApp app)
+        {
+            lock (instances)
+            {
+                if (!instances.TryGetValue(app, out FirebaseFirestore db)) instances[app] = db = new FirebaseFirestore();
+                return db;
+            }
+        }
+
+        public FirebaseFirestoreSettings Settings { get; } = new FirebaseFirestoreSettings();
+
+        public CollectionReference Collection(string path) => new CollectionReference(path);
+
+        /// <summary>Every collection with this id, at any depth.</summary>
+        public Query CollectionGroup(string collectionId) => new Query(null, collectionId);
+
+        /// <summary>
+        /// Host side: loads a JSON file into the store. Its top level maps collection ids to collections; a collection maps
+        /// document ids to documents; a document maps field names to values, and may hold its subcollections under the key
+        /// "__collections__" (shaped as the top level). Integers are stored as long, other numbers as double, ISO-8601 date
+        /// strings as Timestamp. A document holding only "__collections__" is not created itself.
+        /// </summary>
+        public static void LoadSeed(string jsonPath)
+        {
+            using var reader = new JsonTextReader(File.OpenText(jsonPath)) { DateParseHandling = DateParseHandling.DateTime };
+            SeedCollections("", (JObject)JToken.ReadFrom(reader));
+        }
+
+        static void SeedCollections(string parent, JObject collections)
+        {
+            foreach (JProperty collection in collections.Properties())
+            {
+                foreach (JProperty document in ((JObject)collection.Value).Properties())
+                {
+                    string path = parent + collection.Name + "/" + document.Name;
+                    var fields = (JObject)document.Value;
+                    if (fields["__collections__"] is JObject sub) SeedCollections(path + "/", sub);
+                    var data = fields.Properties().Where(p => p.Name != "__collections__").ToDictionary(p => p.Name, p => FromJson(p.Value));
+                    if (data.Count > 0 || !fields.ContainsKey("__collections__")) Write(path, data, false);
+                }
+            }
+        }
+
+        static object FromJson(JToken token)
+        {
+            switch (token.Type)
+            {
+                case JTokenType.Object: return ((JObject)token).Properties().ToDictionary(p => p.Name, p => FromJson(p.Value));
+                case JTokenType.Array: return token.Select(FromJson).ToList();
+                case JTokenType.Integer: return token.Value<long>();
+                case JTokenType.Float: return token.Value<double>();
+                case JTokenType.Date: return Timestamp.FromDateTime(token.Value<DateTime>());
+                case JTokenType.Null: return null;
+                default: return ((JValue)token).Value;
+            }
+        }
+
+        internal static DocumentSnapshot Read(string path)
+        {
+            lock (documents) return new DocumentSnapshot(new DocumentReference(path), documents.GetValueOrDefault(path));
+        }
+
+        internal static List<DocumentSnapshot> Read(Func<string, bool> matches)
+        {
+            lock (documents) return documents.Where(d => matches(d.Key)).Select(d => new DocumentSnapshot(new DocumentReference(d.Key), d.Value)).ToList();
+        }
+
+        /// <summary>Stores (data), merges into (merge) or deletes (null data) a document, then tells the listeners that watch it.</summary>
+        internal static void Write(string path, Dictionary<string, object> data, bool merge)
+        {
+            ListenerRegistration[] watching;
+            lock (documents)
+            {
+                if (data == null) documents.Remove(path);
+                else documents[path] = merge && documents.TryGetValue(path, out var old) ? FirestoreConvert.Merge(old, data) : data;
+                watching = listeners.ToArray();
+            }
+            foreach (ListenerRegistration listener in watching) listener.Changed(path);
+        }
+
+        internal static void Watch(ListenerRegistration listener, bool on)
+        {
+            lock (documents) { if (on) listeners.Add(listener); else listeners.Remove(listener); }
+        }
+    }
+}
