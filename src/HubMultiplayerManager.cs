@@ -9,7 +9,6 @@ using Photon.Realtime;
 using TMPro;
 using Firebase.Firestore;
 using Ultra.AvatarCreation;
-using Firebase.Firestore.Converters;
 using ExitGames.Client.Photon;
 using System;
 

@@ -130,10 +130,3 @@ namespace Firebase.Firestore
         }
     }
 }
-
-namespace Firebase.Firestore.Converters
-{
-    // src/ imports this namespace (HubMultiplayerManager.cs) without using anything from it; a namespace exists only
-    // through a type, so this internal one stands for it.
-    internal static class NamespaceMarker { }
-}
