@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>Starts the program as Unity's player does: folders, services, the build's scenes, then the first scene.</summary>
+    public static class Game
+    {
+        /// <summary>The data folder shipped beside the build (StreamingAssets, seed data).</summary>
+        public static string DataFolder => Path.Combine(AppContext.BaseDirectory, "Data");
+
+        /// <summary>Resets the engine, points the folders at userFolder, registers the scenes and opens the first one.</summary>
+        public static void Boot(string userFolder)
+        {
+            EngineLoop.Reset();
+            Input.Reset();
+            Application.persistentDataPath = Path.Combine(userFolder, "persistent");
+            Application.temporaryCachePath = Path.Combine(userFolder, "cache");
+            Application.dataPath = Path.Combine(userFolder, "data");
+            Application.streamingAssetsPath = Path.Combine(DataFolder, "StreamingAssets");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Application.temporaryCachePath);
+            Directory.CreateDirectory(Application.dataPath);
+            Scenes.Register();
+            SceneManager.LoadScene(0);
+            EngineLoop.Step();
+        }
+
+        public static int Main(string[] args)
+        {
+            var userFolder = Environment.GetEnvironmentVariable("PROGRAM_USER_DIR")
+                ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program");
+            Boot(userFolder);
+            GameConsole.Run(Console.In, Console.Out);
+            return 0;
+        }
+    }
+}
