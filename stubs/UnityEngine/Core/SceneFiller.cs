@@ -23,7 +23,7 @@ namespace UnityEngine
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (IsSerialized(f) && !f.Name.Contains("<")) yield return f;
+                    if (IsSerialized(f) && (!f.Name.Contains("<") || f.IsDefined(typeof(SerializeField), true))) yield return f;
         }
 
         /// <summary>Fills every project script in the hierarchy (scene content or a prefab the host made).</summary>
@@ -45,7 +45,7 @@ namespace UnityEngine
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
                 else if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if ((value as Object) == null && ft.Assembly == engine || (value as Object) == null && IsStandIn(ft))
+                    if ((value as Object) == null && ft.Assembly == engine)
                     {
                         var blank = Blank(ft, f.Name, owner);
                         if (blank != null) f.SetValue(target, blank);
@@ -59,8 +59,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        static bool IsStandIn(Type t) => t.Assembly == engine;
 
         /// <summary>A blank object of an engine type, named after the field, under the owner's GameObject.</summary>
         static Object Blank(Type type, string name, GameObject owner)
