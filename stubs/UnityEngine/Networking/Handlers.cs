@@ -105,17 +105,4 @@ namespace UnityEngine.Networking
             return www;
         }
     }
-
-    /// <summary>Hook until Texture2D.LoadImage (engine-components helper) is in the tree: the instance method wins over
-    /// this extension once it exists. Meanwhile it only reads a PNG's size.</summary>
-    internal static class TextureDecodeHook
-    {
-        internal static bool LoadImage(this Texture2D t, byte[] d)
-        {
-            if (d == null || d.Length < 24 || d[0] != 0x89 || d[1] != (byte)'P') return false;
-            t.width = d[16] << 24 | d[17] << 16 | d[18] << 8 | d[19];
-            t.height = d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23];
-            return true;
-        }
-    }
 }
