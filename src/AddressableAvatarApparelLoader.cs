@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CC;
-using CC.Locomotion;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using System.IO;

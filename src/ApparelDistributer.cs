@@ -8,10 +8,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.Networking;
-using PimDeWitte.UnityMainThreadDispatcher;
-using System.Windows;
 using UnityEngine.UI;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Builds metadata for apparel items, uploads their image, issues them through the game server, and

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Opsive.UltimateCharacterController.Traits;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using UnityEngine.SceneManagement;
-using JetBrains.Annotations;
 using TMPro;
 using Firebase;
 using Firebase.Auth;

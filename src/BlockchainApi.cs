@@ -7,7 +7,6 @@ using Dorvemex.Generic.Blockchain;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Photon.Pun;
-using ScriptableObjectLibrary;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

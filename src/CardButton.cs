@@ -1,5 +1,4 @@
 using UnityEngine;
-using ACenter;
 using TMPro;
 
 public class CardButton : NFTselector

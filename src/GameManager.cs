@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using BallPool;
 using BallPool.AI;
 using BallPool.Mechanics;
-using Doozy.Runtime.UIManager.Containers;
-using Heroic;
 using NetworkManagement;
 using Photon.Pun;
 using TMPro;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using PoolGame.UI.BaseMenu;
 using PoolGame.UI.Home;
 
 public class GameSettingsPanel : HomeMenuPanel

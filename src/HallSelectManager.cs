@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using NetworkManagement;
 using UnityEngine.SceneManagement;
-using Opsive.UltimateCharacterController.Networking;
 using Photon.Pun;
 using UnityEngine.UI;
 

@@ -8,7 +8,6 @@ using Photon.Pun;
 using Photon.Realtime;
 using TMPro;
 using Firebase.Firestore;
-using Ultra.AvatarCreation;
 using ExitGames.Client.Photon;
 using System;
 

@@ -1,15 +1,12 @@
 using System.Collections;
 using System.Threading.Tasks;
-using ES.Data;
 using Newtonsoft.Json.Linq;
 using Opsive.UltimateCharacterController.Character;
 using Photon.Pun;
-using PoolGame.Distribution;
 using UnityEngine;
 using UnityEngine.Localization.Components;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ESCommon;
 using dorveMex.Hub.Launcher.UI;
 
 // This class will attach onto the player's avatar, it will save all last used indexes for game - scene - mode

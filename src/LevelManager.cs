@@ -8,7 +8,6 @@ using NetworkManagement;
 using System;
 using UnityEngine.UI;
 using PoolGame.UI.Home;
-using static Barely.iOSNativeCalls;
 using PoolGame.UI;
 
 /// <summary>

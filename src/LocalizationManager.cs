@@ -1,4 +1,3 @@
-using Barely.Tools.DataBinding;
 
 using System.Globalization;
 using System.Threading;

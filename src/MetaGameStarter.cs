@@ -1,4 +1,3 @@
-using Ultra.Authentication;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem.Controls;
-using UnityEngine.InputSystem.UI;
-using UnityEngine.InputSystem.Utilities;
 
 /// <summary>
 /// Empty component that adds no behaviour.

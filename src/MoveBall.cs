@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
-using Opsive.UltimateCharacterController.Game;
 
 /// <summary>
 /// Drives one golf ball shot: curve from swing accuracy, player spin, wind, standstill detection,

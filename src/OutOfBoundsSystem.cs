@@ -1,5 +1,4 @@
 using UnityEngine;
-using Opsive.UltimateCharacterController.Game;
 
 /// <summary>
 /// Trigger volume marking the play area; a ball leaving it is out of bounds.

@@ -2,10 +2,8 @@ using Photon.Pun.Simple;
 using UnityEngine;
 using Opsive.UltimateCharacterController.Camera;
 using Opsive.UltimateCharacterController.Character;
-using Opsive.Shared.Events;
 using UnityEngine.InputSystem;
 using StarterAssets;
-using Opsive.UltimateCharacterController.Snapshots;
 using Cinemachine;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using NaughtyAttributes;
 
 public class PoolTableInteract : IPickUp
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ExitGames.Client.Photon;
 using NetworkManagement;
-using Opsive.Shared.Networking.Demo;
 using Photon.Pun;
 using Photon.Realtime;
 using TMPro;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks; // unnecessary usings here due to unity's wonky dependency integration
 using Firebase;
-using FirebaseWebGL.Examples.Utils;
 using JimmysUnityUtilities;
 using System;
 using System.Net.Http;

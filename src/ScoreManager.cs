@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Threading.Tasks;
-using DataCollection;
 using UnityEngine;
 using TMPro;
-using GolfGameConstants;
 using System.Collections.Generic;
 
 public class ScoreManager : MonoBehaviour

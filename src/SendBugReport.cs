@@ -1,5 +1,4 @@
 using DebuggingEssentials;
-using dorveMex.Authentication;
 using System;
 using System.Collections;
 using System.IO;

@@ -3,14 +3,11 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Brilaza;
 using UnityEngine.Events;
-using NETWORK_ENGINE;
 using TMPro;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using System.Collections.Generic;
-using GameSystems;
 
 /// <summary>
 /// Turns swing input into launch velocity and spin, tracks the shot's furthest distance and highest

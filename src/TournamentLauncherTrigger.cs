@@ -1,4 +1,3 @@
-using dorveMex.Hub.Network;
 using UnityEngine;
 
 /// <summary>

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Firebase.Firestore;
 using Photon.Pun;
-using Ultra.Authentication;
 using UnityEngine;
-using FenmeNix;
 
 /// <summary>
 /// Singleton that mirrors the tournament collection and holds this player's entrant record; it

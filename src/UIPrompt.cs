@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem.UI;
 
 /// <summary>
 /// Empty behaviour; it adds no logic to the object it sits on.

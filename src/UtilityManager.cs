@@ -1,4 +1,3 @@
-using Ultra;
 using UnityEngine;
 using UnityEngine.Networking;
 using TMPro; 

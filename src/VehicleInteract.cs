@@ -1,5 +1,4 @@
 using Opsive.UltimateCharacterController.Character;
-using Opsive.UltimateCharacterController.Utility;
 using UnityEngine;
 
 public class VehicleInteract : IPickUp

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using BallPool;
-using BallPool.Data;
-using Ultra.Authentication;
 using BallPool.Mechanics;
 
 namespace BallPool

@@ -1,5 +1,4 @@
 using Firebase.Firestore;
-using PoolGame.Firebase;
 using UnityEngine;
 
 namespace PoolGame.GameModes

@@ -1,4 +1,3 @@
-using Opsive.Shared.Events;
 using PoolGame.UI.Home;
 using UnityEngine;
 using UnityEngine.UI;

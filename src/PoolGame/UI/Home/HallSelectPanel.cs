@@ -1,4 +1,3 @@
-using PoolGame.UI.HomeUI;
 using UnityEngine;
 using UnityEngine.UI;
 

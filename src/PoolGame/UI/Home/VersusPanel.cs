@@ -1,7 +1,6 @@
 using NetworkManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PoolGame.UI.Wager;
 using Firebase.Auth;
 using Firebase.Extensions;
 using Photon.Pun;
