@@ -23,6 +23,11 @@ namespace UnityEngine
             {
                 var copy = (Object)memberwise.Invoke(original, null);
                 copy.NewIdentity(); copy.name = original.name + "(Clone)";
+                var none = new Dictionary<Object, Object>();
+                for (var t = original.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+                    foreach (var f in t.GetFields(All))
+                        if (!f.IsStatic && !f.IsLiteral && !f.IsInitOnly && (t.Assembly == engine || SceneFiller.IsSerialized(f)))
+                            f.SetValue(copy, CopyValue(f.GetValue(original), none, t.Assembly == engine, 0));
                 return copy;
             }
             var map = new Dictionary<Object, Object>();
