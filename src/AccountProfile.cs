@@ -14,7 +14,6 @@ using Photon.Realtime;
 using UltraData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Photon.Pun.UtilityScripts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -15,9 +15,3 @@ namespace ExitGames.Client.Photon
         }
     }
 }
-
-namespace Photon.Pun.UtilityScripts
-{
-    // Stand-in for Photon.Pun.UtilityScripts: src/ only imports the namespace.
-    internal static class Imported { }
-}
