@@ -190,7 +190,7 @@ public class CueSelector : MonoBehaviour {
         }
     }
     // load cue for when its saved on opponent device
-    public void LoadCues(GameObject s, bool opponent, string key, string label) {
+    public void LoadCues(GameObject s, bool opponent, string key, string label = "cue") {
 
         //clear previously equipped cue
         if (opponent) {

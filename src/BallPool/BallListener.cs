@@ -155,7 +155,6 @@ public class BallListener : MonoBehaviour
                     // jitter.
                     if (physicsManager.firstShot || ModeSelector.MatchType == MatchTypeSelected.Arcade)
                     {
-                        BallListener ball;
 
                         if (other.gameObject.TryGetComponent<BallListener>(out ball))
                         {

@@ -16,6 +16,7 @@ namespace UnityEngine
     /// <summary>Plays on unscaled time: isPlaying holds from Play until the clip's length (at pitch) passes, Stop, Pause or the scheduled end.</summary>
     public class AudioSource : Behaviour
     {
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         bool playing, paused;
         float startedAt, pausedAt, pitchValue = 1f;
         double endAt = double.MaxValue, oneShotUntil;

@@ -157,6 +157,8 @@ namespace UnityEngine
         public static Display[] displays { get; } = { new Display() };
         public static Display main => displays[0];
         public bool active { get; private set; } = true;
+        public int systemWidth => Screen.width;
+        public int systemHeight => Screen.height;
         public void Activate() => active = true;
     }
 

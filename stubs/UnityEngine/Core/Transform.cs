@@ -168,3 +168,17 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public static class RectTransformUtility
+    {
+        /// <summary>Whether a screen point falls in the rectangle (UI is laid out in screen units here, with no camera).</summary>
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            var local = rect.InverseTransformPoint(screenPoint);
+            var r = rect.rect;
+            return local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax;
+        }
+    }
+}
