@@ -23,6 +23,9 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
             Directory.CreateDirectory(Application.dataPath);
+            UnityEngine.UI.UIStandIns.Register();
+            UnityEngine.Localization.Settings.LocalizationSettings.LoadTables(Path.Combine(DataFolder, "Localization", "strings.json"));
+            UnityEngine.Localization.Settings.LocalizationSettings.LoadVariables(Path.Combine(DataFolder, "Localization", "variables.json"));
             Scenes.Register();
             SceneManager.LoadScene(0);
             EngineLoop.Step();

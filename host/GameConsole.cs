@@ -2,8 +2,11 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -38,6 +41,10 @@ namespace Host
                     EngineLoop.Run(float.Parse(seconds, CultureInfo.InvariantCulture));
                     Input.Release(k); break;
                 }
+                case "click": Click(Find(arg)); break;
+                case "type": { var (path, text) = First(arg); Type(Find(path), text); break; }
+                case "pick": { var (path, index) = Last(arg); Pick(Find(path), int.Parse(index)); break; }
+                case "slide": { var (path, value) = Last(arg); Find(path).GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture); break; }
                 case "enter": Contact(arg, "OnTriggerEnter"); break;
                 case "leave": Contact(arg, "OnTriggerExit"); break;
                 case "show": Show(output); return;
@@ -51,6 +58,37 @@ namespace Host
             int i = arg.LastIndexOf(' ');
             if (i < 0) throw new ArgumentException("expected: NAME VALUE");
             return (arg.Substring(0, i).Trim(), arg.Substring(i + 1));
+        }
+
+        static (string, string) First(string arg)
+        {
+            int i = arg.IndexOf(' ');
+            return i < 0 ? (arg, "") : (arg.Substring(0, i), arg.Substring(i + 1));
+        }
+
+        /// <summary>A pointer click: down, up and click on the object's active handlers, as the event system sends them.</summary>
+        public static void Click(GameObject target)
+        {
+            var raycaster = target.GetComponentInParent<BaseRaycaster>();
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerCurrentRaycast = new RaycastResult { gameObject = target, module = raycaster } };
+            foreach (var h in target.GetComponents<IPointerDownHandler>().Where(Live)) h.OnPointerDown(data);
+            foreach (var h in target.GetComponents<IPointerUpHandler>().Where(Live)) h.OnPointerUp(data);
+            foreach (var h in target.GetComponents<IPointerClickHandler>().Where(Live)) h.OnPointerClick(data);
+        }
+        static bool Live(object handler) => !(handler is Behaviour b) || b.isActiveAndEnabled;
+
+        /// <summary>Types into an input field as a player does: its text changes, then editing ends.</summary>
+        public static void Type(GameObject target, string text)
+        {
+            if (target.GetComponent<TMP_InputField>() is TMP_InputField tmp) { tmp.text = text; tmp.onEndEdit.Invoke(text); tmp.onSubmit.Invoke(text); }
+            else if (target.GetComponent<InputField>() is InputField field) { field.text = text; field.onEndEdit.Invoke(text); }
+            else throw new ArgumentException($"{target.name} has no input field");
+        }
+
+        public static void Pick(GameObject target, int index)
+        {
+            if (target.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) dropdown.value = index;
+            else throw new ArgumentException($"{target.name} has no dropdown");
         }
 
         static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);

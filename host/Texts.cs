@@ -19,6 +19,11 @@ namespace Host
         }
 
         /// <summary>The text of a UI text component (Text, TMP_Text), or null.</summary>
-        public static string TextOf(Component c) => null;
+        public static string TextOf(Component c) => c switch
+        {
+            TMPro.TMP_Text t => t.text,
+            UnityEngine.UI.Text t => t.text,
+            _ => null
+        };
     }
 }
