@@ -179,7 +179,7 @@ namespace PoolGame.Logic
                     var lasthitstate = GameUIController.Instance.gameManager.balls[id].listener.LastHitState;
                     switch (lasthitstate)
                     {
-                        case BallPool.HitState.OtherBall:
+                        case HitState.OtherBall:
                             RewardManager.instance.GetPoolRewardsbyname(PoolGameRewardNames.PotBallPlant, false);
                             break;
                         default:

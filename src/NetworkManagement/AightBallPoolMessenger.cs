@@ -1,0 +1,9 @@
+namespace NetworkManagement
+{
+    /// <summary>
+    /// Marks an engine that carries the eight-ball messages (Pun2network).
+    /// </summary>
+    public interface AightBallPoolMessenger
+    {
+    }
+}
