@@ -79,7 +79,7 @@ namespace BallPool.Mechanics
 
         /// <summary>
         /// Begins the shot: per-shot tracking is reset, listeners hear OnStartShot, then the cue ball
-        /// gets the impulse as velocity (impulse / mass).
+        /// (released to roll on the cloth) gets the impulse as velocity (impulse / mass).
         /// </summary>
         public void StartShot(BallListener cueBall)
         {
@@ -93,7 +93,7 @@ namespace BallPool.Mechanics
             moveTime = 0f;
             inMove = true;
             OnStartShot?.Invoke();
-            cueBall.body.constraints = RigidbodyConstraints.None;
+            cueBall.body.constraints = RigidbodyConstraints.FreezePositionY;
             cueBall.body.velocity = impulse.impulse / cueBall.body.mass;
         }
 
