@@ -16,7 +16,11 @@ namespace BallPool
     /// </summary>
     public class AightBallPoolGameLogic : BallPoolGameLogic
     {
-        public static AightBallPoolGameState gameState;
+        /// <summary>
+        /// The match's state; each new logic starts a fresh one (the first one is there before any
+        /// logic, for the table's scripts that read it as they wake).
+        /// </summary>
+        public static AightBallPoolGameState gameState = new AightBallPoolGameState();
         private readonly List<int> pottedIds = new List<int>();
 
         public AightBallPoolGameLogic()
