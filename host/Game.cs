@@ -11,11 +11,17 @@ namespace Host
         /// <summary>The data folder shipped beside the build (StreamingAssets, seed data).</summary>
         public static string DataFolder => Path.Combine(AppContext.BaseDirectory, "Data");
 
-        /// <summary>Resets the engine, points the folders at userFolder, registers the scenes and opens the first one.</summary>
+        /// <summary>The game's backend stand-in on this machine, started once for the process.</summary>
+        public static Backend.BackendServer Backend { get; private set; }
+
+        /// <summary>Resets the engine, points the folders at userFolder, starts the services, registers the scenes and
+        /// opens the first one.</summary>
         public static void Boot(string userFolder)
         {
+            Backend ??= global::Backend.BackendServer.Start();
             EngineLoop.Reset();
             Input.Reset();
+            Application.version = "1.0";
             Application.persistentDataPath = Path.Combine(userFolder, "persistent");
             Application.temporaryCachePath = Path.Combine(userFolder, "cache");
             Application.dataPath = Path.Combine(userFolder, "data");
@@ -23,6 +29,10 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
             Directory.CreateDirectory(Application.dataPath);
+            // The seed documents point at this machine: the backend stand-in's address stands in for theirs.
+            var seed = Path.Combine(Application.temporaryCachePath, "firestore-seed.json");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(DataFolder, "firestore-seed.json")).Replace("http://127.0.0.1:5080/", Backend.BaseUrl));
+            Firebase.Firestore.FirebaseFirestore.LoadSeed(seed);
             UnityEngine.UI.UIStandIns.Register();
             UnityEngine.Localization.Settings.LocalizationSettings.LoadTables(Path.Combine(DataFolder, "Localization", "strings.json"));
             UnityEngine.Localization.Settings.LocalizationSettings.LoadVariables(Path.Combine(DataFolder, "Localization", "variables.json"));

@@ -20,7 +20,7 @@ namespace Host
             {
                 if (line.Trim() == "") continue;
                 try { Execute(line.Trim(), output); }
-                catch (Exception e) { output.WriteLine($"! {e.Message}"); }
+                catch (Exception e) { output.WriteLine($"! {e}"); }
             }
             if (!EngineLoop.QuitRequested) Application.Quit();
         }
@@ -48,6 +48,7 @@ namespace Host
                 case "enter": Contact(arg, "OnTriggerEnter"); break;
                 case "leave": Contact(arg, "OnTriggerExit"); break;
                 case "show": Show(output); return;
+                case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
                 default: output.WriteLine($"! unknown command: {parts[0]}"); return;
             }
             EngineLoop.Step();

@@ -1,13 +1,167 @@
+using System.IO;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
     public static partial class Scenes
     {
+        /// <summary>Home: the persistent services, the login screens, the loading panel and the home menu
+        /// ("UI/MainCanvas/HomeMenu", the second child of the first child of "UI").</summary>
         static void Home()
         {
             Camera();
             EventSystem();
+            HomeServices();
+            var ui = Canvas("UI").transform;
+            var main = Make("MainCanvas", ui);
+            Make("Background", main.transform);
+            var menu = Make("HomeMenu", main.transform).transform;
+            HomeAuthUI(ui);
+            HomeLoadingPanel(ui);
+            var notifier = Make<VersionNotifier>("VersionNotifier", ui);
+            Set(notifier, "notifyText", Make<Text>("Text", notifier.transform));
+            Set(notifier, "updateButton", Make<Button>("UpdateButton", notifier.transform));
+            Set(notifier, "quitButton", Make<Button>("QuitButton", notifier.transform));
+            notifier.gameObject.SetActive(false);
+            Set(Object.FindObjectOfType<VersionController>(true), "versionNotifier", notifier);
+            HomeMenu(menu);
+            var persistent = Make("PersistentUI");
+            Object.DontDestroyOnLoad(persistent);
+            HomePersistentUI(Canvas("Canvas", persistent.transform).transform);
+            HomeAreas(ui, menu);
+        }
+
+        /// <summary>The home menu's entries that each area's file adds (profile, pool, library, ...).</summary>
+        static partial void HomeMenu(Transform menu);
+        /// <summary>The panels on "PersistentUI/Canvas" (leaderboards, quests, settings, end of game).</summary>
+        static partial void HomePersistentUI(Transform canvas);
+        /// <summary>The other Home objects of the areas' files.</summary>
+        static partial void HomeAreas(Transform ui, Transform menu);
+
+        static TextAsset FirebaseConfig(string name) => new TextAsset(File.ReadAllText(Path.Combine(Game.DataFolder, "Firebase", name + ".json")));
+
+        /// <summary>The singletons that start the game and stay across scenes (DontDestroyOnLoad).</summary>
+        static void HomeServices()
+        {
+            Set(Make<InternetConnectionManager>("InternetConnectionManager"), "URL", Game.Backend.BaseUrl);
+            var firebase = Make<FirebaseManager>("FirebaseManager");
+            firebase.productionJson = FirebaseConfig("production");
+            firebase.testJson = FirebaseConfig("test");
+            firebase.developmentJson = FirebaseConfig("development");
+            Make<DatabaseManager>("DatabaseManager");
+            Make<BlockchainApi>("BlockchainApi");
+            Make<VersionController>("VersionController");
+            Make<SettingsManager>("SettingsManager");
+            Make<AccountProfile>("AccountProfile");
+            Make<CoroutineHandler>("CoroutineHandler");
+            Make<LinkManager>("LinkManager");
+            Make<GameModeSettings>("GameModeSettings");
+            Make<InventoryManager>("InventoryManager");
+            Make<AvatarManager>("Avatar Manager");
+            Make<LeaderboardManager>("LeaderboardManager");
+            Make<QuestManager>("QuestManager");
+            Make<GameServerIntegrate>("GameServerIntegrate");
+            Make<NftIntegrate>("NftIntegrate");
+            Make<StakingIntegrate>("StakingIntegrate");
+            Make<RewardManager>("RewardManager");
+            Make<OpponentManager>("OpponentManager");
+            Make<UtilityManager>("UtilityManager");
+            Make<AudioManager>("AudioManager");
+            Make<NotificationManager>("NotificationManager");
+            Make<AnalyticsManager>("AnalyticsManager");
+            var version = Make<VersionIdentifier>("VersionIdentifier").transform;
+            var versionBox = Make("Version Identifier", Canvas("Canvas", version).transform).transform;
+            Label("VersionText", versionBox);
+            Label("HubVersionText", versionBox);
+            Make<PUNServerSelector>("ServerSelector");
+        }
+
+        static TMP_InputField Input(string name, Transform parent) => Make<TMP_InputField>(name, parent);
+        static TextMeshProUGUI Label(string name, Transform parent, string text = "")
+        {
+            var label = Make<TextMeshProUGUI>(name, parent);
+            label.text = text;
+            return label;
+        }
+        static GameObject Screen(string name, Transform parent, bool active)
+        {
+            var screen = Make(name, parent);
+            screen.AddComponent<Fader>();
+            screen.SetActive(active);
+            return screen;
+        }
+        /// <summary>A button with a label, whose click calls action.</summary>
+        static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction action, string label)
+        {
+            var button = Button(name, parent, action);
+            Label("Text", button.transform, label);
+            return button;
+        }
+        static void Show(GameObject from, GameObject to) { from.SetActive(false); to.SetActive(true); }
+
+        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager.</summary>
+        static void HomeAuthUI(Transform ui)
+        {
+            var auth = Make<AuthManager>("AuthManager", ui);
+            var root = auth.transform;
+            auth.startScreen = Screen("StartScreen", root, false);
+            var login = auth.logInScreen = Screen("LogInScreen", root, false);
+            var signIn = auth.signInScreen = Screen("SignInScreen", root, false);
+            var signUp = auth.signUpScreen = Screen("SignUpScreen", root, false);
+            var forgot = auth.forgotPasswordScreen = Screen("ForgotPasswordScreen", root, false);
+            auth.verifyCodeScreen = Screen("VerifyCodeScreen", root, false);
+            Button("SignInButton", login.transform, () => Show(login, signIn), "Sign In");
+            Button("SignUpButton", login.transform, () => Show(login, signUp), "Sign Up");
+
+            auth.emailLoginField = Input("Email", signIn.transform);
+            auth.passwordLoginField = Input("Password", signIn.transform);
+            auth.warningLoginText = Label("Warning", Make("WarningBox", signIn.transform).transform);
+            Button("LoginButton", signIn.transform, auth.LoginButton, "Log In");
+            Button("ForgotPasswordButton", signIn.transform, () => Show(signIn, forgot), "Forgot password?");
+            Button("BackButton", signIn.transform, () => Show(signIn, login));
+
+            auth.emailSignUpField = Input("Email", signUp.transform);
+            auth.userNameSignUpField = Input("UserName", signUp.transform);
+            auth.passwordSignUpField = Input("Password", signUp.transform);
+            auth.confirmPasswordSignUpField = Input("ConfirmPassword", signUp.transform);
+            var validator = Make<PasswordValidator>("PasswordValidator", signUp.transform);
+            auth.passwordSignUpField.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<string>)validator.ValidatePassword);
+            Make<showPassword>("ShowPassword", signUp.transform).passwordInputField = auth.passwordSignUpField;
+            auth.dobToggle = Make<Toggle>("LegalAgeToggle", signUp.transform);
+            auth.dobToggle.isOn = false;
+            auth.monthDropdown = Make<TMP_Dropdown>("Month", signUp.transform);
+            auth.dayDropdown = Make<TMP_Dropdown>("Day", signUp.transform);
+            auth.yearDropdown = Make<TMP_Dropdown>("Year", signUp.transform);
+            auth.monthDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetMonth);
+            auth.dayDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetDay);
+            auth.yearDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetYear);
+            auth.warningSignUpText = Label("Warning", Make("WarningBox", signUp.transform).transform);
+            auth.createAccountButton = Button("CreateAccountButton", signUp.transform, auth.CreateAccountButton, "Create Account").gameObject;
+            Button("BackButton", signUp.transform, () => Show(signUp, login));
+
+            auth.resetPasswordEmailField = Input("Email", forgot.transform);
+            auth.resetPasswordWarningText = Label("Warning", forgot.transform);
+            Button("SendButton", forgot.transform, auth.SendButton, "Send");
+            Button("BackButton", forgot.transform, () => Show(forgot, signIn));
+            auth.signOutButton = Make("SignOutButton", auth.startScreen.transform);
+        }
+
+        /// <summary>The loading overlay with the first-launch download consent.</summary>
+        static void HomeLoadingPanel(Transform ui)
+        {
+            var panel = Make<LoadingPanel>("LoadingPanel", ui);
+            var holder = Make("Holder", panel.transform);
+            var fader = holder.AddComponent<Fader>();
+            Set(panel, "holderFader", fader);
+            Set(panel, "infoText", Label("InfoText", holder.transform));
+            Set(panel, "loadingText", Label("LoadingText", holder.transform, "Loading"));
+            var download = Make("DownloadAssetsPanel", panel.transform);
+            download.SetActive(false);
+            Set(panel, "downloadAssetsPanel", download);
+            Set(panel, "downloadAssetsText", Label("Text", download.transform, "The game needs to download assets."));
+            Set(panel, "downloadAssetsButton", Make<Button>("DownloadButton", download.transform));
         }
     }
 }

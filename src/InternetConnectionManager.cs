@@ -8,7 +8,7 @@ public class InternetConnectionManager : MonoBehaviour
 
     private readonly WaitForSeconds initialWaitTime = new(4f);
     private readonly WaitForSeconds intervalCheckTime = new(15f);
-    private readonly string URL = "https://google.com/";
+    [SerializeField] private string URL = "https://google.com/";
     private readonly string errorMessage = "Internet connection error! \nPlease, check your connection";
     private bool isFirstCheck = true;
     private UnityWebRequest request;

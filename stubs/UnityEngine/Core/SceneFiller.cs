@@ -64,7 +64,7 @@ namespace UnityEngine
         static Object Blank(Type type, string name, GameObject owner)
         {
             if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
-            if (type.IsAbstract || type == typeof(Object) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            if (type.IsAbstract || type == typeof(AssetBundle) || type == typeof(Object) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var go = owner.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);

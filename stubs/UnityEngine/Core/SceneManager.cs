@@ -49,6 +49,15 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
+        /// <summary>Calls each handler; one that throws is logged and the others still run, as in Unity.</summary>
+        static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (var d in handlers.GetInvocationList())
+                try { d.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+        }
+
         static SceneData NewUntitled() { var d = new SceneData { name = "", path = "", loaded = true }; loadedScenes.Add(d); return d; }
 
         /// <summary>Registers a scene of the build: its path (or plain name) and the code that makes its content.</summary>
@@ -93,7 +102,7 @@ namespace UnityEngine.SceneManagement
             var d = loadedScenes.FirstOrDefault(s => new Scene(s) == scene);
             if (d == null) return false;
             var old = active; active = d;
-            if (old != d) activeSceneChanged?.Invoke(new Scene(old), new Scene(d));
+            if (old != d) Raise(activeSceneChanged, new Scene(old), new Scene(d));
             return true;
         }
         public static Scene GetSceneAt(int index) => new Scene(loadedScenes[index]);
@@ -131,8 +140,8 @@ namespace UnityEngine.SceneManagement
             if (data == null || loadedScenes.Count <= 1) { Debug.LogError("Unloading the last loaded scene or an unknown scene is not supported."); return null; }
             var op = new AsyncOperation();
             DestroyScene(data);
-            if (active == data) { active = loadedScenes[0]; activeSceneChanged?.Invoke(new Scene(data), new Scene(active)); }
-            sceneUnloaded?.Invoke(new Scene(data));
+            if (active == data) { active = loadedScenes[0]; Raise(activeSceneChanged, new Scene(data), new Scene(active)); }
+            Raise(sceneUnloaded, new Scene(data));
             op.Complete();
             return op;
         }
@@ -153,7 +162,7 @@ namespace UnityEngine.SceneManagement
                 pendingLoads.RemoveAt(0);
                 var old = active;
                 if (mode == LoadSceneMode.Single)
-                    foreach (var s in loadedScenes.ToList()) { DestroyScene(s); sceneUnloaded?.Invoke(new Scene(s)); }
+                    foreach (var s in loadedScenes.ToList()) { DestroyScene(s); Raise(sceneUnloaded, new Scene(s)); }
                 var data = new SceneData { name = entry.name, path = entry.path, buildIndex = buildScenes.IndexOf(entry), loaded = true };
                 loadedScenes.Add(data);
                 creationScene = data;
@@ -165,8 +174,8 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Single) { active = data; EngineLoop.levelLoadTime = EngineLoop.time; }
                 EngineLoop.FlushDeferred();
                 creationScene = active;
-                if (active != old) activeSceneChanged?.Invoke(new Scene(old), new Scene(active));
-                sceneLoaded?.Invoke(new Scene(data), mode);
+                if (active != old) Raise(activeSceneChanged, new Scene(old), new Scene(active));
+                Raise(sceneLoaded, new Scene(data), mode);
                 op.Complete();
             }
         }
