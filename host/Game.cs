@@ -19,6 +19,7 @@ namespace Host
         public static void Boot(string userFolder)
         {
             Backend ??= global::Backend.BackendServer.Start();
+            PublishBundles();
             EngineLoop.Reset();
             Input.Reset();
             Application.version = "1.0";
@@ -39,6 +40,18 @@ namespace Host
             Scenes.Register();
             SceneManager.LoadScene(0);
             EngineLoop.Step();
+        }
+
+        /// <summary>The asset bundles the seed's AssetBundles/BundleDataWindows URLs name: each a list of the scenes
+        /// it holds and its assets' names (the engine stand-in's bundle format).</summary>
+        static void PublishBundles()
+        {
+            void Bundle(string name, string json) => Backend.Files["bundles/" + name] = System.Text.Encoding.UTF8.GetBytes(json);
+            Bundle("golf0", $"{{\"scenes\":[\"{Scenes.GolfTargetScene}\"]}}");
+            Bundle("golf1", $"{{\"scenes\":[\"{Scenes.HighHillScene}\"]}}");
+            Bundle("golf2", $"{{\"scenes\":[\"{Scenes.HereticScene}\"]}}");
+            Bundle("pool0", $"{{\"scenes\":[\"{Scenes.PoolScene}\"]}}");
+            for (int i = 0; i < 4; i++) Bundle("apparel" + i, "{\"scenes\":[],\"assets\":[]}");
         }
 
         public static int Main(string[] args)

@@ -26,19 +26,30 @@ namespace Host
             Set(notifier, "quitButton", Make<Button>("QuitButton", notifier.transform));
             notifier.gameObject.SetActive(false);
             Set(Object.FindObjectOfType<VersionController>(true), "versionNotifier", notifier);
-            HomeMenu(menu);
+            Make<PlayerProfileUI>("PlayerProfileUI", ui);
             var persistent = Make("PersistentUI");
             Object.DontDestroyOnLoad(persistent);
-            HomePersistentUI(Canvas("Canvas", persistent.transform).transform);
-            HomeAreas(ui, menu);
+            var canvas = Canvas("Canvas", persistent.transform).transform;
+            HomeAccount(ui, menu, canvas);
+            HomeProfile(ui, menu, canvas);
+            HomeHub(ui, menu, canvas);
+            HomeGolf(ui, menu, canvas);
+            HomePool(ui, menu, canvas);
+            HomeCasino(ui, menu, canvas);
+            HomeProgress(ui, menu, canvas);
+            HomeAvatar(ui, menu, canvas);
         }
 
-        /// <summary>The home menu's entries that each area's file adds (profile, pool, library, ...).</summary>
-        static partial void HomeMenu(Transform menu);
-        /// <summary>The panels on "PersistentUI/Canvas" (leaderboards, quests, settings, end of game).</summary>
-        static partial void HomePersistentUI(Transform canvas);
-        /// <summary>The other Home objects of the areas' files.</summary>
-        static partial void HomeAreas(Transform ui, Transform menu);
+        // Each area's Home objects, in the area's own file: ui is "UI", menu the home menu ("UI/MainCanvas/HomeMenu"),
+        // canvas "PersistentUI/Canvas" (kept across scenes).
+        static partial void HomeAccount(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeProfile(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeHub(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeGolf(Transform ui, Transform menu, Transform canvas);
+        static partial void HomePool(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeCasino(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeProgress(Transform ui, Transform menu, Transform canvas);
+        static partial void HomeAvatar(Transform ui, Transform menu, Transform canvas);
 
         static TextAsset FirebaseConfig(string name) => new TextAsset(File.ReadAllText(Path.Combine(Game.DataFolder, "Firebase", name + ".json")));
 
@@ -57,9 +68,14 @@ namespace Host
             Make<AccountProfile>("AccountProfile");
             Make<CoroutineHandler>("CoroutineHandler");
             Make<LinkManager>("LinkManager");
-            Make<GameModeSettings>("GameModeSettings");
+            Make<AddressableAvatarApparelLoader>("AddressableAvatarApparelLoader");
+            Make<SettingsSetter>("SettingsSetter");
+            var modes = Make<GameModeSettings>("GameModeSettings");
+            modes.GolfArcadeModeSettings = new[] { new GolfArcadedModechecker(), new GolfArcadedModechecker(), new GolfArcadedModechecker(), new GolfArcadedModechecker() };
+            modes.PoolArcadeModeSettings = new[] { new PoolArcadedModechecker(), new PoolArcadedModechecker(), new PoolArcadedModechecker(), new PoolArcadedModechecker() };
+            modes.ArcadeMachineModeSettings = new[] { new ArcadeMachineModechecker(), new ArcadeMachineModechecker() };
             Make<InventoryManager>("InventoryManager");
-            Make<AvatarManager>("Avatar Manager");
+            HomeAvatarManager(Make<AvatarManager>("Avatar Manager"));
             Make<LeaderboardManager>("LeaderboardManager");
             Make<QuestManager>("QuestManager");
             Make<GameServerIntegrate>("GameServerIntegrate");
@@ -76,6 +92,30 @@ namespace Host
             Label("VersionText", versionBox);
             Label("HubVersionText", versionBox);
             Make<PUNServerSelector>("ServerSelector");
+        }
+
+        /// <summary>The avatar metadata's names (IsOwned at 56, as CreateNonNFTAvatar writes) and the customiser's
+        /// apparel and hair tables: item 0 is "no clothing", item 1 the default piece.</summary>
+        static void HomeAvatarManager(AvatarManager avatars)
+        {
+            var names = new System.Collections.Generic.List<string> { "name", "description", "tier", "type", "gender", "background", "skin_type",
+                "hair_style", "hair_colour", "eye_colour", "eyebrow_style", "facial_hair_style", "tattoo", "bodytattoo", "upper_clothing",
+                "lower_clothing", "footwear", "accessory", "fat", "muscle", "wrinkles", "chin_height", "chin_size", "chin_width", "eye_depth",
+                "eye_height", "eye_narrow", "eye_size", "eyebrow_height", "jaw_height", "jaw_width", "mouth_height", "mouth_size", "nose_curve",
+                "nose_depth", "nose_size", "nose_upturned", "underbite", "rake_discount", "skill_boost", "yield_bonus", "grind_bonus",
+                "marketplace_discount", "strength", "accuracy", "control", "image_url", "uid", "isdefault", "nft_type" };
+            while (names.Count < 56) names.Add("trait_" + names.Count);
+            names.Add("is_owned");
+            Set(avatars, "metadataNames", names);
+            avatars.apparelTables_M = new System.Collections.Generic.List<CC.scrObj_Apparel>();
+            foreach (var slot in new[] { "Upper", "Lower", "Footwear", "Accessory" })
+            {
+                var table = ScriptableObject.CreateInstance<CC.scrObj_Apparel>();
+                table.name = slot;
+                table.Items.Add(new CC.scrObj_Apparel.Apparel { Name = "None" });
+                table.Items.Add(new CC.scrObj_Apparel.Apparel { Name = "Basic " + slot });
+                avatars.apparelTables_M.Add(table);
+            }
         }
 
         static TMP_InputField Input(string name, Transform parent) => Make<TMP_InputField>(name, parent);

@@ -132,6 +132,9 @@ namespace Backend
         /// <summary>Metadata that createNFT starts from, keyed "COLLECTION/TYPE" (e.g. "CHIPS/RARE"); the request's name and type are added.</summary>
         public Dictionary<string, JObject> MintTemplates { get; } = new Dictionary<string, JObject>();
 
+        /// <summary>Files the host publishes by path (asset bundles, downloads), answered to GET and HEAD.</summary>
+        public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
+
         /// <summary>1kin collectibles; myCollectibles lists the unclaimed ones.</summary>
         public List<Collectible> Collectibles { get; } = new List<Collectible>();
 
@@ -255,6 +258,8 @@ namespace Backend
             string path = rawPath.ToLowerInvariant();
             string method = request.HttpMethod;
             if (path == "") return Text("OK");
+            if (Files.TryGetValue(rawPath, out var published) && (method == "GET" || method == "HEAD"))
+                return new Reply { Type = "application/octet-stream", Body = published };
             if (path.StartsWith("ipfs/") && method == "GET") return GetUpload(rawPath.Substring(5));
             if (path.StartsWith("neo/")) return NeoHolds(rawPath.Substring(4));
             if (path == "api/v1/uploadtoipfs") return Authorized(request, out _) ?? UploadToIpfs(request, raw);

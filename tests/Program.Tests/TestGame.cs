@@ -1,21 +1,63 @@
 using System;
 using System.IO;
+using Host;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Program.Tests
 {
-    /// <summary>Boots the program as the host does, in a fresh user folder, for one test.</summary>
+    /// <summary>Boots the program as the host does, in a fresh user folder, and plays it through the console's commands.</summary>
     public abstract class TestGame : IDisposable
     {
         protected readonly string UserFolder = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+        readonly StringWriter output = new StringWriter();
+        static int accounts;
 
-        protected void Boot() => Host.Game.Boot(UserFolder);
+        protected void Boot() => Game.Boot(UserFolder);
+
+        /// <summary>Runs console commands, one a line, as a player types them.</summary>
+        protected void Play(params string[] commands)
+        {
+            foreach (var line in commands) GameConsole.Execute(line, output);
+        }
+
+        /// <summary>What `show` prints now: the active scene, then each active text with its path.</summary>
+        protected string Screen()
+        {
+            var screen = new StringWriter();
+            GameConsole.Execute("show", screen);
+            return screen.ToString();
+        }
+
+        /// <summary>A new email address for this test run.</summary>
+        protected static string NewEmail() => $"player{++accounts}-{Guid.NewGuid().ToString("N").Substring(0, 6)}@example.com";
+
+        /// <summary>From the start: accepts the download, signs up, confirms the mail (the link's click), logs in,
+        /// and waits until the profile is loaded. Returns the email; the password is Secret123x.</summary>
+        protected string SignUpAndLogIn(string userName = "ann")
+        {
+            var email = NewEmail();
+            Boot();
+            Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1",
+                "click UI/AuthManager/LogInScreen/SignUpButton",
+                $"type UI/AuthManager/SignUpScreen/Email {email}", $"type UI/AuthManager/SignUpScreen/UserName {userName}",
+                "type UI/AuthManager/SignUpScreen/Password Secret123x", "type UI/AuthManager/SignUpScreen/ConfirmPassword Secret123x",
+                "click UI/AuthManager/SignUpScreen/LegalAgeToggle", "click UI/AuthManager/SignUpScreen/CreateAccountButton", "wait 5",
+                $"confirm {email}",
+                $"type UI/AuthManager/SignInScreen/Email {email}", "type UI/AuthManager/SignInScreen/Password Secret123x",
+                "click UI/AuthManager/SignInScreen/LoginButton");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 30), "the profile didn't load");
+            return email;
+        }
 
         public virtual void Dispose()
         {
-            UnityEngine.EngineLoop.Reset();
+            // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
+            if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            EngineLoop.Reset();
+            Photon.Pun.PhotonCloud.Reset();
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
     }
