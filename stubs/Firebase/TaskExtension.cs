@@ -21,7 +21,7 @@ namespace Firebase.Extensions
             {
                 try { run(); done.SetResult(true); }
                 catch (Exception e) { done.SetException(e); }
-            }, null));
+            }, null), TaskContinuationOptions.ExecuteSynchronously);
             return done.Task;
         }
     }
