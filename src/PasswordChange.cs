@@ -94,7 +94,7 @@ public class PasswordChange : MonoBehaviour
                 {
                     Debug.Log("User reauthenticated successfully.");
                     // Now that the user has reauthenticated, you can proceed with sensitive operations
-                    newPasswordChange(Current_Password);
+                    newPasswordChange(PasswordInput[0].text);
                 }
             });
         }

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Threading;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -5,6 +8,9 @@ namespace Program.Tests
 {
     public class AccountTests : TestGame
     {
+        const string Up = "UI/AuthManager/SignUpScreen/", In = "UI/AuthManager/SignInScreen/", Menu = "UI/MainCanvas/HomeMenu/",
+            Panel = "UI/MainCanvas/HomeMenu/ProfilePanel/", Bar = "PersistentUI/Canvas/PlayerProfileUI/ProfileBar/";
+
         [Fact]
         public void StartShowsTheDownloadConsentThenTheLoginScreen()
         {
@@ -15,6 +21,7 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Scene: Home", screen);
             Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
+            Assert.DoesNotContain("obsolete", screen);
             Assert.True(PlayerPrefs.HasKey("FirstLaunchThisDevice"));
         }
 
@@ -22,10 +29,180 @@ namespace Program.Tests
         public void SignUpConfirmAndLogInLoadsTheProfile()
         {
             var email = SignUpAndLogIn("ann");
-            Assert.Contains("UI/PlayerProfileUI/userName: ann", Screen());
-            Assert.NotNull(Host.Game.Backend.FindAccount(AuthManagerUserId()));
+            Assert.Contains(Bar + "userName: ann", Screen());
+            Assert.NotNull(Game.Backend.FindAccount(AuthManager.Instance.User.UserId));
         }
 
-        static string AuthManagerUserId() => AuthManager.Instance.User.UserId;
+        [Fact]
+        public void AnObsoleteClientIsToldToUpdateAndCanQuit()
+        {
+            Boot();
+            Application.version = "0.9";
+            Play("wait 8");
+            Assert.Contains("UI/VersionNotifier/Text: This version is now obsolete, please update to the latest (1.0) release", Screen());
+            Play("click UI/VersionNotifier/UpdateButton");
+            Assert.Equal(Game.Backend.BaseUrl + "download", Application.OpenedUrls.Last());
+            Play("click UI/VersionNotifier/QuitButton");
+            Assert.True(EngineLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void CreatingAnAccountWelcomesAndMailsTheLink()
+        {
+            var email = NewEmail();
+            Start();
+            SignUp(email);
+            Assert.Contains(Up + "WarningBox/Warning: Welcome to Versus-X!", Screen());
+            Play("wait 5");
+            Assert.Contains(In + "LoginButton/Text: Log In", Screen());
+            Play("click " + In + "BackButton");
+            SignUp(email);
+            Assert.Contains("Email already registered.", Screen());
+            Assert.True(Firebase.Auth.FirebaseAuth.ConfirmEmail(email));
+        }
+
+        [Theory]
+        [InlineData("ann.example.com", "Secret123x", "Secret123x", true, "Invalid email format.")]
+        [InlineData("", "Secret123x", "Secret124x", true, "Passwords don't match.")]
+        [InlineData("", "secret12", "secret12", true, "Weak password.")]
+        [InlineData("", "Secret123x", "Secret123x", false, "confirm you are of legal age")]
+        public void SignUpMistakesAreNamedAndCreateNothing(string email, string password, string confirm, bool legalAge, string message)
+        {
+            email = email == "" ? NewEmail() : email;
+            Start();
+            SignUp(email, password, confirm, legalAge);
+            Assert.Contains(message, Screen());
+            Assert.False(Firebase.Auth.FirebaseAuth.ConfirmEmail(email));
+        }
+
+        [Fact]
+        public void LogInRefusalsAreNamed()
+        {
+            var email = NewEmail();
+            Start();
+            SignUp(email);
+            Play("wait 5");
+            LogIn(email, "Secret123x");
+            Assert.Contains(In + "WarningBox/Warning: Verify your account to log in.", Screen());
+            Play($"confirm {email}");
+            LogIn(email, "Secret999x");
+            Assert.Contains(In + "WarningBox/Warning: Wrong Password", Screen());
+            LogIn(NewEmail(), "Secret123x");
+            Assert.Contains(In + "WarningBox/Warning: Account does not exist", Screen());
+            Assert.False(AccountProfile.instance.IsInit);
+        }
+
+        [Fact]
+        public void ForgotPasswordMailsTheResetLink()
+        {
+            var email = NewEmail();
+            Start();
+            SignUp(email);
+            Play("wait 5", "click " + In + "ForgotPasswordButton", "click UI/AuthManager/ForgotPasswordScreen/SendButton");
+            Assert.Contains("ForgotPasswordScreen/Warning: Please, enter your email address", Screen());
+            Play("type UI/AuthManager/ForgotPasswordScreen/Email " + NewEmail(), "click UI/AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
+            Assert.Contains("Failed to send password reset email! Error: UserNotFound", Screen());
+            Play("wait 3", "type UI/AuthManager/ForgotPasswordScreen/Email " + email, "click UI/AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
+            Assert.Contains("ForgotPasswordScreen/Warning: Password reset email has been sent! Please, check your inbox", Screen());
+            Assert.True(Firebase.Auth.FirebaseAuth.ResetPassword(email, "Better456y"));
+        }
+
+        [Fact]
+        public void ChangePasswordChecksTheFieldsThenSetsTheNewOne()
+        {
+            var email = SignUpAndLogIn();
+            const string page = Panel + "PasswordChange/Page/";
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "PasswordChange/OpenButton", "wait 1",
+                "type " + page + "NewPassword Better456y", "type " + page + "ConfirmPassword Better456z", "click " + page + "ConfirmButton");
+            Assert.Contains(page + "Warning: The passwords do not match", Screen());
+            Play("type " + page + "ConfirmPassword Better456y", "type " + page + "CurrentPassword Wrong123x", "click " + page + "ConfirmButton", "wait 0.5");
+            Assert.Contains(page + "Warning: Check your current password", Screen());
+            Play("type " + page + "CurrentPassword Secret123x", "click " + page + "ConfirmButton", "wait 1");
+            Assert.Contains(Panel + "PasswordChange/Success: Password changed", Screen());
+            var reauth = AuthManager.Instance.User.ReauthenticateAsync(Firebase.Auth.EmailAuthProvider.GetCredential(email, "Better456y"));
+            Assert.True(EngineLoop.RunUntil(() => reauth.IsCompleted, 5) && !reauth.IsFaulted);
+        }
+
+        [Fact]
+        public void LogOutEndsTheSessionAndShowsTheLoginScreen()
+        {
+            SignUpAndLogIn();
+            var userId = AuthManager.Instance.User.UserId;
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1");
+            Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", Screen());
+            Assert.Empty(Game.Backend.SessionsOf(userId));
+            Assert.True(string.IsNullOrEmpty(BlockchainApi.instance.ApiBearerToken));
+            Assert.False(AccountProfile.instance.IsInit);
+        }
+
+        [Fact]
+        public void DeleteAccountAsksThePasswordThenRemovesTheAccount()
+        {
+            var email = SignUpAndLogIn();
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/DeleteAccountButton",
+                "type " + Panel + "DeleteAccountPanel/ConfirmDeletionPanel/Password Secret123x", "click " + Panel + "DeleteAccountPanel/ConfirmDeletionPanel/ConfirmDeletionButton");
+            Assert.True(EngineLoop.RunUntil(() => PlayerProfileManager.FindObjectOfType<PlayerProfileManager>().message.text != "", 5));
+            var screen = Screen();
+            Assert.Contains("ConfirmDeletionPanel/Message: Account deleted successfully.", screen);
+            Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
+            Assert.Empty(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email).Result);
+            Thread.Sleep(3100); // the message stays three seconds (real time), then the panel closes
+            Play("wait 0.1");
+            Assert.DoesNotContain(Panel, Screen());
+        }
+
+        [Fact]
+        public void LinksOpenTheSettingsUrls()
+        {
+            SignUpAndLogIn();
+            var url = Game.Backend.BaseUrl;
+            var wallet = Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
+            Play("click " + Menu + "Links/MarketplaceButton", "click " + Menu + "Links/WalletButton", "click " + Menu + "Links/WebsiteButton",
+                "click " + Menu + "Links/DiscordButton", "click " + Menu + "Links/BuyButton", "click " + Menu + "ProfileButton",
+                "click " + Panel + "MainPanel/PrivacyPolicyButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1",
+                "click UI/AuthManager/LogInScreen/RegisterSiteButton");
+            Assert.Equal(new[] { "marketplace", "wallet", "", "discord", "buy", "privacy", "register" }.Select(p => url + p), Application.OpenedUrls.TakeLast(7));
+            Assert.Equal(wallet, GUIUtility.systemCopyBuffer);
+        }
+
+        [Fact]
+        public void TheProfileShowsTheBackendBalancesAndCopiesTheUserId()
+        {
+            var email = SignUpAndLogIn();
+            var userId = AuthManager.Instance.User.UserId;
+            var wallet = Game.Backend.FindAccount(userId).Wallet;
+            Game.Backend.SetBalance(wallet, "RALVOTIX", 250m);
+            Game.Backend.SetBalance(wallet, "NEON", 12.5m);
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1", "click UI/AuthManager/LogInScreen/SignInButton");
+            LogIn(email, "Secret123x");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
+            Play("wait 3", "click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/CopyUserIDButton");
+            var screen = Screen();
+            Assert.Contains(Bar + "RALVOTIX: 250.00", screen);
+            Assert.Contains(Bar + "NEON: 12.50", screen);
+            Assert.Contains(Bar + "userName: ann", screen);
+            Assert.Contains(Panel + "MainPanel/UserID: " + userId, screen);
+            Assert.Contains(Panel + "MainPanel/Copied: Copied to clipboard", screen);
+            Assert.Equal(userId, GUIUtility.systemCopyBuffer);
+        }
+
+        /// <summary>From the start to the login screen, with the download accepted.</summary>
+        void Start()
+        {
+            Boot();
+            Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1");
+        }
+
+        /// <summary>Fills the sign-up form from the login screen and sends it.</summary>
+        void SignUp(string email, string password = "Secret123x", string confirm = null, bool legalAge = true)
+        {
+            Play("click UI/AuthManager/LogInScreen/SignUpButton", $"type {Up}Email {email}", $"type {Up}UserName ann",
+                $"type {Up}Password {password}", $"type {Up}ConfirmPassword {confirm ?? password}");
+            if (legalAge) Play($"click {Up}LegalAgeToggle");
+            Play($"click {Up}CreateAccountButton", "wait 1");
+        }
+
+        void LogIn(string email, string password) =>
+            Play($"type {In}Email {email}", $"type {In}Password {password}", $"click {In}LoginButton", "wait 1");
     }
 }
