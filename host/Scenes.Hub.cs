@@ -1,4 +1,14 @@
+using CC;
+using dorveMex.Hub.Launcher.UI;
+using Opsive.Shared.Input;
+using Opsive.UltimateCharacterController.Character;
+using Photon.Pun;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Components;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -7,23 +17,277 @@ namespace Host
         /// <summary>Pool-specific objects of the rooms holding pool portals (NeoTokyoRoom, Pool Hall Interior): the pool area's file.</summary>
         static partial void PoolRoomExtras(Transform root);
 
-        static partial void Hub() { }
+        /// <summary>Home's hub objects: the menu's Metaverse button and the pool environment kept across scenes.</summary>
+        static partial void HomeHub(Transform ui, Transform menu, Transform canvas)
+        {
+            Button("MetaverseButton", menu, Object.FindObjectOfType<AuthManager>(true).OpenMetaverse, "Metaverse");
+            Make<GameEnvironmentManager>("GameEnvironmentManager");
+        }
+
+        /// <summary>MetaverseHubBuilding: spawn points, the networked player (a prefab in Resources), the launcher with
+        /// its portals, the spawn manager, the world map, the buildings list (M) and a door for the interactor.</summary>
+        static partial void Hub()
+        {
+            Camera();
+            EventSystem();
+            var ui = HubUI();
+            var spawn = Make("DefaultSpawnPoint").transform;
+            Make("DockSpawnPoint").transform.position = new Vector3(0f, 0f, -60f);
+            Make("CentralParkSpawnPoint").transform.position = new Vector3(-60f, 0f, 20f);
+            var root = Make("Hub").transform;
+            var launcher = Launcher(root);
+            var golf = LaunchTrigger(launcher, "Golf/AllGolfLauncherTrigger", 0, 0, new Vector3(20f, 0f, 0f));
+            Set(golf, "showAllModes", true);
+            PoolPortals(launcher, new Vector3(-20f, 0f, 0f));
+            LaunchTrigger(launcher, "Wardrobe/WardrobeLauncherTrigger", -2, 0, new Vector3(0f, 0f, 20f));
+            LaunchTrigger(launcher, "NeoTokyo/NeoTokyoTrigger", -3, 0, new Vector3(30f, 0f, 30f));
+            LaunchTrigger(launcher, "PoolRoom/PoolRoomTrigger", -7, 0, new Vector3(-30f, 0f, 30f));
+            LaunchTrigger(launcher, "Casino/CasinoTrigger", -4, 0, new Vector3(0f, 0f, -30f));
+            for (var game = LauncherManager.GameType.Soccer; game <= LauncherManager.GameType.Property; game++)
+                Set(LaunchTrigger(launcher, "ComingSoon/" + game + "Trigger", (int)game, 0, new Vector3(50f, 0f, 10f * (int)game)), "isNotReleased", true);
+            HubSpawner(root, ui, spawn, null);
+
+            var prefab = SceneManager.MakePrefab("Player Holder (male)", go =>
+            {
+                go.AddComponent<PhotonView>();
+                go.AddComponent<Pun2HubPlayerManager>();
+                var body = HubCharacter(go.transform).gameObject;
+                var interactor = body.AddComponent<Interactor>();
+                body.AddComponent<RootMotion.FinalIK.InteractionSystem>();
+                interactor.MessagePrompterParent = Make<Fader>("InteractPrompt", body.transform);
+                interactor.MessagePrompter = Label("Text", interactor.MessagePrompterParent.transform);
+                Set(interactor, "interactionMask", (LayerMask)(1 << 9));
+            });
+            Resources.Assets[prefab.name] = prefab;
+            Make<HubMultiplayerManager>("HubMultiplayerManager").playerPrefab = prefab.GetComponent<PhotonView>();
+
+            var map = Make<WorldMapManager>("WorldMap", ui);
+            RectTransform Rect(string name, Transform parent, float size)
+            {
+                var rect = (RectTransform)Make(name, parent).transform;
+                rect.sizeDelta = new Vector2(size, size);
+                return rect;
+            }
+            map.worldMapRectTransform = Rect("Map", map.transform, 400f);
+            map.minimapMaskRectTransform = Rect("MinimapMask", map.transform, 100f);
+            map.worldMapHolderRectTransform = Rect("MapHolder", map.minimapMaskRectTransform, 400f);
+            (map.mapTopLeftObject = Make("MapTopLeft").transform).position = new Vector3(-100f, 0f, 100f);
+            (map.mapBottomRightObject = Make("MapBottomRight").transform).position = new Vector3(100f, 0f, -100f);
+            map.playersListTransform = Make("PlayersList", map.transform).transform;
+            Set(map, "playersListTilePrefab", SceneManager.MakePrefab("PlayerTile", go => go.AddComponent<TextMeshProUGUI>()));
+            Set(map, "playerIconsParentTransform", Make("PlayerIcons", map.worldMapHolderRectTransform));
+            Set(map, "playerMapPrefab", SceneManager.MakePrefab("PlayerPin", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var mask = Make("Profile Picture Mask", Make("Player Icon", go.transform).transform).transform;
+                Label("Text", Make("Player Name Text", mask).transform);
+                Make<RawImage>("Image", mask);
+            }));
+            var entered = Label("PlayerEnteredText", map.transform);
+            entered.gameObject.SetActive(false);
+            Set(map, "playerEnteredText", entered);
+
+            var buildings = Make<BuildingsListListener>("BuildingsList", ui);
+            var list = Make("BuildingsListUI", buildings.transform);
+            Label("Title", list.transform, "Buildings");
+            list.SetActive(false);
+
+            var door = Make<Door>("Door", root);
+            door.gameObject.layer = 9;
+            door.gameObject.AddComponent<SphereCollider>();
+            Set(door, "OpenRotation", new Vector3(0f, 90f, 0f));
+            Set(door, "DoorSpeed", 0.5f);
+        }
 
         static partial void NeoTokyoRoom()
         {
-            var root = Make("Room").transform;
-            Launcher(root);
+            var (root, launcher) = Room(new Vector3(0f, 0f, -10f));
+            LaunchTrigger(launcher, "../NeoTokyoPoolPracticeTrigger", 1, 0, new Vector3(5f, 0f, 0f));
+            LaunchTrigger(launcher, "../NeoTokyoPoolPVPTrigger", 1, 5, new Vector3(-5f, 0f, 0f));
             PoolRoomExtras(root);
         }
 
         static partial void PoolHall()
         {
-            var root = Make("Room").transform;
-            Launcher(root);
+            var (root, launcher) = Room(new Vector3(0f, 0f, -10f));
+            PoolPortals(launcher, new Vector3(10f, 0f, 0f));
             PoolRoomExtras(root);
         }
 
-        /// <summary>The launcher objects (LauncherManager and its UI) under root; other scenes may call it.</summary>
-        static void Launcher(Transform root) { }
+        /// <summary>A room the launcher travels to: its canvas and loading panel, the player (in the scene, not networked),
+        /// the launcher with a Home portal (back to the hub), and the spawn manager.</summary>
+        static (Transform root, LauncherManager launcher) Room(Vector3 spawnPosition)
+        {
+            Camera();
+            EventSystem();
+            var ui = HubUI();
+            var root = Make("Room").transform;
+            var spawn = Make("DefaultSpawnPoint", root).transform;
+            spawn.position = spawnPosition;
+            var tpc = HubCharacter(Make("Player Holder (male)").transform);
+            var launcher = Launcher(root);
+            launcher.tpc = tpc;
+            Set(launcher, "tpc_m", tpc);
+            LaunchTrigger(launcher, "Home/HomeTrigger", -1, 0, new Vector3(0f, 0f, -20f));
+            HubSpawner(root, ui, spawn, tpc);
+            return (root, launcher);
+        }
+
+        /// <summary>The scene's "UI": its first child's second child is the menu LoadingPanel hides; then the loading panel.</summary>
+        static Transform HubUI()
+        {
+            var ui = Canvas("UI").transform;
+            var main = Make("HubCanvas", ui).transform;
+            Make("HUD", main);
+            Make("Menu", main);
+            HomeLoadingPanel(ui);
+            return ui;
+        }
+
+        /// <summary>The player's character under holder: "Player (male)" with its motor, input, animator and customisation,
+        /// its collider (tagged Player, three levels under the holder, as LauncherTrigger looks up the PhotonView), the
+        /// name canvas shown over remote players, and the camera.</summary>
+        static UltimateCharacterLocomotion HubCharacter(Transform holder)
+        {
+            var body = Make("Player (male)", holder).transform;
+            var tpc = body.gameObject.AddComponent<UltimateCharacterLocomotion>();
+            body.gameObject.AddComponent<UnityInput>();
+            body.gameObject.AddComponent<Animator>();
+            var cc = body.gameObject.AddComponent<CharacterCustomization>();
+            for (int slot = 0; slot < 4; slot++)
+            {
+                var apparel = ScriptableObject.CreateInstance<scrObj_Apparel>();
+                apparel.Items.Add(new scrObj_Apparel.Apparel { Name = "None" });
+                apparel.Items.Add(new scrObj_Apparel.Apparel { Name = "Basic" });
+                cc.ApparelTables.Add(apparel);
+                if (slot == 3) break;
+                var hair = ScriptableObject.CreateInstance<scrObj_Hair>();
+                for (int i = 0; i < 3; i++) hair.Hairstyles.Add(new scrObj_Hair.Hairstyle { Name = "Style" + i });
+                cc.HairTables.Add(hair);
+            }
+            var capsule = Make("Capsule", Make("Colliders", body).transform);
+            capsule.tag = "Player";
+            capsule.AddComponent<SphereCollider>();
+            var canvas = Make("Canvas", body);
+            Label("PlayerNameText", canvas.transform);
+            canvas.SetActive(false);
+            Make<Opsive.UltimateCharacterController.Camera.CameraController>("Camera", holder);
+            return tpc;
+        }
+
+        /// <summary>The spawn manager with its fade image (a Fader) on the scene's canvas.</summary>
+        static void HubSpawner(Transform root, Transform ui, Transform defaultSpawn, UltimateCharacterLocomotion tpc)
+        {
+            var spawner = Make<SpawnManager>("SpawnManager", root);
+            var fade = Make<Image>("FastTravelFade", ui);
+            fade.gameObject.AddComponent<Fader>();
+            fade.gameObject.SetActive(false);
+            Set(spawner, "fadeImage", fade);
+            Set(spawner, "defaultSpawnPoint", defaultSpawn);
+            spawner.tpc_m = spawner.tpc_f = tpc;
+        }
+
+        /// <summary>The pool portals under Triggers/Pool, one a mode in mode order (SpawnManager returns the player to the
+        /// one of the mode last played).</summary>
+        static void PoolPortals(LauncherManager launcher, Vector3 at)
+        {
+            var modes = new[] { "Practice", "Speed", "Combo", "Colour", "PerfectPotter", "Multiplayer", "Tournament" };
+            for (int mode = 0; mode < modes.Length; mode++)
+                LaunchTrigger(launcher, "Pool/Pool" + modes[mode] + "Trigger", 1, mode, at + new Vector3(0f, 0f, 4f * mode));
+        }
+
+        /// <summary>A launcher portal at LauncherManager/Triggers/GROUP/NAME ("../NAME" puts it under LauncherManager),
+        /// with a collider and the spot a returning player spawns at.</summary>
+        static LauncherTrigger LaunchTrigger(LauncherManager launcher, string path, int game, int mode, Vector3 position, int scene = 0)
+        {
+            var triggers = launcher.transform.Find("Triggers");
+            var (group, name) = (path.Substring(0, path.IndexOf('/')), path.Substring(path.IndexOf('/') + 1));
+            var parent = group == ".." ? launcher.transform : triggers.Find(group) ?? Make(group, triggers).transform;
+            var trigger = Make<LauncherTrigger>(name, parent);
+            trigger.gameIndex = game;
+            trigger.modeIndex = mode;
+            trigger.sceneIndex = scene;
+            trigger.gameObject.AddComponent<SphereCollider>();
+            trigger.transform.position = position;
+            Make("SpawnPos", trigger.transform).transform.localPosition = new Vector3(0f, 0f, -2f);
+            return trigger;
+        }
+
+        static LocalizeStringEvent Localized(string name, Transform parent, string entry)
+        {
+            var text = Label(name, parent).gameObject.AddComponent<LocalizeStringEvent>();
+            text.StringReference = new LocalizedString("dorveMex_String_Table", entry);
+            return text;
+        }
+
+        /// <summary>The launcher under root: LauncherManager with its bundle downloader and dynamic texts, the interaction
+        /// prompt, the launch/download/coming-soon/go-home/golf-modes panels, "Hub UI" (QuitGameManager, Esc) and the
+        /// "Triggers" folder. Scenes add their portals with LaunchTrigger.</summary>
+        static LauncherManager Launcher(Transform root)
+        {
+            var manager = Make<LauncherManager>("LauncherManager", root);
+            var dab = manager.gameObject.AddComponent<DownloadAssetBundle>();
+            var texts = manager.gameObject.AddComponent<DynamicTexts>();
+            Set(manager, "dynamicTexts", texts);
+            Make("Triggers", manager.transform);
+            var quit = Make<QuitGameManager>("Hub UI", root);
+
+            var ui = Canvas("LauncherUI", root).transform;
+            var prompt = ui.gameObject.AddComponent<LauncherUIManager>();
+            var background = Make("InteractBackground", ui);
+            background.SetActive(false);
+            var interact = Label("InteractionText", ui);
+            interact.gameObject.SetActive(false);
+            Set(prompt, "interactBackground", background);
+            Set(prompt, "interactText", interact);
+            Set(prompt, "interactButton", interact.gameObject.AddComponent<Button>());
+            Set(manager, "launcherUIManager", prompt);
+
+            GameObject Panel(string name, string field)
+            {
+                var panel = Make(name, ui);
+                panel.SetActive(false);
+                Set(manager, field, panel);
+                return panel;
+            }
+            var launch = Panel("LaunchGameUI", "launchGameUI").transform;
+            Make<Text>("SportTypeText", launch);
+            Localized("GameName", launch, "Launch Game Name");
+            var play = Button("PlayButton", launch, manager.TriggerLaunchGame);
+            Set(manager, "launchGameButtonTextEvent", Localized("Text", play.transform, "Play Button"));
+            Set(manager, "downloadSizeText", Label("DownloadSizeText", launch));
+            Button("CloseButton", launch, manager.HideLaunchGameUI, "Close");
+            var download = Panel("DownloadGameUI", "downloadGameUI").transform;
+            Make<Text>("SportTypeText", download);
+            Localized("GameName", download, "Launch Game Name");
+            Button("DownloadButton", download, manager.TriggerDownloadGame, "Download");
+            Button("CloseButton", download, manager.HideDownloadGameUI, "Close");
+            var soon = Panel("ComingSoonUI", "comingSoonUI").transform;
+            Localized("Message", soon, "Coming Soon Message");
+            Button("CloseButton", soon, manager.HideComingSoonUI, "Close");
+            var home = Panel("GoHomeUI", "goHomeUI").transform;
+            Button("YesButton", home, quit.ExitToMenu, "Go home");
+            Button("NoButton", home, manager.HideGoHomeUI, "Stay");
+            var golf = Panel("AllGolfUI", "allGolfUI").transform;
+            var golfModes = new[] { "GolfPractice", "TargetGolf", "ShrinkingHoles", "YardWide", "HighHill3rd", "HighHill9th", "HighHill13th", "Heretic1st", "Heretic2nd", "Heretic3rd" };
+            for (int mode = 0; mode < golfModes.Length; mode++)
+            {
+                var button = Button(golfModes[mode] + "Button", golf, null, golfModes[mode]);
+                var trigger = button.gameObject.AddComponent<LauncherTrigger>();
+                trigger.gameIndex = 0;
+                trigger.modeIndex = mode;
+                trigger.sceneIndex = mode < 4 ? 0 : mode < 7 ? 1 : 2;
+                Set(trigger, "isUI", true);
+            }
+            Button("CloseButton", golf, manager.HideAllGolfUI, "Close");
+            var percent = Localized("DownloadPercentText", ui, "Download Progress");
+            dab.downloadPercentText = percent.GetComponent<TextMeshProUGUI>();
+            dab.downloadPercentText.enabled = false;
+            dab.downloadPercentBG = Make("DownloadPercentBG", ui);
+            var versus = Make("VersusPanel", ui);
+            versus.SetActive(false);
+            Set(manager, "VersusPanel", versus.AddComponent<PoolGame.UI.Home.VersusPanel>());
+            return manager;
+        }
     }
 }
