@@ -81,7 +81,7 @@ namespace Host
         /// <summary>Types into an input field as a player does: its text changes, then editing ends.</summary>
         public static void Type(GameObject target, string text)
         {
-            if (target.GetComponent<TMP_InputField>() is TMP_InputField tmp) { tmp.text = text; tmp.onEndEdit.Invoke(text); tmp.onSubmit.Invoke(text); }
+            if (target.GetComponent<TMP_InputField>() is TMP_InputField tmp) { tmp.text = text; tmp.onEndEdit.Invoke(text); }
             else if (target.GetComponent<InputField>() is InputField field) { field.text = text; field.onEndEdit.Invoke(text); }
             else throw new ArgumentException($"{target.name} has no input field");
         }
