@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class AvatarTests : TestGame
+    {
+        const string Editor = "Canvas/Tabs/Menus/AvatarEditorMenu/";
+
+        /// <summary>A High Roller avatar as the generator mints them: every trait, no clothing, not default.</summary>
+        static JObject HighRoller()
+        {
+            var metadata = new JObject();
+            foreach (var name in Scenes.AvatarTraits) metadata[name] = "0";
+            metadata["name"] = "High Roller 1";
+            metadata["gender"] = "Male";
+            metadata["skin_type"] = "Skin Type 1";
+            metadata["hair_colour"] = "Black";
+            metadata["eye_colour"] = "805740FF";
+            metadata["eyebrow_style"] = 1;
+            metadata["background"] = "Blue";
+            metadata["uid"] = System.Guid.NewGuid().ToString();
+            metadata["isdefault"] = false;
+            metadata["attributes"] = new JArray();
+            return metadata;
+        }
+
+        /// <summary>Gives the signed-in player a High Roller NFT, then restarts the game: the saved session logs in again.</summary>
+        string GiveHighRollerAndRestart()
+        {
+            var wallet = BlockchainApi.instance.GetWalletAddress();
+            Game.Backend.AddNft(wallet, "RALVOTIX_HIGH_ROLLERS", HighRoller());
+            Boot();
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 60), "the profile didn't load again");
+            return wallet;
+        }
+
+        /// <summary>Runs frames until the condition holds, in real time: the scripts' Task.Delay waits count real seconds.</summary>
+        static bool RunUntilReal(System.Func<bool> condition, double seconds)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition()) { if (watch.Elapsed.TotalSeconds > seconds) return false; EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return true;
+        }
+
+        static void OpenWardrobe() => LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("AvatarCustomiser"));
+
+        [Fact]
+        public void WardrobeMintsTheDefaultAvatarWithItsApparel()
+        {
+            SignUpAndLogIn("ann");
+            Assert.False(AvatarManager.instance.PlayerHasHighRollerNFT);
+            var wallet = GiveHighRollerAndRestart();
+            Assert.True(AvatarManager.instance.PlayerHasHighRollerNFT);
+
+            OpenWardrobe();
+            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", "click Canvas/MintButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("SUCCESSFULLY MINTED: Default Avatar"), 60), Screen());
+
+            var nfts = Game.Backend.NftsOf(wallet);
+            var avatar = nfts.Single(n => n.Name == "Default Avatar (TEST)");
+            Assert.True(avatar.IsDefault);
+            var metadata = JObject.Parse(avatar.Metadata);
+            Assert.Equal(0.5f, (float)metadata["muscle"]);
+            Assert.Equal("Red", (string)metadata["background"]);
+            Assert.StartsWith(Game.Backend.BaseUrl + "ipfs/", (string)metadata["image_url"]);
+            var clothes = nfts.Where(n => n.Name.StartsWith("Tracksuit")).ToList();
+            Assert.Equal(new[] { "Tracksuit - Top", "Tracksuit - Pants", "Tracksuit - Shoes" }, clothes.Select(n => n.Name));
+            Assert.Equal(JObject.Parse(clothes[0].Metadata)["uid"], metadata["upper_clothing"]);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar PFP", "Default Avatar.png")));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar Data", "Default Avatar.txt")));
+        }
+    }
+}
