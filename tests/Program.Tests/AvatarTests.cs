@@ -74,5 +74,28 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar PFP", "Default Avatar.png")));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar Data", "Default Avatar.txt")));
         }
+    
+        [Fact]
+        public void GeneratorMintsARandomHighRollerAndItsApparel()
+        {
+            SignUpAndLogIn("admin");
+            var wallet = BlockchainApi.instance.GetWalletAddress();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("AvatarGeneration");
+            Play("wait 5", "key T", "wait 1");
+            Assert.DoesNotContain("Canvas/Buttons", Screen());
+            Play("key T", "wait 1", "click Canvas/Buttons/GenerateButton", "click Canvas/Buttons/MintButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("High Roller 1 SUCCESSFULLY MINTED!"), 30), Screen());
+
+            var avatar = Game.Backend.NftsOf("0x0123456789abcdef0123456789abcdef01234567").Single(n => n.Name == "High Roller 1 (TEST)");
+            Assert.False(avatar.IsDefault);
+            var metadata = JObject.Parse(avatar.Metadata);
+            Assert.Equal(1, Scenes.AvatarTraits.Skip(36).Take(5).Count(u => (int)metadata[u] != 0));
+            var clothes = Game.Backend.NftsOf(wallet);
+            Assert.Contains(clothes, n => JObject.Parse(n.Metadata)["uid"].ToString() == metadata["upper_clothing"].ToString());
+            var counts = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "ApparelMintData", "ApparelMintData.txt")));
+            Assert.All(clothes, n => Assert.Equal(1, (int)counts[n.Name + " MintCount"]));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Avatar PFPs", "High Roller 1.png")));
+            Assert.Contains("Canvas/avatarsGeneratedText: TOTAL MINTED: 1", Screen());
+        }
     }
 }
