@@ -60,6 +60,7 @@ namespace Program.Tests
             OpenWardrobe();
             Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", "click Canvas/MintButton");
             Assert.True(RunUntilReal(() => Screen().Contains("SUCCESSFULLY MINTED: Default Avatar"), 60), Screen());
+            Assert.True(RunUntilReal(() => GameObject.Find("Canvas/BackButton") != null, 10), "the wardrobe didn't come back");
 
             var nfts = Game.Backend.NftsOf(wallet);
             var avatar = nfts.Single(n => n.Name == "Default Avatar (TEST)");
