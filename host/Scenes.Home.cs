@@ -94,19 +94,11 @@ namespace Host
             Make<PUNServerSelector>("ServerSelector");
         }
 
-        /// <summary>The avatar metadata's names (IsOwned at 56, as CreateNonNFTAvatar writes) and the customiser's
+        /// <summary>The avatar metadata's names (AvatarTraits: isdefault at 56, which CreateNonNFTAvatar sets) and the customiser's
         /// apparel and hair tables: item 0 is "no clothing", item 1 the default piece.</summary>
         static void HomeAvatarManager(AvatarManager avatars)
         {
-            var names = new System.Collections.Generic.List<string> { "name", "description", "tier", "type", "gender", "background", "skin_type",
-                "hair_style", "hair_colour", "eye_colour", "eyebrow_style", "facial_hair_style", "tattoo", "bodytattoo", "upper_clothing",
-                "lower_clothing", "footwear", "accessory", "fat", "muscle", "wrinkles", "chin_height", "chin_size", "chin_width", "eye_depth",
-                "eye_height", "eye_narrow", "eye_size", "eyebrow_height", "jaw_height", "jaw_width", "mouth_height", "mouth_size", "nose_curve",
-                "nose_depth", "nose_size", "nose_upturned", "underbite", "rake_discount", "skill_boost", "yield_bonus", "grind_bonus",
-                "marketplace_discount", "strength", "accuracy", "control", "image_url", "uid", "isdefault", "nft_type" };
-            while (names.Count < 56) names.Add("trait_" + names.Count);
-            names.Add("is_owned");
-            Set(avatars, "metadataNames", names);
+            Set(avatars, "metadataNames", new System.Collections.Generic.List<string>(AvatarTraits));
             avatars.apparelTables_M = new System.Collections.Generic.List<CC.scrObj_Apparel>();
             foreach (var slot in new[] { "Upper", "Lower", "Footwear", "Accessory" })
             {
