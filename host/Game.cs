@@ -30,6 +30,8 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
             Directory.CreateDirectory(Application.dataPath);
+            // The user folder stands for this machine: Windows paths the game names (C:\Program Files (x86)) resolve under it.
+            Directory.SetCurrentDirectory(userFolder);
             // The seed documents point at this machine: the backend stand-in's address stands in for theirs.
             var seed = Path.Combine(Application.temporaryCachePath, "firestore-seed.json");
             File.WriteAllText(seed, File.ReadAllText(Path.Combine(DataFolder, "firestore-seed.json")).Replace("http://127.0.0.1:5080/", Backend.BaseUrl));
