@@ -274,5 +274,50 @@ namespace Host
                 Set(generator, field + "Options", option.gameObject);
             }
         }
+
+        /// <summary>The external games library (Home): HubManager with one library game, the library, info, downloads,
+        /// installer and my-games pages, and the game's download button.</summary>
+        static partial void HomeAvatar(Transform ui, Transform menu, Transform canvas)
+        {
+            var game = new GameInstallationData { GameName = "Tiny Quest", GameDescription = "A tiny quest.", GameFeatures = "Single player",
+                GamePath = Game.Backend.BaseUrl + "games/tinyquest.zip", FileExtension = "tinyquest.zip",
+                InstalledFileDirectory = @"\Tiny Quest", InstalledFileName = "tinyquest.sh" };
+            var hub = Make<HubManager>("HubManager");
+            Set(hub, "AllGamesInLibraryLocal", new List<GameInstallationData> { game });
+            hub.AllGameImages = new List<GameImages> { new GameImages { GameName = game.GameName, GameImageCover = new Texture2D(8, 8),
+                GamePlayImages = new Texture[] { new Texture2D(8, 8) } } };
+            var manager = Make<HomeUIManager>("Game Library", ui);
+            var root = manager.transform;
+            var library = Make<GamesLibraryPage>("GamesLibrary", root);
+            Set(library, "GameListHolder", Make("List", library.transform).transform);
+            Set(library, "LibraryGameButton", SceneManager.MakePrefab("Library Tile", go => Listing<LibrarySelectButton>(go, "StartButton")).GetComponent<LibrarySelectButton>());;
+            var download = Make("Download Tiny Quest", library.transform).AddComponent<GameDownloadButton>();
+            Listing(download, "DownloadButton", "PlayButton");
+            Set(download, "GameName", game.GameName);
+            var info = Make<GameInfoPanel>("GameInfo", root);
+            Set(info, "gameListing", Listing(Make<GameListing>("Listing", info.transform)));
+            var downloads = Make<GameDownloadsPage>("Downloads", root);
+            Set(downloads, "GameListHolder", Make("List", downloads.transform).transform);
+            Set(downloads, "DownloadUI", SceneManager.MakePrefab("Download Row", go => Listing<GameDownloadUI>(go, "DownloadButton", "PauseButton", "CancelButton", "InstallButton")).GetComponent<GameDownloadUI>());
+            var installer = Make<InGameInstallerPage>("Installer", root);
+            var panel = Screen("InstallPanel", installer.transform, false);
+            Set(installer, "GamePanel", panel.GetComponent<Fader>());
+            Set(installer, "MessageText", Label("Message", panel.transform));
+            Set(installer, "YesButton", Button("YesButton", panel.transform, null, "Yes"));
+            Set(installer, "NoButton", Button("NoButton", panel.transform, null, "No"));
+            var mine = Make<MyGamesPage>("MyGames", root);
+            Set(mine, "GameListHolder", Make("List", mine.transform).transform);
+            Set(mine, "GameListingPrefab", SceneManager.MakePrefab("Game Tile", go => Listing<GameButton>(go, "StartButton", "MoreInfoButton")).GetComponent<GameButton>());
+        }
+
+        /// <summary>A game listing's title text, image and the named buttons (with their labels).</summary>
+        static T Listing<T>(T listing, params string[] buttons) where T : GameListing
+        {
+            Set(listing, "GameTitleText", Label("GameTitleText", listing.transform));
+            Set(listing, "GameImage", Make<RawImage>("GameImage", listing.transform));
+            foreach (var name in buttons) Set(listing, name, Button(name, listing.transform, null, name.Replace("Button", "")));
+            return listing;
+        }
+        static T Listing<T>(GameObject go, params string[] buttons) where T : GameListing => Listing(go.AddComponent<T>(), buttons);
     }
 }

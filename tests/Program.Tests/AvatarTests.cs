@@ -98,5 +98,43 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Avatar PFPs", "High Roller 1.png")));
             Assert.Contains("Canvas/avatarsGeneratedText: TOTAL MINTED: 1", Screen());
         }
+    
+        /// <summary>The game's download: a zip holding a shell script that leaves a mark where it runs.</summary>
+        static byte[] TinyQuestZip()
+        {
+            using var memory = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(memory, System.IO.Compression.ZipArchiveMode.Create))
+            {
+                var entry = zip.CreateEntry("bin/tinyquest.sh");
+                entry.ExternalAttributes = System.Convert.ToInt32("100755", 8) << 16;
+                using var writer = new StreamWriter(entry.Open());
+                writer.Write("#!/bin/sh\necho played > played.txt\n");
+            }
+            return memory.ToArray();
+        }
+
+        [Fact]
+        public void LibraryGameDownloadsInstallsAndLaunches()
+        {
+            const string Library = "UI/Game Library/";
+            Boot();
+            Game.Backend.Files["games/tinyquest.zip"] = TinyQuestZip();
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "GamesLibrary/List/Library Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            Play($"click {Library}GamesLibrary/List/Library Tile(Clone)/StartButton");
+            Assert.Contains(Library + "GameInfo/Listing/GameTitleText: Tiny Quest", Screen());
+
+            Play($"click {Library}GamesLibrary/Download Tiny Quest/DownloadButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("Download complete, Install  Tiny Quest now?"), 10), Screen());
+            Play($"click {Library}Installer/InstallPanel/YesButton");
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            var installed = Path.Combine(UserFolder, "C:", "Program Files (x86)", "Tiny Quest", "bin");
+            Assert.True(File.Exists(Path.Combine(installed, "tinyquest.sh")));
+            Assert.DoesNotContain(Library + "Downloads/List/", Screen());
+
+            Boot();  // the next start finds the game installed and can launch it
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            Play($"click {Library}MyGames/List/Game Tile(Clone)/StartButton");
+            Assert.True(RunUntilReal(() => File.Exists(Path.Combine(installed, "played.txt")), 10), "the game didn't run");
+        }
     }
 }
