@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class AvatarTests : TestGame
+    {
+        const string Editor = "Canvas/Tabs/Menus/AvatarEditorMenu/";
+
+        /// <summary>A High Roller avatar as the generator mints them: every trait, no clothing, not default.</summary>
+        static JObject HighRoller()
+        {
+            var metadata = new JObject();
+            foreach (var name in Scenes.AvatarTraits) metadata[name] = "0";
+            metadata["name"] = "High Roller 1";
+            metadata["gender"] = "Male";
+            metadata["skin_type"] = "Skin Type 1";
+            metadata["hair_colour"] = "Black";
+            metadata["eye_colour"] = "805740FF";
+            metadata["eyebrow_style"] = 1;
+            metadata["background"] = "Blue";
+            metadata["uid"] = System.Guid.NewGuid().ToString();
+            metadata["isdefault"] = false;
+            metadata["attributes"] = new JArray();
+            return metadata;
+        }
+
+        /// <summary>Gives the signed-in player a High Roller NFT, then restarts the game: the saved session logs in again.</summary>
+        string GiveHighRollerAndRestart()
+        {
+            var wallet = BlockchainApi.instance.GetWalletAddress();
+            Game.Backend.AddNft(wallet, "RALVOTIX_HIGH_ROLLERS", HighRoller());
+            Boot();
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 60), "the profile didn't load again");
+            return wallet;
+        }
+
+        /// <summary>Runs frames until the condition holds, in real time: the scripts' Task.Delay waits count real seconds.</summary>
+        static bool RunUntilReal(System.Func<bool> condition, double seconds)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition()) { if (watch.Elapsed.TotalSeconds > seconds) return false; EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return true;
+        }
+
+        static void OpenWardrobe() => LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("AvatarCustomiser"));
+
+        [Fact]
+        public void WardrobeMintsTheDefaultAvatarWithItsApparel()
+        {
+            SignUpAndLogIn("ann");
+            Assert.False(AvatarManager.instance.PlayerHasHighRollerNFT);
+            var wallet = GiveHighRollerAndRestart();
+            Assert.True(AvatarManager.instance.PlayerHasHighRollerNFT);
+
+            OpenWardrobe();
+            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", "click Canvas/MintButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("SUCCESSFULLY MINTED: Default Avatar"), 60), Screen());
+            Assert.True(RunUntilReal(() => GameObject.Find("Canvas/BackButton") != null, 10), "the wardrobe didn't come back");
+
+            var nfts = Game.Backend.NftsOf(wallet);
+            var avatar = nfts.Single(n => n.Name == "Default Avatar (TEST)");
+            Assert.True(avatar.IsDefault);
+            var metadata = JObject.Parse(avatar.Metadata);
+            Assert.Equal(0.5f, (float)metadata["muscle"]);
+            Assert.Equal("Red", (string)metadata["background"]);
+            Assert.StartsWith(Game.Backend.BaseUrl + "ipfs/", (string)metadata["image_url"]);
+            var clothes = nfts.Where(n => n.Name.StartsWith("Tracksuit")).ToList();
+            Assert.Equal(new[] { "Tracksuit - Top", "Tracksuit - Pants", "Tracksuit - Shoes" }, clothes.Select(n => n.Name));
+            Assert.Equal(JObject.Parse(clothes[0].Metadata)["uid"], metadata["upper_clothing"]);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar PFP", "Default Avatar.png")));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar Data", "Default Avatar.txt")));
+        }
+    
+        [Fact]
+        public void GeneratorMintsARandomHighRollerAndItsApparel()
+        {
+            SignUpAndLogIn("admin");
+            var wallet = BlockchainApi.instance.GetWalletAddress();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("AvatarGeneration");
+            Play("wait 5", "key T", "wait 1");
+            Assert.DoesNotContain("Canvas/Buttons", Screen());
+            Play("key T", "wait 1", "click Canvas/Buttons/GenerateButton", "click Canvas/Buttons/MintButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("High Roller 1 SUCCESSFULLY MINTED!"), 30), Screen());
+
+            var avatar = Game.Backend.NftsOf("0x0123456789abcdef0123456789abcdef01234567").Single(n => n.Name == "High Roller 1 (TEST)");
+            Assert.False(avatar.IsDefault);
+            var metadata = JObject.Parse(avatar.Metadata);
+            Assert.Equal(1, Scenes.AvatarTraits.Skip(36).Take(5).Count(u => (int)metadata[u] != 0));
+            var clothes = Game.Backend.NftsOf(wallet);
+            Assert.Contains(clothes, n => JObject.Parse(n.Metadata)["uid"].ToString() == metadata["upper_clothing"].ToString());
+            var counts = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "ApparelMintData", "ApparelMintData.txt")));
+            Assert.All(clothes, n => Assert.Equal(1, (int)counts[n.Name + " MintCount"]));
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Avatar PFPs", "High Roller 1.png")));
+            Assert.Contains("Canvas/avatarsGeneratedText: TOTAL MINTED: 1", Screen());
+        }
+    
+        /// <summary>The game's download: a zip holding a shell script that leaves a mark where it runs.</summary>
+        static byte[] TinyQuestZip()
+        {
+            using var memory = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(memory, System.IO.Compression.ZipArchiveMode.Create))
+            {
+                var entry = zip.CreateEntry("bin/tinyquest.sh");
+                entry.ExternalAttributes = System.Convert.ToInt32("100755", 8) << 16;
+                using var writer = new StreamWriter(entry.Open());
+                writer.Write("#!/bin/sh\necho played > played.txt\n");
+            }
+            return memory.ToArray();
+        }
+
+        [Fact]
+        public void LibraryGameDownloadsInstallsAndLaunches()
+        {
+            const string Library = "UI/Game Library/";
+            Boot();
+            Game.Backend.Files["games/tinyquest.zip"] = TinyQuestZip();
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "GamesLibrary/List/Library Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            Play($"click {Library}GamesLibrary/List/Library Tile(Clone)/StartButton");
+            Assert.Contains(Library + "GameInfo/Listing/GameTitleText: Tiny Quest", Screen());
+
+            Play($"click {Library}GamesLibrary/Download Tiny Quest/DownloadButton");
+            Assert.True(RunUntilReal(() => Screen().Contains("Download complete, Install  Tiny Quest now?"), 10), Screen());
+            Play($"click {Library}Installer/InstallPanel/YesButton");
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            var installed = Path.Combine(UserFolder, "C:", "Program Files (x86)", "Tiny Quest", "bin");
+            Assert.True(File.Exists(Path.Combine(installed, "tinyquest.sh")));
+            Assert.DoesNotContain(Library + "Downloads/List/", Screen());
+
+            Boot();  // the next start finds the game installed and can launch it
+            Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
+            Play($"click {Library}MyGames/List/Game Tile(Clone)/StartButton");
+            Assert.True(RunUntilReal(() => File.Exists(Path.Combine(installed, "played.txt")), 10), "the game didn't run");
+        }
+    }
+}
