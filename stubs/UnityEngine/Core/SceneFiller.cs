@@ -13,6 +13,8 @@ namespace UnityEngine
         /// <summary>Concrete engine types to create for abstract field types (TMP_Text as TextMeshProUGUI, ...).</summary>
         public static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>();
         static readonly Assembly engine = typeof(Object).Assembly;
+        /// <summary>Fields ("Type.field") that the scene leaves None because the code finds the object itself when it is null.</summary>
+        public static readonly HashSet<string> LeftUnset = new HashSet<string>();
 
         /// <summary>True for a field that Unity serializes: public or [SerializeField], not static, const or [NonSerialized].</summary>
         public static bool IsSerialized(FieldInfo f) =>
@@ -45,7 +47,7 @@ namespace UnityEngine
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
                 else if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if ((value as Object) == null && ft.Assembly == engine)
+                    if ((value as Object) == null && ft.Assembly == engine && !LeftUnset.Contains(type.Name + "." + f.Name))
                     {
                         var blank = Blank(ft, f.Name, owner);
                         if (blank != null) f.SetValue(target, blank);
