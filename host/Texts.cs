@@ -18,11 +18,11 @@ namespace Host
                         if (TextOf(c) is string s && s.Trim() != "") yield return (PathOf(c.transform), s.Replace("\n", " "));
         }
 
-        /// <summary>The text of a UI text component (Text, TMP_Text), or null.</summary>
+        /// <summary>The text of an enabled UI text component (Text, TMP_Text), or null.</summary>
         public static string TextOf(Component c) => c switch
         {
-            TMPro.TMP_Text t => t.text,
-            UnityEngine.UI.Text t => t.text,
+            TMPro.TMP_Text t when t.enabled => t.text,
+            UnityEngine.UI.Text t when t.enabled => t.text,
             _ => null
         };
     }
