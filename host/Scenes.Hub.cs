@@ -22,6 +22,7 @@ namespace Host
         {
             Button("MetaverseButton", menu, Object.FindObjectOfType<AuthManager>(true).OpenMetaverse, "Metaverse");
             Make<GameEnvironmentManager>("GameEnvironmentManager");
+            SceneFiller.LeftUnset.Add("AvatarManager.cc_m");
         }
 
         /// <summary>MetaverseHubBuilding: spawn points, the networked player (a prefab in Resources), the launcher with
@@ -45,7 +46,12 @@ namespace Host
             LaunchTrigger(launcher, "Casino/CasinoTrigger", -4, 0, new Vector3(0f, 0f, -30f));
             for (var game = LauncherManager.GameType.Soccer; game <= LauncherManager.GameType.Property; game++)
                 Set(LaunchTrigger(launcher, "ComingSoon/" + game + "Trigger", (int)game, 0, new Vector3(50f, 0f, 10f * (int)game)), "isNotReleased", true);
-            HubSpawner(root, ui, spawn, null);
+            var spawner = HubSpawner(root, ui, spawn, null);
+            var travel = Make<FastTravelDropdown>("FastTravelDropdown", ui);
+            Make("Template", travel.transform);
+            foreach (var area in new[] { "Dock", "Wardrobe", "Central Park", "Golf", "Pool Hall", "NeoTokyo" })
+                travel.options.Add(new TMP_Dropdown.OptionData(area));
+            travel.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)spawner.FastTravel);
 
             var prefab = SceneManager.MakePrefab("Player Holder (male)", go =>
             {
@@ -75,7 +81,7 @@ namespace Host
             (map.mapBottomRightObject = Make("MapBottomRight").transform).position = new Vector3(100f, 0f, -100f);
             map.playersListTransform = Make("PlayersList", map.transform).transform;
             Set(map, "playersListTilePrefab", SceneManager.MakePrefab("PlayerTile", go => go.AddComponent<TextMeshProUGUI>()));
-            Set(map, "playerIconsParentTransform", Make("PlayerIcons", map.worldMapHolderRectTransform));
+            Set(map, "playerIconsParentTransform", Make("PlayerIcons", map.worldMapHolderRectTransform).transform);
             Set(map, "playerMapPrefab", SceneManager.MakePrefab("PlayerPin", go =>
             {
                 go.AddComponent<RectTransform>();
@@ -176,7 +182,7 @@ namespace Host
         }
 
         /// <summary>The spawn manager with its fade image (a Fader) on the scene's canvas.</summary>
-        static void HubSpawner(Transform root, Transform ui, Transform defaultSpawn, UltimateCharacterLocomotion tpc)
+        static SpawnManager HubSpawner(Transform root, Transform ui, Transform defaultSpawn, UltimateCharacterLocomotion tpc)
         {
             var spawner = Make<SpawnManager>("SpawnManager", root);
             var fade = Make<Image>("FastTravelFade", ui);
@@ -185,6 +191,7 @@ namespace Host
             Set(spawner, "fadeImage", fade);
             Set(spawner, "defaultSpawnPoint", defaultSpawn);
             spawner.tpc_m = spawner.tpc_f = tpc;
+            return spawner;
         }
 
         /// <summary>The pool portals under Triggers/Pool, one a mode in mode order (SpawnManager returns the player to the
