@@ -26,7 +26,8 @@ namespace Host
             Set(notifier, "quitButton", Make<Button>("QuitButton", notifier.transform));
             notifier.gameObject.SetActive(false);
             Set(Object.FindObjectOfType<VersionController>(true), "versionNotifier", notifier);
-            Make<PlayerProfileUI>("PlayerProfileUI", ui);
+            // PlayerProfileUI takes the XP bar from its own object as it wakes.
+            Make<XpSlider>("PlayerProfileUI", ui).gameObject.AddComponent<PlayerProfileUI>();
             var persistent = Make("PersistentUI");
             Object.DontDestroyOnLoad(persistent);
             var canvas = Canvas("Canvas", persistent.transform).transform;
