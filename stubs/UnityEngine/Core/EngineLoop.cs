@@ -331,7 +331,7 @@ namespace UnityEngine
                     case WaitForFixedUpdate _: r.kind = Wait.Fixed; r.readyFrame = inFixed ? frameCount + 1 : frameCount; break;
                     case Coroutine c: r.ready = () => c.isDone == null || c.isDone(); r.readyFrame = 0; break;
                     case AsyncOperation op: r.ready = () => op.isDone; r.readyFrame = 0; break;
-                    case System.Threading.Tasks.Task task: r.ready = () => task.IsCompleted; r.readyFrame = 0; break;
+                    case System.Threading.Tasks.Task task: r.ready = () => task.IsCompleted; r.readyFrame = 0; if (!task.IsCompleted) Track(task); break; // the frames wait for its thread
                 }
                 if (r.readyFrame == 0 && IsReady(r)) { r.readyFrame = frameCount + 1; r.ready = null; r.until = -1f; }
                 return;
