@@ -60,6 +60,11 @@ namespace Program.Tests
             if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
             Photon.Pun.PhotonCloud.Reset();
+            // As a new process would: the game's static events lose the handlers of the objects just destroyed.
+            foreach (var type in typeof(AuthManager).Assembly.GetTypes())
+                if (!type.ContainsGenericParameters)
+                    foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
     }
