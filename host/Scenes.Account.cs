@@ -7,13 +7,12 @@ namespace Host
 {
     public static partial class Scenes
     {
-        /// <summary>The account's Home objects: the profile bar kept across scenes, the profile panel (user ID, skill
-        /// points, stats, log out, delete account, change password) and the home menu's link buttons.</summary>
+        /// <summary>The account's Home objects: the profile bar kept across scenes, the profile panel (user ID, log out,
+        /// delete account, change password) and the home menu's link buttons.</summary>
         static partial void HomeAccount(Transform ui, Transform menu, Transform canvas)
         {
             ProfileBar(ui.Find("PlayerProfileUI"), canvas);
-            var panel = ProfilePanel(menu);
-            Button("ProfileButton", menu, () => panel.SetActive(true), "Profile");
+            ProfilePanel(menu);
             var links = Make("Links", menu).transform;
             Button("MarketplaceButton", links, () => LinkManager.Instance.OpenMarketplace(), "Marketplace");
             Button("WalletButton", links, () => LinkManager.Instance.OpenWallet(), "Wallet");
@@ -33,7 +32,6 @@ namespace Host
         {
             profile.SetParent(canvas, false);
             if (!canvas.parent.GetComponent<SendBugReport>()) canvas.parent.gameObject.AddComponent<SendBugReport>();
-            profile.gameObject.AddComponent<XpSlider>();
             var ui = profile.GetComponent<PlayerProfileUI>();
             var bar = Make("ProfileBar", profile).transform;
             Set(ui, "userName", Label("userName", bar));
@@ -48,25 +46,20 @@ namespace Host
             var mainMenu = Button("MainMenuButton", bar, ui.GoToMainMenu, "Main Menu");
             Set(ui, "mainMenuButton", mainMenu);
             Set(ui, "mainMenuButtonText", mainMenu.GetComponentInChildren<TextMeshProUGUI>());
-            var skillPoints = Make<SpPanel>("SkillPoints", bar);
-            Set(skillPoints, "SkillPointText", Label("Value", skillPoints.transform));
             var levelUp = Make("LevelUpPanel", profile);
             Set(ui, "levelUpPanel", levelUp);
-            Set(ui, "levelUpMessage", Label("Message", levelUp.transform));
+            Set(ui, "levelUpMessage", Label("levelUpMessage", levelUp.transform));
             levelUp.SetActive(false);
         }
 
-        /// <summary>The profile panel (PlayerProfileManager), closed until the menu's Profile button opens it.</summary>
-        static GameObject ProfilePanel(Transform menu)
+        /// <summary>The profile panel (PlayerProfileManager), closed until the menu's Profile button opens it; the profile
+        /// area adds that button, the skill points and the attribute rows.</summary>
+        static void ProfilePanel(Transform menu)
         {
             var manager = Make<PlayerProfileManager>("ProfilePanel", menu);
             var main = (manager.mainPanel = Make("MainPanel", manager.transform)).transform;
             manager.userIDText = Label("UserID", main);
-            manager.skillPointsValue = Label("SkillPoints", main);
             manager.ProfilePic = Make<RawImage>("ProfilePic", main);
-            manager.strength = Attribute("Strength", main);
-            manager.Accuracy = Attribute("Accuracy", main);
-            manager.Control = Attribute("Control", main);
             Button("CopyUserIDButton", main, manager.CopyUserID, "Copy ID");
             manager.copiedToClipboard = Label("Copied", main, "Copied to clipboard").gameObject;
             manager.copiedToClipboard.SetActive(false);
@@ -83,16 +76,6 @@ namespace Host
             delete.SetActive(false);
             PasswordChangePanel(manager.transform);
             manager.gameObject.SetActive(false);
-            return manager.gameObject;
-        }
-
-        /// <summary>A stat bar as AttributeUi reads it: a "Slider" child holding a "CurrentValueText".</summary>
-        static AttributeUi Attribute(string name, Transform parent)
-        {
-            var stat = Make<AttributeUi>(name, parent);
-            stat.AttributeSlider = Make<Slider>("Slider", stat.transform);
-            Label("CurrentValueText", stat.AttributeSlider.transform);
-            return stat;
         }
 
         /// <summary>PasswordChange: a button opens its page (current, new and repeated password); the warning shows on

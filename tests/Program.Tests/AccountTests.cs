@@ -93,6 +93,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheBackendRefusesOneDeviceTooManyAndADisabledAccount()
+        {
+            var email = SignUpAndLogIn();
+            var userId = AuthManager.Instance.User.UserId;
+            AuthManager.Instance.auth.SignOut(); // a second machine: no saved session, its own device id
+            Game.Boot(System.IO.Path.Combine(UserFolder, "second"));
+            PlayerPrefs.SetString("DeviceID", "second-device");
+            int limit = Game.Backend.DeviceLimit;
+            Game.Backend.DeviceLimit = 1;
+            try
+            {
+                Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1", "click UI/AuthManager/LogInScreen/SignInButton");
+                LogIn(email, "Secret123x");
+                Assert.Contains(In + "WarningBox/Warning: You’re logged in on too many devices.", Screen());
+                Game.Backend.SetDisabled(userId);
+                LogIn(email, "Secret123x");
+                Assert.Contains(In + "WarningBox/Warning: Your account has been disabled.", Screen());
+                Assert.False(AccountProfile.instance.IsInit);
+            }
+            finally { Game.Backend.DeviceLimit = limit; }
+        }
+
+        [Fact]
         public void ForgotPasswordMailsTheResetLink()
         {
             var email = NewEmail();

@@ -56,8 +56,15 @@ namespace Program.Tests
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
             if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            // AuthManager lives in Home only; FirebaseManager is kept across scenes.
+            if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
             Photon.Pun.PhotonCloud.Reset();
+            // As a new process would: the game's static events lose the handlers of the objects just destroyed.
+            foreach (var type in typeof(AuthManager).Assembly.GetTypes())
+                if (!type.ContainsGenericParameters)
+                    foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
     }
