@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -55,8 +57,11 @@ namespace Program.Tests
         public virtual void Dispose()
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
-            if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            if (AuthManager.Instance is object && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
             EngineLoop.Reset();
+            // A new process has no handlers on the game's static events: those of this run's destroyed objects go.
+            foreach (var f in typeof(AuthManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && f.DeclaringType.GetEvent(f.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) != null) f.SetValue(null, null);
             Photon.Pun.PhotonCloud.Reset();
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
