@@ -10,11 +10,12 @@ namespace Program.Tests
     {
         const string HoL = "Higher or Lower Table/Canvas/", BJ = "Blackjack Table/Canvas/";
 
-        /// <summary>Logs in, writes the table's preset deck (the card order the code reads from persistentDataPath) and
+        /// <summary>Logs in, sets the local wallet (if wallet is above 0), writes the table's preset deck (the card order the code reads from persistentDataPath) and
         /// goes to the casino as the hub's casino launcher does.</summary>
-        void EnterCasino(string deckFolder = null, params string[] deck)
+        void EnterCasino(float wallet, string deckFolder, params string[] deck)
         {
             SignUpAndLogIn();
+            if (wallet > 0) PlayerPrefs.SetFloat("CasinoWalletCurrentBalance", wallet);
             if (deckFolder != null)
             {
                 var folder = Path.Combine(Application.persistentDataPath, "Casino", deckFolder);
@@ -36,7 +37,7 @@ namespace Program.Tests
         [Fact]
         public void HigherOrLowerWinsOnAHigherCardAndPaysFromTheLocalWallet()
         {
-            EnterCasino("Higher or Lower", "Five", "Nine");
+            EnterCasino(0, "Higher or Lower", "Five", "Nine");
             Play("enter Higher or Lower Table/Trigger");
             Assert.Contains("UI/InteractionText: Press 'E' to go and play Higher or Lower", Screen());
             Play("key E", "click UI/Higher or Lower UI/Play Button", "wait 4");
@@ -53,6 +54,91 @@ namespace Program.Tests
             Assert.Contains("UI/Wallet: Wallet: 1012.5", screen);
             Assert.Contains("UI/LastTransaction: Previous: 1000 (+12.5)", screen);
             Assert.Equal(1012.5f, PlayerPrefs.GetFloat("CasinoWalletCurrentBalance"));
+        }
+
+        void Bet(string table, string choice, float seconds = 6) =>
+            Play($"click {table}Choice/{choice} Button", $"click {table}Confirm Wager/Yes Button", $"wait {seconds}");
+        void Continue(string table) => Play($"click {table}Win Loss/Continue Button", "wait 1");
+
+        [Fact]
+        public void HigherOrLowerDrawsLossesStreaksAndTheWalletRefill()
+        {
+            EnterCasino(10, "Higher or Lower", "Ten", "Three", "Three", "King");
+            SitAt("Higher or Lower Table", "Higher or Lower UI");
+            Bet(HoL, "Higher");
+            var screen = Screen();
+            Assert.Contains($"{HoL}Win Loss/MessageText: YOU LOST, NICE TRY..", screen);
+            Assert.Contains("UI/Wallet: Wallet: 0", screen);
+
+            // The casino's key combination (H+O+T+E+L held together) opens it again: the wallet found empty is refilled,
+            // and the deck starts over.
+            var combo = new[] { KeyCode.H, KeyCode.O, KeyCode.T, KeyCode.E, KeyCode.L };
+            foreach (var k in combo) Input.Press(k);
+            Play("wait 0.1");
+            foreach (var k in combo) Input.Release(k);
+            Play("wait 3");
+            Assert.Contains("UI/Wallet: Wallet: 1000", Screen());
+            SitAt("Higher or Lower Table", "Higher or Lower UI");
+            Bet(HoL, "Lower");
+            Assert.Contains($"{HoL}Win Loss/MessageText: YOU WON 10 RALVOTIX", Screen());
+            Continue(HoL);
+            Bet(HoL, "Lower");
+            screen = Screen();
+            Assert.Contains($"{HoL}Win Loss/MessageText: IT'S A DRAW, YOU GET YOUR WAGER BACK!", screen);
+            Assert.Contains("Higher or Lower Table/StreakText: STREAK: 0", screen);
+            Assert.Contains("UI/Wallet: Wallet: 1010", screen);
+            Continue(HoL);
+            Bet(HoL, "Higher");
+            Assert.Contains("UI/Wallet: Wallet: 1017.5", Screen());
+            Continue(HoL);
+            // On a King only Lower can be played.
+            var higher = GameObject.Find($"{HoL}Choice/Higher Button");
+            Assert.False(higher.GetComponent<UnityEngine.UI.Button>().enabled);
+            Assert.True(higher.transform.Find("Disabled Sprite").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BlackjackHitsThenSticksOnSixteenAndWins()
+        {
+            EnterCasino(0, "Blackjack", "Ten", "Six");
+            SitAt("Blackjack Table", "Blackjack UI");
+            Assert.Contains("Blackjack Table/CurrentHand: CURRENT HAND 10", Screen());
+            Play($"click {BJ}Choice/Hit Button");
+            Assert.Contains($"{BJ}Confirm Wager/MessageText: You choose to (HIT) with a hand of (10)", Screen());
+            Play($"click {BJ}Confirm Wager/Yes Button", "wait 4");
+            var screen = Screen();
+            Assert.Contains("Blackjack Table/CurrentHand: CURRENT HAND 16", screen);
+            Assert.Contains("Blackjack Table/StickingPays: STICKING PAYS 1 RALVOTIX", screen);
+            Assert.Contains("UI/Wallet: Wallet: 990", screen);
+            Bet(BJ, "Stick", 3);
+            screen = Screen();
+            Assert.Contains($"{BJ}Win Loss/MessageText: YOU WIN! YOU PROFITED 1 $RALVOTIX!", screen);
+            Assert.Contains("Blackjack Table/StreakText: STREAK: 1", screen);
+            Assert.Contains("UI/Wallet: Wallet: 1001", screen);
+        }
+
+        [Fact]
+        public void BlackjackPaysABlackjackBustsOverTwentyOneAndCountsAnAceAsOne()
+        {
+            // After a bust the round's reset and Continue each move the deck on, so one card (Two) is passed over.
+            EnterCasino(0, "Blackjack", "Ace", "King", "Ten", "Six", "King", "Two", "Ace", "Five", "King");
+            SitAt("Blackjack Table", "Blackjack UI");
+            Bet(BJ, "Hit", 6);
+            Assert.Contains($"{BJ}Win Loss/MessageText: BLACKJACK! YOU PROFITED 300 $RALVOTIX!", Screen());
+            Continue(BJ);
+            Bet(BJ, "Hit", 4);
+            Bet(BJ, "Hit", 6);
+            var screen = Screen();
+            Assert.Contains($"{BJ}Win Loss/MessageText: YOU BUST! NICE TRY...", screen);
+            Assert.Contains("Blackjack Table/StreakText: STREAK: 0", screen);
+            Assert.Contains("UI/Wallet: Wallet: 1290", screen);
+            Continue(BJ);
+            Assert.Contains("Blackjack Table/CurrentHand: CURRENT HAND 11", Screen());
+            Bet(BJ, "Hit", 4);
+            Bet(BJ, "Hit", 4);
+            Assert.Contains("Blackjack Table/CurrentHand: CURRENT HAND 16", Screen());
+            Bet(BJ, "Stick", 3);
+            Assert.Contains("UI/Wallet: Wallet: 1291", Screen());
         }
     }
 }
