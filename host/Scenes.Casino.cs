@@ -238,6 +238,7 @@ namespace Host
             machine.endGameUI = Panel(canvas, "End Game UI");
             var data = Make<ArcadeGameData>("Game", m);
             data.GameMode = mode;
+            data.gameObject.SetActive(false);
             Set(machine, "gameData", data);
             var game = Make<T>("Screen", data.transform);
             var hud = Canvas("HUD", game.transform).transform;
@@ -251,7 +252,6 @@ namespace Host
             Label("Text", game.m_TitleScreenRoot.transform, title);
             game.m_GameOverRoot = Make("GameOver", hud);
             Label("Text", game.m_GameOverRoot.transform, "GAME OVER");
-            data.gameObject.SetActive(false);
             return game;
         }
 

@@ -140,5 +140,36 @@ namespace Program.Tests
             Bet(BJ, "Stick", 3);
             Assert.Contains("UI/Wallet: Wallet: 1291", Screen());
         }
+
+        [Fact]
+        public void InvadersXScoreAttackScoresAnAlienHitAndEndsWhenTheClockRunsOut()
+        {
+            // The hub holds the arcade machines; here they stand in the casino room, which has the same launcher and
+            // player, built and filled as the hub's content is.
+            EnterCasino(0, null);
+            var arcade = new GameObject("Arcade");
+            Host.Scenes.ArcadeMachines(arcade.transform);
+            SceneFiller.Fill(arcade);
+            const string Machine = "Arcade/Invaders X Machine/";
+            Play("wait 2", $"enter {Machine}Trigger");
+            Assert.Contains("UI/InteractionText: Press 'E' to play : Versus-X | Invaders X", Screen());
+            Play("key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play Score Attack Button", "wait 1.5", "key Space");
+            var bullet = Object.FindObjectsOfType<CyroTra.SpaceInvadersBullet>().Single(b => b.m_IsPlayerBullet);
+            var alien = Object.FindObjectsOfType<CyroTra.SpaceInvadersAlien>().First();
+            EngineLoop.SendToScripts(bullet.gameObject, "OnCollisionEnter2D", new Collision2D { collider = alien.GetComponent<Collider2D>() });
+            EngineLoop.SendToScripts(alien.gameObject, "AnimOnExplosionComplete", null);
+            Play("wait 0.1");
+            Assert.Contains($"{Machine}Game/Screen/HUD/Score: <mspace=7>000100</mspace>", Screen());
+            // The 90 s round is played at 10 frames a second, as on a slow machine, to keep the test short.
+            var frame = EngineLoop.FrameTime;
+            EngineLoop.FrameTime = 0.1f;
+            try { Play("wait 92"); } finally { EngineLoop.FrameTime = frame; }
+            Assert.Contains($"{Machine}Canvas/End Game UI/MessageText: You Scored 100!", Screen());
+            // The cabinet shows the result for 3 s of real time, then hands the camera back and reopens its trigger.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!GameObject.Find($"{Machine}Trigger") && watch.ElapsedMilliseconds < 8000) { EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
+            Assert.NotNull(GameObject.Find($"{Machine}Trigger"));
+            Assert.Null(GameObject.Find($"{Machine}Game"));
+        }
     }
 }
