@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -57,12 +55,16 @@ namespace Program.Tests
         public virtual void Dispose()
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
-            if (AuthManager.Instance is object && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            // AuthManager lives in Home only; FirebaseManager is kept across scenes.
+            if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
-            // A new process has no handlers on the game's static events: those of this run's destroyed objects go.
-            foreach (var f in typeof(AuthManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType) && f.DeclaringType.GetEvent(f.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) != null) f.SetValue(null, null);
             Photon.Pun.PhotonCloud.Reset();
+            // As a new process would: the game's static events lose the handlers of the objects just destroyed.
+            foreach (var type in typeof(AuthManager).Assembly.GetTypes())
+                if (!type.ContainsGenericParameters)
+                    foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
     }
