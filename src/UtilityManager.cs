@@ -78,7 +78,7 @@ public class UtilityManager : MonoBehaviour
             // isdefault, not from avatarUsed.
             if((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"])
             {
-                collectionAddress = BlockchainApi.instance.GetNftCollectionData.data[4]["collection_address"].ToString();
+                collectionAddress = BlockchainApi.instance.GetNftCollectionData.data[5]["collection_address"].ToString(); // 5 is default, as WardrobeManager
             }
             else
             {
