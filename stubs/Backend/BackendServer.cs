@@ -180,12 +180,13 @@ namespace Backend
 
         public decimal GetBalance(string wallet, string tokenName) { lock (gate) return Balance(wallet, TokenNamed(tokenName).Contract); }
 
-        /// <summary>Gives a wallet an NFT of the first collection of that name; returns its token id.</summary>
+        /// <summary>Gives a wallet an NFT of the collection of that name (the default avatars' one for a default avatar); returns its token id.</summary>
         public string AddNft(string wallet, string collectionName, JObject metadata, bool isDefault = false, string thumbnail = null)
         {
             lock (gate)
             {
-                Collection collection = Collections.First(c => c.Name == collectionName);
+                // A default avatar goes to the default avatars' collection of that name, as the mint endpoint does.
+                Collection collection = Collections.Where(c => c.Name == collectionName).OrderBy(c => c.DefaultAvatars != isDefault).First();
                 return Mint(collection, wallet, metadata, isDefault, thumbnail).Id;
             }
         }
