@@ -29,6 +29,8 @@ namespace Host
             Panel<LeaderboardUIManager>("LeaderboardsPanel", canvas, menu, "LeaderboardsButton", "Leaderboards", LeaderboardsPanel);
             Panel<SettingsPage>("SettingsPanel", canvas, menu, "SettingsButton", "Settings", SettingsPanel);
             if (!Object.FindObjectOfType<SendBugReport>(true)) BugReport(canvas);
+            // The skill-boost claim refreshes the skill points panel (the profile's; a bare one when Home has none).
+            if (!Object.FindObjectOfType<SpPanel>(true)) Make<SpPanel>("SpPanel", menu);
         }
 
         /// <summary>An inactive panel holding T on the persistent canvas, filled by content before it first wakes (kept when

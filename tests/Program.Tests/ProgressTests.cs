@@ -53,5 +53,117 @@ namespace Program.Tests
             // The XP comes a real second later (Task.Delay); the award fails to redraw the XP bar here (PlayerProfileUI stays in Home).
             Assert.True(RealTime(() => AccountProfile.instance.PlayerStats.PlayerXP == xp + 5000));
         }
+
+        [Fact]
+        public void LeaderboardsRankThePlayersByTheChosenBoard()
+        {
+            SignUpAndLogIn("ann");
+            // Ann earns XP (AddStats' entries on her boards) and a game's end saves them; a rival holds an all-time score only.
+            var board = LeaderboardManager.Instance;
+            foreach (var period in new[] { board.GlobalAllTimeLeaderboardData, board.GlobalMonthlyLeaderboardData, board.GlobalWeeklyLeaderboardData }) period.AddToXPLeaderboard(300);
+            board.SaveGlobalLeaderboardDatas();
+            var db = FirebaseManager.Instance.FirebaseDb;
+            var rival = "rival" + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+            Wait(db.Collection("users").Document(rival).Collection("Profile").Document("ProfileData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { ["userName"] = rival }).ContinueWith(_ => 0));
+            Wait(db.Collection("DorvemexGlobalLeaderBoards").Document(rival).Collection("Leaderboards").Document("AllTimeLeaderboard")
+                .SetAsync(new System.Collections.Generic.Dictionary<string, object> { ["ExperiencePoints"] = 900000 }).ContinueWith(_ => 0));
+            // Opening the boards fetches every player's (the collection-group query), as the rooms' menu does.
+            board.StartCoroutine(board.GetAllUserLeaderboardDataCO());
+            Play("wait 1", "click UI/MainCanvas/HomeMenu/LeaderboardsButton", "wait 1");
+            var tiles = "PersistentUI/Canvas/LeaderboardsPanel/NFT Scroll View/Content/LeaderboardTile(Clone)/";
+            var screen = Screen();
+            Assert.True(screen.IndexOf(tiles + "name: " + rival) >= 0 && screen.IndexOf(tiles + "name: " + rival) < screen.IndexOf(tiles + "name: ann"));
+            Assert.Contains(tiles + "score: 900000", screen);
+            Play("pick PersistentUI/Canvas/LeaderboardsPanel/TimeframeDropdown 2", "wait 1");
+            screen = Screen();
+            Assert.DoesNotContain(rival, screen);
+            Assert.Contains(tiles + "name: ann", screen);
+        }
+
+        [Fact]
+        public void SettingsAreStoredAsThePlayerChangesThem()
+        {
+            SignUpAndLogIn("ann");
+            var page = "PersistentUI/Canvas/SettingsPanel/";
+            Play("click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
+            Assert.Contains(page + "UnitsButton/Text: Metric", Screen());
+            Play("click " + page + "UnitsButton", "click " + page + "CameraButton", "pick " + page + "QualityDropdown 0",
+                "pick " + page + "ServerDropdown 3", "click " + page + "Audio/SoundSwitch", "slide " + page + "Audio/Music Volume/Slider Music 0.2", "wait 1");
+            Assert.Contains(page + "UnitsButton/Text: Imperial", Screen());
+            Assert.Equal("yds", PlayerPrefs.GetString("measurementUnit"));
+            Assert.Equal(1, PlayerPrefs.GetInt("is3DCamera"));
+            Assert.Equal(1, PlayerPrefs.GetInt("qualitySettingsValue"));
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.Equal("eu", PlayerPrefs.GetString("Server Region"));
+            Assert.Equal("eu", Photon.Pun.PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion);
+            // A fresh install starts muted ("MusicOn" 1); the switch unmutes, and the slider then sets the music volume.
+            Assert.Equal(0, PlayerPrefs.GetInt("MusicOn"));
+            Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVol"));
+            Assert.Equal(0.2f, AudioManager.instance.BackgroundMusic.volume);
+        }
+
+        [Fact]
+        public void ABugReportNeedsTwentyCharactersAndCarriesTheUserAndTheLog()
+        {
+            SignUpAndLogIn("ann");
+            var panel = "PersistentUI/Canvas/BugReport/BugReportPanel/";
+            var sent = Unity.Services.UserReporting.UserReportingService.Instance.SentReports;
+            int before = sent.Count;
+            Play("key B", "type " + panel + "Description too short", "click " + panel + "SendButton");
+            Assert.Contains(panel + "Warning: PLEASE PROVIDE A MORE DETAILED DESCRIPTION (MINIMUM 20 CHARACTERS)", Screen());
+            Play("type " + panel + "Description The ball went through the table", "click " + panel + "SendButton", "wait 1");
+            Assert.Contains(panel + "SentSuccessful/Text", Screen());
+            var report = sent.Last();
+            Assert.Equal(before + 1, sent.Count);
+            Assert.Equal("Bug Report - User: ann", report.Summary);
+            Assert.Contains("User ID: " + AuthManager.Instance.User.UserId + "; Description: The ball went through the table", report.Description);
+            Assert.Contains("profile", System.Text.Encoding.UTF8.GetString(report.Attachments.Single().Data), System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void ResultsAreNumberedAndExportedByAnAdminBuild()
+        {
+            Boot();
+            Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 2");
+            var db = DatabaseManager.instance;
+            int count = Wait(FirebaseManager.Instance.FirebaseDb.Collection("DataCollectionArcadeMachine").GetSnapshotAsync()).Count;
+            foreach (var score in new[] { 40, 75 })
+            {
+                db.StartCoroutine(db.SaveResult("ArcadeMachine", arcadeMachineResult: new ArcadeMachineResult { GameModeName = "Blocks", Score = score, PlayerLevel = 3 }));
+                Play("wait 1");
+            }
+            Assert.Equal(40, Doc("DataCollectionArcadeMachine", "Result " + (count + 1)).ConvertTo<ArcadeMachineResult>().Score);
+            Assert.Equal(75, Doc("DataCollectionArcadeMachine", "Result " + (count + 2)).ConvertTo<ArcadeMachineResult>().Score);
+            // An admin build (createExcelFiles) writes the collected results when Firebase is up.
+            Host.Scenes.CreateExcelFiles = true;
+            var file = System.IO.Path.Combine(UserFolder, "data", "Data_ArcadeMachine.csv");
+            try { Boot(); Assert.True(RealTime(() => System.IO.File.Exists(file))); }
+            finally { Host.Scenes.CreateExcelFiles = false; }
+            var csv = System.IO.File.ReadAllLines(file);
+            Assert.Equal("Game Mode Name;Score;Player Level;Total Wagered Games;Total RALVOTIX Wagered;Total RALVOTIX Won", csv[0]);
+            Assert.Contains("Blocks;75;3;0;0;0", csv);
+        }
+
+        [Fact]
+        public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHome()
+        {
+            // The player's default avatar (minted in the default avatars' collection) has 3 skill-boost points when the profile loads.
+            AuthManager.AccountAuth give = () => Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
+                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = true, ["image_url"] = "" }, true);
+            AuthManager.LoggedIn += give;
+            try { SignUpAndLogIn("ann"); }
+            finally { AuthManager.LoggedIn -= give; }
+            Play("wait 2");
+            var popup = "PersistentUI/Canvas/NotificationManager/Notification(Clone)/Panel/";
+            var screen = Screen();
+            Assert.Contains(popup + "PopupTitleText: Skill Boost", screen);
+            Assert.Contains("PopupText:    Your Neon Fox Avatar has 3 points within their 'Skill Boost' Utility.", screen);
+            // OK turns the boost into skill points and clears it on the avatar's NFT.
+            int points = AccountProfile.instance.PlayerStats.SkillPoints;
+            Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)/OkButton");
+            Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
+            var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
+            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Any(n => n.Metadata.Contains("\"skill_boost\":0"))));
+        }
     }
 }
