@@ -56,6 +56,8 @@ namespace Program.Tests
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
             if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            // AuthManager lives in Home only; FirebaseManager is kept across scenes.
+            if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
             Photon.Pun.PhotonCloud.Reset();
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
