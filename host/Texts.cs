@@ -12,10 +12,12 @@ namespace Host
 
         public static IEnumerable<(string path, string text)> Visible()
         {
-            for (int i = 0; i < SceneManager.sceneCount; i++)
-                foreach (var root in SceneManager.GetSceneAt(i).GetRootGameObjects().Where(g => g.activeInHierarchy))
-                    foreach (var c in root.GetComponentsInChildren<Component>())
-                        if (TextOf(c) is string s && s.Trim() != "") yield return (PathOf(c.transform), s.Replace("\n", " "));
+            // The loaded scenes' objects, then those kept across scenes (DontDestroyOnLoad), which no scene lists.
+            var roots = Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
+                .Concat(Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.scene.name == "DontDestroyOnLoad").Select(t => t.gameObject));
+            foreach (var root in roots.Where(g => g.activeInHierarchy))
+                foreach (var c in root.GetComponentsInChildren<Component>())
+                    if (TextOf(c) is string s && s.Trim() != "") yield return (PathOf(c.transform), s.Replace("\n", " "));
         }
 
         /// <summary>The text of a UI text component (Text, TMP_Text), or null.</summary>
