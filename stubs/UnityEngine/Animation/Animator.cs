@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Animator (Unity engine): keeps the parameters and state the scripts set; nothing animates.
+// Stand-in for UnityEngine.Animator (Unity engine): keeps the parameters and state the scripts set; nothing animates,
+// but the animation events of the clip a parameter starts fire at their times, as the host lists them (ClipEvents).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,13 +10,28 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         /// <summary>The state last started with Play ("" after Rebind).</summary>
         public string CurrentState { get; private set; } = "";
+        /// <summary>Host-side: the events of the clip that a parameter starts (a bool turning true, or a trigger). After
+        /// time seconds, while the parameter is still set and the animator enabled, function is sent to the object's scripts.</summary>
+        public readonly List<(string parameter, float time, string function)> ClipEvents = new List<(string, float, string)>();
 
-        public void SetBool(string name, bool value) => bools[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            bools[name] = value;
+            if (value && !was) StartClip(name);
+        }
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         /// <summary>Triggers stay set (no transitions consume them here); GetBool reads them.</summary>
-        public void SetTrigger(string name) => bools[name] = true;
+        public void SetTrigger(string name) { bools[name] = true; StartClip(name); }
         public void Play(string stateName) => CurrentState = stateName;
         public void Rebind() { bools.Clear(); CurrentState = ""; }
         public void Update(float deltaTime) { }
+
+        void StartClip(string parameter)
+        {
+            foreach (var (p, time, function) in ClipEvents)
+                if (p == parameter)
+                    EngineLoop.Schedule(time, () => { if (this && isActiveAndEnabled && GetBool(p)) EngineLoop.SendToScripts(gameObject, function, null); });
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace UnityEngine
                 if (parts.Length == 1 && !rooted) return g;
                 if (g.transform.parent != null) continue;
                 var t = parts.Length == 1 ? g.transform : g.transform.Find(string.Join("/", parts.Skip(1)));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                if (t != null) return t.gameObject; // through a path from an active root, as in Unity, inactive children are found too
             }
             return null;
         }

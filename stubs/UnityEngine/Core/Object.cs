@@ -44,6 +44,7 @@ namespace UnityEngine
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
+            if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
             go.transform.root.gameObject.MoveToScene(SceneManagement.SceneManager.dontDestroyScene);
         }
 

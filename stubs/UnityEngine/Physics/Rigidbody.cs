@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rigidbody and Rigidbody2D (Unity engine): bodies move by their velocity each fixed step,
-// slowed by drag, pulled by gravity, and sleep at rest; nothing collides.
+// slowed by drag, pulled by gravity, and sleep at rest; nothing collides, but an active Terrain holds falling bodies up.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +13,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         const float SleepEnergy = 0.005f;
+        static Terrain[] ground = new Terrain[0];
         static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         static Rigidbody() => EngineLoop.FixedStep += StepAll;
         internal override void Attach(GameObject go) { base.Attach(go); bodies.Add(this); }
@@ -61,6 +62,7 @@ namespace UnityEngine
         {
             bodies.RemoveAll(b => b.destroyed);
             if (Physics.simulationMode != SimulationMode.FixedUpdate) return;
+            ground = bodies.Exists(b => b.useGravity && !b.isKinematic && !b.sleeping) ? Object.FindObjectsOfType<Terrain>() : ground;
             foreach (var b in bodies.ToArray()) if (b.gameObject.activeInHierarchy && !b.isKinematic) b.Step(Time.fixedDeltaTime);
         }
 
@@ -79,7 +81,26 @@ namespace UnityEngine
             if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
             if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
             transform.position += v * dt;
+            if (useGravity) Land();
             if (w.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
+        }
+
+        /// <summary>A body that falls below an active terrain's surface (flat at its height, over its extent from its position)
+        /// rests on it: it stops falling and keeps its speed along the ground.</summary>
+        void Land()
+        {
+            var p = transform.position;
+            foreach (var t in ground)
+            {
+                if (!t || !t.isActiveAndEnabled) continue;
+                var o = t.transform.position;
+                var size = t.terrainData != null ? t.terrainData.size : new Vector3(1000f, 600f, 1000f);
+                float h = o.y + t.SampleHeight(p);
+                if (p.x < o.x || p.z < o.z || p.x > o.x + size.x || p.z > o.z + size.z || p.y > h) continue;
+                transform.position = new Vector3(p.x, h, p.z);
+                if (v.y < 0f) v.y = 0f;
+                return;
+            }
         }
     }
 
