@@ -95,12 +95,13 @@ namespace Host
         {
             var game = GolfController(out var terrain);
             terrain("Course Terrain").SetActive(true);
-            var heretic = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "High Hill Forest";
             Make<TargetsManager>("Targets Manager", game.transform.Find("Managers"));
+            Make<GameModeManager>("GameModeManager");
             var par3 = game.transform.Find("Managers/Par 3 Manager").GetComponent<Par3Manager>();
+            var course = Make("Course").transform;
+            var heretic = course.gameObject.scene.name != "High Hill Forest";
             if (heretic) par3.gameObject.AddComponent<Par3ManagerData>();
             par3.dynamicTexts = Make<DynamicTexts>("DynamicTexts", par3.transform);
-            var course = Make("Course").transform;
             var holes = new List<GameObject>();
             var tees = new List<Transform>();
             var names = heretic ? new[] { "1st", "2nd", "3rd" } : new[] { "3rd", "9th", "13th" };
@@ -117,6 +118,7 @@ namespace Host
                 Make<holeCollider>("HoleCollider", cup.transform).gameObject.AddComponent<SphereCollider>();
                 Make("CameraPos", cup.transform);
                 var money = Make<InTheMoneyCollider>("InTheMoneyCollider", Make("CupRing", cup.transform).transform);
+                money.gameObject.AddComponent<SphereCollider>();
                 Set(money, "ringNumber", 1);
                 Set(money, "band", 1);
                 Make<FlagCollider>("Flag", hole.transform);
@@ -177,7 +179,7 @@ namespace Host
             Make("GolfBallTee", start).SetActive(false);
             var aimPoint = Make("AimPoint", start).transform;
 
-            var ball = Make("Golf Ball");
+            var ball = Make("Golf Ball", g);
             ball.transform.position = start.position;
             var body = ball.AddComponent<Rigidbody>();
             body.isKinematic = true;
@@ -254,7 +256,7 @@ namespace Host
             var scoreboard = Make("Scoreboard", main).transform;
             var marker = Make("ShotMarker", scoreboard).transform;
             var scoreTexts = Enumerable.Range(1, 10).Select(i => Label("Shot" + i, scoreboard, "--")).ToList();
-            var reward = Make<PopupReward>("Reward Popup", main);
+            var reward = Make<PopupReward>("Reward Popup", canvas);
             var rewardTexts = new List<TextMeshProUGUI>();
             foreach (var part in new[] { "Message", "XP", "Tokens", "SkillPoint" })
             {

@@ -53,21 +53,24 @@ namespace Program.Tests
         /// <summary>A shot that comes down on the collider at path (the ground, a target's ring, the cup): the engine's contact,
         /// sent to the scripts on both sides as the ball reaches the ground; when the shot has ended and the ball is back on
         /// the tee, the contact ends.</summary>
-        void Shot(string path, Action landed = null)
+        void Shot(string path, Action landed = null, Action ended = null)
         {
             Swing();
             Assert.True(EngineLoop.RunUntil(() => Ball.transform.position.y <= 0f, 10), "the ball didn't come down");
             Contact(path, "OnCollisionEnter");
             landed?.Invoke();
-            Assert.True(EngineLoop.RunUntil(() => !Controller.GetShotManager().ballHit, 20), "the shot didn't end");
+            Assert.True(EngineLoop.RunUntil(() => Controller.GetShotManager().shotEnded, 30), "the ball didn't stop");
+            ended?.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => !Controller.GetShotManager().ballHit, 10), "the shot didn't end");
             Contact(path, "OnCollisionExit");
         }
 
         static void Contact(string path, string message)
         {
             var other = GameObject.Find(path);
-            EngineLoop.SendToScripts(other, message, new Collision { collider = Ball.GetComponent<Collider>() });
-            EngineLoop.SendToScripts(Ball, message, new Collision { collider = other.GetComponent<Collider>() });
+            bool trigger = message.StartsWith("OnTrigger");
+            EngineLoop.SendToScripts(other, message, trigger ? Ball.GetComponent<Collider>() : new Collision { collider = Ball.GetComponent<Collider>() });
+            EngineLoop.SendToScripts(Ball, message, trigger ? other.GetComponent<Collider>() : new Collision { collider = other.GetComponent<Collider>() });
         }
 
         /// <summary>Runs frames until the condition holds, for up to 10 real seconds: the results panel waits 3 real seconds.</summary>
@@ -131,6 +134,31 @@ namespace Program.Tests
             var result = Document("DataCollectionGolf", "Result 1");
             Assert.Equal("TargetGolf", result["GameModeName"]);
             Assert.Equal(350L, Convert.ToInt64(result["Score"]));
+        }
+
+        /// <summary>Par 3 at High Hill Forest's 3rd (the launcher's mode 4): after the fly-by, a shot shows its distance to the
+        /// hole; a hole in one ends the round with its reward and the celebration, and the result is saved.</summary>
+        [Fact]
+        public void Par3ShowsTheDistanceToTheHoleAndCelebratesAHoleInOne()
+        {
+            StartGolf(() =>
+            {
+                PlayerPrefs.SetInt("Par3HoleSelected", 0);
+                ModeSelector.SetArcadeModePar3();
+                ModeSelector.Par3GameMode = Par3Modes.HighHill3rd;
+            }, Scenes.HighHillScene, GolfArcadeModes.Par3);
+            const string hole = "Course/Hole 3rd/Hole/";
+            Shot("Environment/Course Terrain", ended: () =>
+                Assert.True(EngineLoop.RunUntil(() => Screen().Contains($"BallDistanceCanvas/BallDistance: {Controller.GetPar3Manager().GetDistanceToHole():F2}m"), 1), Screen()));
+            Shot("Environment/Course Terrain", () => { Contact(hole + "HoleCollider", "OnTriggerEnter"); Contact(hole + "CupRing/InTheMoneyCollider", "OnCollisionEnter"); });
+            Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Hole in one!"), 2), Screen());
+            Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
+            var screen = Screen();
+            log.WriteLine(screen);
+            Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: Game over", screen);
+            var result = Document("DataCollectionPar3", "Result 1");
+            Assert.Equal("HighHill3rd", result["GameModeName"]);
+            Assert.Equal(0.0, Convert.ToDouble(result["ClosestShot"]));
         }
     }
 }
