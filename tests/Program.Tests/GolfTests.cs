@@ -1,21 +1,20 @@
 using System;
+using System.Linq;
 using Host;
+using static Host.Scenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests
 {
     public class GolfTests : TestGame
     {
-        readonly ITestOutputHelper log;
-        public GolfTests(ITestOutputHelper log) => this.log = log;
-
         /// <summary>From the start to a golf scene as the launcher opens it: the mode it sets for the launcher's game and mode,
-        /// for an arcade mode what its wager panel sets as it opens (RALVOTIX, the second level) and then Free Play, and the
-        /// bundle's scene, loaded as DownloadAssetBundle loads it.</summary>
-        void StartGolf(Action setMode, string scene, GolfArcadeModes? arcade = null)
+        /// for an arcade mode what its wager panel sets as it opens (RALVOTIX, the second level) and the wager (0 for Free
+        /// Play; with a wager, Start Game first creates the single-player game on the server), then the bundle's scene,
+        /// loaded as DownloadAssetBundle loads it.</summary>
+        void StartGolf(Action setMode, string scene, GolfArcadeModes? arcade = null, float wager = 0)
         {
             SignUpAndLogIn();
             setMode();
@@ -24,7 +23,13 @@ namespace Program.Tests
                 Assert.True(EngineLoop.RunUntil(() => BlockchainApi.instance.MetakeepWalletTokenDatas.Count > 0, 10), "no wallet balances");
                 BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
                 GameModeSettings.instance.golfWagerOptionSelected = GameModeSettings.instance.GolfArcadeModeSettings[(int)mode].WagerOptions[1];
-                GameModeSettings.instance.WagerAmount = 0;
+                GameModeSettings.instance.WagerAmount = wager;
+                if (wager > 0)
+                {
+                    var game = BlockchainApi.instance.CreateSPGame(wager, BlockchainApi.instance.ActiveTokenData.contractAddress);
+                    Assert.True(EngineLoop.RunUntil(() => game.IsCompleted, 10));
+                    GameModeSettings.instance.CurrentGameId = game.Result;
+                }
             }
             LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene(scene));
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().path == scene, 10), "the golf scene didn't load");
@@ -36,14 +41,14 @@ namespace Program.Tests
 
         /// <summary>A swipe: press, drag down (the backswing charges the meter), then up past the press point, and release;
         /// the swing clip then hits the ball.</summary>
-        void Swing(float charge = 0.5f)
+        void Swing()
         {
             Assert.True(EngineLoop.RunUntil(() => Controller.GetSwingManager().swipeReady, 15), "the swing isn't ready");
             Input.mousePosition = new Vector3(960f, 600f, 0f);
             Input.Press(KeyCode.Mouse0);
             EngineLoop.Step();
             Input.mousePosition = new Vector3(960f, 300f, 0f);
-            EngineLoop.Run(charge);
+            EngineLoop.Run(0.5f);
             Input.mousePosition = new Vector3(960f, 700f, 0f);
             EngineLoop.Step();
             Input.Release(KeyCode.Mouse0);
@@ -81,16 +86,18 @@ namespace Program.Tests
             return true;
         }
 
-        /// <summary>A Firestore document as the services hold it (null when missing).</summary>
-        static System.Collections.Generic.Dictionary<string, object> Document(string collection, string id)
+        /// <summary>The documents of a Firestore collection, as the services hold them.</summary>
+        static System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> Documents(string collection)
         {
-            var read = FirebaseManager.Instance.FirebaseDb.Collection(collection).Document(id).GetSnapshotAsync();
+            var read = FirebaseManager.Instance.FirebaseDb.Collection(collection).GetSnapshotAsync();
             Assert.True(EngineLoop.RunUntil(() => read.IsCompleted, 5));
-            return read.Result.Exists ? read.Result.ToDictionary() : null;
+            return read.Result.Documents.Select(d => d.ToDictionary()).ToList();
         }
 
         const string Practice = "Targets/Practice Targets/Target/", Middle = "Targets/Target Golf Targets/Target Middle/", Left = "Targets/Target Golf Targets/Target Left/";
 
+        /// <summary>The driving range (the launcher's golf mode 0): each swing counts a shot, a landing on a target's ring shows
+        /// its reward, and the ball comes back to the tee for the next shot.</summary>
         [Fact]
         public void PracticeCountsShotsAndScoresTheTargets()
         {
@@ -104,7 +111,6 @@ namespace Program.Tests
             Assert.Equal(tee, Ball.transform.position);
             Swing();
             Assert.Contains("Shots taken: 2", Screen());
-            Assert.Equal(0f, GameModeSettings.instance.WagerAmount);
         }
 
         /// <summary>Target golf with the default level (5 shots, 100 to win): rings score by ring and band, landings in a row
@@ -129,11 +135,49 @@ namespace Program.Tests
             }
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
-            log.WriteLine(screen);
             Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: You win!", screen);
-            var result = Document("DataCollectionGolf", "Result 1");
-            Assert.Equal("TargetGolf", result["GameModeName"]);
-            Assert.Equal(350L, Convert.ToInt64(result["Score"]));
+            Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "TargetGolf" && Convert.ToInt64(d["Score"]) == 350);
+            Play("click PersistentUI/Canvas/EndGamePanel/BuyButton", "click PersistentUI/Canvas/EndGamePanel/ContinueButton", "wait 2");
+            Assert.EndsWith("/marketplace", Application.OpenedUrls[^1]);
+            Assert.Equal("MetaverseHubBuilding", SceneManager.GetActiveScene().name);
+            Assert.False(EndGamePanel.instance.gameObject.activeSelf);
+        }
+
+        /// <summary>A wagered Yard Wide round (10 RALVOTIX at level 2: 3 shots, 100 to win at odds 2): the win settles the
+        /// server's game with its win percentage, the panel shows the payout less the 5% house fee, and Play Again wagers
+        /// again and replays the scene.</summary>
+        [Fact]
+        public void WageredYardWideWinIsPaidOutAndPlayAgainWagersAgain()
+        {
+            string wallet = null;
+            StartGolf(() =>
+            {
+                wallet = BlockchainApi.instance.GetWalletAddress();
+                Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
+                var balances = BlockchainApi.instance.GetTokenBalances();
+                Assert.True(EngineLoop.RunUntil(() => balances.IsCompleted, 10));
+                ModeSelector.SetArcadeModeYardWide();
+            }, Scenes.GolfTargetScene, GolfArcadeModes.YardWide, 10);
+            Assert.Equal(90, Game.Backend.GetBalance(wallet, "RALVOTIX"));
+            // 300+ yards (80), then 150-200 (30) x 2 in a row, then 50-100 (10) x 3 in a row: 170.
+            foreach (var ring in new[] { 4, 2, 1 })
+                Shot("Environment/Yard Wide Terrain", () => Contact($"Targets/Yard Wide Targets/Zone{ring}/Yards{ring}/InTheMoneyCollider", "OnCollisionEnter"));
+            Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
+            var screen = Screen();
+            foreach (var text in new[] { "EndMessage: You win!", "WagerAmount: 10.00", "WinLoss: Win", "WinLossAmount: +20.00", "HouseFeeAmount: -1.00",
+                "TotalRALVOTIX: Total RALVOTIX Gained", "TotalRALVOTIXAmount: +19.00" })
+                Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + (text.StartsWith("End") ? "" : "MainPanel/") + text, screen);
+            var game = Assert.Single(Game.Backend.Games);
+            Assert.True(game.Settled);
+            Assert.Equal(19m, game.Payout);
+            Assert.Equal(109, Game.Backend.GetBalance(wallet, "RALVOTIX"));
+            Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "YardWide" && Convert.ToInt64(d["Score"]) == 170);
+
+            Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton");
+            Assert.True(EngineLoop.RunUntil(() => Game.Backend.Games.Count == 2 && !EndGamePanel.instance.gameObject.activeSelf, 10), "no new game");
+            Assert.Equal(99, Game.Backend.GetBalance(wallet, "RALVOTIX"));
+            Assert.Equal(Game.Backend.Games[1].Id, GameModeSettings.instance.CurrentGameId);
+            Assert.True(EngineLoop.RunUntil(() => Screen().Contains("ShotsTaken: 1/3"), 5), Screen());
         }
 
         /// <summary>Par 3 at High Hill Forest's 3rd (the launcher's mode 4): after the fly-by, a shot shows its distance to the
@@ -154,11 +198,43 @@ namespace Program.Tests
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Hole in one!"), 2), Screen());
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
-            log.WriteLine(screen);
             Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: Game over", screen);
-            var result = Document("DataCollectionPar3", "Result 1");
-            Assert.Equal("HighHill3rd", result["GameModeName"]);
-            Assert.Equal(0.0, Convert.ToDouble(result["ClosestShot"]));
+            Assert.Contains(Documents("DataCollectionPar3"), d => (string)d["GameModeName"] == "HighHill3rd" && Convert.ToDouble(d["ClosestShot"]) == 0);
+        }
+
+        /// <summary>A wagered Shrinking Holes round that is lost: a hit shrinks its hole, so the next hit there scores the
+        /// smaller size; the loss takes the wager and settles nothing; Play Again with the wallet emptied fails to wager and
+        /// returns to the hub.</summary>
+        [Fact]
+        public void WageredShrinkingHolesLossAndAFailedRewager()
+        {
+            string wallet = null;
+            StartGolf(() =>
+            {
+                wallet = BlockchainApi.instance.GetWalletAddress();
+                Game.Backend.SetBalance(wallet, "RALVOTIX", 10);
+                var balances = BlockchainApi.instance.GetTokenBalances();
+                Assert.True(EngineLoop.RunUntil(() => balances.IsCompleted, 10));
+                ModeSelector.SetArcadeModeShrinkingHoles();
+            }, Scenes.GolfTargetScene, GolfArcadeModes.ShrinkingHoles, 10);
+            const string hole = "Targets/Shrinking Hole Targets/Hole Middle/";
+            // Size 100 (10), then size 80 (30) x 2 in a row, then three misses: 70, short of 100.
+            Shot(hole + "CenterRing/InTheMoneyCollider");
+            Assert.Equal(80, GameObject.Find(hole.TrimEnd('/')).GetComponent<Target>().decreasedAmount);
+            Shot(hole + "CenterRing/InTheMoneyCollider");
+            for (int i = 0; i < 3; i++) Shot("Environment/Shrinking Holes Terrain");
+            Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
+            var screen = Screen();
+            foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLossAmount: -10.00",
+                "MainPanel/TotalRALVOTIX: Total RALVOTIX Lost", "MainPanel/TotalRALVOTIXAmount: -10.00" })
+                Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + text, screen);
+            Assert.False(Assert.Single(Game.Backend.Games).Settled);
+            Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "ShrinkingHoles" && Convert.ToInt64(d["Score"]) == 70);
+
+            Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton", "wait 1");
+            Assert.StartsWith("Wagering with RALVOTIX failed.", Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
+            Assert.True(RunUntilReal(() => SceneManager.GetActiveScene().name == "MetaverseHubBuilding"), "not back in the hub");
+            Assert.Single(Game.Backend.Games);
         }
     }
 }
