@@ -34,7 +34,6 @@ namespace Host
         static partial void HomeGolf(Transform ui, Transform menu, Transform canvas)
         {
             foreach (var layer in new[] { "Ball", "InTheHole", "BallInHole", "InTheMoney", "Mask", "SeeThrough" }) GolfLayer(layer);
-            { var p = ui.Find("PlayerProfileUI"); if (p) { p.SetParent(canvas, false); p.gameObject.AddComponent<XpSlider>(); Make("Bar", p); SceneFiller.Fill(p.gameObject); } } // TEMP until a-account merges
             // The persistent canvas left the Home scene before this hook, so the scene's filling doesn't reach it: fill here.
             if (!canvas.Find("LoadingResultPanel"))
             {

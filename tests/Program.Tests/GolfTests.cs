@@ -94,6 +94,10 @@ namespace Program.Tests
             return read.Result.Documents.Select(d => d.ToDictionary()).ToList();
         }
 
+        /// <summary>The server's games that the wallet plays.</summary>
+        static System.Collections.Generic.List<global::Backend.Game> GamesOf(string wallet) =>
+            Game.Backend.Games.Where(g => g.Players.Contains(wallet, StringComparer.OrdinalIgnoreCase)).ToList();
+
         const string Practice = "Targets/Practice Targets/Target/", Middle = "Targets/Target Golf Targets/Target Middle/", Left = "Targets/Target Golf Targets/Target Left/";
 
         /// <summary>The driving range (the launcher's golf mode 0): each swing counts a shot, a landing on a target's ring shows
@@ -167,16 +171,16 @@ namespace Program.Tests
             foreach (var text in new[] { "EndMessage: You win!", "WagerAmount: 10.00", "WinLoss: Win", "WinLossAmount: +20.00", "HouseFeeAmount: -1.00",
                 "TotalRALVOTIX: Total RALVOTIX Gained", "TotalRALVOTIXAmount: +19.00" })
                 Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + (text.StartsWith("End") ? "" : "MainPanel/") + text, screen);
-            var game = Assert.Single(Game.Backend.Games);
+            var game = Assert.Single(GamesOf(wallet));
             Assert.True(game.Settled);
             Assert.Equal(19m, game.Payout);
             Assert.Equal(109, Game.Backend.GetBalance(wallet, "RALVOTIX"));
             Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "YardWide" && Convert.ToInt64(d["Score"]) == 170);
 
             Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton");
-            Assert.True(EngineLoop.RunUntil(() => Game.Backend.Games.Count == 2 && !EndGamePanel.instance.gameObject.activeSelf, 10), "no new game");
+            Assert.True(EngineLoop.RunUntil(() => GamesOf(wallet).Count == 2 && !EndGamePanel.instance.gameObject.activeSelf, 10), "no new game");
             Assert.Equal(99, Game.Backend.GetBalance(wallet, "RALVOTIX"));
-            Assert.Equal(Game.Backend.Games[1].Id, GameModeSettings.instance.CurrentGameId);
+            Assert.Equal(GamesOf(wallet)[1].Id, GameModeSettings.instance.CurrentGameId);
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("ShotsTaken: 1/3"), 5), Screen());
         }
 
@@ -228,13 +232,13 @@ namespace Program.Tests
             foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLossAmount: -10.00",
                 "MainPanel/TotalRALVOTIX: Total RALVOTIX Lost", "MainPanel/TotalRALVOTIXAmount: -10.00" })
                 Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + text, screen);
-            Assert.False(Assert.Single(Game.Backend.Games).Settled);
+            Assert.False(Assert.Single(GamesOf(wallet)).Settled);
             Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "ShrinkingHoles" && Convert.ToInt64(d["Score"]) == 70);
 
             Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton", "wait 1");
             Assert.StartsWith("Wagering with RALVOTIX failed.", Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
             Assert.True(RunUntilReal(() => SceneManager.GetActiveScene().name == "MetaverseHubBuilding"), "not back in the hub");
-            Assert.Single(Game.Backend.Games);
+            Assert.Single(GamesOf(wallet));
         }
     }
 }
