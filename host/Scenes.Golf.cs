@@ -131,7 +131,6 @@ namespace Host
             flag.SetActive(false);
             Set(par3, "holes", holes);
             Set(par3, "startingPositions", tees);
-            Set(par3, "shotDistances", new List<float>());
             var cam = GameObject.Find("BallCam");
             cam.AddComponent<AnimationCelebrationEvents>();
             var clips = cam.GetComponent<Animator>().ClipEvents;
@@ -256,7 +255,6 @@ namespace Host
             var marker = Make("ShotMarker", scoreboard).transform;
             var scoreTexts = Enumerable.Range(1, 10).Select(i => Label("Shot" + i, scoreboard, "--")).ToList();
             var reward = Make<PopupReward>("Reward Popup", canvas);
-            var rewardTexts = new List<TextMeshProUGUI>();
             foreach (var part in new[] { "Message", "XP", "Tokens", "SkillPoint" })
             {
                 var partHolder = Make(part + "Holder", reward.transform);
