@@ -447,7 +447,7 @@ public class GameManager : MonoBehaviour
             ReRackButton.SetActive(false);
         }
 
-        endGamePanel = GameObject.Find("PersistentUI/Canvas/EndGamePanel").GetComponent<EndGamePanel>();
+        endGamePanel = EndGamePanel.instance;
     }
     private void Force2DBeforeBreak()
     {

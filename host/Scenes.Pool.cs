@@ -1,0 +1,288 @@
+using System;
+using BallPool;
+using BallPool.AI;
+using BallPool.Mechanics;
+using Cinemachine;
+using Dorvemex.Pool.Data.UI;
+using UnityEngine;
+using UnityEngine.Localization.Components;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// <summary>The pool table's size (metres, cloth at y = 0) and its balls' radius.</summary>
+        const float TableLength = 2.54f, TableWidth = 1.27f, BallRadius = 0.028f;
+
+        /// <summary>A layer of the project's tag manager: its index, added in the first free slot when the table lacks it.</summary>
+        static int Layer(string name)
+        {
+            int i = Array.IndexOf(LayerMask.layerNames, name);
+            if (i < 0) LayerMask.layerNames[i = Array.IndexOf(LayerMask.layerNames, null, 8)] = name;
+            return i;
+        }
+
+        static Text UIText(string name, Transform parent, string text = "")
+        {
+            var label = Make<Text>(name, parent);
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>Home's pool objects: the online engine ("Network", for the first pool room's HomeMenuController to reset),
+        /// the spectator and tournament state kept across scenes, and the result panels on the persistent canvas.</summary>
+        static partial void HomePool(Transform ui, Transform menu, Transform canvas)
+        {
+            Make<Pun2network>("Network");
+            Make<SpectatorPlayers>("SpectatorPlayers");
+            Make<TournamentNetworkManager>("TournamentNetworkManager");
+            if (!canvas.Find("LoadingResultPanel"))
+            {
+                var loading = Make<LoadingResultPanel>("LoadingResultPanel", canvas);
+                var holder = Make<Fader>("Holder", loading.transform);
+                Label("Text", holder.transform, "Loading results");
+                holder.gameObject.SetActive(false);
+                Set(loading, "holderFader", holder);
+            }
+            if (!canvas.Find("EndGamePanel"))
+            {
+                var end = Make<EndGamePanel>("EndGamePanel", canvas);
+                Set(end, "endMessageEvent", Label("EndMessage", end.transform).gameObject.AddComponent<LocalizeStringEvent>());
+            }
+        }
+
+        /// <summary>Assets/BallPoolGame/AightBallPool.unity: the table (balls, pockets, cloth), the cue rig, the managers of the
+        /// match (GameManager, ShotController, PhysicsManager, the AI, ArcadeModeManager) and the table's screen.</summary>
+        static partial void PoolGame()
+        {
+            Camera();
+            EventSystem();
+            var game = Make("AightBallPool").transform;
+            var ui = Canvas("GameUI").transform;
+            var physics = Make<PhysicsManager>("PhysicsManager", game);
+            physics.BallMat = new PhysicMaterial { name = "Ball" };
+            physics.BallMat2 = new PhysicMaterial { name = "BallNearPocket" };
+            var ai = Make<AightBallPoolAIManager>("AIManager", game);
+            var screen = Make<GameUIController>("GameUIController", ui);
+            var manager = Make<GameManager>("GameManager", game);
+            var shot = Make<ShotController>("ShotController", game);
+            screen.gameManager = manager;
+            screen.dynamicTexts = Make<DynamicTexts>("DynamicTexts", ui);
+            screen.CurrentCamera = UnityEngine.Object.FindObjectOfType<Camera>();
+            screen.CurrentCam = Make<CinemachineVirtualCamera>("CueCam", game);
+            screen.CurrentTOP_DOWNCam = Make<CinemachineVirtualCamera>("TopDownCam", game);
+            screen.popUp = Make("PopUp", ui);
+            screen.popUpEvent = screen.popUp.AddComponent<LocalizeStringEvent>();
+            screen.popUp.AddComponent<Text>();
+            screen.popUp.SetActive(false);
+            foreach (var name in new[] { "NextNineBall", "nineballPlayers", "VSPlayersUi", "PracticeOver", "GameOverScreen", "PlayerQuitScreen" })
+            {
+                var panel = Make(name, ui);
+                panel.SetActive(false);
+                Set(screen, name, panel);
+            }
+
+            // The table: cloth, the break box (firstMoveSpace), the rack's positions, pockets and balls.
+            var table = Make("Table", game).transform;
+            var cloth = Make("Cloth", table);
+            cloth.layer = Layer("Cloth");
+            cloth.transform.localScale = new Vector3(TableLength - 0.1f, 0.01f, TableWidth - 0.1f);
+            var breakBox = Make("FirstMoveSpace", table).transform;
+            breakBox.position = new Vector3(-0.95f, 0f, 0f);
+            breakBox.localScale = new Vector3(0.5f, 0.01f, TableWidth - 0.1f);
+            var breakSpot = Make("FirstBreakCueBallPosition", table);
+            breakSpot.transform.position = new Vector3(-0.7f, BallRadius, 0f);
+            for (int i = 0; i < 6; i++)
+            {
+                var pocket = Make<PocketListener>("Pocket" + i, table);
+                pocket.id = i;
+                pocket.ColourID = i + 1;
+                pocket.gameObject.tag = "Pocket";
+                pocket.gameObject.layer = Layer("Pocket");
+                pocket.gameObject.AddComponent<SphereCollider>().radius = 0.06f;
+                pocket.transform.position = new Vector3((i % 3 - 1) * TableLength / 2f, 0f, (i < 3 ? -1 : 1) * TableWidth / 2f);
+            }
+            int ballLayer = Layer("Ball"), cueBallLayer = Layer("CueBall");
+            Layer("Board");
+            Layer("PocketSides");
+            var balls = new Ball[16];
+            for (int id = 0; id < 16; id++)
+            {
+                var go = Make("Ball" + id, table);
+                go.tag = id == 0 ? "Untagged" : "ballListen";
+                go.layer = id == 0 ? cueBallLayer : ballLayer;
+                go.transform.position = id == 0 ? breakSpot.transform.position : RackPosition(id - 1);
+                var body = go.AddComponent<Rigidbody>();
+                body.mass = physics.ballMass;
+                body.useGravity = false;
+                body.constraints = RigidbodyConstraints.FreezePositionY;
+                var collider = go.AddComponent<SphereCollider>();
+                collider.radius = BallRadius;
+                go.AddComponent<MeshRenderer>();
+                var listener = go.AddComponent<BallListener>();
+                listener.id = id;
+                listener.body = body;
+                listener.col = collider;
+                listener.physicsManager = physics;
+                Make("Clicker", go.transform).AddComponent<SphereCollider>().radius = BallRadius;
+                balls[id] = go.AddComponent<Ball>();
+                balls[id].listener = listener;
+            }
+            Transform[] Spots(string name, int count)
+            {
+                var spots = new Transform[count];
+                for (int i = 0; i < count; i++)
+                {
+                    spots[i] = Make(name + i, table).transform;
+                    spots[i].position = i == 0 ? breakSpot.transform.position : RackPosition(i - 1);
+                }
+                return spots;
+            }
+            var sorting = Make<AightBallPoolBallsSortingManager>("BallsSortingManager", game);
+            sorting.BallArcadeColour = Spots("ColourSpot", 7);
+            sorting.BallArcadespeed = Spots("SpeedSpot", 11);
+
+            // The player's cue rig: pivot at the cue ball, turning holder, tilt, tip offset and the pull-back slider.
+            var rig = Make<SetPlayer>("Player", game);
+            rig.cuePivot = Make("CuePivot", rig.transform).transform;
+            rig.cuePivot.position = breakSpot.transform.position;
+            rig.cueHolder = Make("CueHolder", rig.cuePivot).transform;
+            rig.cueVertical = Make("CueVertical", rig.cueHolder).transform;
+            rig.cueDisplacement = Make("CueDisplacement", rig.cueVertical).transform;
+            rig.cueSlider = Make("CueSlider", rig.cueDisplacement).transform;
+            rig.AfterShotCameraAim = Make("AfterShotCameraAim", rig.transform).transform;
+            rig.CueCheck = Make<cueCheck>("CueCheck", rig.cueSlider);
+            rig.CueRadiusCheck = Make<cueCheck>("CueRadiusCheck", rig.cueSlider);
+            rig.poolPlayerPos = Make<PoolPlayerPosition>("PlayerPosition", rig.transform);
+            rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>();
+            var defaultRig = Make<SetPlayer>("DefaultPlayer", game);
+
+            // The match's managers and their links.
+            Set(shot, "physicsManager", physics);
+            Set(shot, "gameManager", manager);
+            Set(shot, "aiManager", ai);
+            Set(shot, "uiController", screen);
+            Set(shot, "clothSpace", cloth.transform);
+            shot.firstMoveSpace = breakBox;
+            shot.cueBall = balls[0];
+            shot.CurrentPlayerController = rig;
+            shot.DefaultPlayerController = defaultRig;
+            Set(shot, "targeting2DManager", Make<Targeting2DManager>("Targeting2D", ui));
+            shot.CueDragger = Make<DragCue>("CueDragger", ui);
+            shot.CueDragger.control = shot;
+            Set(shot, "cueSlidingMaxDisplacement", 0.3f);
+            Set(shot, "cueSlideSpeed", 0.001f);
+            Set(shot, "cueBallMaxVelocity", physics.ballMaxVelocity);
+            Set(shot, "cueBallJumpVelocity", physics.ballMaxVelocity);
+            Set(shot, "maxVertical", 70f);
+            var slideSound = Make<AudioSource>("CueSlideSound", game);
+            slideSound.clip = new AudioClip { name = "CueSlide", length = 1f };
+            Set(shot, "CueSlideSound", slideSound);
+            foreach (var name in new[] { "shotCam", "shotCam2", "AFTER_SHOT_CAM", "CUE_CAM", "CUE_CAM2", "CUE_CAM3", "TOP_CAM", "TOP_CAM2", "MoveCueBallCam" })
+            {
+                var cam = Make<CinemachineVirtualCamera>(name, game);
+                cam.gameObject.AddComponent<CinemachineComposer>();
+                cam.gameObject.AddComponent<CinemachineTransposer>();
+                Set(shot, name, cam);
+            }
+            foreach (var name in new[] { "placeBallButton", "placeBallArea" })
+            {
+                var button = Button(name, ui, shot.ToggleBallInHand);
+                Set(shot, name, button.gameObject);
+            }
+            Set(shot, "targetBallLines", new[] { Make<LineRenderer>("TargetBallLine0", game), Make<LineRenderer>("TargetBallLine1", game) });
+            Set(shot, "BallInHandButton", Button("BallInHandButton", ui, shot.ToggleBallInHand).gameObject);
+
+            physics.AllballsListener = Array.ConvertAll(balls, ball => ball.listener);
+            Set(manager, "gameUIController", screen);
+            Set(manager, "physicsManager", physics);
+            Set(manager, "aiManager", ai);
+            manager.shotController = shot;
+            manager.Currentballs = balls;
+            manager.balls = balls;
+            manager.balls9 = Spots("NineBallSpot", 10);
+            manager.BallSortingManager = sorting;
+            Set(manager, "firstBreakCueBallPosition", breakSpot);
+            Set(manager, "timeController", Make<CircularTimeController>("ShotClock", ui));
+            var cues = manager.CueLoader = Make<CueSelector>("CueSelector", game);
+            void Cue(GameObject cue)
+            {
+                cue.AddComponent<Cue3DSet>();
+                Make("CueModel", cue.transform);
+            }
+            cues.DefaultCue = UnityEngine.SceneManagement.SceneManager.MakePrefab("Standard3DCue", Cue);
+            var defaultCue = Make("Standard3DCue", rig.cueHolder);
+            Cue(defaultCue);
+            defaultCue.GetComponent<Cue3DSet>().Parent = rig.cueHolder;
+            cues.DefaultCueLoaded = cues.CurrentPlayerCue = cues.CurrentOppenentCue = defaultCue;
+            manager.AvatarLoader = Make<AvatarLoad>("AvatarLoader", game);
+            manager.SpectatorCams = Make<SpectatorCameras>("SpectatorCameras", game);
+            manager.SpectatorCams.gameObject.SetActive(false);
+            var arcadeTimer = Make("ArcadeTimer", ui).transform;
+            manager.arcadeTimer = Make<Slider>("Slider", arcadeTimer);
+            manager.arcadeTimerImage = Make<Image>("Fill", arcadeTimer);
+            manager.arcadeTimerImage.gameObject.AddComponent<Animator>();
+            manager.arcadeTimerText = UIText("Time", arcadeTimer);
+            manager.arcadeCounterHolder = Make("ArcadeCounter", ui);
+            manager.arcadeCounterText = UIText("Count", manager.arcadeCounterHolder.transform);
+            manager.arcadeBestText = UIText("Best", manager.arcadeCounterHolder.transform);
+            var potter = Make("PerfectPotterCounter", ui);
+            potter.SetActive(false);
+            Set(manager, "perfectPotterCounter", UIText("Count", potter.transform));
+            var info = Make("GameInfo", ui);
+            Set(manager, "gameInfoHolder", info);
+            Set(manager, "gameInfo", UIText("Text", info.transform));
+            Set(manager, "gameInfoEvent", Get<Text>(manager, "gameInfo").gameObject.AddComponent<LocalizeStringEvent>());
+            var players = Make("PlayersUI", ui);
+            Set(manager, "playersUI", players);
+            Set(manager, "mainPlayerUI", PoolPlayerUI("Player", players.transform, true));
+            Set(manager, "otherPlayerUI", PoolPlayerUI("Opponent", players.transform, false));
+            foreach (var name in new[] { "TimeUp", "TimeUp2", "TimeUpArcade", "TimeAlmostArcade", "ReRackButton", "TimeUpNine", "TimeUp2Nine", "PlayerDisconectedScreen" })
+            {
+                var panel = Make(name, ui);
+                panel.SetActive(false);
+                Set(manager, name, panel);
+            }
+            manager.FrameMenu = Make("FrameMenu", ui);
+            manager.FrameMenu.SetActive(false);
+
+            var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);
+            arcade.man = manager;
+            arcade.PocketColours = Make("PocketColours", table);
+        }
+
+        /// <summary>Rack position of the n-th object ball (0-14): a triangle with its apex on the foot spot.</summary>
+        static Vector3 RackPosition(int n)
+        {
+            int row = 0;
+            while (n > row) { n -= row + 1; row++; }
+            float d = 2f * BallRadius;
+            return new Vector3(TableLength / 4f + row * d * 0.866f, BallRadius, (n - row / 2f) * d);
+        }
+
+        /// <summary>One side's player panel: name, level, frames won, the turn marker and the ball rows (eight-ball, nine-ball).</summary>
+        static PlayerUI PoolPlayerUI(string name, Transform parent, bool main)
+        {
+            var panel = Make<PlayerUI>(name, parent);
+            Set(panel, "isMainPlayer", main);
+            var data = ScriptableObject.CreateInstance<BallsUIData>();
+            data.BallsSprites = new Sprite[15];
+            for (int i = 0; i < 15; i++) data.BallsSprites[i] = new Sprite { name = "Ball" + (i + 1) };
+            data.DefaultBall = new Sprite { name = "NoBall" };
+            Set(panel, "ballsUIData", data);
+            Image[] Row(string row, int count)
+            {
+                var images = new Image[count];
+                for (int i = 0; i < count; i++) images[i] = Make<Image>(row + i, panel.transform);
+                return images;
+            }
+            Set(panel, "ballsImage", Row("Ball", 7));
+            Set(panel, "ballsImageNine", Row("NineBall", 9));
+            panel.BallimageHolder = Make("Balls", panel.transform).transform;
+            panel.BallimagePrefab = UnityEngine.SceneManagement.SceneManager.MakePrefab("BallImage", go => go.AddComponent<Image>());
+            panel.PlayersTurnImage = Make("Turn", panel.transform);
+            return panel;
+        }
+    }
+}
