@@ -55,7 +55,7 @@ namespace Program.Tests
         public virtual void Dispose()
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
-            if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
+            if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
             Photon.Pun.PhotonCloud.Reset();
             try { Directory.Delete(UserFolder, true); } catch (IOException) { }
