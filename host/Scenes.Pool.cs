@@ -58,6 +58,9 @@ namespace Host
         {
             Camera();
             EventSystem();
+            var top = UnityEngine.Object.FindObjectOfType<Camera>().transform;
+            top.position = new Vector3(0f, 3f, 0f);
+            top.rotation = Quaternion.Euler(90f, 0f, 0f);
             var game = Make("AightBallPool").transform;
             var ui = Canvas("GameUI").transform;
             var physics = Make<PhysicsManager>("PhysicsManager", game);

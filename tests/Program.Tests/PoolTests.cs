@@ -1,0 +1,105 @@
+using System.Linq;
+using BallPool;
+using BallPool.Mechanics;
+using NetworkManagement;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PoolTests : TestGame
+    {
+        static GameManager Table => Object.FindObjectOfType<GameManager>();
+        static ShotController Cue => Table.shotController;
+        static PhysicsManager Physics => Cue.physicsManager;
+        static AightBallPoolGameState State => AightBallPoolGameLogic.gameState;
+        static BallListener Ball(int id) => Physics.AllballsListener[id];
+
+        /// <summary>Signs up and sits at the table against the AI, as the pool room's menus leave it.</summary>
+        void StartAIMatch(bool nineBall = false)
+        {
+            SignUpAndLogIn();
+            AccountProfile.instance.StartCoroutine(NetworkManager.LoadMainPlayer(null));
+            ModeSelector.MatchType = MatchTypeSelected.AI;
+            ModeSelector.GameMode = nineBall ? GameModeSelected.nine : GameModeSelected.Eight;
+            if (nineBall) ModeSelector.SetNineballMode(); else ModeSelector.SetEightballMode();
+            SceneManager.LoadScene(Host.Scenes.PoolScene);
+            Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 10), "no ball in hand for the break");
+        }
+
+        /// <summary>The player's stroke: with the ball in hand it is put down where it lies (the drag onto the cloth needs a
+        /// raycast, which the engine stand-in doesn't do) and confirmed with the place button; then the mouse is pressed on the
+        /// screen below the cue ball (which may have rolled off the cushionless table), pulled down and released. Returns once
+        /// the balls roll.</summary>
+        void Shoot()
+        {
+            if (Cue.ballInHand)
+            {
+                Cue.isPlacedTable = true;
+                Play("click GameUI/placeBallButton", "wait 1");
+            }
+            var ball = Camera.main.WorldToScreenPoint(Cue.cueBall.position);
+            Input.mousePosition = new Vector3(UnityEngine.Screen.width / 2f, ball.y - 100f, 0f);
+            Input.Press(KeyCode.Mouse0);
+            EngineLoop.Step();
+            for (int i = 0; i < 10; i++)
+            {
+                Input.mousePosition -= new Vector3(0f, 20f, 0f);
+                EngineLoop.Step();
+            }
+            Input.Release(KeyCode.Mouse0);
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
+        }
+
+        /// <summary>The engine's contacts during a shot: the cue ball touches a ball, balls drop into a pocket.</summary>
+        static void Hit(int id) => EngineLoop.SendToScripts(Ball(0).gameObject, "OnCollisionEnter",
+            new Collision { collider = Ball(id).col, contacts = new[] { new ContactPoint { point = Ball(id).transform.position } } });
+        static void Pot(params int[] ids)
+        {
+            foreach (int id in ids) EngineLoop.SendToScripts(Ball(id).gameObject, "OnTriggerEnter", Object.FindObjectOfType<PocketListener>().GetComponent<Collider>());
+        }
+
+        /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
+        static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
+
+        [Fact]
+        public void EightBallBreakGivesTheGroupAndAWrongFirstHitPassesTheTurnWithBallInHand()
+        {
+            StartAIMatch();
+            Shoot();
+            Hit(1);
+            Pot(3);
+            Settle();
+            Assert.True(AightBallPoolPlayer.mainPlayer.isSolids && AightBallPoolPlayer.otherPlayer.isStripes);
+            Assert.Equal(0, BallPoolPlayer.turnId);
+
+            Shoot();
+            Hit(9);
+            Settle();
+            Assert.Equal(1, BallPoolPlayer.turnId);
+            Assert.True(State.cueBallInHand);
+        }
+
+        [Theory]
+        [InlineData(false, false, false)]
+        [InlineData(true, false, true)]
+        [InlineData(true, true, false)]
+        public void TheBlackWinsOnlyForAPlayerOnItWithoutAFoul(bool clearGroupFirst, bool cueBallFollows, bool wins)
+        {
+            StartAIMatch();
+            Shoot();
+            Hit(1);
+            if (clearGroupFirst) Pot(1, 2, 3, 4, 5, 6, 7); else Pot(3);
+            Settle();
+            Shoot();
+            Hit(clearGroupFirst ? 8 : 2);
+            Pot(8);
+            if (cueBallFollows) Pot(0);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.Equal(wins, AightBallPoolPlayer.mainPlayer.isWinner);
+            Assert.Equal(!wins, AightBallPoolPlayer.otherPlayer.isWinner);
+        }
+    }
+}
