@@ -68,6 +68,11 @@ namespace Host
             physics.BallMat2 = new PhysicMaterial { name = "BallNearPocket" };
             var ai = Make<AightBallPoolAIManager>("AIManager", game);
             var screen = Make<GameUIController>("GameUIController", ui);
+            // The players' panels come before the GameManager: they build their ball rows as they start, before the match's
+            // first turn. The player's own stays up in practice and arcade (its row shows the balls left), the rest is hidden.
+            var players = Make("PlayersUI", ui);
+            var mainPlayer = PoolPlayerUI("Player", ui, true);
+            var otherPlayer = PoolPlayerUI("Opponent", players.transform, false);
             var manager = Make<GameManager>("GameManager", game);
             var shot = Make<ShotController>("ShotController", game);
             screen.gameManager = manager;
@@ -197,7 +202,6 @@ namespace Host
             Set(shot, "targetBallLines", new[] { Make<LineRenderer>("TargetBallLine0", game), Make<LineRenderer>("TargetBallLine1", game) });
             Set(shot, "BallInHandButton", Button("BallInHandButton", ui, shot.ToggleBallInHand).gameObject);
 
-            physics.AllballsListener = Array.ConvertAll(balls, ball => ball.listener);
             Set(manager, "gameUIController", screen);
             Set(manager, "physicsManager", physics);
             Set(manager, "aiManager", ai);
@@ -237,10 +241,9 @@ namespace Host
             Set(manager, "gameInfoHolder", info);
             Set(manager, "gameInfo", UIText("Text", info.transform));
             Set(manager, "gameInfoEvent", Get<Text>(manager, "gameInfo").gameObject.AddComponent<LocalizeStringEvent>());
-            var players = Make("PlayersUI", ui);
             Set(manager, "playersUI", players);
-            Set(manager, "mainPlayerUI", PoolPlayerUI("Player", players.transform, true));
-            Set(manager, "otherPlayerUI", PoolPlayerUI("Opponent", players.transform, false));
+            Set(manager, "mainPlayerUI", mainPlayer);
+            Set(manager, "otherPlayerUI", otherPlayer);
             foreach (var name in new[] { "TimeUp", "TimeUp2", "TimeUpArcade", "TimeAlmostArcade", "ReRackButton", "TimeUpNine", "TimeUp2Nine", "PlayerDisconectedScreen" })
             {
                 var panel = Make(name, ui);

@@ -49,7 +49,7 @@ namespace Program.Tests
                 EngineLoop.Step();
             }
             Input.Release(KeyCode.Mouse0);
-            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), $"the shot didn't start {Cue.force} {Cue.inShot} {Cue.inMove} {Cue.ballInHand} {Cue.enabled} {Cue.cueStateType} {ball} {Cue.isPlacedTable}");
         }
 
         /// <summary>The engine's contacts during a shot: the cue ball touches a ball, balls drop into a pocket.</summary>
@@ -59,6 +59,10 @@ namespace Program.Tests
         {
             foreach (int id in ids) EngineLoop.SendToScripts(Ball(id).gameObject, "OnTriggerEnter", Object.FindObjectOfType<PocketListener>().GetComponent<Collider>());
         }
+
+        /// <summary>Runs the loop until the task, whose awaits continue on the loop, is done.</summary>
+        static T Await<T>(System.Threading.Tasks.Task<T> task) { Await((System.Threading.Tasks.Task)task); return task.Result; }
+        static void Await(System.Threading.Tasks.Task task) => Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, 10), "the call didn't end");
 
         /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
         static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
@@ -100,6 +104,54 @@ namespace Program.Tests
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
             Assert.Equal(wins, AightBallPoolPlayer.mainPlayer.isWinner);
             Assert.Equal(!wins, AightBallPoolPlayer.otherPlayer.isWinner);
+        }
+    
+        [Fact]
+        public void NineBallMustHitTheLowestBallFirstAndTheNineWinsForTheAI()
+        {
+            StartAIMatch(nineBall: true);
+            Shoot();
+            Hit(2);
+            Settle();
+            Assert.Equal(1, BallPoolPlayer.turnId);
+            Assert.True(State.cueBallInHand);
+
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 10), "the AI didn't shoot");
+            Hit(1);
+            Pot(9);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.True(AightBallPoolPlayer.otherPlayer.isWinner);
+            Assert.False(AightBallPoolPlayer.mainPlayer.isWinner);
+        }
+    
+        [Fact]
+        public void ComboArcadeWithAWagerCountsPotsInARowAndPaysTheOddsWhenTheClockRunsOut()
+        {
+            SignUpAndLogIn();
+            var settings = GameModeSettings.instance;
+            string wallet = BlockchainApi.instance.GetWalletAddress();
+            Host.Game.Backend.SetBalance(wallet, "RALVOTIX", 100m);
+            Await(BlockchainApi.instance.GetTokenBalances());
+            ModeSelector.SetArcadeModeCombo();
+            settings.poolWagerOptionSelected = settings.PoolArcadeModeSettings[(int)PoolArcadeModes.Combo].WagerOptions[0];
+            settings.WagerAmount = 10f;
+            BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
+            settings.SetPoolArcadeTimer();
+            AccountProfile.instance.StartCoroutine(NetworkManager.LoadMainPlayer(null));
+            settings.CurrentGameId = Await(BlockchainApi.instance.CreateSPGame(settings.WagerAmount, BlockchainApi.instance.ActiveTokenData.contractAddress));
+            SceneManager.LoadScene(Host.Scenes.PoolScene);
+            Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 10), "no ball in hand for the break");
+            for (int id = 1; id <= 5; id++)
+            {
+                Shoot();
+                Hit(id);
+                Pot(id);
+                Settle();
+            }
+            Assert.Contains("GameUI/ArcadeCounter/Count: 5", Screen());
+            Assert.True(EngineLoop.RunUntil(() => Host.Game.Backend.Games.Single(g => g.Id == settings.CurrentGameId).Settled, settings.ArcadeTimer + 10), "no result was sent");
+            Assert.Equal(110m + 15m * 0.95m, Host.Game.Backend.GetBalance(wallet, "RALVOTIX"));
         }
     }
 }
