@@ -52,6 +52,94 @@ namespace Host
             }
         }
 
+        /// <summary>A button with a "Tick" child, the marker the pool menus move to the chosen option.</summary>
+        static Button TickButton(string name, Transform parent, UnityEngine.Events.UnityAction action = null)
+        {
+            var button = Button(name, parent, action, name);
+            Make("Tick", button.transform).SetActive(false);
+            return button;
+        }
+
+        static T PoolPanel<T>(string name, Transform parent) where T : Component
+        {
+            var panel = Make<T>(name, parent);
+            panel.gameObject.SetActive(false);
+            return panel;
+        }
+
+        /// <summary>The pool menus of the rooms with pool portals: HomeMenuController (it resets the online engine left from
+        /// before, so it comes first), the room's own online engine "Network" (kept into the table's scene), UIController and
+        /// its panels: the lobby list (with the match against the AI), the match settings, the wager panel and the versus
+        /// panel the launcher holds.</summary>
+        static partial void PoolRoomExtras(Transform root)
+        {
+            var launcher = root.GetComponentInChildren<LauncherManager>(true);
+            var ui = Canvas("PoolUI", root).transform;
+            var menu = Make<PoolGame.UI.HomeMenuController>("HomeMenuController", ui);
+            UnityEngine.Object.DontDestroyOnLoad(Make<Pun2network>("Network").gameObject);
+            var controller = Make<PoolGame.UI.UIController>("UIController", ui);
+            Set(controller, "HomeMenuController", menu);
+            Set(launcher, "HomeMenuController", menu);
+            var filters = Make<FilterManager>("FilterManager", ui);
+            Set(launcher, "FilterManager", filters);
+            Set(menu, "FilterManager", filters);
+
+            var versus = launcher.VersusPanel;
+            foreach (var side in new[] { "player", "opponent" })
+            {
+                var profile = Make<MiniProfile>(side + "Profile", versus.transform);
+                Set(versus, side + "Profile", profile);
+                Set(versus, side + "Display", profile.gameObject.AddComponent<DisplayPopUp>());
+            }
+            Set(menu, "VersusPanel", versus);
+
+            var matchMode = PoolPanel<PoolGame.UI.Home.MatchModePanel>("MatchModePanel", ui);
+            foreach (var name in new[] { "oneFrameButton", "threeFramesButton", "fiveFramesButton", "thirtySecLimitButton", "sixtySecLimitButton", "noSecLimitButton", "aimLineOnButton", "aimLineOffButton" })
+                Set(matchMode, name, TickButton(name, matchMode.transform));
+            Set(matchMode, "startButton", Button("StartButton", matchMode.transform, null, "Start"));
+            Set(matchMode, "backButton", Button("BackButton", matchMode.transform, null, "Back"));
+            Button("EightBallButton", matchMode.transform, () => menu.SetGameMode((int)GameModeSelected.Eight), "8-Ball");
+            Button("NineBallButton", matchMode.transform, () => menu.SetGameMode((int)GameModeSelected.nine), "9-Ball");
+            Set(menu, "MatchModePanel", matchMode);
+
+            var lobby = PoolPanel<PoolGame.UI.Home.MultiplayerPanel>("MultiplayerPanel", ui);
+            Set(lobby, "versusPanel", versus);
+            Set(lobby, "createButton", Button("CreateButton", lobby.transform, null, "Create"));
+            Set(lobby, "backButton", Button("BackButton", lobby.transform, null, "Back"));
+            Set(lobby, "RoomsList", Make("RoomsList", lobby.transform).transform);
+            Set(lobby, "JoinButtonPrefab", UnityEngine.SceneManagement.SceneManager.MakePrefab("JoinButton", go => go.AddComponent<MultiplayerButton>()).GetComponent<MultiplayerButton>());
+            Button("PlayAIButton", lobby.transform, () => { menu.SetMatchMode((int)MatchTypeSelected.AI); matchMode.OpenPanel(); lobby.ClosePanel(); }, "Play the AI");
+            Set(menu, "MultiplayerPanel", lobby);
+            Set(launcher, "MultiplayerPanel", lobby);
+
+            var wager = PoolPanel<PoolGame.UI.Home.WagerPanel>("WagerPanel", ui);
+            foreach (var name in new[] { "oneFrameButton", "threeFramesButton", "fiveFramesButton", "thirtySecLimitButton", "sixtySecLimitButton", "noSecLimitButton", "aimLineOnButton", "aimLineOffButton" })
+                Set(wager, name, TickButton(name, wager.transform));
+            foreach (var name in new[] { "nextLevelButton", "previousLevelButton" })
+            {
+                var button = Button(name, wager.transform, null);
+                Make("Icon", button.transform);
+                Label("Level", button.transform);
+                Set(wager, name, button);
+            }
+            Set(wager, "startGameButton", Button("StartButton", wager.transform, null, "Start"));
+            Set(wager, "freePlayGameButton", Button("FreePlayButton", wager.transform, null, "Free play"));
+            var bet = Input("BetAmount", wager.transform);
+            bet.placeholder = Label("Placeholder", bet.transform);
+            bet.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<string>)wager.SetInputValueForWagering);
+            Set(wager, "betAmountInputField", bet);
+            var tokens = Make<TMPro.TMP_Dropdown>("Token", wager.transform);
+            tokens.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)wager.SetSelectedTokenForWagering);
+            Set(wager, "multitokenDropdown", tokens);
+            var warning = Make("WarningFrame", wager.transform);
+            Set(wager, "warningFrame", warning);
+            Set(wager, "warningMessageText", Label("Warning", warning.transform));
+            Set(menu, "WagerPanel", wager);
+            Set(launcher, "wagerPanel", wager.gameObject);
+
+            Set(controller, "homeMenuPanels", new PoolGame.UI.Home.HomeMenuPanel[] { versus, matchMode, lobby, wager });
+        }
+
         /// <summary>Assets/BallPoolGame/AightBallPool.unity: the table (balls, pockets, cloth), the cue rig, the managers of the
         /// match (GameManager, ShotController, PhysicsManager, the AI, ArcadeModeManager) and the table's screen.</summary>
         static partial void PoolGame()
@@ -90,6 +178,15 @@ namespace Host
                 panel.SetActive(false);
                 Set(screen, name, panel);
             }
+
+            // The room around the table (the GameEnvironmentManager shows the one the match was started from) and the table's
+            // model, whose cloth takes the colour the player chose (TableSettings).
+            var environments = Make("Environments").transform;
+            foreach (var name in Enum.GetNames(typeof(GameEnvironmentManager.PoolEnvironments))) Make(name, environments);
+            var model = Make("PoolTable", Make("PoolTable3D").transform);
+            var settings = model.AddComponent<TableSettings>();
+            settings.Table = model.AddComponent<MeshRenderer>();
+            Make("NeoTokyoPoolTable", model.transform).SetActive(false);
 
             // The table: cloth, the break box (firstMoveSpace), the rack's positions, pockets and balls.
             var table = Make("Table", game).transform;
@@ -164,6 +261,9 @@ namespace Host
             rig.CueRadiusCheck = Make<cueCheck>("CueRadiusCheck", rig.cueSlider);
             rig.poolPlayerPos = Make<PoolPlayerPosition>("PlayerPosition", rig.transform);
             rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>();
+            // The cue (under the holder) is hidden after each stroke once it leaves the table, and shown again for the next.
+            rig.poolPlayerPos.CueHolder = rig.poolPlayerPos.cueHolder = rig.cueHolder;
+            rig.poolPlayerPos.CueStopSlideParent = rig.cuePivot;
             var defaultRig = Make<SetPlayer>("DefaultPlayer", game);
 
             // The match's managers and their links.
@@ -252,6 +352,12 @@ namespace Host
             }
             manager.FrameMenu = Make("FrameMenu", ui);
             manager.FrameMenu.SetActive(false);
+
+            var radius = Make<TableRadius>("TableRadius", table);
+            Set(radius, "s", shot);
+            var bounds = radius.gameObject.AddComponent<SphereCollider>();
+            bounds.radius = TableLength / 2f;
+            Set(radius, "m_Collider", bounds);
 
             var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);
             arcade.man = manager;

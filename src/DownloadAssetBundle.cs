@@ -200,7 +200,7 @@ public class DownloadAssetBundle : MonoBehaviour
     public void LoadSceneFromAssetBundles()
     {
         isDownloading = false;
-        CheckIfBundleDownloaded(launcherManager.gameIndex, launcherManager.gameIndex);
+        CheckIfBundleDownloaded(launcherManager.gameIndex, launcherManager.sceneIndex);
 
         // Start downloading game scene
         if (AccountProfile.instance.activeBundle == null)

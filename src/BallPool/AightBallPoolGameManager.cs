@@ -311,11 +311,6 @@ namespace BallPool
             {
                 LogicManager.OnBallInPocket(listener.id);
             }
-            // Speed and Combo count every object ball potted (Colour counts in the listener, Perfect Potter in its mode).
-            if (listener.id != 0 && ModeSelector.MatchType == MatchTypeSelected.Arcade && (ModeSelector.PoolArcadeGameMode == PoolArcadeModes.SpeedMode || ModeSelector.PoolArcadeGameMode == PoolArcadeModes.Combo))
-            {
-                ArcadeModeManager.Instance.AddBallCount(GameUIController.Instance.gameManager.arcadeTimer.value);
-            }
         }
 
         private void PhysicsManager_OnBallExitFromPocket(BallListener listener, PocketListener pocket, BallExitType exitType, bool inSimulate)

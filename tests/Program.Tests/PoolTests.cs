@@ -16,16 +16,40 @@ namespace Program.Tests
         static AightBallPoolGameState State => AightBallPoolGameLogic.gameState;
         static BallListener Ball(int id) => Physics.AllballsListener[id];
 
-        /// <summary>Signs up and sits at the table against the AI, as the pool room's menus leave it.</summary>
-        void StartAIMatch(bool nineBall = false)
+        const string PoolUI = "Room/PoolUI/";
+
+        /// <summary>From the start through the hub's portal to a pool room: NeoTokyoRoom (practice and PvP portals) or the
+        /// Pool Hall (a portal a mode).</summary>
+        void EnterPoolRoom(bool poolHall = false, decimal ralvotix = 0m)
         {
             SignUpAndLogIn();
-            AccountProfile.instance.StartCoroutine(NetworkManager.LoadMainPlayer(null));
-            ModeSelector.MatchType = MatchTypeSelected.AI;
-            ModeSelector.GameMode = nineBall ? GameModeSelected.nine : GameModeSelected.Eight;
-            if (nineBall) ModeSelector.SetNineballMode(); else ModeSelector.SetEightballMode();
-            SceneManager.LoadScene(Host.Scenes.PoolScene);
-            Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 10), "no ball in hand for the break");
+            if (ralvotix > 0m)
+            {
+                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX", ralvotix);
+                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "MATIC", 1m);
+                Await(BlockchainApi.instance.GetTokenBalances());
+            }
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
+            Play("wait 1", poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
+        }
+
+        /// <summary>At the PvP portal: the lobby's "Play the AI", the match settings (8-ball or 9-ball), then free play.</summary>
+        void ChooseAIMatch(bool nineBall = false)
+        {
+            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/PlayAIButton", "wait 1");
+            if (nineBall) Play($"click {PoolUI}MatchModePanel/NineBallButton");
+            Play($"click {PoolUI}MatchModePanel/StartButton", "wait 3", $"click {PoolUI}WagerPanel/FreePlayButton");
+        }
+
+        /// <summary>Waits for the table: ball in hand for the break.</summary>
+        static void AtTheTable() => Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 15), "no ball in hand for the break");
+
+        void StartAIMatch(bool nineBall = false)
+        {
+            EnterPoolRoom();
+            ChooseAIMatch(nineBall);
+            AtTheTable();
         }
 
         /// <summary>The player's stroke: with the ball in hand it is put down where it lies (the drag onto the cloth needs a
@@ -49,7 +73,7 @@ namespace Program.Tests
                 EngineLoop.Step();
             }
             Input.Release(KeyCode.Mouse0);
-            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), $"the shot didn't start {Cue.force} {Cue.inShot} {Cue.inMove} {Cue.ballInHand} {Cue.enabled} {Cue.cueStateType} {ball} {Cue.isPlacedTable}");
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
         }
 
         /// <summary>The engine's contacts during a shot: the cue ball touches a ball, balls drop into a pocket.</summary>
@@ -63,6 +87,14 @@ namespace Program.Tests
         /// <summary>Runs the loop until the task, whose awaits continue on the loop, is done.</summary>
         static T Await<T>(System.Threading.Tasks.Task<T> task) { Await((System.Threading.Tasks.Task)task); return task.Result; }
         static void Await(System.Threading.Tasks.Task task) => Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, 10), "the call didn't end");
+
+        /// <summary>Runs frames in real time (the end of a match waits for real delays) until done.</summary>
+        static bool Eventually(System.Func<bool> done, double seconds = 10)
+        {
+            var end = System.DateTime.Now.AddSeconds(seconds);
+            while (!done() && System.DateTime.Now < end) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return done();
+        }
 
         /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
         static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
@@ -126,22 +158,14 @@ namespace Program.Tests
         }
     
         [Fact]
-        public void ComboArcadeWithAWagerCountsPotsInARowAndPaysTheOddsWhenTheClockRunsOut()
+        public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
-            SignUpAndLogIn();
-            var settings = GameModeSettings.instance;
-            string wallet = BlockchainApi.instance.GetWalletAddress();
-            Host.Game.Backend.SetBalance(wallet, "RALVOTIX", 100m);
-            Await(BlockchainApi.instance.GetTokenBalances());
-            ModeSelector.SetArcadeModeCombo();
-            settings.poolWagerOptionSelected = settings.PoolArcadeModeSettings[(int)PoolArcadeModes.Combo].WagerOptions[0];
-            settings.WagerAmount = 10f;
-            BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
-            settings.SetPoolArcadeTimer();
-            AccountProfile.instance.StartCoroutine(NetworkManager.LoadMainPlayer(null));
-            settings.CurrentGameId = Await(BlockchainApi.instance.CreateSPGame(settings.WagerAmount, BlockchainApi.instance.ActiveTokenData.contractAddress));
-            SceneManager.LoadScene(Host.Scenes.PoolScene);
-            Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 10), "no ball in hand for the break");
+            EnterPoolRoom(poolHall: true, ralvotix: 100m);
+            Play("enter Room/LauncherManager/Triggers/Pool/PoolPerfectPotterTrigger", "key E", "wait 3");
+            Assert.Contains($"{PoolUI}WagerPanel/gameTitle: Perfect Potter", Screen());
+            Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
+            AtTheTable();
+            Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
             for (int id = 1; id <= 5; id++)
             {
                 Shoot();
@@ -149,9 +173,13 @@ namespace Program.Tests
                 Pot(id);
                 Settle();
             }
-            Assert.Contains("GameUI/ArcadeCounter/Count: 5", Screen());
-            Assert.True(EngineLoop.RunUntil(() => Host.Game.Backend.Games.Single(g => g.Id == settings.CurrentGameId).Settled, settings.ArcadeTimer + 10), "no result was sent");
-            Assert.Equal(110m + 15m * 0.95m, Host.Game.Backend.GetBalance(wallet, "RALVOTIX"));
+            Assert.Contains("GameUI/PerfectPotterCounter/Count: 5", Screen());
+            Shoot();
+            Hit(6);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.True(Eventually(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
+            Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
     }
 }

@@ -72,10 +72,10 @@ namespace PoolGame.UI
             // mainTexture to Texture2D.
             yield return new WaitUntil(() => AccountProfile.instance.ProfilePic != null);
             yield return new WaitUntil(() => AccountProfile.instance.ProfilePic.mainTexture != null);
-            StartCoroutine(NetworkManager.LoadMainPlayer(AccountProfile.instance.ProfilePic.mainTexture as Texture2D));
             // These handlers are added each time this runs and are never removed here.
             NetworkManager.OnMainPlayerLoaded += NetworkManager_OnMainPlayerLoaded;
             NetworkManager.network.OnNetwork += NetworkManager_network_OnNetwork;
+            StartCoroutine(NetworkManager.LoadMainPlayer(AccountProfile.instance.ProfilePic.mainTexture as Texture2D));
             yield return second;
             yield return second;
             // After a two-second wait, any leftover Photon room is left unless the active scene is
