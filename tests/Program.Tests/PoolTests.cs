@@ -181,5 +181,58 @@ namespace Program.Tests
             Assert.True(Eventually(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
             Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
+    
+        [Fact]
+        public void PlayingTheAIShowsTheVersusPanelThenSeatsBothAtTheTable()
+        {
+            EnterPoolRoom();
+            ChooseAIMatch();
+            var versus = Screen();
+            Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
+            Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: AI PLAYER", versus);
+            AtTheTable();
+            var table = Screen();
+            Assert.Contains("GameUI/Player/nameText: ann", table);
+            Assert.Contains("GameUI/PlayersUI/AI PLAYER/nameText: AI PLAYER", table);
+            Assert.Equal(MatchTypeSelected.AI, ModeSelector.MatchType);
+            Assert.Equal(GameModeSettings.instance.CurrentGameId, Host.Game.Backend.Games.Last().Id);
+            Assert.Equal(0, BallPoolPlayer.turnId);
+        }
+
+        /// <summary>The message goes to the loading panel's info text; the panel itself stays closed, as it never reopens
+        /// once the login has closed it (LoadingPanel.IsOpen is not cleared).</summary>
+        [Fact]
+        public void AMatchTheServerWontCreateIsNotStarted()
+        {
+            EnterPoolRoom();
+            Host.Game.Backend.SetDisabled(AuthManager.Instance.User.UserId);
+            int games = Host.Game.Backend.Games.Count;
+            ChooseAIMatch();
+            Play("wait 3");
+            Assert.Equal("NeoTokyoRoom", SceneManager.GetActiveScene().name);
+            Assert.Equal(games, Host.Game.Backend.Games.Count);
+            Assert.Equal("Couldn't start match, please restart the game.", Host.Scenes.Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
+        }
+
+        [Fact]
+        public void PracticeKeepsThePlayerOnTheTableWhateverTheShot()
+        {
+            EnterPoolRoom();
+            Play("enter Room/LauncherManager/NeoTokyoPoolPracticeTrigger", "key E");
+            AtTheTable();
+            Assert.Equal(MatchTypeSelected.Practice, ModeSelector.MatchType);
+            var screen = Screen();
+            Assert.Contains("GameUI/GameInfo/Text: Practice mode", screen);
+            Assert.DoesNotContain("AI PLAYER", screen);
+            Shoot();
+            Hit(1);
+            Pot(1, 2);
+            Settle();
+            Shoot();
+            Settle();
+            Assert.Equal(0, BallPoolPlayer.turnId);
+            Assert.True(Cue.enabled);
+            Assert.True(Ball(1).alreadyPotted && Ball(2).alreadyPotted);
+        }
     }
 }
