@@ -1,0 +1,238 @@
+using System.Linq;
+using BallPool;
+using BallPool.Mechanics;
+using NetworkManagement;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PoolTests : TestGame
+    {
+        static GameManager Table => Object.FindObjectOfType<GameManager>();
+        static ShotController Cue => Table.shotController;
+        static PhysicsManager Physics => Cue.physicsManager;
+        static AightBallPoolGameState State => AightBallPoolGameLogic.gameState;
+        static BallListener Ball(int id) => Physics.AllballsListener[id];
+
+        const string PoolUI = "Room/PoolUI/";
+
+        /// <summary>From the start through the hub's portal to a pool room: NeoTokyoRoom (practice and PvP portals) or the
+        /// Pool Hall (a portal a mode).</summary>
+        void EnterPoolRoom(bool poolHall = false, decimal ralvotix = 0m)
+        {
+            SignUpAndLogIn();
+            if (ralvotix > 0m)
+            {
+                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX", ralvotix);
+                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "MATIC", 1m);
+                Await(BlockchainApi.instance.GetTokenBalances());
+            }
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
+            Play("wait 1", poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
+        }
+
+        /// <summary>At the PvP portal: the lobby's "Play the AI", the match settings (8-ball or 9-ball), then free play.</summary>
+        void ChooseAIMatch(bool nineBall = false)
+        {
+            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/PlayAIButton", "wait 1");
+            if (nineBall) Play($"click {PoolUI}MatchModePanel/NineBallButton");
+            Play($"click {PoolUI}MatchModePanel/StartButton", "wait 3", $"click {PoolUI}WagerPanel/FreePlayButton");
+        }
+
+        /// <summary>Waits for the table: ball in hand for the break.</summary>
+        static void AtTheTable() => Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 15), "no ball in hand for the break");
+
+        void StartAIMatch(bool nineBall = false)
+        {
+            EnterPoolRoom();
+            ChooseAIMatch(nineBall);
+            AtTheTable();
+        }
+
+        /// <summary>The player's stroke: with the ball in hand it is put down where it lies (the drag onto the cloth needs a
+        /// raycast, which the engine stand-in doesn't do) and confirmed with the place button; then the mouse is pressed on the
+        /// screen below the cue ball (which may have rolled off the cushionless table), pulled down and released. Returns once
+        /// the balls roll.</summary>
+        void Shoot()
+        {
+            if (Cue.ballInHand)
+            {
+                Cue.isPlacedTable = true;
+                Play("click GameUI/placeBallButton", "wait 1");
+            }
+            var ball = Camera.main.WorldToScreenPoint(Cue.cueBall.position);
+            Input.mousePosition = new Vector3(UnityEngine.Screen.width / 2f, ball.y - 100f, 0f);
+            Input.Press(KeyCode.Mouse0);
+            EngineLoop.Step();
+            for (int i = 0; i < 10; i++)
+            {
+                Input.mousePosition -= new Vector3(0f, 20f, 0f);
+                EngineLoop.Step();
+            }
+            Input.Release(KeyCode.Mouse0);
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
+        }
+
+        /// <summary>The engine's contacts during a shot: the cue ball touches a ball, balls drop into a pocket.</summary>
+        static void Hit(int id) => EngineLoop.SendToScripts(Ball(0).gameObject, "OnCollisionEnter",
+            new Collision { collider = Ball(id).col, contacts = new[] { new ContactPoint { point = Ball(id).transform.position } } });
+        static void Pot(params int[] ids)
+        {
+            foreach (int id in ids) EngineLoop.SendToScripts(Ball(id).gameObject, "OnTriggerEnter", Object.FindObjectOfType<PocketListener>().GetComponent<Collider>());
+        }
+
+        /// <summary>Runs the loop until the task, whose awaits continue on the loop, is done.</summary>
+        static T Await<T>(System.Threading.Tasks.Task<T> task) { Await((System.Threading.Tasks.Task)task); return task.Result; }
+        static void Await(System.Threading.Tasks.Task task) => Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, 10), "the call didn't end");
+
+        /// <summary>Runs frames in real time (the end of a match waits for real delays) until done.</summary>
+        static bool Eventually(System.Func<bool> done, double seconds = 10)
+        {
+            var end = System.DateTime.Now.AddSeconds(seconds);
+            while (!done() && System.DateTime.Now < end) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return done();
+        }
+
+        /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
+        static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
+
+        [Fact]
+        public void EightBallBreakGivesTheGroupAndAWrongFirstHitPassesTheTurnWithBallInHand()
+        {
+            StartAIMatch();
+            Shoot();
+            Hit(1);
+            Pot(3);
+            Settle();
+            Assert.True(AightBallPoolPlayer.mainPlayer.isSolids && AightBallPoolPlayer.otherPlayer.isStripes);
+            Assert.Equal(0, BallPoolPlayer.turnId);
+
+            Shoot();
+            Hit(9);
+            Settle();
+            Assert.Equal(1, BallPoolPlayer.turnId);
+            Assert.True(State.cueBallInHand);
+        }
+
+        [Theory]
+        [InlineData(false, false, false)]
+        [InlineData(true, false, true)]
+        [InlineData(true, true, false)]
+        public void TheBlackWinsOnlyForAPlayerOnItWithoutAFoul(bool clearGroupFirst, bool cueBallFollows, bool wins)
+        {
+            StartAIMatch();
+            Shoot();
+            Hit(1);
+            if (clearGroupFirst) Pot(1, 2, 3, 4, 5, 6, 7); else Pot(3);
+            Settle();
+            Shoot();
+            Hit(clearGroupFirst ? 8 : 2);
+            Pot(8);
+            if (cueBallFollows) Pot(0);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.Equal(wins, AightBallPoolPlayer.mainPlayer.isWinner);
+            Assert.Equal(!wins, AightBallPoolPlayer.otherPlayer.isWinner);
+        }
+    
+        [Fact]
+        public void NineBallMustHitTheLowestBallFirstAndTheNineWinsForTheAI()
+        {
+            StartAIMatch(nineBall: true);
+            Shoot();
+            Hit(2);
+            Settle();
+            Assert.Equal(1, BallPoolPlayer.turnId);
+            Assert.True(State.cueBallInHand);
+
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 10), "the AI didn't shoot");
+            Hit(1);
+            Pot(9);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.True(AightBallPoolPlayer.otherPlayer.isWinner);
+            Assert.False(AightBallPoolPlayer.mainPlayer.isWinner);
+        }
+    
+        [Fact]
+        public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
+        {
+            EnterPoolRoom(poolHall: true, ralvotix: 100m);
+            Play("enter Room/LauncherManager/Triggers/Pool/PoolPerfectPotterTrigger", "key E", "wait 3");
+            Assert.Contains($"{PoolUI}WagerPanel/gameTitle: Perfect Potter", Screen());
+            Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
+            AtTheTable();
+            Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
+            for (int id = 1; id <= 5; id++)
+            {
+                Shoot();
+                Hit(id);
+                Pot(id);
+                Settle();
+            }
+            Assert.Contains("GameUI/PerfectPotterCounter/Count: 5", Screen());
+            Shoot();
+            Hit(6);
+            Settle();
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.True(Eventually(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
+            Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
+        }
+    
+        [Fact]
+        public void PlayingTheAIShowsTheVersusPanelThenSeatsBothAtTheTable()
+        {
+            EnterPoolRoom();
+            ChooseAIMatch();
+            var versus = Screen();
+            Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
+            Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: AI PLAYER", versus);
+            AtTheTable();
+            var table = Screen();
+            Assert.Contains("GameUI/Player/nameText: ann", table);
+            Assert.Contains("GameUI/PlayersUI/AI PLAYER/nameText: AI PLAYER", table);
+            Assert.Equal(MatchTypeSelected.AI, ModeSelector.MatchType);
+            Assert.Equal(GameModeSettings.instance.CurrentGameId, Host.Game.Backend.Games.Last().Id);
+            Assert.Equal(0, BallPoolPlayer.turnId);
+        }
+
+        /// <summary>The message goes to the loading panel's info text; the panel itself stays closed, as it never reopens
+        /// once the login has closed it (LoadingPanel.IsOpen is not cleared).</summary>
+        [Fact]
+        public void AMatchTheServerWontCreateIsNotStarted()
+        {
+            EnterPoolRoom();
+            Host.Game.Backend.SetDisabled(AuthManager.Instance.User.UserId);
+            int games = Host.Game.Backend.Games.Count;
+            ChooseAIMatch();
+            Play("wait 3");
+            Assert.Equal("NeoTokyoRoom", SceneManager.GetActiveScene().name);
+            Assert.Equal(games, Host.Game.Backend.Games.Count);
+            Assert.Equal("Couldn't start match, please restart the game.", Host.Scenes.Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
+        }
+
+        [Fact]
+        public void PracticeKeepsThePlayerOnTheTableWhateverTheShot()
+        {
+            EnterPoolRoom();
+            Play("enter Room/LauncherManager/NeoTokyoPoolPracticeTrigger", "key E");
+            AtTheTable();
+            Assert.Equal(MatchTypeSelected.Practice, ModeSelector.MatchType);
+            var screen = Screen();
+            Assert.Contains("GameUI/GameInfo/Text: Practice mode", screen);
+            Assert.DoesNotContain("AI PLAYER", screen);
+            Shoot();
+            Hit(1);
+            Pot(1, 2);
+            Settle();
+            Shoot();
+            Settle();
+            Assert.Equal(0, BallPoolPlayer.turnId);
+            Assert.True(Cue.enabled);
+            Assert.True(Ball(1).alreadyPotted && Ball(2).alreadyPotted);
+        }
+    }
+}
