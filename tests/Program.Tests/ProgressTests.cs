@@ -7,6 +7,8 @@ namespace Program.Tests
 {
     public class ProgressTests : TestGame
     {
+        public ProgressTests() => ShowNotices = true;
+
         const string Panel = "PersistentUI/Canvas/QuestPanel";
 
         /// <summary>The document at collection/document/... as the store holds it now.</summary>

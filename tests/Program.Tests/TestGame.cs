@@ -15,7 +15,15 @@ namespace Program.Tests
         readonly StringWriter output = new StringWriter();
         static int accounts;
 
-        protected void Boot() => Game.Boot(UserFolder);
+        /// <summary>Whether the welcome and control-map popups show on each scene change; otherwise the player has ticked
+        /// "never show again" on this device before.</summary>
+        protected bool ShowNotices;
+
+        protected void Boot()
+        {
+            Game.Boot(UserFolder);
+            if (!ShowNotices) for (int i = 0; i < 20; i++) PlayerPrefs.SetInt("NeverShowAgain" + i, 1);
+        }
 
         /// <summary>Runs console commands, one a line, as a player types them.</summary>
         protected void Play(params string[] commands)
