@@ -28,9 +28,12 @@ namespace Host
             Panel<QuestUIManager>("QuestPanel", canvas, menu, "QuestsButton", "Quests", QuestPanel);
             Panel<LeaderboardUIManager>("LeaderboardsPanel", canvas, menu, "LeaderboardsButton", "Leaderboards", LeaderboardsPanel);
             Panel<SettingsPage>("SettingsPanel", canvas, menu, "SettingsButton", "Settings", SettingsPanel);
-            if (!Object.FindObjectOfType<SendBugReport>(true)) BugReport(canvas);
-            // The skill-boost claim refreshes the skill points panel (the profile's; a bare one when Home has none).
-            if (!Object.FindObjectOfType<SpPanel>(true)) Make<SpPanel>("SpPanel", menu);
+            // One bug report, on "PersistentUI" where the profile bar reads it; built once (kept when Home loads again).
+            var report = canvas.parent.GetComponent<SendBugReport>();
+            if (!System.Array.Exists(Object.FindObjectsOfType<SendBugReport>(true), r => r != report)) BugReport(report ? report : canvas.parent.gameObject.AddComponent<SendBugReport>(), canvas);
+            // The skill-boost claim refreshes the skill points panel, so one must be awake on Home (a bare one when the only
+            // one sleeps in the closed profile panel; the profile's then steps aside, its label kept by PlayerProfileManager).
+            if (!Object.FindObjectOfType<SpPanel>()) Make<SpPanel>("SpPanel", menu);
         }
 
         /// <summary>An inactive panel holding T on the persistent canvas, filled by content before it first wakes (kept when
@@ -208,12 +211,10 @@ namespace Host
         }
 
         /// <summary>The bug report (the B key or its button): the panel with the description, send button, warning, progress
-        /// and the sent notice.</summary>
-        static void BugReport(Transform canvas)
+        /// and the sent notice, under "PersistentUI/Canvas/BugReport".</summary>
+        static void BugReport(SendBugReport report, Transform canvas)
         {
             var root = Make("BugReport", canvas);
-            root.SetActive(false);
-            var report = root.AddComponent<SendBugReport>();
             var panel = Make("BugReportPanel", root.transform);
             panel.SetActive(false);
             panel.AddComponent<CanvasGroup>();
@@ -232,8 +233,6 @@ namespace Host
             Set(report, "warningTextEvent", warning.gameObject.AddComponent<LocalizeStringEvent>());
             Set(report, "sendProgressText", Make<Text>("SendProgress", panel.transform));
             Button("CloseButton", panel.transform, () => report.HideBugReportPanel(true), "Close");
-            SceneFiller.Fill(root);
-            root.SetActive(true);
         }
     }
 }

@@ -36,6 +36,11 @@ namespace Program.Tests
             QuestUIManager.instance.allQuestCards[1].SelectQuestCard();
             Play("click " + Panel + "/PlayNowButton", "wait 5");
             Assert.Contains("Scene: Pool Hall Interior", Screen());
+            // The player arrives at the quest's portal (pool practice), whose launch starts the pool game.
+            var portal = "Room/LauncherManager/Triggers/Pool/PoolPracticeTrigger";
+            Assert.Equal(GameObject.Find(portal + "/SpawnPos").transform.position, GameObject.Find("Player Holder (male)/Player (male)").transform.position);
+            Play("enter " + portal, "key E", "wait 3");
+            Assert.Contains("Scene: AightBallPool", Screen());
             Assert.Equal(1, PlayerPrefs.GetInt("ActiveGame"));
             // Three arcade wins there (the pool game's calls) complete the arcade quest, which is saved.
             for (int i = 0; i < 3; i++) QuestManager.instance.UpdateArcadeWinsQuestProgression();
@@ -52,8 +57,11 @@ namespace Program.Tests
             Play("click " + Panel + "/ClaimButton", "wait 2");
             Assert.Contains("Reward Received: XP Successfully Claimed!", Screen());
             Assert.True(Doc("QuestSaves", uid, "QuestSaveData", "Arcade Champion").ConvertTo<QuestData>().IsClaimCompleted);
-            // The XP comes a real second later (Task.Delay); the award fails to redraw the XP bar here (PlayerProfileUI stays in Home).
-            Assert.True(RealTime(() => AccountProfile.instance.PlayerStats.PlayerXP == xp + 5000));
+            // The XP comes a real second later (Task.Delay): from level 1, 1000 and 2000 of it pass two levels, 2000 remain.
+            var stats = AccountProfile.instance.PlayerStats;
+            Assert.Equal((0, 1), (xp, stats.PlayerLevel));
+            Assert.True(RealTime(() => stats.PlayerLevel == 3));
+            Assert.Equal(2000, stats.PlayerXP);
         }
 
         [Fact]
