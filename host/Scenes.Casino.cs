@@ -55,8 +55,8 @@ namespace Host
 
         /// <summary>The launcher and the player in a room: "Launcher Manager" (with its bundle downloader) driving
         /// "Player Holder (male)" (the character, its camera "Camera" and "CameraReturnPos"), and the interaction prompt
-        /// under ui. Public for scenes that a test builds around the arcade machines.</summary>
-        public static LauncherManager CasinoLauncher(Transform ui)
+        /// under ui.</summary>
+        static LauncherManager CasinoLauncher(Transform ui)
         {
             var holder = Make("Player Holder (male)").transform;
             var player = Make("Player (male)", holder);
@@ -166,8 +166,8 @@ namespace Host
 
         /// <summary>The hub's arcade machines "Invaders X" and "Bustout X" under root (the hub scene calls this): each a
         /// cabinet with its trigger (-8), camera spot, menu and end panels, and its game (hidden until played) with the
-        /// game's pieces and prefabs. Public for scenes that a test builds around them.</summary>
-        public static void ArcadeMachines(Transform root)
+        /// game's pieces and prefabs.</summary>
+        static void ArcadeMachines(Transform root)
         {
             if (!GameplayAudioManager.instance) Make<GameplayAudioManager>("GameplayAudioManager");
             var invaders = ArcadeMachine<ArcadeSpaceInvaders>(root, "Invaders X", ArcadeGameData.ArcadeGameModes.InvadersX, new Vector3(-6f, 0f, 8f));

@@ -26,7 +26,7 @@ namespace Host
         }
 
         /// <summary>MetaverseHubBuilding: spawn points, the networked player (a prefab in Resources), the launcher with
-        /// its portals, the spawn manager, the world map, the buildings list (M) and a door for the interactor.</summary>
+        /// its portals, the spawn manager, the world map, the buildings list (M), a door for the interactor and the arcade machines.</summary>
         static partial void Hub()
         {
             Camera();
@@ -103,6 +103,7 @@ namespace Host
             door.gameObject.AddComponent<SphereCollider>();
             Set(door, "OpenRotation", new Vector3(0f, 90f, 0f));
             Set(door, "DoorSpeed", 0.5f);
+            ArcadeMachines(root);
         }
 
         static partial void NeoTokyoRoom()
@@ -178,6 +179,7 @@ namespace Host
             Label("PlayerNameText", canvas.transform);
             canvas.SetActive(false);
             Make<Opsive.UltimateCharacterController.Camera.CameraController>("Camera", holder);
+            Make("CameraReturnPos", holder);
             return tpc;
         }
 

@@ -16,13 +16,10 @@ namespace Program.Tests
         {
             SignUpAndLogIn();
             if (wallet > 0) PlayerPrefs.SetFloat("CasinoWalletCurrentBalance", wallet);
-            if (deckFolder != null)
-            {
-                var folder = Path.Combine(Application.persistentDataPath, "Casino", deckFolder);
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "PresetCardList.txt"),
-                    "{" + string.Join(",", deck.Select((card, i) => $"\"Card_List0_{i}_{card}\":\"{card}\"")) + "}");
-            }
+            var folder = Path.Combine(Application.persistentDataPath, "Casino", deckFolder);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "PresetCardList.txt"),
+                "{" + string.Join(",", deck.Select((card, i) => $"\"Card_List0_{i}_{card}\":\"{card}\"")) + "}");
             LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("CasinoRoom"));
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "CasinoRoom" && LauncherManager.instance, 20));
             Play("wait 2");
@@ -144,15 +141,13 @@ namespace Program.Tests
         [Fact]
         public void InvadersXScoreAttackScoresAnAlienHitAndEndsWhenTheClockRunsOut()
         {
-            // The hub holds the arcade machines; here they stand in the casino room, which has the same launcher and
-            // player, built and filled as the hub's content is.
-            EnterCasino(0, null);
-            var arcade = new GameObject("Arcade");
-            Host.Scenes.ArcadeMachines(arcade.transform);
-            SceneFiller.Fill(arcade);
-            const string Machine = "Arcade/Invaders X Machine/";
+            // The arcade machines stand in the hub.
+            SignUpAndLogIn();
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10));
+            const string Machine = "Hub/Invaders X Machine/";
             Play("wait 2", $"enter {Machine}Trigger");
-            Assert.Contains("UI/InteractionText: Press 'E' to play : Versus-X | Invaders X", Screen());
+            Assert.Contains("Hub/LauncherUI/InteractionText: Press 'E' to play : Versus-X | Invaders X", Screen());
             Play("key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play Score Attack Button", "wait 1.5", "key Space");
             var bullet = Object.FindObjectsOfType<CyroTra.SpaceInvadersBullet>().Single(b => b.m_IsPlayerBullet);
             var alien = Object.FindObjectsOfType<CyroTra.SpaceInvadersAlien>().First();
@@ -166,10 +161,12 @@ namespace Program.Tests
             try { Play("wait 92"); } finally { EngineLoop.FrameTime = frame; }
             Assert.Contains($"{Machine}Canvas/End Game UI/MessageText: You Scored 100!", Screen());
             // The cabinet shows the result for 3 s of real time, then hands the camera back and reopens its trigger.
+            var trigger = GameObject.Find($"{Machine}Trigger");
+            Assert.False(trigger.activeSelf);
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!GameObject.Find($"{Machine}Trigger") && watch.ElapsedMilliseconds < 8000) { EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
-            Assert.NotNull(GameObject.Find($"{Machine}Trigger"));
-            Assert.Null(GameObject.Find($"{Machine}Game"));
+            while (!trigger.activeSelf && watch.ElapsedMilliseconds < 8000) { EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
+            Assert.True(trigger.activeSelf);
+            Assert.False(GameObject.Find($"{Machine}Game").activeSelf);
         }
     }
 }

@@ -100,11 +100,6 @@ namespace Program.Tests
             EnterHub();
             Play("pick UI/FastTravelDropdown 2", "wait 3");
             Assert.Equal(new Vector3(-60f, 0f, 20f), PlayerPosition);
-            Play("key M");
-            Assert.Contains("UI/BuildingsList/BuildingsListUI/Title: Buildings", Screen());
-            Play("key M");
-            Assert.DoesNotContain("Buildings", Screen());
-
             var body = GameObject.Find("Player Holder (male)/Player (male)");
             EngineLoop.SendToScripts(body, "OnTriggerEnter", GameObject.Find("Hub/Door").GetComponent<Collider>());
             Play("wait 0.1");
@@ -112,6 +107,12 @@ namespace Program.Tests
             Play("key E", "wait 2");
             Assert.Equal(90f, GameObject.Find("Hub/Door").transform.localEulerAngles.y, 1);
             Assert.Equal(Door.DoorState.Open, GameObject.Find("Hub/Door").GetComponent<Door>().CurrentDoorState);
+
+            // M opens the buildings list, and the profile bar (kept across scenes) takes the same key as Main Menu: home from the hub.
+            Play("key M");
+            Assert.Contains("UI/BuildingsList/BuildingsListUI/Title: Buildings", Screen());
+            Play("wait 3");
+            Assert.Contains("Scene: Home", Screen());
         }
     }
 }
