@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> deferredAwake = new List<MonoBehaviour>();
         internal static int loadingDepth;
         static int pendingWork;
-        static readonly LoopContext context = new LoopContext();
+        static LoopContext context = new LoopContext();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Destroys every object and resets time, scenes and queues (for a fresh start, as in a test).</summary>
@@ -46,7 +46,10 @@ namespace UnityEngine
             destroyQueue.Clear(); deferredAwake.Clear(); loadingDepth = 0; QuitRequested = false;
             time = unscaledTime = fixedTime = realtime = fixedAccumulator = levelLoadTime = 0f; frameCount = 0; timeScale = 1f;
             SceneManager.ResetScenes();
-            while (context.TryRun()) { }
+            // A fresh start, as a new process: what the old objects' awaits and requests post from now on is dropped.
+            context = new LoopContext();
+            Install();
+            Volatile.Write(ref pendingWork, 0);
         }
 
         /// <summary>Makes the calling thread the loop thread: awaits made from it continue between frames.</summary>
@@ -54,7 +57,7 @@ namespace UnityEngine
 
         /// <summary>Marks real work (an HTTP request, a service call) in flight: frames don't advance time until it ends.</summary>
         public static void BeginWork() => Interlocked.Increment(ref pendingWork);
-        public static void EndWork() => Interlocked.Decrement(ref pendingWork);
+        public static void EndWork() { if (Interlocked.Decrement(ref pendingWork) < 0) Interlocked.Increment(ref pendingWork); }
         public static void Track(System.Threading.Tasks.Task task)
         {
             BeginWork();
