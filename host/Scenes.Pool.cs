@@ -137,7 +137,30 @@ namespace Host
             Set(menu, "WagerPanel", wager);
             Set(launcher, "wagerPanel", wager.gameObject);
 
-            Set(controller, "homeMenuPanels", new PoolGame.UI.Home.HomeMenuPanel[] { versus, matchMode, lobby, wager });
+            // The hall and table-colour panel: the hall chosen is shown as an additive scene, the cloth colour on a preview table.
+            var hall = PoolPanel<PoolGame.UI.Home.HallSelectPanel>("HallSelectPanel", ui);
+            var halls = Make<HallSelectManager>("HallSelectManager", ui);
+            Set(halls, "HallNames", HallNames);
+            Set(halls, "MobileHallNames", Array.ConvertAll(HallNames, n => n + " Mobile"));
+            Set(hall, "hallSelectManager", halls);
+            var preview = Make<TableSettings>("TablePreview", root);
+            preview.Table = preview.gameObject.AddComponent<MeshRenderer>();
+            preview.Colours = new[] { new Color(0.016f, 0.69f, 0.39f, 1f), new Color(0.75f, 0.125f, 0.25f, 1f), new Color(0.125f, 0.25f, 0.75f, 1f) };
+            Set(hall, "tableSettings", preview);
+            foreach (var name in new[] { "hallPage", "hallFade" })
+                Set(hall, name, Make(name, hall.transform).AddComponent<CanvasGroup>().gameObject.AddComponent<SCENEfade>());
+            foreach (var name in new[] { "tableButton", "hallButton", "backButton", "nextButton", "previousButton" })
+                Set(hall, name, Button(name, hall.transform, null, name));
+            var pages = new[] { Make("HallsPage", hall.transform), Make("TablePage", hall.transform) };
+            pages[1].SetActive(false);
+            Set(hall, "pages", pages);
+            Set(hall, "hallButtons", Array.ConvertAll(HallNames, n => Button(n, pages[0].transform, null, n)));
+            var colours = new Button[preview.Colours.Length];
+            for (int i = 0; i < colours.Length; i++) colours[i] = Button("Colour" + i, pages[1].transform, null);
+            Set(hall, "colorButtons", colours);
+            Button("HallsButton", ui, () => { hall.SetDefault(); hall.OpenPanel(); }, "Hall and table");
+
+            Set(controller, "homeMenuPanels", new PoolGame.UI.Home.HomeMenuPanel[] { versus, matchMode, lobby, wager, hall });
         }
 
         /// <summary>Assets/BallPoolGame/AightBallPool.unity: the table (balls, pockets, cloth), the cue rig, the managers of the
@@ -362,6 +385,14 @@ namespace Host
             var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);
             arcade.man = manager;
             arcade.PocketColours = Make("PocketColours", table);
+        }
+
+        /// <summary>The halls the pool rooms' HallSelectManager shows, each an additive scene holding its room.</summary>
+        static readonly string[] HallNames = { "Classic Hall", "Neon Hall" };
+
+        static partial void Halls()
+        {
+            foreach (var name in HallNames) UnityEngine.SceneManagement.SceneManager.AddScene(name, () => Make(name));
         }
 
         /// <summary>Rack position of the n-th object ball (0-14): a triangle with its apex on the foot spot.</summary>

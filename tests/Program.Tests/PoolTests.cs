@@ -234,5 +234,26 @@ namespace Program.Tests
             Assert.True(Cue.enabled);
             Assert.True(Ball(1).alreadyPotted && Ball(2).alreadyPotted);
         }
+
+        [Fact]
+        public void TheChosenHallAndClothColourAreKeptAndShown()
+        {
+            const string Panel = PoolUI + "HallSelectPanel/";
+            EnterPoolRoom();
+            Play($"click {PoolUI}HallsButton", "wait 1");
+            Assert.True(SceneManager.GetSceneByName("Classic Hall").isLoaded);
+            Play($"click {Panel}HallsPage/Neon Hall", "wait 1", $"click {Panel}tableButton", $"click {Panel}TablePage/Colour1", "wait 1");
+            Assert.False(SceneManager.GetSceneByName("Classic Hall").isLoaded);
+            Assert.True(SceneManager.GetSceneByName("Neon Hall").isLoaded && GameObject.Find("Neon Hall"));
+            Assert.Equal("Neon Hall", PlayerPrefs.GetString("currentHall"));
+            var red = new Color(0.75f, 0.125f, 0.25f, 1f);
+            Assert.Equal(red, TableSettings.GetSaveColor("tableclothcolour"));
+
+            Play($"click {Panel}backButton", "wait 1");
+            Assert.False(SceneManager.GetSceneByName("Neon Hall").isLoaded);
+            ChooseAIMatch();
+            AtTheTable();
+            Assert.Equal(red, GameObject.Find("PoolTable3D/PoolTable").GetComponent<MeshRenderer>().materials[0].color);
+        }
     }
 }
