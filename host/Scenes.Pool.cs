@@ -70,7 +70,8 @@ namespace Host
         /// <summary>The pool menus of the rooms with pool portals: HomeMenuController (it resets the online engine left from
         /// before, so it comes first), the room's own online engine "Network" (kept into the table's scene), UIController and
         /// its panels: the lobby list (with the match against the AI), the match settings, the wager panel and the versus
-        /// panel the launcher holds.</summary>
+        /// panel the launcher holds; the LevelManager whose level a hosted room lists, the default cue and card
+        /// pictures the versus panel shows for an online opponent.</summary>
         static partial void PoolRoomExtras(Transform root)
         {
             var launcher = root.GetComponentInChildren<LauncherManager>(true);
@@ -78,6 +79,14 @@ namespace Host
             var menu = Make<PoolGame.UI.HomeMenuController>("HomeMenuController", ui);
             UnityEngine.Object.DontDestroyOnLoad(Make<Pun2network>("Network").gameObject);
             var controller = Make<PoolGame.UI.UIController>("UIController", ui);
+            Make<LevelManager>("LevelManager", ui);
+            var images = Make<NFTImageChecker>("NFTImageChecker", ui);
+            foreach (var (field, name) in new[] { ("cueImageData", "Default Cue"), ("cardImageData", "Default Card") })
+            {
+                var data = ScriptableObject.CreateInstance<PoolGame.Utilities.NFTImageData>();
+                data.NFTImages.Dictionary[name] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 100);
+                Set(images, field, data);
+            }
             Set(controller, "HomeMenuController", menu);
             Set(launcher, "HomeMenuController", menu);
             var filters = Make<FilterManager>("FilterManager", ui);

@@ -234,5 +234,31 @@ namespace Program.Tests
             Assert.True(Cue.enabled);
             Assert.True(Ball(1).alreadyPotted && Ball(2).alreadyPotted);
         }
+
+        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, whose profile is in Firestore) joins it and
+        /// sends what its client sends on joining: its player data (OnOpponenReadToPlay).</summary>
+        [Fact]
+        public void APvPMatchStartsWhenARemotePlayerJoinsTheRoom()
+        {
+            EnterPoolRoom(ralvotix: 100m);
+            var bob = "bob-uid";
+            var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document(bob).Collection("Profile");
+            Await(profile.Document("ProfileData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "userName", "bob" }, { "userid", bob }, { "dorveMexWalletAddress", "0xb0b" } }));
+            Await(profile.Document("PlayerData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
+            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
+                $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton", "wait 3");
+            Assert.True(Photon.Pun.PhotonNetwork.InRoom && Photon.Pun.PhotonNetwork.IsMasterClient, "no room was hosted");
+
+            var remote = Photon.Pun.PhotonCloud.NewPlayer(bob, new ExitGames.Client.Photon.Hashtable { { "IsSpectator", false } });
+            Photon.Pun.PhotonCloud.Join(remote, Photon.Pun.PhotonNetwork.CurrentRoom);
+            Play("wait 1");
+            Photon.Pun.PhotonCloud.Rpc(remote, ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID, "OnOpponenReadToPlay",
+                "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":1,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}", false);
+            Play("wait 3");
+            var versus = Screen();
+            Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
+            Assert.Equal("bob", OpponentManager.Instance.CurrentOpponent.userName);
+            Assert.Equal(2, Photon.Pun.PhotonNetwork.CurrentRoom.PlayerCount);
+        }
     }
 }
