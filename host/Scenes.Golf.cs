@@ -22,28 +22,11 @@ namespace Host
         /// <summary>The swing clip's animation events (seconds after the address starts) and the camera's fly-by and celebration clips.</summary>
         const float SwingHitTime = 1.2f, FlyByTime = 6f;
 
-        /// <summary>A layer of the project's tag manager: its index, added in the first free slot when the table lacks it.</summary>
-        static int GolfLayer(string name)
-        {
-            int i = Array.IndexOf(LayerMask.layerNames, name);
-            if (i < 0) LayerMask.layerNames[i = Array.IndexOf(LayerMask.layerNames, null, 8)] = name;
-            return i;
-        }
-
         /// <summary>Home's golf objects on the persistent canvas: the results panel (J30) and its loading overlay.</summary>
         static partial void HomeGolf(Transform ui, Transform menu, Transform canvas)
         {
-            foreach (var layer in new[] { "Ball", "InTheHole", "BallInHole", "InTheMoney", "Mask", "SeeThrough" }) GolfLayer(layer);
-            // The persistent canvas left the Home scene before this hook, so the scene's filling doesn't reach it: fill here.
-            if (!canvas.Find("LoadingResultPanel"))
-            {
-                var loading = Make<LoadingResultPanel>("LoadingResultPanel", canvas);
-                var holder = Make<Fader>("Holder", loading.transform);
-                Label("Text", holder.transform, "Loading results");
-                holder.gameObject.SetActive(false);
-                Set(loading, "holderFader", holder);
-                SceneFiller.Fill(loading.gameObject);
-            }
+            foreach (var layer in new[] { "Ball", "InTheHole", "BallInHole", "InTheMoney", "Mask", "SeeThrough" }) Layer(layer);
+            LoadingResultPanel(canvas);
             if (canvas.Find("EndGamePanel")) return;
             var end = Make<EndGamePanel>("EndGamePanel", canvas);
             var t = end.transform;
@@ -60,7 +43,6 @@ namespace Host
             Set(end, "playAgainButton", Button("PlayAgainButton", t, end.PlayAgainButton, "Play Again"));
             Set(end, "continueButton", Button("ContinueButton", t, end.ContinueButton, "Continue"));
             Set(end, "buyButton", Button("BuyButton", t, end.BuyButton, "Buy"));
-            SceneFiller.Fill(end.gameObject);
         }
 
         /// <summary>Assets/Scenes/TargetGolfMain.unity: the driving range. The golf controller, and the target groups that

@@ -39,7 +39,6 @@ namespace Host
             HomeCasino(ui, menu, canvas);
             HomeProgress(ui, menu, canvas);
             HomeAvatar(ui, menu, canvas);
-            SceneFiller.Fill(persistent); // kept across scenes, so out of the scene the engine fills after this
         }
 
         // Each area's Home objects, in the area's own file: ui is "UI", menu the home menu ("UI/MainCanvas/HomeMenu"),

@@ -23,6 +23,17 @@ namespace Host
             return i;
         }
 
+        /// <summary>The results' loading overlay on the persistent canvas (J30), made once for golf and pool.</summary>
+        static void LoadingResultPanel(Transform canvas)
+        {
+            if (canvas.Find("LoadingResultPanel")) return;
+            var loading = Make<LoadingResultPanel>("LoadingResultPanel", canvas);
+            var holder = Make<Fader>("Holder", loading.transform);
+            Label("Text", holder.transform, "Loading results");
+            holder.gameObject.SetActive(false);
+            Set(loading, "holderFader", holder);
+        }
+
         static Text UIText(string name, Transform parent, string text = "")
         {
             var label = Make<Text>(name, parent);
@@ -37,14 +48,7 @@ namespace Host
             Make<Pun2network>("Network");
             Make<SpectatorPlayers>("SpectatorPlayers");
             Make<TournamentNetworkManager>("TournamentNetworkManager");
-            if (!canvas.Find("LoadingResultPanel"))
-            {
-                var loading = Make<LoadingResultPanel>("LoadingResultPanel", canvas);
-                var holder = Make<Fader>("Holder", loading.transform);
-                Label("Text", holder.transform, "Loading results");
-                holder.gameObject.SetActive(false);
-                Set(loading, "holderFader", holder);
-            }
+            LoadingResultPanel(canvas);
             if (!canvas.Find("EndGamePanel"))
             {
                 var end = Make<EndGamePanel>("EndGamePanel", canvas);

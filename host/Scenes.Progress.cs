@@ -37,8 +37,7 @@ namespace Host
         }
 
         /// <summary>An inactive panel holding T on the persistent canvas, filled by content before it first wakes (kept when
-        /// Home loads again), and the home menu's button that opens it. Objects kept across scenes miss the scene's filling,
-        /// so the panel is filled here.</summary>
+        /// Home loads again), and the home menu's button that opens it.</summary>
         static void Panel<T>(string name, Transform canvas, Transform menu, string button, string label, System.Action<T> content) where T : Component
         {
             var panel = Object.FindObjectOfType<T>(true)?.gameObject;
@@ -48,7 +47,6 @@ namespace Host
                 panel.SetActive(false);
                 content(panel.AddComponent<T>());
                 Button("CloseButton", panel.transform, () => panel.SetActive(false), "Close");
-                SceneFiller.Fill(panel);
             }
             Button(button, menu, () => panel.SetActive(true), label);
         }
@@ -207,7 +205,6 @@ namespace Host
             notifications.notificationTitles = new List<string> { "Welcome", "The Hub", "Golf", "Pool", "Skill Boost" };
             notifications.notificationTexts = new List<string> { "Welcome to the game.", "Walk up to a launcher to play.", "Drag to swing.", "Drag the cue to shoot.", "" };
             notifications.controlMapImages = new List<Sprite>(new Sprite[7]);
-            SceneFiller.Fill(notifications.gameObject);
         }
 
         /// <summary>The bug report (the B key or its button): the panel with the description, send button, warning, progress

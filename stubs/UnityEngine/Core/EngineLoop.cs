@@ -134,6 +134,9 @@ namespace UnityEngine
             else if (mb.gameObject.activeInHierarchy) Awaken(mb);
         }
 
+        /// <summary>The scripts made since the last flush (during a scene build), wherever they now are, even kept across scenes.</summary>
+        internal static List<MonoBehaviour> DeferredScripts() => deferredAwake.ToList();
+
         /// <summary>Ends a scene build or a prefab build: Awake and OnEnable for the components made meanwhile.</summary>
         internal static void FlushDeferred()
         {

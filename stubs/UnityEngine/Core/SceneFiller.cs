@@ -33,7 +33,13 @@ namespace UnityEngine
         {
             foreach (var t in root.GetComponentsInChildren<Transform>(true).ToList())
                 foreach (var c in t.gameObject.components.ToList())
-                    if (c.GetType().Assembly != engine && c is MonoBehaviour) FillObject(c, c.GetType(), c.gameObject, 0);
+                    if (c is MonoBehaviour mb) Fill(mb);
+        }
+
+        /// <summary>Fills one script, if it is the project's.</summary>
+        internal static void Fill(MonoBehaviour script)
+        {
+            if (script.GetType().Assembly != engine && !script.destroyed) FillObject(script, script.GetType(), script.gameObject, 0);
         }
 
         static void FillObject(object target, Type type, GameObject owner, int depth)

@@ -170,7 +170,8 @@ namespace UnityEngine.SceneManagement
                 try { entry.content?.Invoke(); }
                 catch (Exception e) { Debug.LogException(e); }
                 finally { EngineLoop.loadingDepth--; }
-                foreach (var go in AllObjects().Where(g => g.sceneData == data && g.transform.parent == null).ToList()) SceneFiller.Fill(go);
+                // Every script the content made, also those it already moved out of the scene with DontDestroyOnLoad.
+                foreach (var script in EngineLoop.DeferredScripts()) SceneFiller.Fill(script);
                 if (mode == LoadSceneMode.Single) { active = data; EngineLoop.levelLoadTime = EngineLoop.time; }
                 EngineLoop.FlushDeferred();
                 creationScene = active;
