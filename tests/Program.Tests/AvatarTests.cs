@@ -39,14 +39,6 @@ namespace Program.Tests
             return wallet;
         }
 
-        /// <summary>Runs frames until the condition holds, in real time: the scripts' Task.Delay waits count real seconds.</summary>
-        static bool RunUntilReal(System.Func<bool> condition, double seconds)
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition()) { if (watch.Elapsed.TotalSeconds > seconds) return false; EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
-            return true;
-        }
-
         static void OpenWardrobe() => LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("AvatarCustomiser"));
 
         [Fact]

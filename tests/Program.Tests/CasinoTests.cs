@@ -163,9 +163,7 @@ namespace Program.Tests
             // The cabinet shows the result for 3 s of real time, then hands the camera back and reopens its trigger.
             var trigger = GameObject.Find($"{Machine}Trigger");
             Assert.False(trigger.activeSelf);
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!trigger.activeSelf && watch.ElapsedMilliseconds < 8000) { EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
-            Assert.True(trigger.activeSelf);
+            Assert.True(RunUntilReal(() => trigger.activeSelf, 8));
             Assert.False(GameObject.Find($"{Machine}Game").activeSelf);
         }
     }

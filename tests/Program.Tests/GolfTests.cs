@@ -78,14 +78,6 @@ namespace Program.Tests
             EngineLoop.SendToScripts(Ball, message, trigger ? other.GetComponent<Collider>() : new Collision { collider = other.GetComponent<Collider>() });
         }
 
-        /// <summary>Runs frames until the condition holds, for up to 10 real seconds: the results panel waits 3 real seconds.</summary>
-        static bool RunUntilReal(Func<bool> condition)
-        {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition()) { if (watch.ElapsedMilliseconds > 10000) return false; EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
-            return true;
-        }
-
         /// <summary>The documents of a Firestore collection, as the services hold them.</summary>
         static System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> Documents(string collection)
         {

@@ -88,14 +88,6 @@ namespace Program.Tests
         static T Await<T>(System.Threading.Tasks.Task<T> task) { Await((System.Threading.Tasks.Task)task); return task.Result; }
         static void Await(System.Threading.Tasks.Task task) => Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, 10), "the call didn't end");
 
-        /// <summary>Runs frames in real time (the end of a match waits for real delays) until done.</summary>
-        static bool Eventually(System.Func<bool> done, double seconds = 10)
-        {
-            var end = System.DateTime.Now.AddSeconds(seconds);
-            while (!done() && System.DateTime.Now < end) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
-            return done();
-        }
-
         /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
         static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
 
@@ -178,7 +170,7 @@ namespace Program.Tests
             Hit(6);
             Settle();
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
-            Assert.True(Eventually(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
+            Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
             Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
     

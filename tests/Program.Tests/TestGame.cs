@@ -39,6 +39,15 @@ namespace Program.Tests
             return screen.ToString();
         }
 
+        /// <summary>Runs frames until the condition holds, for up to the given real seconds: the scripts' Task.Delay waits
+        /// count real time, which the loop's simulated seconds don't wait for.</summary>
+        protected static bool RunUntilReal(Func<bool> condition, double seconds = 10)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition()) { if (watch.Elapsed.TotalSeconds > seconds) return false; EngineLoop.Step(); System.Threading.Thread.Sleep(2); }
+            return true;
+        }
+
         /// <summary>A new email address for this test run.</summary>
         protected static string NewEmail() => $"player{++accounts}-{Guid.NewGuid().ToString("N").Substring(0, 6)}@example.com";
 
