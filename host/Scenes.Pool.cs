@@ -47,7 +47,7 @@ namespace Host
         {
             Make<Pun2network>("Network");
             Make<SpectatorPlayers>("SpectatorPlayers");
-            Make<TournamentNetworkManager>("TournamentNetworkManager");
+            TournamentNetwork();
             LoadingResultPanel(canvas);
             if (!canvas.Find("EndGamePanel"))
             {
@@ -174,6 +174,7 @@ namespace Host
             Button("HallsButton", ui, () => { hall.SetDefault(); hall.OpenPanel(); }, "Hall and table");
 
             Set(controller, "homeMenuPanels", new PoolGame.UI.Home.HomeMenuPanel[] { versus, matchMode, lobby, wager, hall });
+            PoolTournaments(ui, menu, controller);
         }
 
         /// <summary>Assets/BallPoolGame/AightBallPool.unity: the table (balls, pockets, cloth), the cue rig, the managers of the
