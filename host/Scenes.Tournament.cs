@@ -37,6 +37,7 @@ namespace Host
             var content = new GameObject("Content", typeof(RectTransform)).transform;
             content.SetParent(roster.transform, false);
             Set(roster, "content", content);
+            SceneFiller.LeftUnset.Add("TournamentRosterBlock.targetBlock");
             Set(roster, "rosterBlockPrefab", SceneManager.MakePrefab("RosterBlock", go => go.AddComponent<TournamentRosterBlock>()).GetComponent<TournamentRosterBlock>());
             Set(roster, "rosterHolderPrefab", SceneManager.MakePrefab("RosterHolder", go => go.AddComponent<TournamentRosterHolder>().Content = Make("Content", go.transform).transform).GetComponent<TournamentRosterHolder>());
             var panels = new HomeMenuPanel[] { start, info, lobby, wait, roster };

@@ -62,7 +62,7 @@ namespace PoolGame.UI.Home
                     int sourceIndex = targetBlockIndex + j;
 
                     Debug.Log("Block Index: " + blockIndex.ToString() + " Source Index: " + sourceIndex.ToString());
-                    if (sourceIndex >= blocks.Count - 1) break;
+                    if (sourceIndex >= blocks.Count) break;
                     var sourceBlock = blocks[sourceIndex].UserPart;
                     if (blockIndex + 1 >= blocks.Count - 1) break;
                     blocks[blockIndex].SetTargetBlock(sourceBlock);
