@@ -248,16 +248,20 @@ namespace Program.Tests
             Assert.Equal(red, GameObject.Find("PoolTable3D/PoolTable").GetComponent<MeshRenderer>().materials[0].color);
         }
 
-        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, whose profile is in Firestore) joins it and
-        /// sends what its client sends on joining: its player data (OnOpponenReadToPlay).</summary>
+        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with an account on the backend) joins it and
+        /// sends what its client sends: its player data (OnOpponenReadToPlay), who breaks (OnOpponenStartToPlay), that it waits
+        /// for the host's shot, and at last that it has gone home (its back button), which gives the host the match.</summary>
         [Fact]
-        public void APvPMatchStartsWhenARemotePlayerJoinsTheRoom()
+        public void APvPMatchWithAWagerIsCreatedPlayedAndPaidToTheWinner()
         {
             EnterPoolRoom(ralvotix: 100m);
             var bob = "bob-uid";
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(Host.Game.Backend.BaseUrl + "sendtransaction/v1/createdorvemexaccount", new System.Net.Http.StringContent("{\"UserID\":\"bob-uid\",\"userName\":\"bob\"}")).Wait();
+            Host.Game.Backend.SetBalance(Host.Game.Backend.FindAccount(bob).Wallet, "RALVOTIX", 100m);
             var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document(bob).Collection("Profile");
-            Await(profile.Document("ProfileData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "userName", "bob" }, { "userid", bob }, { "dorveMexWalletAddress", "0xb0b" } }));
             Await(profile.Document("PlayerData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
+            Await(profile.Document("PlayerStats").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "PlayerLevel", 3 } }));
             Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
                 $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton", "wait 3");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && Photon.Pun.PhotonNetwork.IsMasterClient, "no room was hosted");
@@ -265,13 +269,33 @@ namespace Program.Tests
             var remote = Photon.Pun.PhotonCloud.NewPlayer(bob, new ExitGames.Client.Photon.Hashtable { { "IsSpectator", false } });
             Photon.Pun.PhotonCloud.Join(remote, Photon.Pun.PhotonNetwork.CurrentRoom);
             Play("wait 1");
-            Photon.Pun.PhotonCloud.Rpc(remote, ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID, "OnOpponenReadToPlay",
-                "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":1,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}", false);
+            int view = ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
+            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponenReadToPlay",
+                "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}", false);
             Play("wait 3");
             var versus = Screen();
             Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
-            Assert.Equal("bob", OpponentManager.Instance.CurrentOpponent.userName);
-            Assert.Equal(2, Photon.Pun.PhotonNetwork.CurrentRoom.PlayerCount);
+            Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: bob", versus);
+            Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Any(g => g.Multiplayer)), "no game was created");
+            Assert.Equal(90m, Host.Game.Backend.GetBalance(Host.Game.Backend.FindAccount(bob).Wallet, "RALVOTIX"));
+
+            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponenStartToPlay", 0);
+            Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
+            Play("wait 3");
+            var table = Screen();
+            Assert.Contains("GameUI/Player/nameText: ann", table);
+            Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", table);
+            Shoot();
+            Hit(1);
+            Pot(3);
+            Settle();
+            Assert.True(AightBallPoolPlayer.mainPlayer.isSolids);
+            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == remote && r.Method == "StartSimulate");
+
+            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponentForceGoHome");
+            Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
+            Assert.True(AightBallPoolPlayer.mainPlayer.isWinner);
+            Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
     }
 }
