@@ -94,6 +94,7 @@ namespace Host
             Set(controller, "HomeMenuController", menu);
             Set(launcher, "HomeMenuController", menu);
             var filters = Make<FilterManager>("FilterManager", ui);
+            filters.MpFilters = new[] { new GameFilter(), new GameFilter(), new GameFilter(), new GameFilter() }; // game mode, frames, aim line, shot clock
             Set(launcher, "FilterManager", filters);
             Set(menu, "FilterManager", filters);
 
@@ -120,7 +121,7 @@ namespace Host
             Set(lobby, "createButton", Button("CreateButton", lobby.transform, null, "Create"));
             Set(lobby, "backButton", Button("BackButton", lobby.transform, null, "Back"));
             Set(lobby, "RoomsList", Make("RoomsList", lobby.transform).transform);
-            Set(lobby, "JoinButtonPrefab", UnityEngine.SceneManagement.SceneManager.MakePrefab("JoinButton", go => go.AddComponent<MultiplayerButton>()).GetComponent<MultiplayerButton>());
+            Set(lobby, "JoinButtonPrefab", UnityEngine.SceneManagement.SceneManager.MakePrefab("JoinButton", go => { Make("Frame", go.transform); go.AddComponent<MultiplayerButton>(); }).GetComponent<MultiplayerButton>());
             Button("PlayAIButton", lobby.transform, () => { menu.SetMatchMode((int)MatchTypeSelected.AI); matchMode.OpenPanel(); lobby.ClosePanel(); }, "Play the AI");
             Set(menu, "MultiplayerPanel", lobby);
             Set(launcher, "MultiplayerPanel", lobby);

@@ -297,5 +297,25 @@ namespace Program.Tests
             Assert.True(AightBallPoolPlayer.mainPlayer.isWinner);
             Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
+
+        /// <summary>A remote player's wagered room is listed in the lobby; joining it needs the wager in the room's token.</summary>
+        [Fact]
+        public void TheLobbyListsARemoteRoomAndRefusesToJoinItWithoutTheWager()
+        {
+            EnterPoolRoom(ralvotix: 5m);
+            string[] listed = { "map", "gm", "lvl", "frames", "bet", "shottime", "aim", "cue", "matchstarted", "userid", "matchfinished", "tokenname", "avatarpfpname", "scenename" };
+            Photon.Pun.PhotonCloud.CreateRoom(Photon.Pun.PhotonCloud.NewPlayer("bob-uid"), "bob's room", new Photon.Realtime.RoomOptions
+            {
+                MaxPlayers = 10, CustomRoomPropertiesForLobby = listed, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable {
+                    { "map", (int)MatchTypeSelected.online }, { "gm", 0 }, { "lvl", 0 }, { "frames", 1 }, { "bet", 10f }, { "shottime", 30 }, { "aim", 1 }, { "cue", "" },
+                    { "matchstarted", 0 }, { "userid", "bob-uid" }, { "matchfinished", 0 }, { "tokenname", "RALVOTIX" }, { "avatarpfpname", "" }, { "scenename", "NeoTokyoRoom" } }
+            });
+            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3");
+            const string Room = PoolUI + "MultiplayerPanel/RoomsList/JoinButton(Clone)/";
+            Assert.Contains(Room + "wagerAmountText: 10.00", Screen());
+            Play($"click {Room}JoinRoomButton", "wait 1");
+            Assert.Contains("MultiplayerPanel/errorMessageText: Your RALVOTIX balance is not enough to join this game .", Screen());
+            Assert.False(Photon.Pun.PhotonNetwork.InRoom);
+        }
     }
 }
