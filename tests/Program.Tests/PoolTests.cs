@@ -248,6 +248,20 @@ namespace Program.Tests
             Assert.Equal(red, GameObject.Find("PoolTable3D/PoolTable").GetComponent<MeshRenderer>().materials[0].color);
         }
 
+        /// <summary>A remote player, bob: an account on the backend with 100 RALVOTIX and his profile in Firestore.</summary>
+        string Bob()
+        {
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(Host.Game.Backend.BaseUrl + "sendtransaction/v1/createdorvemexaccount", new System.Net.Http.StringContent("{\"UserID\":\"bob-uid\",\"userName\":\"bob\"}")).Wait();
+            Host.Game.Backend.SetBalance(Host.Game.Backend.FindAccount("bob-uid").Wallet, "RALVOTIX", 100m);
+            var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document("bob-uid").Collection("Profile");
+            Await(profile.Document("PlayerData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
+            Await(profile.Document("PlayerStats").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "PlayerLevel", 3 } }));
+            return "bob-uid";
+        }
+        const string BobData = "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}";
+        static int View => ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
+
         /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with an account on the backend) joins it and
         /// sends what its client sends: its player data (OnOpponenReadToPlay), who breaks (OnOpponenStartToPlay), that it waits
         /// for the host's shot, and at last that it has gone home (its back button), which gives the host the match.</summary>
@@ -255,13 +269,7 @@ namespace Program.Tests
         public void APvPMatchWithAWagerIsCreatedPlayedAndPaidToTheWinner()
         {
             EnterPoolRoom(ralvotix: 100m);
-            var bob = "bob-uid";
-            using (var http = new System.Net.Http.HttpClient())
-                http.PostAsync(Host.Game.Backend.BaseUrl + "sendtransaction/v1/createdorvemexaccount", new System.Net.Http.StringContent("{\"UserID\":\"bob-uid\",\"userName\":\"bob\"}")).Wait();
-            Host.Game.Backend.SetBalance(Host.Game.Backend.FindAccount(bob).Wallet, "RALVOTIX", 100m);
-            var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document(bob).Collection("Profile");
-            Await(profile.Document("PlayerData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
-            Await(profile.Document("PlayerStats").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "PlayerLevel", 3 } }));
+            string bob = Bob();
             Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
                 $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton", "wait 3");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && Photon.Pun.PhotonNetwork.IsMasterClient, "no room was hosted");
@@ -269,9 +277,7 @@ namespace Program.Tests
             var remote = Photon.Pun.PhotonCloud.NewPlayer(bob, new ExitGames.Client.Photon.Hashtable { { "IsSpectator", false } });
             Photon.Pun.PhotonCloud.Join(remote, Photon.Pun.PhotonNetwork.CurrentRoom);
             Play("wait 1");
-            int view = ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
-            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponenReadToPlay",
-                "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}", false);
+            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponenReadToPlay", BobData, false);
             Play("wait 3");
             var versus = Screen();
             Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
@@ -279,7 +285,7 @@ namespace Program.Tests
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Any(g => g.Multiplayer)), "no game was created");
             Assert.Equal(90m, Host.Game.Backend.GetBalance(Host.Game.Backend.FindAccount(bob).Wallet, "RALVOTIX"));
 
-            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponenStartToPlay", 0);
+            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponenStartToPlay", 0);
             Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
             Play("wait 3");
             var table = Screen();
@@ -292,10 +298,22 @@ namespace Program.Tests
             Assert.True(AightBallPoolPlayer.mainPlayer.isSolids);
             Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == remote && r.Method == "StartSimulate");
 
-            Photon.Pun.PhotonCloud.Rpc(remote, view, "OnOpponentForceGoHome");
+            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponentForceGoHome");
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
             Assert.True(AightBallPoolPlayer.mainPlayer.isWinner);
             Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
+        }
+
+        /// <summary>bob hosts an 8-ball room for a wager of 10 RALVOTIX, as his client's create button does.</summary>
+        static Photon.Realtime.Room BobsRoom(Photon.Realtime.Player bob)
+        {
+            string[] listed = { "map", "gm", "lvl", "frames", "bet", "shottime", "aim", "cue", "matchstarted", "userid", "matchfinished", "tokenname", "avatarpfpname", "scenename" };
+            return Photon.Pun.PhotonCloud.CreateRoom(bob, "bob's room", new Photon.Realtime.RoomOptions
+            {
+                MaxPlayers = 10, CustomRoomPropertiesForLobby = listed, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable {
+                    { "map", (int)MatchTypeSelected.online }, { "gm", 0 }, { "lvl", 0 }, { "frames", 1 }, { "bet", 10f }, { "shottime", 30 }, { "aim", 1 }, { "cue", "" },
+                    { "matchstarted", 0 }, { "userid", "bob-uid" }, { "matchfinished", 0 }, { "tokenname", "RALVOTIX" }, { "avatarpfpname", "" }, { "scenename", "NeoTokyoRoom" } }
+            });
         }
 
         /// <summary>A remote player's wagered room is listed in the lobby; joining it needs the wager in the room's token.</summary>
@@ -303,19 +321,39 @@ namespace Program.Tests
         public void TheLobbyListsARemoteRoomAndRefusesToJoinItWithoutTheWager()
         {
             EnterPoolRoom(ralvotix: 5m);
-            string[] listed = { "map", "gm", "lvl", "frames", "bet", "shottime", "aim", "cue", "matchstarted", "userid", "matchfinished", "tokenname", "avatarpfpname", "scenename" };
-            Photon.Pun.PhotonCloud.CreateRoom(Photon.Pun.PhotonCloud.NewPlayer("bob-uid"), "bob's room", new Photon.Realtime.RoomOptions
-            {
-                MaxPlayers = 10, CustomRoomPropertiesForLobby = listed, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable {
-                    { "map", (int)MatchTypeSelected.online }, { "gm", 0 }, { "lvl", 0 }, { "frames", 1 }, { "bet", 10f }, { "shottime", 30 }, { "aim", 1 }, { "cue", "" },
-                    { "matchstarted", 0 }, { "userid", "bob-uid" }, { "matchfinished", 0 }, { "tokenname", "RALVOTIX" }, { "avatarpfpname", "" }, { "scenename", "NeoTokyoRoom" } }
-            });
+            BobsRoom(Photon.Pun.PhotonCloud.NewPlayer("bob-uid"));
             Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3");
             const string Room = PoolUI + "MultiplayerPanel/RoomsList/JoinButton(Clone)/";
             Assert.Contains(Room + "wagerAmountText: 10.00", Screen());
             Play($"click {Room}JoinRoomButton", "wait 1");
             Assert.Contains("MultiplayerPanel/errorMessageText: Your RALVOTIX balance is not enough to join this game .", Screen());
             Assert.False(Photon.Pun.PhotonNetwork.InRoom);
+        }
+
+        /// <summary>The player joins bob's room from the lobby; bob's client takes him as its opponent (SetNewOpponet), sends
+        /// its player data, then the game id of the match it created and the load of the table.</summary>
+        [Fact]
+        public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable()
+        {
+            EnterPoolRoom(ralvotix: 100m);
+            var bob = Photon.Pun.PhotonCloud.NewPlayer(Bob());
+            BobsRoom(bob);
+            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3", $"click {PoolUI}MultiplayerPanel/RoomsList/JoinButton(Clone)/JoinRoomButton", "wait 5");
+            Assert.True(Photon.Pun.PhotonNetwork.InRoom && !Photon.Pun.PhotonNetwork.IsMasterClient, "the room wasn't joined");
+            Photon.Pun.PhotonCloud.Rpc(bob, View, "SetNewOpponet", Photon.Pun.PhotonNetwork.LocalPlayer);
+            Play("wait 1");
+            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "OnOpponenReadToPlay");
+            Photon.Pun.PhotonCloud.Rpc(bob, View, "OnOpponenReadToPlay", BobData, false);
+            Play("wait 3");
+            Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: bob", Screen());
+            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "OnOpponenStartToPlay");
+            Photon.Pun.PhotonCloud.Rpc(bob, View, "SetGameId", "7");
+            Photon.Pun.PhotonCloud.Rpc(bob, View, "LoadSceneWithAssetBundle");
+            Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
+            Play("wait 3");
+            Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", Screen());
+            Assert.Equal("7", GameModeSettings.instance.CurrentGameId);
+            Assert.Equal(10f, GameModeSettings.instance.WagerAmount);
         }
     }
 }
