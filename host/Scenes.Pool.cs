@@ -229,6 +229,7 @@ namespace Host
             var cloth = Make("Cloth", table);
             cloth.layer = Layer("Cloth");
             cloth.transform.localScale = new Vector3(TableLength - 0.1f, 0.01f, TableWidth - 0.1f);
+            cloth.AddComponent<Cushions>();
             var breakBox = Make("FirstMoveSpace", table).transform;
             breakBox.position = new Vector3(-0.95f, 0f, 0f);
             breakBox.localScale = new Vector3(0.5f, 0.01f, TableWidth - 0.1f);
@@ -364,6 +365,7 @@ namespace Host
             manager.SpectatorCams.gameObject.SetActive(false);
             var arcadeTimer = Make("ArcadeTimer", ui).transform;
             manager.arcadeTimer = Make<Slider>("Slider", arcadeTimer);
+            manager.arcadeTimer.maxValue = 180f;
             manager.arcadeTimerImage = Make<Image>("Fill", arcadeTimer);
             manager.arcadeTimerImage.gameObject.AddComponent<Animator>();
             manager.arcadeTimerText = UIText("Time", arcadeTimer);
@@ -406,6 +408,23 @@ namespace Host
         static partial void Halls()
         {
             foreach (var name in HallNames) UnityEngine.SceneManagement.SceneManager.AddScene(name, () => Make(name));
+        }
+
+        /// <summary>The cushions round the cloth, which the engine stand-in doesn't collide: a rolling ball that reaches one
+        /// rebounds, so balls stay on the table as in the game. Their contact messages stay the tests' to send.</summary>
+        public class Cushions : MonoBehaviour
+        {
+            void FixedUpdate()
+            {
+                Vector3 edge = 0.5f * transform.lossyScale - new Vector3(BallRadius, 0f, BallRadius);
+                foreach (var body in transform.parent.GetComponentsInChildren<Rigidbody>())
+                {
+                    Vector3 p = body.transform.position - transform.position, v = body.velocity, was = v;
+                    if (Mathf.Abs(p.x) >= edge.x && p.x * v.x > 0f) v.x = -v.x;
+                    if (Mathf.Abs(p.z) >= edge.z && p.z * v.z > 0f) v.z = -v.z;
+                    if (!body.isKinematic && v != was) body.velocity = v;
+                }
+            }
         }
 
         /// <summary>Rack position of the n-th object ball (0-14): a triangle with its apex on the foot spot.</summary>

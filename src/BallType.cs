@@ -5,8 +5,8 @@
 public enum BallType
 {
     None,
+    white = None,
     Null,
-    white,
     solid,
     black,
     stripe

@@ -174,6 +174,80 @@ namespace Program.Tests
             Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
         }
     
+        /// <summary>At an arcade portal of the Pool Hall: a wager of 10 at the first level, then the table.</summary>
+        void StartArcade(string mode)
+        {
+            EnterPoolRoom(poolHall: true, ralvotix: 100m);
+            Play($"enter Room/LauncherManager/Triggers/Pool/Pool{mode}Trigger", "key E", "wait 3",
+                $"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
+            AtTheTable();
+        }
+
+        /// <summary>A shot that pots these balls, each in the pocket of its colour (Colour Pool's pockets).</summary>
+        void PotShot(params int[] ids)
+        {
+            Shoot();
+            Hit(ids[0]);
+            foreach (int id in ids) EngineLoop.SendToScripts(Ball(id).gameObject, "OnTriggerEnter", Object.FindObjectsOfType<PocketListener>().First(p => p.ColourID == id || id == 0).GetComponent<Collider>());
+            Settle();
+        }
+
+        /// <summary>The arcade clock runs out (in longer frames, as nothing moves), then the result is shown.</summary>
+        void TimeUp()
+        {
+            var frame = EngineLoop.FrameTime;
+            EngineLoop.FrameTime = 0.25f;
+            try { Play("wait 200"); } finally { EngineLoop.FrameTime = frame; }
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
+            Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no result was shown");
+        }
+
+        decimal Ralvotix => Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX");
+
+        /// <summary>Each pot shows on the counter (Colour Pool counts only balls in their colour's pocket), the clock stands
+        /// while the balls roll and runs between shots; when it runs out the level's balls to pot win the odds (1.5).</summary>
+        [Theory]
+        [InlineData("Speed", 6, "6 /10")]
+        [InlineData("Combo", 5, "5")]
+        [InlineData("Colour", 4, "4 /6")]
+        public void ArcadeCountsPotsAgainstTheClockAndPaysTheOddsAtTimeUp(string mode, int ballsToPot, string counter)
+        {
+            StartArcade(mode);
+            if (mode == "Colour")
+            {
+                Shoot();
+                Hit(6);
+                Pot(6);
+                Settle();
+            }
+            for (int id = 1; id <= ballsToPot; id++) PotShot(id);
+            Assert.Contains($"GameUI/ArcadeCounter/Count: {counter}", Screen());
+            float time = Table.ArcadeTime;
+            Play("wait 2");
+            Assert.InRange(time - Table.ArcadeTime, 1.9f, 2.1f);
+            TimeUp();
+            Assert.True(BallPoolPlayer.mainPlayer.isWinner);
+            Assert.True(Host.Game.Backend.Games.Last().Settled);
+            Assert.Equal(90m + 15m * 0.95m, Ralvotix);
+        }
+
+        /// <summary>Combo: potting the cue ball ends the row (the best row stays), and a best row short of the level's balls
+        /// to pot loses the wager when the clock runs out.</summary>
+        [Fact]
+        public void ComboRowEndsWithTheCueBallAndTooShortARowLosesAtTimeUp()
+        {
+            StartArcade("Combo");
+            for (int id = 1; id <= 3; id++) PotShot(id);
+            PotShot(4, 0);
+            PotShot(5);
+            Assert.Contains("GameUI/ArcadeCounter/Count: 1", Screen());
+            Assert.Equal(4, ArcadeModeManager.Instance.CurrentBestBallCount);
+            TimeUp();
+            Assert.False(BallPoolPlayer.mainPlayer.isWinner);
+            Assert.False(Host.Game.Backend.Games.Last().Settled);
+            Assert.Equal(90m, Ralvotix);
+        }
+
         [Fact]
         public void PlayingTheAIShowsTheVersusPanelThenSeatsBothAtTheTable()
         {

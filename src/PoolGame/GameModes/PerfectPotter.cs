@@ -74,7 +74,8 @@ namespace PoolGame.GameModes
             CallSendUIMessage("Pop up Message 28");
             isBallPottedThisTurn = true;
             
-            ArcadeModeManager.Instance.AddBallCount(0f);
+            // Colour Pool counts only a ball in its own colour's pocket, which BallListener adds.
+            if (!ModeSelector.IsArcadeColourMode()) ArcadeModeManager.Instance.AddBallCount(0f);
             // The count is raised before the total and best score are reported, so both see the
             // new value.
             pottedBallCount++;
