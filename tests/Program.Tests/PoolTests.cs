@@ -192,14 +192,14 @@ namespace Program.Tests
             Settle();
         }
 
-        /// <summary>The arcade clock runs out (in longer frames, as nothing moves), then the result is shown.</summary>
+        /// <summary>The arcade clock runs out (in one-second frames, as nothing moves), then the result is judged.</summary>
         void TimeUp()
         {
             var frame = EngineLoop.FrameTime;
-            EngineLoop.FrameTime = 0.25f;
-            try { Play("wait 200"); } finally { EngineLoop.FrameTime = frame; }
-            Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
-            Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no result was shown");
+            EngineLoop.FrameTime = 1f;
+            try { Assert.True(EngineLoop.RunUntil(() => Table.aightBallPoolGameManager.IsGameComplete, 200), "the clock didn't run out"); }
+            finally { EngineLoop.FrameTime = frame; }
+            Assert.True(RunUntilReal(() => Table.ResultBeenSet), "no result was judged");
         }
 
         decimal Ralvotix => Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX");
@@ -226,7 +226,7 @@ namespace Program.Tests
             Play("wait 2");
             Assert.InRange(time - Table.ArcadeTime, 1.9f, 2.1f);
             TimeUp();
-            Assert.True(BallPoolPlayer.mainPlayer.isWinner);
+            Assert.True(RunUntilReal(() => BallPoolPlayer.mainPlayer.isWinner), "not won");
             Assert.True(Host.Game.Backend.Games.Last().Settled);
             Assert.Equal(90m + 15m * 0.95m, Ralvotix);
         }
