@@ -51,19 +51,20 @@ namespace Firebase
         public int ErrorCode { get; }
     }
 
-    /// <summary>Runs a call at once and hands back its task: completed, or faulted with what it threw, as Firebase's tasks end.</summary>
+    /// <summary>Runs a call at once and hands back its task, which ends (completed, or faulted with what it threw) a moment
+    /// later on another thread, as Firebase's tasks end; the player loop's frames wait for it.</summary>
     internal static class FirebaseCall
     {
-        internal static Task Run(Action action)
-        {
-            try { action(); return Task.CompletedTask; }
-            catch (Exception e) { return Task.FromException(e); }
-        }
+        internal static Task Run(Action action) => Run<bool>(() => { action(); return true; });
 
         internal static Task<T> Run<T>(Func<T> func)
         {
-            try { return Task.FromResult(func()); }
-            catch (Exception e) { return Task.FromException<T>(e); }
+            Task<T> done;
+            try { done = Task.FromResult(func()); }
+            catch (Exception e) { done = Task.FromException<T>(e); }
+            Task<T> later = Task.Run(() => done);
+            UnityEngine.EngineLoop.Track(later);
+            return later;
         }
     }
 }
