@@ -169,7 +169,7 @@ namespace Host
         /// game's pieces and prefabs.</summary>
         static void ArcadeMachines(Transform root)
         {
-            if (!GameplayAudioManager.instance) Make<GameplayAudioManager>("GameplayAudioManager");
+            if (!GameplayAudioManager.instance) Make<GameplayAudioManager>("GameplayAudioManager", root); // not a root object: it stays in the hub, as a golf scene keeps its own
             var invaders = ArcadeMachine<ArcadeSpaceInvaders>(root, "Invaders X", ArcadeGameData.ArcadeGameModes.InvadersX, new Vector3(-6f, 0f, 8f));
             var ship = Make<SpaceInvadersPlayer>("Ship", invaders.transform);
             ship.tag = "Player";

@@ -14,8 +14,9 @@ namespace Host
 {
     public static partial class Scenes
     {
-        /// <summary>Pool-specific objects of the rooms holding pool portals (NeoTokyoRoom, Pool Hall Interior): the pool area's file.</summary>
-        static partial void PoolRoomExtras(Transform root);
+        /// <summary>Pool-specific objects of the scenes holding pool portals (the hub, NeoTokyoRoom, Pool Hall Interior), with the
+        /// tournament panels in the Pool Hall alone: the pool area's file.</summary>
+        static partial void PoolRoomExtras(Transform root, bool tournaments);
 
         /// <summary>Home's hub objects: the menu's Metaverse button and the pool environment kept across scenes.</summary>
         static partial void HomeHub(Transform ui, Transform menu, Transform canvas)
@@ -40,6 +41,7 @@ namespace Host
             var golf = LaunchTrigger(launcher, "Golf/AllGolfLauncherTrigger", 0, 0, new Vector3(20f, 0f, 0f));
             Set(golf, "showAllModes", true);
             PoolPortals(launcher, new Vector3(-20f, 0f, 0f));
+            PoolRoomExtras(root, false);
             LaunchTrigger(launcher, "Wardrobe/WardrobeLauncherTrigger", -2, 0, new Vector3(0f, 0f, 20f));
             LaunchTrigger(launcher, "NeoTokyo/NeoTokyoTrigger", -3, 0, new Vector3(30f, 0f, 30f));
             LaunchTrigger(launcher, "PoolRoom/PoolRoomTrigger", -7, 0, new Vector3(-30f, 0f, 30f));
@@ -111,14 +113,14 @@ namespace Host
             var (root, launcher) = Room(new Vector3(0f, 0f, -10f));
             LaunchTrigger(launcher, "../NeoTokyoPoolPracticeTrigger", 1, 0, new Vector3(5f, 0f, 0f));
             LaunchTrigger(launcher, "../NeoTokyoPoolPVPTrigger", 1, 5, new Vector3(-5f, 0f, 0f));
-            PoolRoomExtras(root);
+            PoolRoomExtras(root, false);
         }
 
         static partial void PoolHall()
         {
             var (root, launcher) = Room(new Vector3(0f, 0f, -10f));
             PoolPortals(launcher, new Vector3(10f, 0f, 0f));
-            PoolRoomExtras(root);
+            PoolRoomExtras(root, true);
         }
 
         /// <summary>A room the launcher travels to: its canvas and loading panel, the player (in the scene, not networked),

@@ -75,8 +75,8 @@ namespace Host
         /// before, so it comes first), the room's own online engine "Network" (kept into the table's scene), UIController and
         /// its panels: the lobby list (with the match against the AI), the match settings, the wager panel and the versus
         /// panel the launcher holds; the LevelManager whose level a hosted room lists, the default cue and card
-        /// pictures the versus panel shows for an online opponent.</summary>
-        static partial void PoolRoomExtras(Transform root)
+        /// pictures the versus panel shows for an online opponent; the tournament panels where asked.</summary>
+        static partial void PoolRoomExtras(Transform root, bool tournaments)
         {
             var launcher = root.GetComponentInChildren<LauncherManager>(true);
             var ui = Canvas("PoolUI", root).transform;
@@ -175,7 +175,7 @@ namespace Host
             Button("HallsButton", ui, () => { hall.SetDefault(); hall.OpenPanel(); }, "Hall and table");
 
             Set(controller, "homeMenuPanels", new PoolGame.UI.Home.HomeMenuPanel[] { versus, matchMode, lobby, wager, hall });
-            PoolTournaments(ui, menu, controller);
+            if (tournaments) PoolTournaments(ui, menu, controller);
         }
 
         /// <summary>Assets/BallPoolGame/AightBallPool.unity: the table (balls, pockets, cloth), the cue rig, the managers of the

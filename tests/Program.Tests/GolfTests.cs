@@ -139,21 +139,23 @@ namespace Program.Tests
             Assert.False(EndGamePanel.instance.gameObject.activeSelf);
         }
 
-        /// <summary>A wagered Yard Wide round (10 RALVOTIX at level 2: 3 shots, 100 to win at odds 2): the win settles the
-        /// server's game with its win percentage, the panel shows the payout less the 5% house fee, and Play Again wagers
-        /// again and replays the scene.</summary>
+        /// <summary>A wagered Yard Wide round from the hub's golf portal and its wager panel (10 RALVOTIX at level 2: 3 shots,
+        /// 100 to win at odds 2): the win settles the server's game with its win percentage, the panel shows the payout less
+        /// the 5% house fee, and Play Again wagers again and replays the scene.</summary>
         [Fact]
         public void WageredYardWideWinIsPaidOutAndPlayAgainWagersAgain()
         {
-            string wallet = null;
-            StartGolf(() =>
-            {
-                wallet = BlockchainApi.instance.GetWalletAddress();
-                Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
-                var balances = BlockchainApi.instance.GetTokenBalances();
-                Assert.True(EngineLoop.RunUntil(() => balances.IsCompleted, 10));
-                ModeSelector.SetArcadeModeYardWide();
-            }, Scenes.GolfTargetScene, GolfArcadeModes.YardWide, 10);
+            SignUpAndLogIn();
+            string wallet = BlockchainApi.instance.GetWalletAddress();
+            Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
+            Game.Backend.SetBalance(wallet, "MATIC", 1);
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
+            Play("wait 1", "enter Hub/LauncherManager/Triggers/Golf/AllGolfLauncherTrigger", "key E", "click Hub/LauncherUI/AllGolfUI/YardWideButton", "wait 5");
+            Assert.Contains("Hub/PoolUI/WagerPanel/shotsNumber: 3", Screen());
+            Play("type Hub/PoolUI/WagerPanel/BetAmount 10", "wait 2", "click Hub/PoolUI/WagerPanel/StartButton");
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().path == Scenes.GolfTargetScene, 10), "the golf scene didn't load");
+            EngineLoop.Run(1f);
             Assert.Equal(90, Game.Backend.GetBalance(wallet, "RALVOTIX"));
             // 300+ yards (80), then 150-200 (30) x 2 in a row, then 50-100 (10) x 3 in a row: 170.
             foreach (var ring in new[] { 4, 2, 1 })
