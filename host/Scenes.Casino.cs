@@ -209,8 +209,25 @@ namespace Host
             paddle.m_BallSpawnPos = Make("BallSpawn", paddle.transform).transform;
             paddle.m_BallSpawnPos.localPosition = new Vector3(0f, 0.3f, 0f);
             bustout.m_ThePlayer = paddle;
+            BoxCollider2D Wall(string name, Vector3 at, Vector2 size)
+            {
+                var wall = Make<BoxCollider2D>(name, bustout.transform);
+                wall.tag = "Wall";
+                wall.transform.localPosition = at;
+                wall.size = size;
+                return wall;
+            }
+            bustout.m_WallLeft = Wall("WallLeft", new Vector3(-5f, 0.5f, 0f), new Vector2(0.2f, 12f));
+            bustout.m_WallRight = Wall("WallRight", new Vector3(5f, 0.5f, 0f), new Vector2(0.2f, 12f));
+            bustout.m_WallTop = Wall("WallTop", new Vector3(0f, 6f, 0f), new Vector2(10.2f, 0.2f));
             bustout.m_BrickStartY = 1f;
-            bustout.m_BrickPrefab = SceneManager.MakePrefab("Brick", go => { go.tag = "Brick"; go.AddComponent<SpriteRenderer>(); go.AddComponent<BoxCollider2D>(); go.AddComponent<BreakoutBrick>(); });
+            bustout.m_BrickPrefab = SceneManager.MakePrefab("Brick", go =>
+            {
+                go.tag = "Brick";
+                go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1);  // blank art
+                go.AddComponent<BoxCollider2D>();
+                go.AddComponent<BreakoutBrick>();
+            });
             bustout.m_BallPrefab = SceneManager.MakePrefab("Ball", go => { go.AddComponent<CircleCollider2D>().radius = 0.1f; go.AddComponent<BreakoutBall>().m_InitialBallSpeed = 5f; });
             var shard = SceneManager.MakePrefab("Shard", go => go.AddComponent<SpriteExplosionElement>().m_SpriteRenderer = go.AddComponent<SpriteRenderer>());
             bustout.m_SpriteExplosionPrefab = SceneManager.MakePrefab("Explosion", go => go.AddComponent<SpriteExplosion>().m_SpriteExplosionElementPrefab = shard);

@@ -166,5 +166,41 @@ namespace Program.Tests
             Assert.True(RunUntilReal(() => trigger.activeSelf, 8));
             Assert.False(GameObject.Find($"{Machine}Game").activeSelf);
         }
+
+        /// <summary>Bustout X's High Score game, the ball cast against the walls, paddle and bricks: a brick scores 100 times the
+        /// multiplier and raises it by 0.1; a lost ball costs 100 and a life and resets the multiplier; the game ends with the
+        /// lives, and a new ball waits on the paddle for Space.</summary>
+        [Fact]
+        public void BustoutXScoresBricksWithTheMultiplierAndEndsWhenTheLivesAreLost()
+        {
+            SignUpAndLogIn();
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10));
+            const string Machine = "Hub/Bustout X Machine/", Hud = Machine + "Game/Screen/HUD/";
+            Play("wait 2", $"enter {Machine}Trigger", "key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play High Score Button", "wait 1.5", "key Space");
+            string Text(string path) => GameObject.Find(Hud + path).GetComponent<TMPro.TMP_Text>().text;
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<CyroTra.BreakoutBrick>().Length < 78, 10), "no brick was hit");
+            EngineLoop.Step();
+            Assert.Equal(("<mspace=7>000100</mspace>", "1.1"), (Text("Score"), Text("Multiplier")));
+            var frame = EngineLoop.FrameTime;
+            EngineLoop.FrameTime = 0.1f;
+            try
+            {
+                string lives = Text("LivesInfo/Lives"), score = Text("Score");
+                for (int frames = 0; lives != "<mspace=7>0</mspace>"; frames++)
+                {
+                    Assert.True(frames < 10000, "the balls aren't lost");
+                    EngineLoop.Step();
+                    if (Text("LivesInfo/Lives") == lives) { score = Text("Score"); continue; }
+                    ulong before = ulong.Parse(score.Substring(10, 6));
+                    Assert.Equal($"<mspace=7>{(before < 100 ? 0 : before - 100):000000}</mspace>", Text("Score"));
+                    Assert.Equal("1.0", Text("Multiplier"));
+                    lives = Text("LivesInfo/Lives");
+                    Play("key Space");
+                }
+                Assert.True(EngineLoop.RunUntil(() => Screen().Contains(Machine + "Canvas/End Game UI/MessageText: "), 300), "the game didn't end");
+            }
+            finally { EngineLoop.FrameTime = frame; }
+        }
     }
 }

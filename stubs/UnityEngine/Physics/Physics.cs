@@ -1,5 +1,6 @@
-// Stand-in for Unity's physics modules (Unity engine): colliders as shapes only; nothing collides and casts hit nothing.
-// Contacts (OnCollisionEnter, OnTriggerEnter ...) come from the host or tests through EngineLoop.SendToScripts.
+// Stand-in for Unity's physics modules (Unity engine): colliders as shapes only; nothing collides, 3D casts hit nothing and a
+// 2D circle cast finds the 2D colliders in its way. Contacts (OnCollisionEnter, OnTriggerEnter ...) come from the host or
+// tests through EngineLoop.SendToScripts.
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -94,6 +95,57 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static float defaultContactOffset { get; set; } = 0.01f;
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance) => default;
+        /// <summary>Sweeps a circle from origin along direction up to distance and returns the first enabled, active 2D
+        /// collider it touches (boxes as their bounds grown by the radius, circles as their radius plus it), or no collider;
+        /// a collider the circle starts inside is passed over.</summary>
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance)
+        {
+            direction = direction.normalized;
+            RaycastHit2D best = default;
+            float nearest = distance;
+            foreach (var c in Object.FindObjectsOfType<Collider2D>())
+            {
+                if (!c.enabled) continue;
+                Bounds b = c.bounds;
+                Vector2 centre = b.center, normal;
+                float t;
+                if (c is CircleCollider2D)
+                {
+                    Vector2 m = origin - centre;
+                    float r = b.extents.x + radius, along = Vector2.Dot(m, direction), outside = m.sqrMagnitude - r * r, disc = along * along - outside;
+                    if (outside <= 0f || disc < 0f) continue;
+                    t = -along - (float)System.Math.Sqrt(disc);
+                    normal = (origin + direction * t - centre).normalized;
+                }
+                else
+                {
+                    Vector2 min = (Vector2)b.min - new Vector2(radius, radius), max = (Vector2)b.max + new Vector2(radius, radius);
+                    if (origin.x > min.x && origin.x < max.x && origin.y > min.y && origin.y < max.y) continue;
+                    float tx = Entry(origin.x, direction.x, min.x, max.x, out float exitX), ty = Entry(origin.y, direction.y, min.y, max.y, out float exitY);
+                    t = Mathf.Max(tx, ty);
+                    if (t > Mathf.Min(exitX, exitY)) continue;
+                    normal = tx > ty ? new Vector2(-Mathf.Sign(direction.x), 0f) : new Vector2(0f, -Mathf.Sign(direction.y));
+                }
+                if (t < 0f || t > nearest) continue;
+                nearest = t;
+                Vector2 at = origin + direction * t;
+                best = new RaycastHit2D { collider = c, distance = t, centroid = at, normal = normal, point = at - normal * radius };
+            }
+            return best;
+        }
+
+        /// <summary>Where a ray along one axis enters (returned) and leaves (exit) the slab min..max.</summary>
+        static float Entry(float origin, float direction, float min, float max, out float exit)
+        {
+            if (direction == 0f)
+            {
+                bool inside = origin >= min && origin <= max;
+                exit = inside ? float.PositiveInfinity : float.NegativeInfinity;
+                return inside ? float.NegativeInfinity : float.PositiveInfinity;
+            }
+            float t1 = (min - origin) / direction, t2 = (max - origin) / direction;
+            exit = Mathf.Max(t1, t2);
+            return Mathf.Min(t1, t2);
+        }
     }
 }
