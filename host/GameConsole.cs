@@ -41,7 +41,7 @@ namespace Host
                     EngineLoop.Run(float.Parse(seconds, CultureInfo.InvariantCulture));
                     Input.Release(k); break;
                 }
-                case "click": Click(Find(arg)); break;
+                case "click": EngineLoop.RunStarts(); Click(Find(arg)); break;
                 case "type": { var (path, text) = First(arg); Type(Find(path), text); break; }
                 case "pick": { var (path, index) = Last(arg); Pick(Find(path), int.Parse(index)); break; }
                 case "slide": { var (path, value) = Last(arg); Find(path).GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture); break; }

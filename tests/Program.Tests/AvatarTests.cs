@@ -112,8 +112,7 @@ namespace Program.Tests
             Boot();
             Game.Backend.Files["games/tinyquest.zip"] = TinyQuestZip();
             Assert.True(RunUntilReal(() => Screen().Contains(Library + "GamesLibrary/List/Library Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
-            // A tile gets its buttons' listeners at its Start, the frame after it is made.
-            Play("wait 1", $"click {Library}GamesLibrary/List/Library Tile(Clone)/StartButton", "wait 1");
+            Play($"click {Library}GamesLibrary/List/Library Tile(Clone)/StartButton", "wait 1");
             Assert.Contains(Library + "GameInfo/Listing/GameTitleText: Tiny Quest", Screen());
 
             Play($"click {Library}GamesLibrary/Download Tiny Quest/DownloadButton");
@@ -126,7 +125,7 @@ namespace Program.Tests
 
             Boot();  // the next start finds the game installed and can launch it
             Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
-            Play("wait 1", $"click {Library}MyGames/List/Game Tile(Clone)/StartButton");
+            Play($"click {Library}MyGames/List/Game Tile(Clone)/StartButton");
             Assert.True(RunUntilReal(() => File.Exists(Path.Combine(installed, "played.txt")), 10), "the game didn't run");
         }
     }

@@ -113,7 +113,9 @@ namespace UnityEngine
 
         static void RunPosted() { int n = 0; while (n++ < 10000 && context.TryRun()) { } }
 
-        static void RunStarts()
+        /// <summary>Starts the scripts made since the last frame's Start calls, as a frame does before it handles input: the host
+        /// calls it before a click, so a button made last frame has its listeners.</summary>
+        public static void RunStarts()
         {
             while (pendingStart.Count > 0)
             {
