@@ -143,10 +143,9 @@ namespace Program.Tests
         {
             // The arcade machines stand in the hub.
             SignUpAndLogIn();
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10));
+            EnterHub();
             const string Machine = "Hub/Invaders X Machine/";
-            Play("wait 2", $"enter {Machine}Trigger");
+            Play("wait 1", $"enter {Machine}Trigger");
             Assert.Contains("Hub/LauncherUI/InteractionText: Press 'E' to play : Versus-X | Invaders X", Screen());
             Play("key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play Score Attack Button", "wait 1.5", "key Space");
             var bullet = Object.FindObjectsOfType<CyroTra.SpaceInvadersBullet>().Single(b => b.m_IsPlayerBullet);
@@ -174,10 +173,9 @@ namespace Program.Tests
         public void BustoutXScoresBricksWithTheMultiplierAndEndsWhenTheLivesAreLost()
         {
             SignUpAndLogIn();
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10));
+            EnterHub();
             const string Machine = "Hub/Bustout X Machine/", Hud = Machine + "Game/Screen/HUD/";
-            Play("wait 2", $"enter {Machine}Trigger", "key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play High Score Button", "wait 1.5", "key Space");
+            Play("wait 1", $"enter {Machine}Trigger", "key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play High Score Button", "wait 1.5", "key Space");
             string Text(string path) => GameObject.Find(Hud + path).GetComponent<TMPro.TMP_Text>().text;
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<CyroTra.BreakoutBrick>().Length < 78, 10), "no brick was hit");
             EngineLoop.Step();

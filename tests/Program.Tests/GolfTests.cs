@@ -149,9 +149,8 @@ namespace Program.Tests
             string wallet = BlockchainApi.instance.GetWalletAddress();
             Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
             Game.Backend.SetBalance(wallet, "MATIC", 1);
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
-            Play("wait 1", "enter Hub/LauncherManager/Triggers/Golf/AllGolfLauncherTrigger", "key E", "click Hub/LauncherUI/AllGolfUI/YardWideButton", "wait 5");
+            EnterHub();
+            Play("enter Hub/LauncherManager/Triggers/Golf/AllGolfLauncherTrigger", "key E", "click Hub/LauncherUI/AllGolfUI/YardWideButton", "wait 5");
             Assert.Contains("Hub/PoolUI/WagerPanel/shotsNumber: 3", Screen());
             Play("type Hub/PoolUI/WagerPanel/BetAmount 10", "wait 2", "click Hub/PoolUI/WagerPanel/StartButton");
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().path == Scenes.GolfTargetScene, 10), "the golf scene didn't load");

@@ -9,13 +9,11 @@ namespace Program.Tests
     {
         const string Launcher = "Hub/LauncherManager/Triggers/";
 
-        /// <summary>From the start to the hub through the home menu's Metaverse button, until the player has spawned.</summary>
-        void EnterHub()
+        /// <summary>From the start to the hub.</summary>
+        void LogInAndEnterHub()
         {
             SignUpAndLogIn("ann");
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
-            Play("wait 1");
+            EnterHub();
         }
 
         static Vector3 PlayerPosition => GameObject.Find("Player Holder (male)/Player (male)").transform.position;
@@ -23,7 +21,7 @@ namespace Program.Tests
         [Fact]
         public void EnteringTheHubJoinsAHubRoomSpawnsTheDressedPlayerAndListsWhoComesAndGoes()
         {
-            EnterHub();
+            LogInAndEnterHub();
             Assert.Contains("Scene: MetaverseHubBuilding", Screen());
             Assert.StartsWith("HubRoom_", PhotonNetwork.CurrentRoom.Name);
             Assert.True(GameObject.Find("Player Holder (male)").GetComponent<PhotonView>().IsMine);
@@ -47,7 +45,7 @@ namespace Program.Tests
         [Fact]
         public void LauncherTravelsToNeoTokyoAndGoingHomeFromThereReturnsToItsPortal()
         {
-            EnterHub();
+            LogInAndEnterHub();
             Play($"enter {Launcher}NeoTokyo/NeoTokyoTrigger");
             Assert.Contains("Hub/LauncherUI/InteractionText: Press 'E' to go to NeoTokyo Bytes Bar", Screen());
             Play("key E", "wait 3");
@@ -65,7 +63,7 @@ namespace Program.Tests
         [Fact]
         public void GolfPracticeDownloadsItsBundleThenLaunchesIt()
         {
-            EnterHub();
+            LogInAndEnterHub();
             Play($"enter {Launcher}Golf/AllGolfLauncherTrigger");
             Assert.Contains("Press 'E' to play Golf?", Screen());
             Play("key E");
@@ -80,7 +78,7 @@ namespace Program.Tests
         [Fact]
         public void UnreleasedAndGatedPortalsOpenTheirPanelsAndLockTheLauncherUntilClosed()
         {
-            EnterHub();
+            LogInAndEnterHub();
             Play($"enter {Launcher}ComingSoon/SoccerTrigger", "key E");
             Assert.Contains("Hub/LauncherUI/ComingSoonUI/Message: dorveMex Soccer is coming soon!", Screen());
             // While a panel is open, E reaches no portal.
@@ -97,7 +95,7 @@ namespace Program.Tests
         [Fact]
         public void HubNavigationTeleportsListsBuildingsAndOpensDoors()
         {
-            EnterHub();
+            LogInAndEnterHub();
             Play("pick UI/FastTravelDropdown 2", "wait 3");
             Assert.Equal(new Vector3(-60f, 0f, 20f), PlayerPosition);
             var body = GameObject.Find("Player Holder (male)/Player (male)");

@@ -29,9 +29,8 @@ namespace Program.Tests
                 Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "MATIC", 1m);
                 Await(BlockchainApi.instance.GetTokenBalances());
             }
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
-            Play("wait 1", poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
+            EnterHub();
+            Play(poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
         }
 
         /// <summary>At the PvP portal: the lobby's "Play the AI", the match settings (8-ball or 9-ball), then free play.</summary>
@@ -323,7 +322,7 @@ namespace Program.Tests
         }
 
         /// <summary>A remote player, bob: an account on the backend with 100 RALVOTIX and his profile in Firestore.</summary>
-        string Bob()
+        internal static string Bob()
         {
             using (var http = new System.Net.Http.HttpClient())
                 http.PostAsync(Host.Game.Backend.BaseUrl + "sendtransaction/v1/createdorvemexaccount", new System.Net.Http.StringContent("{\"UserID\":\"bob-uid\",\"userName\":\"bob\"}")).Wait();
@@ -333,8 +332,8 @@ namespace Program.Tests
             Await(profile.Document("PlayerStats").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "PlayerLevel", 3 } }));
             return "bob-uid";
         }
-        const string BobData = "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}";
-        static int View => ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
+        internal const string BobData = "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}";
+        internal static int View => ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
 
         /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with an account on the backend) joins it and
         /// sends what its client sends: its player data (OnOpponenReadToPlay), who breaks (OnOpponenStartToPlay), that it waits

@@ -48,6 +48,14 @@ namespace Program.Tests
             return true;
         }
 
+        /// <summary>From the home menu through its Metaverse button to the hub, until the player has spawned and a second has passed.</summary>
+        protected void EnterHub()
+        {
+            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
+            Play("wait 1");
+        }
+
         /// <summary>A new email address for this test run.</summary>
         protected static string NewEmail() => $"player{++accounts}-{Guid.NewGuid().ToString("N").Substring(0, 6)}@example.com";
 

@@ -31,9 +31,8 @@ namespace Program.Tests
         {
             SignUpAndLogIn();
             Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX", ralvotix);
-            Play("click UI/MainCanvas/HomeMenu/MetaverseButton");
-            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
-            Play("wait 1", "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger", "key E", "wait 3",
+            EnterHub();
+            Play("enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger", "key E", "wait 3",
                 "enter Room/LauncherManager/Triggers/Pool/PoolTournamentTrigger", "key E", "wait 3",
                 $"click {UI}TournamentStartPanel/Content/TournamentButton(Clone)/button", "wait 1", $"click {UI}TournamentInfoPanel/joinButton", "wait 5");
         }
@@ -74,9 +73,7 @@ namespace Program.Tests
         public void AtTheStartTheFirstOfAPairHostsTheRoomTheSecondJoins()
         {
             JoinSpringCup(25m);
-            var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document(Bob).Collection("Profile");
-            Await(profile.Document("ProfileData").SetAsync(new Dictionary<string, object> { { "userName", "bob" }, { "userid", Bob }, { "dorveMexWalletAddress", "0xb0b" } }));
-            Await(profile.Document("PlayerData").SetAsync(new Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
+            PoolTests.Bob();
             RemoteEntrant(Bob, "bob");
             Await(Cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll));
             Play("wait 1");
@@ -90,8 +87,7 @@ namespace Program.Tests
             PhotonCloud.Join(bob, PhotonNetwork.CurrentRoom);
             Play("wait 3");
             Assert.Contains(PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "SetTournamentOpponent");
-            PhotonCloud.Rpc(bob, ((Component)NetworkManagement.NetworkManager.network).GetComponent<PhotonView>().ViewID, "OnTournamentOpponentReadyToPlay",
-                "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":1,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}");
+            PhotonCloud.Rpc(bob, View, "OnTournamentOpponentReadyToPlay", BobData);
             Play("wait 3");
             Assert.Equal("bob", OpponentManager.Instance.CurrentOpponent.userName);
             Assert.Equal("7", GameModeSettings.instance.CurrentGameId);
