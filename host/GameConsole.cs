@@ -41,6 +41,9 @@ namespace Host
                     EngineLoop.Run(float.Parse(seconds, CultureInfo.InvariantCulture));
                     Input.Release(k); break;
                 }
+                case "press": Input.Press(Key(arg)); break;
+                case "release": Input.Release(Key(arg)); break;
+                case "mouse": { var (x, y) = Last(arg); Input.mousePosition = new Vector3(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture), 0f); break; }
                 case "click": EngineLoop.RunStarts(); Click(Find(arg)); break;
                 case "type": { var (path, text) = First(arg); Type(Find(path), text); break; }
                 case "pick": { var (path, index) = Last(arg); Pick(Find(path), int.Parse(index)); break; }
@@ -48,6 +51,7 @@ namespace Host
                 case "enter": Contact(arg, "OnTriggerEnter"); break;
                 case "leave": Contact(arg, "OnTriggerExit"); break;
                 case "show": Show(output); return;
+                case "load": SceneManager.LoadScene(arg); break;
                 case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
                 default: output.WriteLine($"! unknown command: {parts[0]}"); return;
             }
@@ -94,8 +98,22 @@ namespace Host
 
         static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
-        /// <summary>Finds an active object by its hierarchy path.</summary>
-        public static GameObject Find(string path) => GameObject.Find(path) ?? throw new ArgumentException($"no active object at {path}");
+        /// <summary>Finds an active object by its hierarchy path; a part that ends in #N is the Nth (from 1) of the siblings of that name.</summary>
+        public static GameObject Find(string path)
+        {
+            int mark = path.IndexOf('#');
+            if (mark < 0) return GameObject.Find(path) ?? throw new ArgumentException($"no active object at {path}");
+            int cut = path.LastIndexOf('/', mark);
+            var found = cut < 0 ? null : Find(path.Substring(0, cut)).transform;
+            foreach (var part in path.Substring(cut + 1).Split('/'))
+            {
+                var (name, n) = part.Contains('#') ? (part.Substring(0, part.IndexOf('#')), int.Parse(part.Substring(part.IndexOf('#') + 1))) : (part, 1);
+                var siblings = found == null ? UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null)
+                    : Enumerable.Range(0, found.childCount).Select(found.GetChild);
+                found = siblings.Where(t => t.name == name).Skip(n - 1).FirstOrDefault() ?? throw new ArgumentException($"no object at {path}");
+            }
+            return found.gameObject.activeInHierarchy ? found.gameObject : throw new ArgumentException($"no active object at {path}");
+        }
 
         /// <summary>The player's collider enters or leaves the trigger at path: the engine's contact message.</summary>
         static void Contact(string path, string message)
