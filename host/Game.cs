@@ -45,7 +45,7 @@ namespace Host
         }
 
         /// <summary>The asset bundles the seed's AssetBundles/BundleDataWindows URLs name: each a list of the scenes
-        /// it holds and its assets' names (the engine stand-in's bundle format).</summary>
+        /// it holds and its assets' names (the engine stand-in's bundle format); and the game library's one game.</summary>
         static void PublishBundles()
         {
             void Bundle(string name, string json) => Backend.Files["bundles/" + name] = System.Text.Encoding.UTF8.GetBytes(json);
@@ -54,6 +54,21 @@ namespace Host
             Bundle("golf2", $"{{\"scenes\":[\"{Scenes.HereticScene}\"]}}");
             Bundle("pool0", $"{{\"scenes\":[\"{Scenes.PoolScene}\"]}}");
             for (int i = 0; i < 4; i++) Bundle("apparel" + i, "{\"scenes\":[],\"assets\":[]}");
+            Backend.Files["games/tinyquest.zip"] = TinyQuestZip();
+        }
+
+        /// <summary>Tiny Quest's download (Home's library lists it): a zip holding a shell script that leaves a mark where it runs.</summary>
+        static byte[] TinyQuestZip()
+        {
+            using var memory = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(memory, System.IO.Compression.ZipArchiveMode.Create))
+            {
+                var entry = zip.CreateEntry("bin/tinyquest.sh");
+                entry.ExternalAttributes = Convert.ToInt32("100755", 8) << 16;
+                using var writer = new StreamWriter(entry.Open());
+                writer.Write("#!/bin/sh\necho played > played.txt\n");
+            }
+            return memory.ToArray();
         }
 
         public static int Main(string[] args)

@@ -105,11 +105,13 @@ namespace Host
             return controller;
         }
 
-        /// <summary>A wardrobe tile: a button with a hidden "Selected" mark and a favourites star.</summary>
-        static GameObject Tile<T>(string name, bool edit = false) where T : NFTselector => SceneManager.MakePrefab(name, go =>
+        /// <summary>A wardrobe tile of the category it shows: its own button, a hidden "Selected" mark and a favourites star.</summary>
+        static GameObject Tile<T>(string name, NFTTypes category, bool edit = false) where T : NFTselector => SceneManager.MakePrefab(name, go =>
         {
-            go.AddComponent<Button>();
+            var button = go.AddComponent<Button>();
             var tile = go.AddComponent<T>();
+            tile.b = button;
+            tile.Category = category;
             tile.Selected = Label("Selected", go.transform, "EQUIPPED").gameObject;
             tile.Selected.SetActive(false);
             var star = Make<Button>("Favourite", go.transform);
@@ -161,13 +163,14 @@ namespace Host
                 Make("Button Highlight", tab).SetActive(false);
                 customiser.categoryTabs.Add(tab);
             }
-            foreach (var (name, prefab, menu) in new[] { ("upper", Tile<AppUpperButton>("Upper Tile"), "Tops"), ("lower", Tile<AppLowerButton>("Lower Tile"), "Bottoms"),
-                ("footwear", Tile<FootwearButton>("Footwear Tile"), "Footwear"), ("accessory", Tile<AccessoryButton>("Accessory Tile"), "Accessories"), ("avatar", Tile<AvatarButton>("Avatar Tile"), "Avatars") })
+            foreach (var (name, prefab, menu) in new[] { ("upper", Tile<AppUpperButton>("Upper Tile", NFTTypes.App_Upper), "Tops"),
+                ("lower", Tile<AppLowerButton>("Lower Tile", NFTTypes.App_Lower), "Bottoms"), ("footwear", Tile<FootwearButton>("Footwear Tile", NFTTypes.Footwear), "Footwear"),
+                ("accessory", Tile<AccessoryButton>("Accessory Tile", NFTTypes.Accessory), "Accessories"), ("avatar", Tile<AvatarButton>("Avatar Tile", NFTTypes.Avatar), "Avatars") })
             {
                 Set(wardrobe, name + "TilePrefab", prefab);
                 Set(wardrobe, name + "Menu", Make(menu, wardrobeMenu).transform);
             }
-            Set(wardrobe, "defaultAvatarTilePrefab", Tile<AvatarButton>("Default Avatar Tile", true));
+            Set(wardrobe, "defaultAvatarTilePrefab", Tile<AvatarButton>("Default Avatar Tile", NFTTypes.Avatar, true));
             var utilities = Make<AvatarUtilityPanel>("Utilities", wardrobeMenu);
             Set(wardrobe, "avatarUtilityPanel", utilities);
 
@@ -211,6 +214,28 @@ namespace Host
             customiser.hairColourOptions.AddComponent<Option_Color_Picker>();
             customiser.backgroundUI = Stepper("Background", editor, customiser.DecrementBackground, customiser.IncrementBackground, "Blue");
             foreach (var name in new[] { "upperClothing", "lowerClothing", "footwear", "accessory" }) Set(customiser, name + "Options", Make(name, editor));
+            Gender(customiser, tabs, editor);
+        }
+
+        /// <summary>What the male creator's SwapGender switches to: the female character beside the male one and the female
+        /// creator (both off), which share the creator's tabs; and the editor's gender button.</summary>
+        static void Gender(global::AvatarCustomiser male, Tab_Manager tabs, Transform editor)
+        {
+            var character = Make<CharacterCustomization>("F_Avaturn", male.cc.transform.parent);
+            character.gameObject.SetActive(false);
+            var creator = Make("Avatar Creator (Female)");
+            var female = creator.AddComponent<global::AvatarCustomiser>();
+            creator.SetActive(false);
+            female.cc = character;
+            Set(female, "currentGender", "Female");
+            Set(female, "tabManager", tabs);
+            Set(female, "avatar", character.gameObject);
+            Set(female, "oppositeGenderGenerator", male.gameObject);
+            Set(female, "oppositeGenderAvatar", male.cc.gameObject);
+            Set(male, "avatar", male.cc.gameObject);
+            Set(male, "oppositeGenderGenerator", creator);
+            Set(male, "oppositeGenderAvatar", character.gameObject);
+            Button("GenderButton", editor, male.SwapGender, "Female");
         }
 
         /// <summary>The admin generator: male and female generators (the female one off), their character and the mint UI.</summary>

@@ -95,11 +95,18 @@ namespace Host
             Make<PUNServerSelector>("ServerSelector");
         }
 
-        /// <summary>The avatar metadata's names (AvatarTraits: isdefault at 56, which CreateNonNFTAvatar sets) and the customiser's
-        /// apparel and hair tables: item 0 is "no clothing", item 1 the default piece.</summary>
+        /// <summary>The avatar metadata's names (AvatarTraits: isdefault at 56, which CreateNonNFTAvatar sets), the skins (the
+        /// customiser's skin types, each with its body and head texture, for either gender) and tattoos (the customiser's and the
+        /// generator's pickers), and the customiser's apparel and hair tables: item 0 is "no clothing", item 1 the default piece.</summary>
         static void HomeAvatarManager(AvatarManager avatars)
         {
             Set(avatars, "metadataNames", new System.Collections.Generic.List<string>(AvatarTraits));
+            Set(avatars, "ethnicities", new System.Collections.Generic.List<string>(Skins));
+            var skinTextures = new System.Collections.Generic.List<string> { "Skin_1", "Skin_2", "Skin_3" };
+            foreach (var field in new[] { "ethnicityBodyObjects_M", "ethnicityBodyObjects_F", "ethnicityHeadObjects_M", "ethnicityHeadObjects_F" })
+                Set(avatars, field, new System.Collections.Generic.List<string>(skinTextures));
+            Set(avatars, "tattooObjects", new System.Collections.Generic.List<string> { "None", "Tribal" });
+            Set(avatars, "tattooBodyObjects", new System.Collections.Generic.List<string> { "None", "Sleeve" });
             avatars.apparelTables_M = new System.Collections.Generic.List<CC.scrObj_Apparel>();
             foreach (var slot in new[] { "Upper", "Lower", "Footwear", "Accessory" })
             {

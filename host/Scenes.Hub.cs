@@ -232,7 +232,7 @@ namespace Host
         }
 
         /// <summary>The launcher under root: LauncherManager with its bundle downloader and dynamic texts, the interaction
-        /// prompt, the launch/download/coming-soon/go-home/golf-modes panels, "Hub UI" (QuitGameManager, Esc) and the
+        /// prompt, the launch/download/coming-soon/go-wardrobe/go-home/golf-modes panels, "Hub UI" (QuitGameManager, Esc) and the
         /// "Triggers" folder. Scenes add their portals with LaunchTrigger.</summary>
         static LauncherManager Launcher(Transform root)
         {
@@ -276,6 +276,9 @@ namespace Host
             var soon = Panel("ComingSoonUI", "comingSoonUI").transform;
             Localized("Message", soon, "Coming Soon Message");
             Button("CloseButton", soon, manager.HideComingSoonUI, "Close");
+            var wardrobe = Panel("GoWardrobeUI", "goWardrobeUI").transform;
+            Label("Message", wardrobe, "The wardrobe is open to holders of an NFT avatar.");
+            Button("CloseButton", wardrobe, manager.HideGoWardrobeUI, "Close");
             var home = Panel("GoHomeUI", "goHomeUI").transform;
             Button("YesButton", home, quit.ExitToMenu, "Go home");
             Button("NoButton", home, manager.HideGoHomeUI, "Stay");

@@ -91,26 +91,11 @@ namespace Program.Tests
             Assert.Contains("Canvas/avatarsGeneratedText: TOTAL MINTED: 1", Screen());
         }
     
-        /// <summary>The game's download: a zip holding a shell script that leaves a mark where it runs.</summary>
-        static byte[] TinyQuestZip()
-        {
-            using var memory = new MemoryStream();
-            using (var zip = new System.IO.Compression.ZipArchive(memory, System.IO.Compression.ZipArchiveMode.Create))
-            {
-                var entry = zip.CreateEntry("bin/tinyquest.sh");
-                entry.ExternalAttributes = System.Convert.ToInt32("100755", 8) << 16;
-                using var writer = new StreamWriter(entry.Open());
-                writer.Write("#!/bin/sh\necho played > played.txt\n");
-            }
-            return memory.ToArray();
-        }
-
         [Fact]
         public void LibraryGameDownloadsInstallsAndLaunches()
         {
             const string Library = "UI/Game Library/";
             Boot();
-            Game.Backend.Files["games/tinyquest.zip"] = TinyQuestZip();
             Assert.True(RunUntilReal(() => Screen().Contains(Library + "GamesLibrary/List/Library Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
             Play($"click {Library}GamesLibrary/List/Library Tile(Clone)/StartButton", "wait 1");
             Assert.Contains(Library + "GameInfo/Listing/GameTitleText: Tiny Quest", Screen());
