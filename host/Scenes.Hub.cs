@@ -27,7 +27,8 @@ namespace Host
         }
 
         /// <summary>MetaverseHubBuilding: spawn points, the networked player (a prefab in Resources), the launcher with
-        /// its portals, the spawn manager, the world map, the buildings list (M), a door for the interactor and the arcade machines.</summary>
+        /// its portals, the spawn manager, the world map, the buildings list (M), a door for the interactor, the arcade machines
+        /// and the hub's other things (HubObjects).</summary>
         static partial void Hub()
         {
             Camera();
@@ -65,6 +66,7 @@ namespace Host
                 interactor.MessagePrompterParent = Make<Fader>("InteractPrompt", body.transform);
                 interactor.MessagePrompter = Label("Text", interactor.MessagePrompterParent.transform);
                 Set(interactor, "interactionMask", (LayerMask)(1 << 9));
+                PlayerAvatarRig(go, body);
             });
             Resources.Assets[prefab.name] = prefab;
             Make<HubMultiplayerManager>("HubMultiplayerManager").playerPrefab = prefab.GetComponent<PhotonView>();
@@ -106,6 +108,101 @@ namespace Host
             Set(door, "OpenRotation", new Vector3(0f, 90f, 0f));
             Set(door, "DoorSpeed", 0.5f);
             ArcadeMachines(root);
+            HubObjects(root, ui);
+        }
+
+        /// <summary>The player's PlayerAvatar rig, on the holder (which it starts at: StartPosition is the holder), with the body
+        /// as its AvatarController, moved by quick travel and the scooter, and the body's CharacterController, PlayerInput and
+        /// ThirdPersonController that riding turns off.</summary>
+        static void PlayerAvatarRig(GameObject holder, GameObject body)
+        {
+            body.AddComponent<CharacterController>();
+            var avatar = holder.AddComponent<PlayerAvatar>();
+            avatar.StartPosition = holder.transform;
+            Set(avatar, "AvatarController", body);
+            Set(avatar, "playerInput", body.AddComponent<UnityEngine.InputSystem.PlayerInput>());
+            Set(avatar, "thirdPerson", body.AddComponent<StarterAssets.ThirdPersonController>());
+        }
+
+        /// <summary>The hub's things to use with E (on the interactor's layer, as the door): a bench, a crate to pick up, a scooter
+        /// and the quick-travel terminal, with the quick-travel manager, its areas and buttons (UI/QuickTravel); a jogger on
+        /// its round under the NPC manager; and the minimap (UI/Minimap), its map centred under the mask on the player's pin.</summary>
+        static void HubObjects(Transform root, Transform ui)
+        {
+            T Usable<T>(string name, string prompt, Vector3 at) where T : Interactable
+            {
+                var go = Make(name, root);
+                go.layer = 9;
+                go.transform.position = at;
+                go.AddComponent<SphereCollider>();
+                var usable = go.AddComponent<T>();
+                usable.Prompt = prompt;
+                return usable;
+            }
+            Transform Spot(string name, Transform parent, Vector3 local)
+            {
+                var spot = Make(name, parent).transform;
+                spot.localPosition = local;
+                return spot;
+            }
+            var seat = Usable<Seat>("Bench", "SIT", new Vector3(-10f, 0f, -10f));
+            Set(seat, "SitPosition", Spot("SitPosition", seat.transform, new Vector3(0f, 0.5f, 0f)));
+            Set(seat, "SitRot", new Vector3(0f, 180f, 0f));
+            Set(seat, "StartDelay", 0.5f);
+
+            // The crate's body is there before its Awake, which takes it as PickuP_RB.
+            var crate = Make("Crate", root);
+            crate.layer = 9;
+            crate.transform.position = new Vector3(-12f, 0f, -10f);
+            crate.AddComponent<SphereCollider>();
+            crate.AddComponent<Rigidbody>();
+            crate.AddComponent<RandomPickUp>().Prompt = "PICK UP";
+
+            var scooter = Usable<VehicleInteract>("Scooter", "RIDE", new Vector3(-14f, 0f, -10f));
+            Set(scooter, "Vehicle", scooter.gameObject.AddComponent<Vehicle2Wheel>());
+            Set(scooter, "PlayerPostion", Spot("PlayerPosition", scooter.transform, new Vector3(0f, 0.5f, 0f)));
+            Set(scooter, "PlayerEndPostion", Spot("PlayerEndPosition", scooter.transform, new Vector3(1.5f, 0f, 0f)));
+
+            Usable<QuickTravel>("QuickTravelTerminal", "TRAVEL", new Vector3(-16f, 0f, -10f));
+            var travel = Make<QuickTravelManager>("QuickTravelManager", root);
+            var areas = new[] { ("Plaza", new Vector3(0f, 0f, 40f)), ("Pier", new Vector3(40f, 0f, -40f)) };
+            travel.QuickTravelAreas = new TravelPoints[areas.Length];
+            var buttons = Make("QuickTravel", ui);
+            for (int i = 0; i < areas.Length; i++)
+            {
+                var (name, at) = areas[i];
+                var area = Make(name, travel.transform).transform;
+                area.position = at;
+                travel.QuickTravelAreas[i] = new TravelPoints { TravelArea = area, AreaName = name };
+                var button = Make<QuickTravelButton>(name + "Button", buttons.transform);
+                button.AreaNumber = i;
+                button.AreaName = name;
+                button.SelectButton = button.gameObject.AddComponent<Button>();
+                Set(button, "nameText", Label("Text", button.transform));
+            }
+
+            var npcs = Make<NPCManager>("NPCs", root);
+            npcs.joggerPoints = new System.Collections.Generic.List<Transform>();
+            foreach (var at in new[] { new Vector3(10f, 0f, -40f), new Vector3(20f, 0f, -40f), new Vector3(20f, 0f, -50f) })
+            {
+                var point = Make("JoggerPoint", npcs.transform).transform;
+                point.position = at;
+                npcs.joggerPoints.Add(point);
+            }
+            npcs.golferPoints = new System.Collections.Generic.List<Transform>();
+            npcs.karterPoints = new System.Collections.Generic.List<Transform>();
+            npcs.wandererPoints = new System.Collections.Generic.List<Transform>();
+            var jogger = Make("Jogger", npcs.transform);
+            jogger.transform.position = npcs.joggerPoints[0].position;
+            jogger.AddComponent<UnityEngine.AI.NavMeshAgent>();
+            jogger.AddComponent<Animator>();
+            jogger.AddComponent<NPCPatrol>()._NPCType = NPCPatrol.NPCType.Jogger;
+
+            var minimap = Make<MinimapManager>("Minimap", ui);
+            minimap.minimapMask = (RectTransform)Make("Mask", minimap.transform).transform;
+            minimap.playerCenter = (RectTransform)Make("Map", minimap.minimapMask).transform;
+            minimap.playerIcon = (RectTransform)Make("PlayerPin", minimap.playerCenter).transform;
+            minimap.playerIcon.localPosition = new Vector3(40f, -10f, 0f);
         }
 
         static partial void NeoTokyoRoom()

@@ -12,11 +12,12 @@ public class VehicleInteract : IPickUp
     public PlayerAvatar playerAvatar;   
     void Start()
     {
-        playerAvatar = FindObjectOfType<PlayerAvatar>();
         PickuP_RB = null;
     }
     public override bool Interact(Interactor interactor)
     {
+        // The player's rig is spawned after the scene starts, so it is looked up when the vehicle is used.
+        playerAvatar = FindObjectOfType<PlayerAvatar>();
         // startStopVehicle always drops the avatar at the end position, so the parenting and
         // placement below must come after it.
         base.Interact(interactor);

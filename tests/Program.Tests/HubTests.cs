@@ -106,6 +106,35 @@ namespace Program.Tests
             Assert.Equal(90f, GameObject.Find("Hub/Door").transform.localEulerAngles.y, 1);
             Assert.Equal(Door.DoorState.Open, GameObject.Find("Hub/Door").GetComponent<Door>().CurrentDoorState);
 
+            // The hub's other things: E on the bench; the crate held, then dropped; the scooter ridden until the player leaves it.
+            var interactor = body.GetComponent<Interactor>();
+            Play("enter Hub/Bench");
+            Assert.Contains("InteractPrompt/Text: 'E' TO  SIT", Screen());
+            Play("key E", "leave Hub/Bench", "enter Hub/Crate", "key E", "wait 1");
+            var crate = GameObject.Find("Hub/Crate").GetComponent<RandomPickUp>();
+            Assert.Same(crate, interactor.CurrentHeldObject);
+            Assert.True(crate.PickuP_RB.isKinematic);
+            Play("key E", "leave Hub/Crate");
+            Assert.Null(interactor.CurrentHeldObject);
+            Assert.False(crate.PickuP_RB.isKinematic);
+            Play("enter Hub/Scooter", "key E", "wait 1");
+            var scooter = GameObject.Find("Hub/Scooter");
+            Assert.True(scooter.GetComponent<Vehicle2Wheel>().Running);
+            Assert.Same(scooter.transform, body.transform.parent);
+            Assert.Equal(new Vector3(-14f, 0.5f, -10f), body.transform.position);
+            Play("leave Hub/Scooter");
+            Assert.False(scooter.GetComponent<Vehicle2Wheel>().Running);
+            Assert.Equal(new Vector3(-12.5f, 0f, -10f), PlayerPosition);
+            // Quick travel from its terminal; the jogger on its round; the minimap centred under its mask.
+            Play("enter Hub/QuickTravelTerminal", "key E");
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Play("click UI/QuickTravel/PierButton", "wait 0.1");
+            Assert.Equal(new Vector3(40f, 0f, -40f), PlayerPosition);
+            var jogger = GameObject.Find("Hub/NPCs/Jogger").GetComponent<UnityEngine.AI.NavMeshAgent>();
+            Assert.NotEqual(new Vector3(10f, 0f, -40f), jogger.transform.position);
+            Assert.Contains(jogger.destination, new[] { new Vector3(20f, 0f, -40f), new Vector3(20f, 0f, -50f), new Vector3(10f, 0f, -40f) });
+            Assert.Equal(new Vector2(50f, 50f), ((RectTransform)GameObject.Find("UI/Minimap/Mask/Map").transform).anchoredPosition);
+
             // M opens the buildings list, and the profile bar (kept across scenes) takes the same key as Main Menu: home from the hub.
             Play("key M");
             Assert.Contains("UI/BuildingsList/BuildingsListUI/Title: Buildings", Screen());
