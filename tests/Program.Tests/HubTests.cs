@@ -90,6 +90,10 @@ namespace Program.Tests
             Play($"enter {Launcher}Wardrobe/WardrobeLauncherTrigger", "key E", "wait 2");
             Assert.True(LauncherManager.instance.IsPanelActive);
             Assert.Contains("Scene: MetaverseHubBuilding", Screen());
+            Assert.Contains("Hub/LauncherUI/GoWardrobeUI/Message: The wardrobe is open to holders of an NFT avatar.", Screen());
+            Play("click Hub/LauncherUI/GoWardrobeUI/CloseButton");
+            Assert.False(LauncherManager.instance.IsPanelActive);
+            Assert.DoesNotContain("GoWardrobeUI", Screen());
         }
 
         [Fact]
