@@ -39,7 +39,12 @@ namespace Program.Tests
             return wallet;
         }
 
-        static void OpenWardrobe() => LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("AvatarCustomiser"));
+        /// <summary>From the home menu to the hub and through its Wardrobe portal, open to a player with a High Roller NFT.</summary>
+        void OpenWardrobe()
+        {
+            EnterHub();
+            Play("enter Hub/LauncherManager/Triggers/Wardrobe/WardrobeLauncherTrigger", "key E");
+        }
 
         [Fact]
         public void WardrobeMintsTheDefaultAvatarWithItsApparel()
@@ -66,6 +71,21 @@ namespace Program.Tests
             Assert.Equal(JObject.Parse(clothes[0].Metadata)["uid"], metadata["upper_clothing"]);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar PFP", "Default Avatar.png")));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Default Avatar Data", "Default Avatar.txt")));
+
+            // The High Roller's load ran through its skin type to its tattoos.
+            var character = AvatarManager.instance.cc_m.StoredCharacterData;
+            Assert.Equal(1f, character.Blendshapes["Skin Type 1"]);
+            Assert.Contains(character.Properties, p => p.propertyName == "_Overlay" && p.stringValue == "None");
+            // A tile's click selects what it shows; the default avatar's Edit opens the editor, where the gender button swaps creators.
+            const string Avatars = "Canvas/Tabs/Menus/WardrobeMenu/Avatars/";
+            Play($"click {Avatars}Default Avatar Tile(Clone)");
+            Assert.Equal("Default Avatar", (string)InventoryManager.Instance.CurrentAvatar.metadata["name"]);
+            Play($"click {Avatars}Default Avatar Tile(Clone)/Edit Button");
+            Assert.True(GameObject.Find(Editor + "GenderButton").activeInHierarchy);
+            Play($"click {Editor}GenderButton");
+            Assert.True(GameObject.Find("Avatar Creator (Female)").activeSelf);
+            Assert.True(GameObject.Find("CustomizableCharacters/F_Avaturn").activeSelf);
+            Assert.Null(GameObject.Find("Avatar Creator (Male)"));
         }
     
         [Fact]
@@ -73,8 +93,7 @@ namespace Program.Tests
         {
             SignUpAndLogIn("admin");
             var wallet = BlockchainApi.instance.GetWalletAddress();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("AvatarGeneration");
-            Play("wait 5", "key T", "wait 1");
+            Play("load AvatarGeneration", "wait 5", "key T", "wait 1");
             Assert.DoesNotContain("Canvas/Buttons", Screen());
             Play("key T", "wait 1", "click Canvas/Buttons/GenerateButton", "click Canvas/Buttons/MintButton");
             Assert.True(RunUntilReal(() => Screen().Contains("High Roller 1 SUCCESSFULLY MINTED!"), 30), Screen());
