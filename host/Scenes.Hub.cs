@@ -124,8 +124,8 @@ namespace Host
             Set(avatar, "thirdPerson", body.AddComponent<StarterAssets.ThirdPersonController>());
         }
 
-        /// <summary>The hub's things to use with E (on the interactor's layer, as the door): a bench, a crate to pick up, a scooter
-        /// and the quick-travel terminal, with the quick-travel manager, its areas and buttons (UI/QuickTravel); a jogger on
+        /// <summary>The hub's things to use with E (on the interactor's layer, as the door, apart from each other): a bench,
+        /// a crate to pick up, a scooter and the quick-travel terminal, with the quick-travel manager, its areas and buttons (UI/QuickTravel); a jogger on
         /// its round under the NPC manager; and the minimap (UI/Minimap), its map centred under the mask on the player's pin.</summary>
         static void HubObjects(Transform root, Transform ui)
         {
@@ -153,17 +153,17 @@ namespace Host
             // The crate's body is there before its Awake, which takes it as PickuP_RB.
             var crate = Make("Crate", root);
             crate.layer = 9;
-            crate.transform.position = new Vector3(-12f, 0f, -10f);
+            crate.transform.position = new Vector3(-10f, 0f, -16f);
             crate.AddComponent<SphereCollider>();
             crate.AddComponent<Rigidbody>();
             crate.AddComponent<RandomPickUp>().Prompt = "PICK UP";
 
-            var scooter = Usable<VehicleInteract>("Scooter", "RIDE", new Vector3(-14f, 0f, -10f));
+            var scooter = Usable<VehicleInteract>("Scooter", "RIDE", new Vector3(-10f, 0f, -22f));
             Set(scooter, "Vehicle", scooter.gameObject.AddComponent<Vehicle2Wheel>());
             Set(scooter, "PlayerPostion", Spot("PlayerPosition", scooter.transform, new Vector3(0f, 0.5f, 0f)));
             Set(scooter, "PlayerEndPostion", Spot("PlayerEndPosition", scooter.transform, new Vector3(1.5f, 0f, 0f)));
 
-            Usable<QuickTravel>("QuickTravelTerminal", "TRAVEL", new Vector3(-16f, 0f, -10f));
+            Usable<QuickTravel>("QuickTravelTerminal", "TRAVEL", new Vector3(-10f, 0f, -28f));
             var travel = Make<QuickTravelManager>("QuickTravelManager", root);
             var areas = new[] { ("Plaza", new Vector3(0f, 0f, 40f)), ("Pier", new Vector3(40f, 0f, -40f)) };
             travel.QuickTravelAreas = new TravelPoints[areas.Length];

@@ -111,7 +111,8 @@ namespace Program.Tests
             Assert.Equal(Door.DoorState.Open, GameObject.Find("Hub/Door").GetComponent<Door>().CurrentDoorState);
 
             // The hub's other things: E on the bench; the crate held, then dropped; the scooter ridden until the player leaves it.
-            var interactor = body.GetComponent<Interactor>();
+            var player = GameObject.Find("Player Holder (male)/Player (male)");
+            var interactor = player.GetComponent<Interactor>();
             Play("enter Hub/Bench");
             Assert.Contains("InteractPrompt/Text: 'E' TO  SIT", Screen());
             Play("key E", "leave Hub/Bench", "enter Hub/Crate", "key E", "wait 1");
@@ -124,11 +125,12 @@ namespace Program.Tests
             Play("enter Hub/Scooter", "key E", "wait 1");
             var scooter = GameObject.Find("Hub/Scooter");
             Assert.True(scooter.GetComponent<Vehicle2Wheel>().Running);
-            Assert.Same(scooter.transform, body.transform.parent);
-            Assert.Equal(new Vector3(-14f, 0.5f, -10f), body.transform.position);
+            Assert.Same(scooter.transform, player.transform.parent);
+            Assert.Equal(new Vector3(-10f, 0.5f, -22f), player.transform.position);
             Play("leave Hub/Scooter");
             Assert.False(scooter.GetComponent<Vehicle2Wheel>().Running);
-            Assert.Equal(new Vector3(-12.5f, 0f, -10f), PlayerPosition);
+            Assert.Same(GameObject.Find("Player Holder (male)").transform, player.transform.parent);
+            Assert.Equal(new Vector3(-8.5f, 0f, -22f), PlayerPosition);
             // Quick travel from its terminal; the jogger on its round; the minimap centred under its mask.
             Play("enter Hub/QuickTravelTerminal", "key E");
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
