@@ -174,7 +174,7 @@ namespace Host
             var ship = Make<SpaceInvadersPlayer>("Ship", invaders.transform);
             ship.tag = "Player";
             ship.gameObject.AddComponent<BoxCollider2D>();
-            ship.gameObject.AddComponent<Animator>();
+            Explodes(ship.gameObject.AddComponent<Animator>());
             ship.transform.localPosition = new Vector3(0f, -4f, 0f);
             ship.m_PlayerBulletStartPos = Make("BulletStart", ship.transform).transform;
             invaders.m_ThePlayer = ship;
@@ -273,7 +273,9 @@ namespace Host
         }
 
         static void Bullet(GameObject go) { go.AddComponent<BoxCollider2D>(); go.AddComponent<Rigidbody2D>(); go.AddComponent<SpaceInvadersBullet>(); }
-        static void Sprite2D(GameObject go) { go.AddComponent<SpriteRenderer>(); go.AddComponent<Animator>(); go.AddComponent<BoxCollider2D>(); }
+        static void Sprite2D(GameObject go) { go.AddComponent<SpriteRenderer>(); Explodes(go.AddComponent<Animator>()); go.AddComponent<BoxCollider2D>(); }
+        /// <summary>The explosion clip (0.5 s) that the "Explode" trigger starts ends with its event AnimOnExplosionComplete.</summary>
+        static void Explodes(Animator animator) => animator.ClipEvents.Add(("Explode", 0.5f, "AnimOnExplosionComplete"));
         static System.Collections.Generic.List<AudioSource> Sounds(Component game, string name) => new() { Make<AudioSource>(name, game.transform) };
     }
 }

@@ -151,8 +151,8 @@ namespace Program.Tests
             var bullet = Object.FindObjectsOfType<CyroTra.SpaceInvadersBullet>().Single(b => b.m_IsPlayerBullet);
             var alien = Object.FindObjectsOfType<CyroTra.SpaceInvadersAlien>().First();
             EngineLoop.SendToScripts(bullet.gameObject, "OnCollisionEnter2D", new Collision2D { collider = alien.GetComponent<Collider2D>() });
-            EngineLoop.SendToScripts(alien.gameObject, "AnimOnExplosionComplete", null);
-            Play("wait 0.1");
+            Play("wait 0.6");
+            Assert.False(alien);
             Assert.Contains($"{Machine}Game/Screen/HUD/Score: <mspace=7>000100</mspace>", Screen());
             // The 90 s round is played at 10 frames a second, as on a slow machine, to keep the test short.
             var frame = EngineLoop.FrameTime;

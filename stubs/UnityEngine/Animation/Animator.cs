@@ -11,8 +11,9 @@ namespace UnityEngine
         /// <summary>The state last started with Play ("" after Rebind).</summary>
         public string CurrentState { get; private set; } = "";
         /// <summary>Host-side: the events of the clip that a parameter starts (a bool turning true, or a trigger). After
-        /// time seconds, while the parameter is still set and the animator enabled, function is sent to the object's scripts.</summary>
-        public readonly List<(string parameter, float time, string function)> ClipEvents = new List<(string, float, string)>();
+        /// time seconds, while the parameter is still set and the animator enabled, function is sent to the object's scripts.
+        /// Not readonly, so that Instantiate copies them with a prefab's animator.</summary>
+        public List<(string parameter, float time, string function)> ClipEvents = new List<(string, float, string)>();
 
         public void SetBool(string name, bool value)
         {
