@@ -171,30 +171,42 @@ namespace Host
         {
             if (!GameplayAudioManager.instance) Make<GameplayAudioManager>("GameplayAudioManager", root); // not a root object: it stays in the hub, as a golf scene keeps its own
             var invaders = ArcadeMachine<ArcadeSpaceInvaders>(root, "Invaders X", ArcadeGameData.ArcadeGameModes.InvadersX, new Vector3(-6f, 0f, 8f));
+            // The screen spans -5 to 5: the formation scrolls in to rows 0.5 to 3.3 (under the UFO's 4) and marches down
+            // through the four shields at -2.8 to just above the ship at -4. Colliders are the size of the sprites.
+            invaders.m_AlienStartY = 4.5f;
+            invaders.m_AlienLowestY = -2.8f;
             var ship = Make<SpaceInvadersPlayer>("Ship", invaders.transform);
             ship.tag = "Player";
-            ship.gameObject.AddComponent<BoxCollider2D>();
+            ship.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.4f);
             Explodes(ship.gameObject.AddComponent<Animator>());
             ship.transform.localPosition = new Vector3(0f, -4f, 0f);
             ship.m_PlayerBulletStartPos = Make("BulletStart", ship.transform).transform;
+            ship.m_PlayerBulletStartPos.localPosition = new Vector3(0f, 0.3f, 0f);
             invaders.m_ThePlayer = ship;
-            var shield = Make<SpaceInvadersBase>("Base", invaders.transform);
-            shield.tag = "Base";
-            shield.gameObject.AddComponent<BoxCollider2D>();
-            invaders.m_PlayerBases = new System.Collections.Generic.List<SpaceInvadersBase> { shield };
+            invaders.m_PlayerBases = new System.Collections.Generic.List<SpaceInvadersBase>();
+            for (int i = 0; i < 4; i++)
+            {
+                var shield = Make<SpaceInvadersBase>("Base", invaders.transform);
+                shield.tag = "Base";
+                shield.gameObject.AddComponent<BoxCollider2D>();  // sized by the base to its blocks
+                shield.transform.localPosition = new Vector3(-3.75f + 2.5f * i, -2.8f, 0f);
+                invaders.m_PlayerBases.Add(shield);
+            }
             invaders.m_PlayerBulletPrefab = SceneManager.MakePrefab("Player Bullet", Bullet);
             invaders.m_AlienBulletPrefab = SceneManager.MakePrefab("Alien Bullet", Bullet);
             invaders.m_AlienPrefab = SceneManager.MakePrefab("Alien", go =>
             {
                 go.tag = "Alien";
-                Sprite2D(go);
+                Sprite2D(go, new Vector2(0.6f, 0.4f));
                 go.AddComponent<SpaceInvadersAlien>().m_AlienBulletStart = Make("BulletStart", go.transform).transform;
+                go.transform.Find("BulletStart").localPosition = new Vector3(0f, -0.3f, 0f);
             });
             invaders.m_UFOPrefab = SceneManager.MakePrefab("UFO", go =>
             {
                 go.tag = "UFO";
-                Sprite2D(go);
+                Sprite2D(go, new Vector2(0.8f, 0.35f));
                 go.AddComponent<SpaceInvadersUFO>().m_UFOBulletStart = Make("BulletStart", go.transform).transform;
+                go.transform.Find("BulletStart").localPosition = new Vector3(0f, -0.3f, 0f);
             });
             invaders.m_AlienFireAudioSources = Sounds(invaders, "AlienFire");
             invaders.m_AlienExplodeAudioSources = Sounds(invaders, "AlienExplode");
@@ -272,8 +284,9 @@ namespace Host
             return game;
         }
 
-        static void Bullet(GameObject go) { go.AddComponent<BoxCollider2D>(); go.AddComponent<Rigidbody2D>(); go.AddComponent<SpaceInvadersBullet>(); }
-        static void Sprite2D(GameObject go) { go.AddComponent<SpriteRenderer>(); Explodes(go.AddComponent<Animator>()); go.AddComponent<BoxCollider2D>(); }
+        /// <summary>A bullet: its body carries its contacts (the script moves it).</summary>
+        static void Bullet(GameObject go) { go.AddComponent<BoxCollider2D>().size = new Vector2(0.05f, 0.2f); go.AddComponent<Rigidbody2D>(); go.AddComponent<SpaceInvadersBullet>(); }
+        static void Sprite2D(GameObject go, Vector2 size) { go.AddComponent<SpriteRenderer>(); Explodes(go.AddComponent<Animator>()); go.AddComponent<BoxCollider2D>().size = size; }
         /// <summary>The explosion clip (0.5 s) that the "Explode" trigger starts ends with its event AnimOnExplosionComplete.</summary>
         static void Explodes(Animator animator) => animator.ClipEvents.Add(("Explode", 0.5f, "AnimOnExplosionComplete"));
         static System.Collections.Generic.List<AudioSource> Sounds(Component game, string name) => new() { Make<AudioSource>(name, game.transform) };

@@ -138,27 +138,44 @@ namespace Program.Tests
             Assert.Contains("UI/Wallet: Wallet: 1291", Screen());
         }
 
+        /// <summary>Invaders X's High Score game, played with Space and waits: a shot that meets an alien scores 100 and raises
+        /// the multiplier by 0.1; an alien's shot that meets the ship costs 100, resets the multiplier and, once the ship's
+        /// explosion ends, a life; the game ends when the lives are lost.</summary>
         [Fact]
-        public void InvadersXScoreAttackScoresAnAlienHitAndEndsWhenTheClockRunsOut()
+        public void InvadersXScoresAlienHitsLosesLivesToTheAliensShotsAndEnds()
         {
             // The arcade machines stand in the hub.
             SignUpAndLogIn();
             EnterHub();
-            const string Machine = "Hub/Invaders X Machine/";
+            const string Machine = "Hub/Invaders X Machine/", Hud = Machine + "Game/Screen/HUD/";
             Play("wait 1", $"enter {Machine}Trigger");
             Assert.Contains("Hub/LauncherUI/InteractionText: Press 'E' to play : Versus-X | Invaders X", Screen());
-            Play("key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play Score Attack Button", "wait 1.5", "key Space");
-            var bullet = Object.FindObjectsOfType<CyroTra.SpaceInvadersBullet>().Single(b => b.m_IsPlayerBullet);
-            var alien = Object.FindObjectsOfType<CyroTra.SpaceInvadersAlien>().First();
-            EngineLoop.SendToScripts(bullet.gameObject, "OnCollisionEnter2D", new Collision2D { collider = alien.GetComponent<Collider2D>() });
-            Play("wait 0.6");
-            Assert.False(alien);
-            Assert.Contains($"{Machine}Game/Screen/HUD/Score: <mspace=7>000100</mspace>", Screen());
-            // The 90 s round is played at 10 frames a second, as on a slow machine, to keep the test short.
+            Play("key E", "wait 2", $"click {Machine}Canvas/Arcade UI/Play High Score Button", "wait 1.5");
+            string Text(string path) => GameObject.Find(path).GetComponent<TMPro.TMP_Text>().text;
+            // A shot a second, each off the screen or into an alien before the next.
+            for (int shots = 0; Text(Hud + "Score") == "<mspace=7>000000</mspace>"; shots++)
+            {
+                Assert.True(shots < 20, "no alien was hit");
+                Play("key Space", "wait 1");
+            }
+            Assert.Equal(("<mspace=7>000100</mspace>", "1.1", "<mspace=7>2</mspace>"), (Text(Hud + "Score"), Text(Hud + "Multiplier"), Text(Hud + "LivesInfo/Lives")));
+            // The ship stands still under the marching aliens until their shots have taken its lives; at 20 frames a second
+            // to keep the test short.
             var frame = EngineLoop.FrameTime;
-            EngineLoop.FrameTime = 0.1f;
-            try { Play("wait 92"); } finally { EngineLoop.FrameTime = frame; }
-            Assert.Contains($"{Machine}Canvas/End Game UI/MessageText: You Scored 100!", Screen());
+            EngineLoop.FrameTime = 0.05f;
+            try
+            {
+                for (int waits = 0; Text(Hud + "LivesInfo/Lives") == "<mspace=7>2</mspace>"; waits++)
+                {
+                    Assert.True(waits < 300, "the ship wasn't hit");
+                    Play("wait 1");
+                }
+                Assert.Equal(("<mspace=7>000000</mspace>", "1.0", "<mspace=7>1</mspace>"), (Text(Hud + "Score"), Text(Hud + "Multiplier"), Text(Hud + "LivesInfo/Lives")));
+                var end = GameObject.Find(Machine + "Canvas").transform.Find("End Game UI");
+                Assert.True(EngineLoop.RunUntil(() => end.gameObject.activeSelf, 900), "the game didn't end");
+            }
+            finally { EngineLoop.FrameTime = frame; }
+            Assert.Contains($"{Machine}Canvas/End Game UI/MessageText: You Scored 0!", Screen());
             // The cabinet shows the result for 3 s of real time, then hands the camera back and reopens its trigger.
             var trigger = GameObject.Find($"{Machine}Trigger");
             Assert.False(trigger.activeSelf);
