@@ -115,13 +115,18 @@ namespace Host
             return found.gameObject.activeInHierarchy ? found.gameObject : throw new ArgumentException($"no active object at {path}");
         }
 
-        /// <summary>The player's collider enters or leaves the trigger at path: the engine's contact message.</summary>
+        /// <summary>The player's collider enters or leaves the trigger at path, and both sides are told as the engine tells
+        /// them: the trigger's object, and the player collider's object and its body's object (where different).</summary>
         static void Contact(string path, string message)
         {
             var trigger = Find(path);
             var player = GameObject.FindWithTag("Player") ?? throw new ArgumentException("no object tagged Player");
-            var collider = player.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name.EndsWith("Collider"));
+            var collider = player.GetComponent<Collider>();
             EngineLoop.SendToScripts(trigger, message, collider);
+            var triggerCollider = trigger.GetComponent<Collider>();
+            EngineLoop.SendToScripts(player, message, triggerCollider);
+            var body = collider ? collider.attachedRigidbody : null;
+            if (body && body.gameObject != player) EngineLoop.SendToScripts(body.gameObject, message, triggerCollider);
         }
 
         /// <summary>The active scene, then each active text with its path.</summary>

@@ -100,9 +100,11 @@ namespace Host
             Label("Title", list.transform, "Buildings");
             list.SetActive(false);
 
+            // The door stands in Central Park, away from where players spawn, so only a player who comes to it meets it.
             var door = Make<Door>("Door", root);
             door.gameObject.layer = 9;
-            door.gameObject.AddComponent<SphereCollider>();
+            door.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            door.transform.position = new Vector3(-60f, 0f, 24f);
             Set(door, "OpenRotation", new Vector3(0f, 90f, 0f));
             Set(door, "DoorSpeed", 0.5f);
             ArcadeMachines(root);
@@ -153,12 +155,14 @@ namespace Host
             return ui;
         }
 
-        /// <summary>The player's character under holder: "Player (male)" with its motor, input, animator and customisation,
+        /// <summary>The player's character under holder: "Player (male)" with its kinematic body, motor, input, animator and customisation,
         /// its collider (tagged Player, three levels under the holder, as LauncherTrigger looks up the PhotonView), the
         /// name canvas shown over remote players, and the camera.</summary>
         static UltimateCharacterLocomotion HubCharacter(Transform holder)
         {
             var body = Make("Player (male)", holder).transform;
+            // A kinematic body, as the character controller's: its collider's contacts reach the body's scripts (Interactor).
+            body.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             var tpc = body.gameObject.AddComponent<UltimateCharacterLocomotion>();
             body.gameObject.AddComponent<UnityInput>();
             body.gameObject.AddComponent<Animator>();
@@ -218,7 +222,7 @@ namespace Host
             trigger.gameIndex = game;
             trigger.modeIndex = mode;
             trigger.sceneIndex = scene;
-            trigger.gameObject.AddComponent<SphereCollider>();
+            trigger.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             trigger.transform.position = position;
             Make("SpawnPos", trigger.transform).transform.localPosition = new Vector3(0f, 0f, -2f);
             return trigger;

@@ -98,9 +98,7 @@ namespace Program.Tests
             LogInAndEnterHub();
             Play("pick UI/FastTravelDropdown 2", "wait 3");
             Assert.Equal(new Vector3(-60f, 0f, 20f), PlayerPosition);
-            var body = GameObject.Find("Player Holder (male)/Player (male)");
-            EngineLoop.SendToScripts(body, "OnTriggerEnter", GameObject.Find("Hub/Door").GetComponent<Collider>());
-            Play("wait 0.1");
+            Play("enter Hub/Door", "wait 0.1");
             Assert.Contains("InteractPrompt/Text: 'E' TO  OPEN", Screen());
             Play("key E", "wait 2");
             Assert.Equal(90f, GameObject.Find("Hub/Door").transform.localEulerAngles.y, 1);

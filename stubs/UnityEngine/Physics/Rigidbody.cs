@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody and Rigidbody2D (Unity engine): bodies move by their velocity each fixed step,
-// slowed by drag, pulled by gravity, and sleep at rest; nothing collides, but an active Terrain holds falling bodies up.
+// slowed by drag, pulled by gravity, and sleep at rest; an active Terrain holds falling bodies up. What they meet after
+// moving is found in Contacts.cs; a Rigidbody2D only marks its colliders as a body's (2D bodies don't move by themselves).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,9 +15,7 @@ namespace UnityEngine
     {
         const float SleepEnergy = 0.005f;
         static Terrain[] ground = new Terrain[0];
-        static readonly List<Rigidbody> bodies = new List<Rigidbody>();
-        static Rigidbody() => EngineLoop.FixedStep += StepAll;
-        internal override void Attach(GameObject go) { base.Attach(go); bodies.Add(this); }
+        internal override void Attach(GameObject go) { base.Attach(go); Contacts.bodies.Add(this); }
 
         Vector3 v, w;
         bool sleeping;
@@ -58,12 +57,11 @@ namespace UnityEngine
             _ => f,
         };
 
-        static void StepAll()
+        /// <summary>Moves the bodies of the loaded scenes one physics step (Contacts calls it).</summary>
+        internal static void StepAll(List<Rigidbody> bodies)
         {
-            bodies.RemoveAll(b => b.destroyed);
-            if (Physics.simulationMode != SimulationMode.FixedUpdate) return;
             ground = bodies.Exists(b => b.useGravity && !b.isKinematic && !b.sleeping) ? Object.FindObjectsOfType<Terrain>() : ground;
-            foreach (var b in bodies.ToArray()) if (b.gameObject.activeInHierarchy && !b.isKinematic) b.Step(Time.fixedDeltaTime);
+            foreach (var b in bodies) if (!b.isKinematic) b.Step(Time.fixedDeltaTime);
         }
 
         void Step(float dt)
