@@ -198,6 +198,7 @@ namespace Host
             {
                 go.tag = "Alien";
                 Sprite2D(go, new Vector2(0.6f, 0.4f));
+                go.AddComponent<Rigidbody2D>();  // for its contacts with the shields it marches through
                 go.AddComponent<SpaceInvadersAlien>().m_AlienBulletStart = Make("BulletStart", go.transform).transform;
                 go.transform.Find("BulletStart").localPosition = new Vector3(0f, -0.3f, 0f);
             });

@@ -175,8 +175,9 @@ namespace Program.Tests
                 Assert.True(EngineLoop.RunUntil(() => end.gameObject.activeSelf, 900), "the game didn't end");
             }
             finally { EngineLoop.FrameTime = frame; }
-            Assert.Contains($"{Machine}Canvas/End Game UI/MessageText: You Scored 0!", Screen());
-            // The cabinet shows the result for 3 s of real time, then hands the camera back and reopens its trigger.
+            // The cabinet weighs the score (0, under the lowest winning score) against the High Score's winnings, shows the
+            // result for 3 s of real time, then hands the camera back and reopens its trigger.
+            Assert.True(RunUntilReal(() => Screen().Contains($"{Machine}Canvas/End Game UI/MessageText: You Lost Don't Give Up!"), 8));
             var trigger = GameObject.Find($"{Machine}Trigger");
             Assert.False(trigger.activeSelf);
             Assert.True(RunUntilReal(() => trigger.activeSelf, 8));
