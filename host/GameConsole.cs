@@ -116,7 +116,8 @@ namespace Host
         }
 
         /// <summary>The player's collider enters or leaves the trigger at path, and both sides are told as the engine tells
-        /// them: the trigger's object, and the player collider's object and its body's object (where different).</summary>
+        /// them: the trigger's object, and (where the trigger has a collider) the player collider's object and its body's
+        /// object (where different).</summary>
         static void Contact(string path, string message)
         {
             var trigger = Find(path);
@@ -124,6 +125,7 @@ namespace Host
             var collider = player.GetComponent<Collider>();
             EngineLoop.SendToScripts(trigger, message, collider);
             var triggerCollider = trigger.GetComponent<Collider>();
+            if (!triggerCollider) return;
             EngineLoop.SendToScripts(player, message, triggerCollider);
             var body = collider ? collider.attachedRigidbody : null;
             if (body && body.gameObject != player) EngineLoop.SendToScripts(body.gameObject, message, triggerCollider);

@@ -28,14 +28,15 @@ namespace UnityEngine
             Rigidbody.StepAll(bodies.Where(b => InScene(b)).ToList());
             world3D.Step(Live3D().Cast<Component>());
             colliders2D.RemoveAll(c => c.destroyed);
-            world2D.Step(colliders2D.Where(c => c.enabled && InScene(c)).Cast<Component>().ToList());
+            world2D.Step(colliders2D.Where(c => c.enabled && InScene(c) && c.GetType() != typeof(Collider2D)).Cast<Component>().ToList());
         }
 
-        /// <summary>The enabled 3D colliders on active objects of the loaded scenes (not prefabs).</summary>
+        /// <summary>The enabled 3D colliders on active objects of the loaded scenes (not prefabs). A bare Collider or Collider2D
+        /// (the blank that fills an unset field, as Unity's own are abstract) has no shape and meets nothing.</summary>
         internal static List<Collider> Live3D()
         {
             colliders.RemoveAll(c => c.destroyed);
-            return colliders.Where(c => c.enabled && InScene(c)).ToList();
+            return colliders.Where(c => c.enabled && InScene(c) && c.GetType() != typeof(Collider)).ToList();
         }
 
         static bool InScene(Component c) => !c.destroyed && c.gameObject.activeInHierarchy && c.gameObject.sceneData != null && c.gameObject.sceneData.loaded;
