@@ -527,10 +527,6 @@ public class AuthManager : MonoBehaviour
 
     private IEnumerator StartSignUpProcess(string _email, string _password, string _userName)
     {
-        // Set before validation, so auth state changes are ignored from the first click, even if a
-        // check below stops early.
-        isCreatingAccount = true;
-
         if (!emailValidation.IsMatch(_email))
         {
             StartCoroutine(DisplaySignUpMessage("Invalid email format. Enter a valid email address."));
@@ -583,6 +579,9 @@ public class AuthManager : MonoBehaviour
         // Blocks double submission. In the code shown it is re-enabled only on the success path.
         createAccountButton.GetComponent<Button>().interactable = false;
         StartCoroutine(DisplaySignUpMessage("Creating your account! Please wait!"));
+        // Set only once the form has passed its checks, so a refused form never blocks the next
+        // login's auth state changes.
+        isCreatingAccount = true;
         StartCoroutine(SignUp(signUpEmail, signUpPassword, signUpUsername, GetDateOfBirth()));
     }
 

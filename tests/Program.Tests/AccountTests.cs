@@ -47,7 +47,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CreatingAnAccountWelcomesAndMailsTheLink()
+        public void CreatingAnAccountWelcomesAndMailsTheLinkThenARefusedOneLeavesTheLogIn()
         {
             var email = NewEmail();
             Start();
@@ -58,7 +58,10 @@ namespace Program.Tests
             Play("click " + In + "BackButton");
             SignUp(email);
             Assert.Contains("Email already registered.", Screen());
-            Assert.True(Firebase.Auth.FirebaseAuth.ConfirmEmail(email));
+            // The refused form doesn't hold up the login that follows.
+            Play($"confirm {email}", "click " + Up + "BackButton", "click UI/AuthManager/LogInScreen/SignInButton");
+            LogIn(email, "Secret123x");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
 
         [Theory]
