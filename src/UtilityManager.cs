@@ -74,9 +74,8 @@ public class UtilityManager : MonoBehaviour
 
             string collectionAddress = "";
 
-            // The collection entry (index 4 or 3) is chosen from the currently equipped avatar's
-            // isdefault, not from avatarUsed.
-            if((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"])
+            // The collection entry (index 5 or 3) is chosen from avatarUsed's isdefault.
+            if((bool)avatarUsed.metadata["isdefault"])
             {
                 collectionAddress = BlockchainApi.instance.GetNftCollectionData.data[5]["collection_address"].ToString(); // 5 is default, as WardrobeManager
             }

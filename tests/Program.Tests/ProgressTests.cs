@@ -155,25 +155,35 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHome()
+        public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHomeOnce()
         {
-            // The player's default avatar (minted in the default avatars' collection) has 3 skill-boost points when the profile loads.
-            AuthManager.AccountAuth give = () => Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
-                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = true, ["image_url"] = "" }, true);
+            // The player wears the game's non-NFT avatar (a default one); their minted avatar has 3 skill-boost points when
+            // the profile loads.
+            string neonFox = null;
+            AuthManager.AccountAuth give = () => neonFox = Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
+                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = false, ["image_url"] = "" });
             AuthManager.LoggedIn += give;
-            try { SignUpAndLogIn("ann"); }
+            string email;
+            try { email = SignUpAndLogIn("ann"); }
             finally { AuthManager.LoggedIn -= give; }
             Play("wait 2");
+            Assert.True((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"]);
             var popup = "PersistentUI/Canvas/NotificationManager/Notification(Clone)/Panel/";
             var screen = Screen();
             Assert.Contains(popup + "PopupTitleText: Skill Boost", screen);
             Assert.Contains("PopupText:    Your Neon Fox Avatar has 3 points within their 'Skill Boost' Utility.", screen);
-            // OK turns the boost into skill points and clears it on the avatar's NFT.
+            // OK turns the boost into skill points and clears it on that avatar's NFT, so the next login finds none to grant.
             int points = AccountProfile.instance.PlayerStats.SkillPoints;
             Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)/OkButton");
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
             var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
-            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Any(n => n.Metadata.Contains("\"skill_boost\":0"))));
+            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Id == neonFox).Metadata.Contains("\"skill_boost\":0")));
+            Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
+                "click UI/AuthManager/LogInScreen/SignInButton", "type UI/AuthManager/SignInScreen/Email " + email,
+                "type UI/AuthManager/SignInScreen/Password Secret123x", "click UI/AuthManager/SignInScreen/LoginButton");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
+            Assert.Null(UtilityManager.instance.ReturnAvatarWithSkillBoost());
+            Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
         }
     }
 }
