@@ -140,6 +140,9 @@ namespace Host
             Set(page, "aimBarOptionText", Option("AimBarButton", root, page.ToggleAimBar));
             Set(page, "cameraOptionText", Option("CameraButton", root, page.ToggleCamera));
             Set(page, "displayModeOptionText", Option("DisplayModeButton", root, page.ToggleDisplayMode));
+            Set(page, "resolutionOptionText", Label("Resolution", root));
+            Button("PreviousResolution", root, () => page.SetResolution(-1), "<");
+            Button("NextResolution", root, () => page.SetResolution(1), ">");
             Set(page, "PFPOptionText", Button("PFPButton", root, page.ToggleProfilePicture, "").GetComponentInChildren<TextMeshProUGUI>());
             Set(page, "walletSelectText", Button("WalletButton", root, page.ToggleExternalWallet, "").GetComponentInChildren<TextMeshProUGUI>());
             Set(page, "activeDisplayText", Label("ActiveDisplay", root));

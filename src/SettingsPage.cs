@@ -60,6 +60,7 @@ public class SettingsPage : MonoBehaviour
         SetPFPOptions();
         SetServerSelectRefs();
         SetActiveDisplays();
+        SetVideoOptions();
         InitQualitySettings();
     }
 

@@ -110,6 +110,13 @@ namespace Program.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("MusicOn"));
             Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVol"));
             Assert.Equal(0.2f, AudioManager.instance.BackgroundMusic.volume);
+            // The resolution steps through the screen's list and the display mode toggles; both are kept when the page opens again.
+            Play("click " + page + "NextResolution", "click " + page + "DisplayModeButton", "click " + page + "CloseButton",
+                "click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
+            Assert.Contains(page + "Resolution: 1600 x 900", Screen());
+            Assert.Contains(page + "DisplayModeButton/Text: Fullscreen", Screen());
+            Assert.Equal((1600, 900, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
+            Assert.Equal((1, 1), (PlayerPrefs.GetInt("positionInResolutionList"), PlayerPrefs.GetInt("isFullScreen")));
         }
 
         [Fact]
