@@ -181,12 +181,17 @@ namespace Host
             auth.signOutButton = Make("SignOutButton", auth.startScreen.transform);
         }
 
-        /// <summary>The loading overlay with the first-launch download consent.</summary>
+        /// <summary>The loading overlay with the first-launch download consent. Its holder starts closed (OpenPanel opens it),
+        /// and the holder's fade-out ends in ResetValues, so the panel can open again.</summary>
         static void HomeLoadingPanel(Transform ui)
         {
             var panel = Make<LoadingPanel>("LoadingPanel", ui);
             var holder = Make("Holder", panel.transform);
+            holder.SetActive(false);
             var fader = holder.AddComponent<Fader>();
+            var finish = new UnityEngine.Events.UnityEvent();
+            finish.AddPersistentListener(panel.ResetValues);
+            Set(fader, "onFinish", finish);
             Set(panel, "holderFader", fader);
             Set(panel, "infoText", Label("InfoText", holder.transform));
             Set(panel, "loadingText", Label("LoadingText", holder.transform, "Loading"));

@@ -21,6 +21,7 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Scene: Home", screen);
             Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
+            Assert.DoesNotContain("UI/LoadingPanel/Holder", screen);
             Assert.DoesNotContain("obsolete", screen);
             Assert.True(PlayerPrefs.HasKey("FirstLaunchThisDevice"));
         }
@@ -100,6 +101,14 @@ namespace Program.Tests
         {
             var email = SignUpAndLogIn();
             var userId = AuthManager.Instance.User.UserId;
+            // Disabled while playing: the heartbeat's next beat (30 real seconds apart, sent here now through its own call)
+            // opens the loading panel with the reason, then the game quits.
+            Play("wait 1");
+            Game.Backend.SetDisabled(userId);
+            typeof(AuthManager).GetMethod("CallHeartBeatApi", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(AuthManager.Instance, null);
+            Assert.True(RunUntilReal(() => Screen().Contains("UI/LoadingPanel/Holder/InfoText: We’ve detected that you are playing from multiple devices at the same time.")));
+            Assert.True(RunUntilReal(() => EngineLoop.QuitRequested));
+            Game.Backend.SetDisabled(userId, false);
             AuthManager.Instance.auth.SignOut(); // a second machine: no saved session, its own device id
             Game.Boot(System.IO.Path.Combine(UserFolder, "second"));
             PlayerPrefs.SetString("DeviceID", "second-device");
