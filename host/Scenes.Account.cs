@@ -22,8 +22,6 @@ namespace Host
             var buy = Button("BuyButton", links, null, "Buy $RALVOTIX");
             buy.gameObject.AddComponent<CopyString>();
             Set(buy.gameObject.AddComponent<UrlButton>(), "Url_Link", Game.Backend.BaseUrl + "buy");
-            var auth = ui.GetComponentInChildren<AuthManager>(true);
-            Button("RegisterSiteButton", auth.logInScreen.transform, auth.OpenRegisterSite, "Register on the web");
         }
 
         /// <summary>The name, level, picture and balances bar. It reads the bug report two levels up and stays across

@@ -18,7 +18,7 @@ namespace Host
             var main = Make("MainCanvas", ui);
             Make("Background", main.transform);
             var menu = Make("HomeMenu", main.transform).transform;
-            HomeAuthUI(ui);
+            HomeAuthUI();
             HomeLoadingPanel(ui);
             var notifier = Make<VersionNotifier>("VersionNotifier", ui);
             Set(notifier, "notifyText", Make<Text>("Text", notifier.transform));
@@ -134,10 +134,12 @@ namespace Host
         }
         static void Show(GameObject from, GameObject to) { from.SetActive(false); to.SetActive(true); }
 
-        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager.</summary>
-        static void HomeAuthUI(Transform ui)
+        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager: a canvas
+        /// kept across scenes ("AuthManager"), as the one signed-in AuthManager stays; the one Home makes again steps aside.</summary>
+        static void HomeAuthUI()
         {
-            var auth = Make<AuthManager>("AuthManager", ui);
+            var auth = Canvas("AuthManager").AddComponent<AuthManager>();
+            Object.DontDestroyOnLoad(auth.gameObject);
             var root = auth.transform;
             auth.startScreen = Screen("StartScreen", root, false);
             var login = auth.logInScreen = Screen("LogInScreen", root, false);
@@ -147,6 +149,7 @@ namespace Host
             auth.verifyCodeScreen = Screen("VerifyCodeScreen", root, false);
             Button("SignInButton", login.transform, () => Show(login, signIn), "Sign In");
             Button("SignUpButton", login.transform, () => Show(login, signUp), "Sign Up");
+            Button("RegisterSiteButton", login.transform, auth.OpenRegisterSite, "Register on the web");
 
             auth.emailLoginField = Input("Email", signIn.transform);
             auth.passwordLoginField = Input("Password", signIn.transform);

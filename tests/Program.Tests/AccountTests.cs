@@ -8,7 +8,7 @@ namespace Program.Tests
 {
     public class AccountTests : TestGame
     {
-        const string Up = "UI/AuthManager/SignUpScreen/", In = "UI/AuthManager/SignInScreen/", Menu = "UI/MainCanvas/HomeMenu/",
+        const string Up = "AuthManager/SignUpScreen/", In = "AuthManager/SignInScreen/", Menu = "UI/MainCanvas/HomeMenu/",
             Panel = "UI/MainCanvas/HomeMenu/ProfilePanel/", Bar = "PersistentUI/Canvas/PlayerProfileUI/ProfileBar/";
 
         [Fact]
@@ -20,7 +20,7 @@ namespace Program.Tests
             Play("click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1");
             var screen = Screen();
             Assert.Contains("Scene: Home", screen);
-            Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
+            Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
             Assert.DoesNotContain("UI/LoadingPanel/Holder", screen);
             Assert.DoesNotContain("obsolete", screen);
             Assert.True(PlayerPrefs.HasKey("FirstLaunchThisDevice"));
@@ -60,7 +60,7 @@ namespace Program.Tests
             SignUp(email);
             Assert.Contains("Email already registered.", Screen());
             // The refused form doesn't hold up the login that follows.
-            Play($"confirm {email}", "click " + Up + "BackButton", "click UI/AuthManager/LogInScreen/SignInButton");
+            Play($"confirm {email}", "click " + Up + "BackButton", "click AuthManager/LogInScreen/SignInButton");
             LogIn(email, "Secret123x");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
@@ -116,7 +116,7 @@ namespace Program.Tests
             Game.Backend.DeviceLimit = 1;
             try
             {
-                Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1", "click UI/AuthManager/LogInScreen/SignInButton");
+                Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1", "click AuthManager/LogInScreen/SignInButton");
                 LogIn(email, "Secret123x");
                 Assert.Contains(In + "WarningBox/Warning: You’re logged in on too many devices.", Screen());
                 Game.Backend.SetDisabled(userId);
@@ -133,11 +133,11 @@ namespace Program.Tests
             var email = NewEmail();
             Start();
             SignUp(email);
-            Play("wait 5", "click " + In + "ForgotPasswordButton", "click UI/AuthManager/ForgotPasswordScreen/SendButton");
+            Play("wait 5", "click " + In + "ForgotPasswordButton", "click AuthManager/ForgotPasswordScreen/SendButton");
             Assert.Contains("ForgotPasswordScreen/Warning: Please, enter your email address", Screen());
-            Play("type UI/AuthManager/ForgotPasswordScreen/Email " + NewEmail(), "click UI/AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
+            Play("type AuthManager/ForgotPasswordScreen/Email " + NewEmail(), "click AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
             Assert.Contains("Failed to send password reset email! Error: UserNotFound", Screen());
-            Play("wait 3", "type UI/AuthManager/ForgotPasswordScreen/Email " + email, "click UI/AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
+            Play("wait 3", "type AuthManager/ForgotPasswordScreen/Email " + email, "click AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
             Assert.Contains("ForgotPasswordScreen/Warning: Password reset email has been sent! Please, check your inbox", Screen());
             Assert.True(Firebase.Auth.FirebaseAuth.ResetPassword(email, "Better456y"));
         }
@@ -164,7 +164,7 @@ namespace Program.Tests
             SignUpAndLogIn();
             var userId = AuthManager.Instance.User.UserId;
             Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1");
-            Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", Screen());
+            Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", Screen());
             Assert.Empty(Game.Backend.SessionsOf(userId));
             Assert.True(string.IsNullOrEmpty(BlockchainApi.instance.ApiBearerToken));
             Assert.False(AccountProfile.instance.IsInit);
@@ -179,7 +179,7 @@ namespace Program.Tests
             Assert.True(EngineLoop.RunUntil(() => PlayerProfileManager.FindObjectOfType<PlayerProfileManager>().message.text != "", 5));
             var screen = Screen();
             Assert.Contains("ConfirmDeletionPanel/Message: Account deleted successfully.", screen);
-            Assert.Contains("UI/AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
+            Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
             Assert.Empty(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email).Result);
             Thread.Sleep(3100); // the message stays three seconds (real time), then the panel closes
             Play("wait 0.1");
@@ -195,7 +195,7 @@ namespace Program.Tests
             Play("click " + Menu + "Links/MarketplaceButton", "click " + Menu + "Links/WalletButton", "click " + Menu + "Links/WebsiteButton",
                 "click " + Menu + "Links/DiscordButton", "click " + Menu + "Links/BuyButton", "click " + Menu + "ProfileButton",
                 "click " + Panel + "MainPanel/PrivacyPolicyButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1",
-                "click UI/AuthManager/LogInScreen/RegisterSiteButton");
+                "click AuthManager/LogInScreen/RegisterSiteButton");
             Assert.Equal(new[] { "marketplace", "wallet", "", "discord", "buy", "privacy", "register" }.Select(p => url + p), Application.OpenedUrls.TakeLast(7));
             Assert.Equal(wallet, GUIUtility.systemCopyBuffer);
         }
@@ -208,7 +208,7 @@ namespace Program.Tests
             var wallet = Game.Backend.FindAccount(userId).Wallet;
             Game.Backend.SetBalance(wallet, "RALVOTIX", 250m);
             Game.Backend.SetBalance(wallet, "NEON", 12.5m);
-            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1", "click UI/AuthManager/LogInScreen/SignInButton");
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1", "click AuthManager/LogInScreen/SignInButton");
             LogIn(email, "Secret123x");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
             Play("wait 3", "click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/CopyUserIDButton");
@@ -231,7 +231,7 @@ namespace Program.Tests
         /// <summary>Fills the sign-up form from the login screen and sends it.</summary>
         void SignUp(string email, string password = "Secret123x", string confirm = null, bool legalAge = true)
         {
-            Play("click UI/AuthManager/LogInScreen/SignUpButton", $"type {Up}Email {email}", $"type {Up}UserName ann",
+            Play("click AuthManager/LogInScreen/SignUpButton", $"type {Up}Email {email}", $"type {Up}UserName ann",
                 $"type {Up}Password {password}", $"type {Up}ConfirmPassword {confirm ?? password}");
             if (legalAge) Play($"click {Up}LegalAgeToggle");
             Play($"click {Up}CreateAccountButton", "wait 1");

@@ -26,8 +26,8 @@ namespace Program.Tests
 
         void LogInAgain()
         {
-            Play("click UI/AuthManager/LogInScreen/SignInButton", $"type UI/AuthManager/SignInScreen/Email {email}",
-                "type UI/AuthManager/SignInScreen/Password Secret123x", "click UI/AuthManager/SignInScreen/LoginButton");
+            Play("click AuthManager/LogInScreen/SignInButton", $"type AuthManager/SignInScreen/Email {email}",
+                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
 
@@ -85,6 +85,9 @@ namespace Program.Tests
         {
             email = SignUpAndLogIn("ann");
             uid = AuthManager.Instance.User.UserId;
+            // After a visit to the hub and back Home (the profile bar's Main Menu), the progress is still saved.
+            EnterHub();
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
             AccountProfile.instance.AddStats(1500);
             Play("wait 4");
             Assert.Contains("/LevelText: Level:   2", Screen());
@@ -102,6 +105,13 @@ namespace Program.Tests
             Play($"click {panel}/Strength/DecreaseButton");
             Assert.Contains($"{panel}/SkillPoints: 1", Screen());
             Assert.Contains($"{panel}/Strength/Slider/CurrentValueText: 0", Screen());
+            // Spent again, then kept at the next login.
+            Play($"click {panel}/Strength/AddButton", $"click {panel}/MainPanel/LogOutButton", "wait 1");
+            LogInAgain();
+            Play("click UI/MainCanvas/HomeMenu/ProfileButton");
+            Assert.Contains("/LevelText: Level:   2", Screen());
+            Assert.Contains($"{panel}/SkillPoints: 0", Screen());
+            Assert.Contains($"{panel}/Strength/Slider/CurrentValueText: 1", Screen());
         }
 
         [Theory]

@@ -28,6 +28,11 @@ namespace Program.Tests
         {
             SignUpAndLogIn("ann");
             Assert.True(EngineLoop.RunUntil(() => QuestManager.instance.quests.Count == 2, 10));
+            // The player has been to the hub and back Home (the profile bar's Main Menu): still signed in there.
+            EnterHub();
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
+            Assert.Contains("Scene: Home", Screen());
+            Assert.NotNull(AuthManager.Instance.User);
             Play("wait 1", "click UI/MainCanvas/HomeMenu/QuestsButton", "wait 1");
             var screen = Screen();
             Assert.Contains(Panel + "/QuestView/QuestCard(Clone)/QuestTitle: Arcade Champion", screen);
@@ -186,8 +191,8 @@ namespace Program.Tests
             var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
             Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Id == neonFox).Metadata.Contains("\"skill_boost\":0")));
             Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
-                "click UI/AuthManager/LogInScreen/SignInButton", "type UI/AuthManager/SignInScreen/Email " + email,
-                "type UI/AuthManager/SignInScreen/Password Secret123x", "click UI/AuthManager/SignInScreen/LoginButton");
+                "click AuthManager/LogInScreen/SignInButton", "type AuthManager/SignInScreen/Email " + email,
+                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
             Assert.Null(UtilityManager.instance.ReturnAvatarWithSkillBoost());
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);

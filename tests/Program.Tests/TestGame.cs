@@ -66,13 +66,13 @@ namespace Program.Tests
             var email = NewEmail();
             Boot();
             Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1",
-                "click UI/AuthManager/LogInScreen/SignUpButton",
-                $"type UI/AuthManager/SignUpScreen/Email {email}", $"type UI/AuthManager/SignUpScreen/UserName {userName}",
-                "type UI/AuthManager/SignUpScreen/Password Secret123x", "type UI/AuthManager/SignUpScreen/ConfirmPassword Secret123x",
-                "click UI/AuthManager/SignUpScreen/LegalAgeToggle", "click UI/AuthManager/SignUpScreen/CreateAccountButton", "wait 5",
+                "click AuthManager/LogInScreen/SignUpButton",
+                $"type AuthManager/SignUpScreen/Email {email}", $"type AuthManager/SignUpScreen/UserName {userName}",
+                "type AuthManager/SignUpScreen/Password Secret123x", "type AuthManager/SignUpScreen/ConfirmPassword Secret123x",
+                "click AuthManager/SignUpScreen/LegalAgeToggle", "click AuthManager/SignUpScreen/CreateAccountButton", "wait 5",
                 $"confirm {email}",
-                $"type UI/AuthManager/SignInScreen/Email {email}", "type UI/AuthManager/SignInScreen/Password Secret123x",
-                "click UI/AuthManager/SignInScreen/LoginButton");
+                $"type AuthManager/SignInScreen/Email {email}", "type AuthManager/SignInScreen/Password Secret123x",
+                "click AuthManager/SignInScreen/LoginButton");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 30), "the profile didn't load");
             return email;
         }
@@ -81,7 +81,7 @@ namespace Program.Tests
         {
             // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
             if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
-            // AuthManager lives in Home only; FirebaseManager is kept across scenes.
+            // FirebaseManager's too, for a test that ends before AuthManager took the auth; both are kept across scenes.
             if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
             EngineLoop.Reset();
             Photon.Pun.PhotonCloud.Reset();
