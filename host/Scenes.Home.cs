@@ -174,6 +174,11 @@ namespace Host
             auth.dayDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetDay);
             auth.yearDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetYear);
             auth.warningSignUpText = Label("Warning", Make("WarningBox", signUp.transform).transform);
+            // The privacy wording: one line from the screen's corner, 10 units a character, whose "Privacy Policy" is a link.
+            var legal = Label("LegalText", signUp.transform, $"By creating an account you accept our <link=\"{Game.Backend.BaseUrl}privacy\">Privacy Policy</link>.");
+            legal.rectTransform.pivot = Vector2.zero;
+            legal.rectTransform.sizeDelta = new Vector2(530f, 20f);
+            legal.gameObject.AddComponent<LinkHandler>();
             auth.createAccountButton = Button("CreateAccountButton", signUp.transform, auth.CreateAccountButton, "Create Account").gameObject;
             Button("BackButton", signUp.transform, () => Show(signUp, login));
 

@@ -40,8 +40,26 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        /// <summary>The link under a screen point: nothing is laid out on screen, so none (-1).</summary>
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
+        /// <summary>The index (in textInfo.linkInfo) of the link under a screen point, or -1. The layout is plain: the text's
+        /// rect, in screen units (so no camera), is shared evenly by its visible characters (the text less its tags) on one line.</summary>
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            var parts = Regex.Matches(text.text ?? "", "<[^>]*>|[^<]+|<").Select(m => m.Value).ToList();
+            bool IsTag(string part) => part.Length > 1 && part[0] == '<';
+            int visible = parts.Where(p => !IsTag(p)).Sum(p => p.Length);
+            var rect = text.rectTransform.rect;
+            var local = text.rectTransform.InverseTransformPoint(position);
+            if (visible == 0 || local.x < rect.xMin || local.x >= rect.xMax || local.y < rect.yMin || local.y > rect.yMax) return -1;
+            int under = (int)((local.x - rect.xMin) / rect.width * visible), shown = 0, link = -1;
+            bool inLink = false;
+            foreach (var part in parts)
+            {
+                if (Regex.IsMatch(part, "^<link=")) { link++; inLink = true; }
+                else if (part == "</link>") inLink = false;
+                else if (!IsTag(part) && (shown += part.Length) > under) return inLink ? link : -1;
+            }
+            return -1;
+        }
     }
 
     /// <summary>Setting text raises onValueChanged when it changes; SetTextWithoutNotify doesn't.</summary>

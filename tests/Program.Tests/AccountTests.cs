@@ -195,8 +195,10 @@ namespace Program.Tests
             Play("click " + Menu + "Links/MarketplaceButton", "click " + Menu + "Links/WalletButton", "click " + Menu + "Links/WebsiteButton",
                 "click " + Menu + "Links/DiscordButton", "click " + Menu + "Links/BuyButton", "click " + Menu + "ProfileButton",
                 "click " + Panel + "MainPanel/PrivacyPolicyButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1",
-                "click AuthManager/LogInScreen/RegisterSiteButton");
-            Assert.Equal(new[] { "marketplace", "wallet", "", "discord", "buy", "privacy", "register" }.Select(p => url + p), Application.OpenedUrls.TakeLast(7));
+                "click AuthManager/LogInScreen/RegisterSiteButton",
+                // The sign-up form's privacy wording: a click beside its link opens nothing, one on it opens the link.
+                "click AuthManager/LogInScreen/SignUpButton", "mouse 100 10", $"click {Up}LegalText", "mouse 400 10", $"click {Up}LegalText");
+            Assert.Equal(new[] { "marketplace", "wallet", "", "discord", "buy", "privacy", "register", "privacy" }.Select(p => url + p), Application.OpenedUrls.TakeLast(8));
             Assert.Equal(wallet, GUIUtility.systemCopyBuffer);
         }
 
