@@ -134,8 +134,9 @@ namespace Host
         }
         static void Show(GameObject from, GameObject to) { from.SetActive(false); to.SetActive(true); }
 
-        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager: a canvas
-        /// kept across scenes ("AuthManager"), as the one signed-in AuthManager stays; the one Home makes again steps aside.</summary>
+        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager: a canvas kept
+        /// across scenes ("AuthManager"), so the signed-in one stays; the copy each later Home load makes destroys itself (its
+        /// duplicate guard).</summary>
         static void HomeAuthUI()
         {
             var auth = Canvas("AuthManager").AddComponent<AuthManager>();
