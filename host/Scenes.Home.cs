@@ -18,7 +18,7 @@ namespace Host
             var main = Make("MainCanvas", ui);
             Make("Background", main.transform);
             var menu = Make("HomeMenu", main.transform).transform;
-            HomeAuthUI(ui);
+            HomeAuthUI();
             HomeLoadingPanel(ui);
             var notifier = Make<VersionNotifier>("VersionNotifier", ui);
             Set(notifier, "notifyText", Make<Text>("Text", notifier.transform));
@@ -134,10 +134,13 @@ namespace Host
         }
         static void Show(GameObject from, GameObject to) { from.SetActive(false); to.SetActive(true); }
 
-        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager.</summary>
-        static void HomeAuthUI(Transform ui)
+        /// <summary>The account screens: start, login choice, sign in, sign up and forgot password, on AuthManager: a canvas kept
+        /// across scenes ("AuthManager"), so the signed-in one stays; the copy each later Home load makes destroys itself (its
+        /// duplicate guard).</summary>
+        static void HomeAuthUI()
         {
-            var auth = Make<AuthManager>("AuthManager", ui);
+            var auth = Canvas("AuthManager").AddComponent<AuthManager>();
+            Object.DontDestroyOnLoad(auth.gameObject);
             var root = auth.transform;
             auth.startScreen = Screen("StartScreen", root, false);
             var login = auth.logInScreen = Screen("LogInScreen", root, false);
@@ -147,6 +150,7 @@ namespace Host
             auth.verifyCodeScreen = Screen("VerifyCodeScreen", root, false);
             Button("SignInButton", login.transform, () => Show(login, signIn), "Sign In");
             Button("SignUpButton", login.transform, () => Show(login, signUp), "Sign Up");
+            Button("RegisterSiteButton", login.transform, auth.OpenRegisterSite, "Register on the web");
 
             auth.emailLoginField = Input("Email", signIn.transform);
             auth.passwordLoginField = Input("Password", signIn.transform);
@@ -171,6 +175,11 @@ namespace Host
             auth.dayDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetDay);
             auth.yearDropdown.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<int>)auth.GetYear);
             auth.warningSignUpText = Label("Warning", Make("WarningBox", signUp.transform).transform);
+            // The privacy wording: one line from the screen's corner, 10 units a character, whose "Privacy Policy" is a link.
+            var legal = Label("LegalText", signUp.transform, $"By creating an account you accept our <link=\"{Game.Backend.BaseUrl}privacy\">Privacy Policy</link>.");
+            legal.rectTransform.pivot = Vector2.zero;
+            legal.rectTransform.sizeDelta = new Vector2(530f, 20f);
+            legal.gameObject.AddComponent<LinkHandler>();
             auth.createAccountButton = Button("CreateAccountButton", signUp.transform, auth.CreateAccountButton, "Create Account").gameObject;
             Button("BackButton", signUp.transform, () => Show(signUp, login));
 
@@ -181,12 +190,17 @@ namespace Host
             auth.signOutButton = Make("SignOutButton", auth.startScreen.transform);
         }
 
-        /// <summary>The loading overlay with the first-launch download consent.</summary>
+        /// <summary>The loading overlay with the first-launch download consent. Its holder starts closed (OpenPanel opens it),
+        /// and the holder's fade-out ends in ResetValues, so the panel can open again.</summary>
         static void HomeLoadingPanel(Transform ui)
         {
             var panel = Make<LoadingPanel>("LoadingPanel", ui);
             var holder = Make("Holder", panel.transform);
+            holder.SetActive(false);
             var fader = holder.AddComponent<Fader>();
+            var finish = new UnityEngine.Events.UnityEvent();
+            finish.AddPersistentListener(panel.ResetValues);
+            Set(fader, "onFinish", finish);
             Set(panel, "holderFader", fader);
             Set(panel, "infoText", Label("InfoText", holder.transform));
             Set(panel, "loadingText", Label("LoadingText", holder.transform, "Loading"));

@@ -28,6 +28,11 @@ namespace Program.Tests
         {
             SignUpAndLogIn("ann");
             Assert.True(EngineLoop.RunUntil(() => QuestManager.instance.quests.Count == 2, 10));
+            // The player has been to the hub and back Home (the profile bar's Main Menu): still signed in there.
+            EnterHub();
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
+            Assert.Contains("Scene: Home", Screen());
+            Assert.NotNull(AuthManager.Instance.User);
             Play("wait 1", "click UI/MainCanvas/HomeMenu/QuestsButton", "wait 1");
             var screen = Screen();
             Assert.Contains(Panel + "/QuestView/QuestCard(Clone)/QuestTitle: Arcade Champion", screen);
@@ -110,6 +115,13 @@ namespace Program.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("MusicOn"));
             Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVol"));
             Assert.Equal(0.2f, AudioManager.instance.BackgroundMusic.volume);
+            // The resolution steps through the screen's list and the display mode toggles; both are kept when the page opens again.
+            Play("click " + page + "NextResolution", "click " + page + "DisplayModeButton", "click " + page + "CloseButton",
+                "click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
+            Assert.Contains(page + "Resolution: 1600 x 900", Screen());
+            Assert.Contains(page + "DisplayModeButton/Text: Fullscreen", Screen());
+            Assert.Equal((1600, 900, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
+            Assert.Equal((1, 1), (PlayerPrefs.GetInt("positionInResolutionList"), PlayerPrefs.GetInt("isFullScreen")));
         }
 
         [Fact]
@@ -155,25 +167,35 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHome()
+        public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHomeOnce()
         {
-            // The player's default avatar (minted in the default avatars' collection) has 3 skill-boost points when the profile loads.
-            AuthManager.AccountAuth give = () => Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
-                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = true, ["image_url"] = "" }, true);
+            // The player wears the game's non-NFT avatar (a default one); their minted avatar has 3 skill-boost points when
+            // the profile loads.
+            string neonFox = null;
+            AuthManager.AccountAuth give = () => neonFox = Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
+                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = false, ["image_url"] = "" });
             AuthManager.LoggedIn += give;
-            try { SignUpAndLogIn("ann"); }
+            string email;
+            try { email = SignUpAndLogIn("ann"); }
             finally { AuthManager.LoggedIn -= give; }
             Play("wait 2");
+            Assert.True((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"]);
             var popup = "PersistentUI/Canvas/NotificationManager/Notification(Clone)/Panel/";
             var screen = Screen();
             Assert.Contains(popup + "PopupTitleText: Skill Boost", screen);
             Assert.Contains("PopupText:    Your Neon Fox Avatar has 3 points within their 'Skill Boost' Utility.", screen);
-            // OK turns the boost into skill points and clears it on the avatar's NFT.
+            // OK turns the boost into skill points and clears it on that avatar's NFT, so the next login finds none to grant.
             int points = AccountProfile.instance.PlayerStats.SkillPoints;
             Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)/OkButton");
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
             var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
-            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Any(n => n.Metadata.Contains("\"skill_boost\":0"))));
+            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Id == neonFox).Metadata.Contains("\"skill_boost\":0")));
+            Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
+                "click AuthManager/LogInScreen/SignInButton", "type AuthManager/SignInScreen/Email " + email,
+                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
+            Assert.Null(UtilityManager.instance.ReturnAvatarWithSkillBoost());
+            Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
         }
     }
 }
