@@ -126,7 +126,7 @@ namespace Host
             Set(avatar, "thirdPerson", body.AddComponent<StarterAssets.ThirdPersonController>());
         }
 
-        /// <summary>The hub's things to use with E (on the interactor's layer, as the door, apart from each other): a bench,
+        /// <summary>The hub's things to use with E (triggers on the interactor's layer, as the door, apart from each other): a bench,
         /// a crate to pick up, a scooter and the quick-travel terminal, with the quick-travel manager, its areas and buttons (UI/QuickTravel); a jogger on
         /// its round under the NPC manager; and the minimap (UI/Minimap), its map centred under the mask on the player's pin.</summary>
         static void HubObjects(Transform root, Transform ui)
@@ -136,7 +136,7 @@ namespace Host
                 var go = Make(name, root);
                 go.layer = 9;
                 go.transform.position = at;
-                go.AddComponent<SphereCollider>();
+                go.AddComponent<SphereCollider>().isTrigger = true;
                 var usable = go.AddComponent<T>();
                 usable.Prompt = prompt;
                 return usable;
@@ -156,7 +156,7 @@ namespace Host
             var crate = Make("Crate", root);
             crate.layer = 9;
             crate.transform.position = new Vector3(-10f, 0f, -16f);
-            crate.AddComponent<SphereCollider>();
+            crate.AddComponent<SphereCollider>().isTrigger = true;
             crate.AddComponent<Rigidbody>();
             crate.AddComponent<RandomPickUp>().Prompt = "PICK UP";
 

@@ -29,13 +29,15 @@ namespace Program.Tests
             return metadata;
         }
 
-        /// <summary>Gives the signed-in player a High Roller NFT, then restarts the game: the saved session logs in again.</summary>
-        string GiveHighRollerAndRestart()
+        /// <summary>Gives the signed-in player a High Roller NFT; the player logs out (the profile's Log Out) and in again.</summary>
+        string GiveHighRollerAndLogInAgain(string email)
         {
             var wallet = BlockchainApi.instance.GetWalletAddress();
             Game.Backend.AddNft(wallet, "RALVOTIX_HIGH_ROLLERS", HighRoller());
-            Boot();
-            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 60), "the profile didn't load again");
+            Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
+                "click AuthManager/LogInScreen/SignInButton", $"type AuthManager/SignInScreen/Email {email}",
+                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
             return wallet;
         }
 
@@ -49,9 +51,9 @@ namespace Program.Tests
         [Fact]
         public void WardrobeMintsTheDefaultAvatarWithItsApparel()
         {
-            SignUpAndLogIn("ann");
+            var email = SignUpAndLogIn("ann");
             Assert.False(AvatarManager.instance.PlayerHasHighRollerNFT);
-            var wallet = GiveHighRollerAndRestart();
+            var wallet = GiveHighRollerAndLogInAgain(email);
             Assert.True(AvatarManager.instance.PlayerHasHighRollerNFT);
 
             OpenWardrobe();
