@@ -127,8 +127,9 @@ namespace Host
         }
 
         /// <summary>The hub's things to use with E (triggers on the interactor's layer, as the door, apart from each other): a bench,
-        /// a crate to pick up, a scooter and the quick-travel terminal, with the quick-travel manager, its areas and buttons (UI/QuickTravel); a jogger on
-        /// its round under the NPC manager; and the minimap (UI/Minimap), its map centred under the mask on the player's pin.</summary>
+        /// a crate to pick up, a scooter and the quick-travel terminal, with the quick-travel manager, its areas and buttons
+        /// (UI/QuickTravel); a jogger on its round under the NPC manager; and the minimap (UI/Minimap), its map centred under the
+        /// mask on the player's pin.</summary>
         static void HubObjects(Transform root, Transform ui)
         {
             T Usable<T>(string name, string prompt, Vector3 at) where T : Interactable
@@ -191,9 +192,6 @@ namespace Host
                 point.position = at;
                 npcs.joggerPoints.Add(point);
             }
-            npcs.golferPoints = new System.Collections.Generic.List<Transform>();
-            npcs.karterPoints = new System.Collections.Generic.List<Transform>();
-            npcs.wandererPoints = new System.Collections.Generic.List<Transform>();
             var jogger = Make("Jogger", npcs.transform);
             jogger.transform.position = npcs.joggerPoints[0].position;
             jogger.AddComponent<UnityEngine.AI.NavMeshAgent>();
