@@ -45,12 +45,12 @@ namespace UnityEngine
         internal static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 
         /// <summary>A collider this step: its shape (a sphere, or a box from min to max; 2D shapes lie at z 0 with boxes of
-        /// any depth), its body and whether it is tested this step.</summary>
+        /// any depth), its body, whether it is tested this step, and where a sphere moving by its body's velocity came from.</summary>
         sealed class Entry
         {
             public Component collider, body;
             public bool trigger, dynamic, sphere, candidate;
-            public Vector3 centre, min, max;
+            public Vector3 centre, min, max, from;
             public float radius;
             public int order;
             public bool SameShape(Entry o) => o != null && sphere == o.sphere && centre == o.centre && radius == o.radius && min == o.min && max == o.max;
@@ -106,7 +106,9 @@ namespace UnityEngine
                 {
                     var e = Make(c, entries.Count);
                     last.TryGetValue(c, out var before);
-                    e.candidate = !e.SameShape(before) || e.body is Rigidbody rb && !rb.isKinematic && !rb.IsSleeping();
+                    bool moving = e.body is Rigidbody rb && !rb.isKinematic && !rb.IsSleeping();
+                    e.candidate = moving || !e.SameShape(before);
+                    e.from = moving && e.sphere ? e.centre - ((Rigidbody)e.body).velocity * Time.fixedDeltaTime : e.centre;
                     now[c] = e;
                     entries.Add(e);
                 }
@@ -151,16 +153,8 @@ namespace UnityEngine
             bool Meet(Entry a, Entry b, out Vector3 normal, out Vector3 point)
             {
                 normal = point = Vector3.zero;
+                if (a.sphere && b.sphere) return Swept(a, b, out normal, out point);
                 if (a.max.x <= b.min.x || b.max.x <= a.min.x || a.max.y <= b.min.y || b.max.y <= a.min.y || a.max.z <= b.min.z || b.max.z <= a.min.z) return false;
-                if (a.sphere && b.sphere)
-                {
-                    var d = b.centre - a.centre;
-                    float r = a.radius + b.radius;
-                    if (d.sqrMagnitude >= r * r) return false;
-                    normal = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
-                    point = a.centre + normal * a.radius;
-                    return true;
-                }
                 if (a.sphere || b.sphere)
                 {
                     var (s, box) = a.sphere ? (a, b) : (b, a);
@@ -175,6 +169,36 @@ namespace UnityEngine
                 var lo = Max(a.min, b.min); var hi = Min(a.max, b.max);
                 point = (lo + hi) * 0.5f;
                 normal = -FaceNormal(b, point);
+                return true;
+            }
+
+            /// <summary>Two spheres meet where they overlap now, or where their paths this step (a body's velocity times the step)
+            /// brought them together (from touching too), so a fast ball doesn't pass through another. A collision is then
+            /// moved back to where they touched.</summary>
+            static bool Swept(Entry a, Entry b, out Vector3 normal, out Vector3 point)
+            {
+                normal = point = Vector3.zero;
+                var d = b.centre - a.centre;
+                float r = a.radius + b.radius;
+                if (d.sqrMagnitude >= r * r)
+                {
+                    Vector3 start = b.from - a.from, move = d - start;
+                    float mm = move.sqrMagnitude, along = Vector3.Dot(start, move), outside = start.sqrMagnitude - r * r, disc = along * along - mm * outside;
+                    if (mm < 1e-12f || disc < 0f || outside <= 0f && along >= 0f) return false;
+                    float t = outside <= 0f ? 0f : (-along - (float)System.Math.Sqrt(disc)) / mm;
+                    if (t < 0f || t > 1f) return false;
+                    d = start + move * t;
+                    if (!a.trigger && !b.trigger && (a.dynamic || b.dynamic))
+                        foreach (var e in new[] { a, b })
+                        {
+                            var back = (e.from - e.centre) * (1f - t);
+                            if (back == Vector3.zero) continue;
+                            e.body.transform.position += back;
+                            e.centre += back; e.min += back; e.max += back;
+                        }
+                }
+                normal = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
+                point = a.centre + normal * a.radius;
                 return true;
             }
 
@@ -207,8 +231,10 @@ namespace UnityEngine
                 }
                 float overlap = pair.a.radius + pair.b.radius - Vector3.Distance(pair.a.centre, pair.b.centre);
                 if (overlap <= 0f) return;
-                ra.transform.position -= n * (overlap * 0.5f);
-                rb.transform.position += n * (overlap * 0.5f);
+                var push = n * (overlap * 0.5f);
+                ra.transform.position -= push; rb.transform.position += push;
+                pair.a.centre -= push; pair.a.min -= push; pair.a.max -= push;
+                pair.b.centre += push; pair.b.min += push; pair.b.max += push;
             }
 
             /// <summary>Tells self's object (and its body's, where different) of the contact with other.</summary>
