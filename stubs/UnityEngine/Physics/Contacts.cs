@@ -41,6 +41,14 @@ namespace UnityEngine
 
         static bool InScene(Component c) => !c.destroyed && c.gameObject.activeInHierarchy && c.gameObject.sceneData != null && c.gameObject.sceneData.loaded;
 
+        /// <summary>The body on the collider's object or its nearest parent's (as attachedRigidbody, without its copies).</summary>
+        static T BodyOf<T>(Component c) where T : Component
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                foreach (var k in t.gameObject.components) if (k is T body && !body.destroyed) return body;
+            return null;
+        }
+
         internal static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
         internal static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 
@@ -77,7 +85,7 @@ namespace UnityEngine
                 if (flat)
                 {
                     var c2 = (Collider2D)c;
-                    var rb = c2.GetComponentInParent<Rigidbody2D>();
+                    var rb = BodyOf<Rigidbody2D>(c2);
                     e.body = rb; e.dynamic = rb != null; e.trigger = c2.isTrigger;
                     var b = c2.bounds;
                     e.sphere = c2 is CircleCollider2D;
@@ -88,7 +96,7 @@ namespace UnityEngine
                 else
                 {
                     var c3 = (Collider)c;
-                    var rb = c3.attachedRigidbody;
+                    var rb = BodyOf<Rigidbody>(c3);
                     e.body = rb; e.dynamic = rb != null && !rb.isKinematic; e.trigger = c3.isTrigger;
                     var b = c3.bounds;
                     e.sphere = c3 is SphereCollider;
