@@ -64,13 +64,15 @@ namespace UnityEngine
             foreach (var b in bodies) if (!b.isKinematic) b.Step(Time.fixedDeltaTime);
         }
 
+        /// <summary>One step: gravity, drag (as PhysX damps: by 1 / (1 + drag * dt)), constraints, the move, the landing; a
+        /// body at rest (on the ground, or with no gravity) and slower than the sleep threshold then sleeps. A body in the air
+        /// doesn't sleep: it falls.</summary>
         void Step(float dt)
         {
             if (sleeping) return;
-            if (0.5f * (v.sqrMagnitude + w.sqrMagnitude) < SleepEnergy) { Sleep(); return; }
             if (useGravity) v += Physics.gravity * dt;
-            v *= Mathf.Clamp01(1f - drag * dt);
-            w *= Mathf.Clamp01(1f - angularDrag * dt);
+            v *= 1f / (1f + drag * dt);
+            w *= 1f / (1f + angularDrag * dt);
             var c = constraints;
             if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
             if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
@@ -79,13 +81,14 @@ namespace UnityEngine
             if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
             if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
             transform.position += v * dt;
-            if (useGravity) Land();
+            bool resting = !useGravity || Land();
             if (w.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
+            if (resting && 0.5f * (v.sqrMagnitude + w.sqrMagnitude) < SleepEnergy) Sleep();
         }
 
         /// <summary>A body that falls below an active terrain's surface (flat at its height, over its extent from its position)
-        /// rests on it: it stops falling and keeps its speed along the ground.</summary>
-        void Land()
+        /// rests on it: it stops falling and keeps its speed along the ground (true).</summary>
+        bool Land()
         {
             var p = transform.position;
             foreach (var t in ground)
@@ -97,8 +100,9 @@ namespace UnityEngine
                 if (p.x < o.x || p.z < o.z || p.x > o.x + size.x || p.z > o.z + size.z || p.y > h) continue;
                 transform.position = new Vector3(p.x, h, p.z);
                 if (v.y < 0f) v.y = 0f;
-                return;
+                return true;
             }
+            return false;
         }
     }
 
