@@ -8,8 +8,8 @@ namespace UnityEngine
 {
     /// <summary>The physics step: bodies move (Rigidbody), then each world (3D, 2D) finds its contacts. Unity's rules kept:
     /// a pair needs a body on one side at least (Rigidbody, 2D: Rigidbody2D), a collision (neither side a trigger) a
-    /// non-kinematic one; colliders of one body don't meet; the message goes to the collider's object and, where different,
-    /// to its body's object. Only pairs with a side that moved or has an awake body are tested; the contacts found are kept
+    /// non-kinematic one; colliders of one body don't meet; the message goes to the scripts (disabled ones too) of the
+    /// collider's object and, where different, of its body's object. Only pairs with a side that moved or has an awake body are tested; the contacts found are kept
     /// between steps, so Exit is sent when they part. A collider destroyed, disabled or made inactive leaves its contacts
     /// silently.</summary>
     internal static class Contacts
@@ -258,8 +258,16 @@ namespace UnityEngine
                     contacts = phase == "Exit" ? new ContactPoint[0] : new[] { new ContactPoint { point = pair.point, normal = normal } },
                 };
                 var go = self.collider.gameObject;
-                EngineLoop.SendToScripts(go, name, arg);
-                if (self.body != null && self.body.gameObject != go && !self.body.destroyed) EngineLoop.SendToScripts(self.body.gameObject, name, arg);
+                Send(go, name, arg);
+                if (self.body != null && self.body.gameObject != go && !self.body.destroyed) Send(self.body.gameObject, name, arg);
+            }
+
+            /// <summary>Sends a contact message to the scripts of an active object, disabled ones too, as Unity does (so that a
+            /// script may enable itself in response).</summary>
+            static void Send(GameObject go, string name, object arg)
+            {
+                if (!go.activeInHierarchy) return;
+                foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) if (!mb.destroyed) EngineLoop.CallMessage(mb, name, arg);
             }
         }
     }
