@@ -155,9 +155,9 @@ namespace Host
             return ui;
         }
 
-        /// <summary>The player's character under holder: "Player (male)" with its kinematic body, motor, input, animator and customisation,
-        /// its collider (tagged Player, three levels under the holder, as LauncherTrigger looks up the PhotonView), the
-        /// name canvas shown over remote players, and the camera.</summary>
+        /// <summary>The player's character under holder: "Player (male)" with its kinematic body, motor, input, animator and
+        /// customisation, its collider (tagged Player, three levels under the holder, as LauncherTrigger looks up the
+        /// PhotonView), the name canvas shown over remote players, and the camera.</summary>
         static UltimateCharacterLocomotion HubCharacter(Transform holder)
         {
             var body = Make("Player (male)", holder).transform;

@@ -2,8 +2,6 @@
 // boxes, other colliders by their bounds), the contacts they make (Contacts.cs sends OnCollisionEnter/Exit and
 // OnTriggerEnter/Exit each physics step), 3D raycasts and sphere casts against those shapes, and a 2D circle cast that
 // finds the 2D colliders in its way.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
