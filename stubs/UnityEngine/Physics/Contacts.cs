@@ -8,8 +8,8 @@ namespace UnityEngine
 {
     /// <summary>The physics step: bodies move (Rigidbody), then each world (3D, 2D) finds its contacts. Unity's rules kept:
     /// a pair needs a body on one side at least (Rigidbody, 2D: Rigidbody2D), a collision (neither side a trigger) a
-    /// non-kinematic one; colliders of one body don't meet; the message goes to the collider's object and, where different,
-    /// to its body's object. Only pairs with a side that moved or has an awake body are tested; the contacts found are kept
+    /// non-kinematic one; colliders of one body don't meet; the message goes to the scripts (disabled ones too) of the
+    /// collider's object and, where different, of its body's object. Only pairs with a side that moved or has an awake body are tested; the contacts found are kept
     /// between steps, so Exit is sent when they part. A collider destroyed, disabled or made inactive leaves its contacts
     /// silently.</summary>
     internal static class Contacts
@@ -41,16 +41,24 @@ namespace UnityEngine
 
         static bool InScene(Component c) => !c.destroyed && c.gameObject.activeInHierarchy && c.gameObject.sceneData != null && c.gameObject.sceneData.loaded;
 
+        /// <summary>The body on the collider's object or its nearest parent's (as attachedRigidbody, without its copies).</summary>
+        static T BodyOf<T>(Component c) where T : Component
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                foreach (var k in t.gameObject.components) if (k is T body && !body.destroyed) return body;
+            return null;
+        }
+
         internal static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
         internal static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 
         /// <summary>A collider this step: its shape (a sphere, or a box from min to max; 2D shapes lie at z 0 with boxes of
-        /// any depth), its body and whether it is tested this step.</summary>
+        /// any depth), its body, whether it is tested this step, and where a sphere moving by its body's velocity came from.</summary>
         sealed class Entry
         {
             public Component collider, body;
             public bool trigger, dynamic, sphere, candidate;
-            public Vector3 centre, min, max;
+            public Vector3 centre, min, max, from;
             public float radius;
             public int order;
             public bool SameShape(Entry o) => o != null && sphere == o.sphere && centre == o.centre && radius == o.radius && min == o.min && max == o.max;
@@ -77,7 +85,7 @@ namespace UnityEngine
                 if (flat)
                 {
                     var c2 = (Collider2D)c;
-                    var rb = c2.GetComponentInParent<Rigidbody2D>();
+                    var rb = BodyOf<Rigidbody2D>(c2);
                     e.body = rb; e.dynamic = rb != null; e.trigger = c2.isTrigger;
                     var b = c2.bounds;
                     e.sphere = c2 is CircleCollider2D;
@@ -88,7 +96,7 @@ namespace UnityEngine
                 else
                 {
                     var c3 = (Collider)c;
-                    var rb = c3.attachedRigidbody;
+                    var rb = BodyOf<Rigidbody>(c3);
                     e.body = rb; e.dynamic = rb != null && !rb.isKinematic; e.trigger = c3.isTrigger;
                     var b = c3.bounds;
                     e.sphere = c3 is SphereCollider;
@@ -106,7 +114,9 @@ namespace UnityEngine
                 {
                     var e = Make(c, entries.Count);
                     last.TryGetValue(c, out var before);
-                    e.candidate = !e.SameShape(before) || e.body is Rigidbody rb && !rb.isKinematic && !rb.IsSleeping();
+                    bool moving = e.body is Rigidbody rb && !rb.isKinematic && !rb.IsSleeping();
+                    e.candidate = moving || !e.SameShape(before);
+                    e.from = moving && e.sphere ? e.centre - ((Rigidbody)e.body).velocity * Time.fixedDeltaTime : e.centre;
                     now[c] = e;
                     entries.Add(e);
                 }
@@ -151,16 +161,8 @@ namespace UnityEngine
             bool Meet(Entry a, Entry b, out Vector3 normal, out Vector3 point)
             {
                 normal = point = Vector3.zero;
+                if (a.sphere && b.sphere) return Swept(a, b, out normal, out point);
                 if (a.max.x <= b.min.x || b.max.x <= a.min.x || a.max.y <= b.min.y || b.max.y <= a.min.y || a.max.z <= b.min.z || b.max.z <= a.min.z) return false;
-                if (a.sphere && b.sphere)
-                {
-                    var d = b.centre - a.centre;
-                    float r = a.radius + b.radius;
-                    if (d.sqrMagnitude >= r * r) return false;
-                    normal = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
-                    point = a.centre + normal * a.radius;
-                    return true;
-                }
                 if (a.sphere || b.sphere)
                 {
                     var (s, box) = a.sphere ? (a, b) : (b, a);
@@ -175,6 +177,36 @@ namespace UnityEngine
                 var lo = Max(a.min, b.min); var hi = Min(a.max, b.max);
                 point = (lo + hi) * 0.5f;
                 normal = -FaceNormal(b, point);
+                return true;
+            }
+
+            /// <summary>Two spheres meet where they overlap now, or where their paths this step (a body's velocity times the step)
+            /// brought them together (from touching too), so a fast ball doesn't pass through another. A collision is then
+            /// moved back to where they touched.</summary>
+            static bool Swept(Entry a, Entry b, out Vector3 normal, out Vector3 point)
+            {
+                normal = point = Vector3.zero;
+                var d = b.centre - a.centre;
+                float r = a.radius + b.radius;
+                if (d.sqrMagnitude >= r * r)
+                {
+                    Vector3 start = b.from - a.from, move = d - start;
+                    float mm = move.sqrMagnitude, along = Vector3.Dot(start, move), outside = start.sqrMagnitude - r * r, disc = along * along - mm * outside;
+                    if (mm < 1e-12f || disc < 0f || outside <= 0f && along >= 0f) return false;
+                    float t = outside <= 0f ? 0f : (-along - (float)System.Math.Sqrt(disc)) / mm;
+                    if (t < 0f || t > 1f) return false;
+                    d = start + move * t;
+                    if (!a.trigger && !b.trigger && (a.dynamic || b.dynamic))
+                        foreach (var e in new[] { a, b })
+                        {
+                            var back = (e.from - e.centre) * (1f - t);
+                            if (back == Vector3.zero) continue;
+                            e.body.transform.position += back;
+                            e.centre += back; e.min += back; e.max += back;
+                        }
+                }
+                normal = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
+                point = a.centre + normal * a.radius;
                 return true;
             }
 
@@ -207,8 +239,10 @@ namespace UnityEngine
                 }
                 float overlap = pair.a.radius + pair.b.radius - Vector3.Distance(pair.a.centre, pair.b.centre);
                 if (overlap <= 0f) return;
-                ra.transform.position -= n * (overlap * 0.5f);
-                rb.transform.position += n * (overlap * 0.5f);
+                var push = n * (overlap * 0.5f);
+                ra.transform.position -= push; rb.transform.position += push;
+                pair.a.centre -= push; pair.a.min -= push; pair.a.max -= push;
+                pair.b.centre += push; pair.b.min += push; pair.b.max += push;
             }
 
             /// <summary>Tells self's object (and its body's, where different) of the contact with other.</summary>
@@ -224,8 +258,16 @@ namespace UnityEngine
                     contacts = phase == "Exit" ? new ContactPoint[0] : new[] { new ContactPoint { point = pair.point, normal = normal } },
                 };
                 var go = self.collider.gameObject;
-                EngineLoop.SendToScripts(go, name, arg);
-                if (self.body != null && self.body.gameObject != go && !self.body.destroyed) EngineLoop.SendToScripts(self.body.gameObject, name, arg);
+                Send(go, name, arg);
+                if (self.body != null && self.body.gameObject != go && !self.body.destroyed) Send(self.body.gameObject, name, arg);
+            }
+
+            /// <summary>Sends a contact message to the scripts of an active object, disabled ones too, as Unity does (so that a
+            /// script may enable itself in response).</summary>
+            static void Send(GameObject go, string name, object arg)
+            {
+                if (!go.activeInHierarchy) return;
+                foreach (var mb in go.components.OfType<MonoBehaviour>().ToList()) if (!mb.destroyed) EngineLoop.CallMessage(mb, name, arg);
             }
         }
     }
