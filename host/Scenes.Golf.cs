@@ -35,10 +35,17 @@ namespace Host
             Set(end, "dateAndTimeText", Label("DateAndTime", t));
             var main = Make("MainPanel", t).transform;
             Set(end, "mainPanel", main.gameObject);
+            // Each amount sits under its label, so hiding a label (no wager, bonus or fee) hides its amount too.
+            var labels = new Dictionary<string, Transform>();
             foreach (var (field, text) in new[] { ("wagerText", "Wager"), ("wagerAmountText", ""), ("winLossText", ""), ("winLossAmountText", ""),
                 ("bonusText", "Bonus"), ("bonusAmountText", ""), ("houseFeeText", "House fee"), ("houseFeeAmountText", ""),
                 ("totalRALVOTIXText", ""), ("totalRALVOTIXAmountText", ""), ("gainedXPAmountText", ""), ("XPBonusAmountText", "") })
-                Set(end, field, Label(char.ToUpper(field[0]) + field.Substring(1, field.Length - 5), main, text));
+            {
+                var label = Label(char.ToUpper(field[0]) + field.Substring(1, field.Length - 5),
+                    labels.TryGetValue(field.Replace("AmountText", "Text"), out var of) ? of : main, text);
+                labels[field] = label.transform;
+                Set(end, field, label);
+            }
             Set(end, "ralvotixDisabledPanel", Label("ThanksPanel", t).gameObject);
             Set(end, "playAgainButton", Button("PlayAgainButton", t, end.PlayAgainButton, "Play Again"));
             Set(end, "continueButton", Button("ContinueButton", t, end.ContinueButton, "Continue"));
@@ -85,7 +92,8 @@ namespace Host
             par3.dynamicTexts = Make<DynamicTexts>("DynamicTexts", par3.transform);
             var holes = new List<GameObject>();
             var tees = new List<Transform>();
-            var names = heretic ? new[] { "1st", "2nd", "3rd" } : new[] { "3rd", "9th", "13th" };
+            // The launcher's 1st, 2nd and 3rd at Heretic are the course's 4th, 7th and 17th (the celebrations Par3Manager knows).
+            var names = heretic ? new[] { "4th", "7th", "17th" } : new[] { "3rd", "9th", "13th" };
             for (int i = 0; i < 3; i++)
             {
                 var hole = Make("Hole " + names[i], course);
@@ -111,6 +119,7 @@ namespace Host
             var flag = Make("PreviousDistanceFlag", course);
             Label("PrevDistanceText", Canvas("PrevDistanceFlagUI", flag.transform).transform);
             flag.SetActive(false);
+            Set(par3, "golfBall", game.transform.Find("Golf Ball").gameObject);
             Set(par3, "holes", holes);
             Set(par3, "startingPositions", tees);
             var cam = GameObject.Find("BallCam");
@@ -194,6 +203,13 @@ namespace Host
                 Set(hit, "gameController", game.GetComponent<GameController>());
                 Set(hit, "myAnimator", animator);
                 hands.Add(Make<ClubHandHolder>("Hand", animator.transform).transform);
+                // The male golfer's customiser (AvatarManager applies the profile's look to "Player (male)").
+                if (who == "male")
+                {
+                    var look = animator.gameObject.AddComponent<CC.CharacterCustomization>();
+                    look.ApparelTables = ApparelTables(new[] { "Basic" }, new[] { "Basic" }, new[] { "Basic" }, new[] { "Basic" });
+                    look.HairTables = Enumerable.Range(0, 3).Select(_ => HairTable("Style0", "Style1", "Style2")).ToList();
+                }
                 avatars.Add(animator.gameObject);
             }
             var selector = holder.gameObject.AddComponent<AvatarPlayerSelector>();

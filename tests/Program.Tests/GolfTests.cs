@@ -161,8 +161,8 @@ namespace Program.Tests
                 Shot("Environment/Yard Wide Terrain", () => Contact($"Targets/Yard Wide Targets/Zone{ring}/Yards{ring}/InTheMoneyCollider", "OnCollisionEnter"));
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
-            foreach (var text in new[] { "EndMessage: You win!", "WagerAmount: 10.00", "WinLoss: Win", "WinLossAmount: +20.00", "HouseFeeAmount: -1.00",
-                "TotalRALVOTIX: Total RALVOTIX Gained", "TotalRALVOTIXAmount: +19.00" })
+            foreach (var text in new[] { "EndMessage: You win!", "Wager/WagerAmount: 10.00", "WinLoss: Win", "WinLoss/WinLossAmount: +20.00",
+                "HouseFee/HouseFeeAmount: -1.00", "TotalRALVOTIX: Total RALVOTIX Gained", "TotalRALVOTIX/TotalRALVOTIXAmount: +19.00" })
                 Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + (text.StartsWith("End") ? "" : "MainPanel/") + text, screen);
             var game = Assert.Single(GamesOf(wallet));
             Assert.True(game.Settled);
@@ -222,9 +222,10 @@ namespace Program.Tests
             for (int i = 0; i < 3; i++) Shot("Environment/Shrinking Holes Terrain");
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
-            foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLossAmount: -10.00",
-                "MainPanel/TotalRALVOTIX: Total RALVOTIX Lost", "MainPanel/TotalRALVOTIXAmount: -10.00" })
+            foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLoss/WinLossAmount: -10.00",
+                "MainPanel/TotalRALVOTIX: Total RALVOTIX Lost", "MainPanel/TotalRALVOTIX/TotalRALVOTIXAmount: -10.00" })
                 Assert.Contains("PersistentUI/Canvas/EndGamePanel/" + text, screen);
+            Assert.DoesNotContain("HouseFee", screen);
             Assert.False(Assert.Single(GamesOf(wallet)).Settled);
             Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "ShrinkingHoles" && Convert.ToInt64(d["Score"]) == 70);
 
