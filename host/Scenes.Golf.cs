@@ -19,8 +19,13 @@ namespace Host
             ("Gap Wedge", 95, 48), ("Sand Wedge", 80, 52),
         };
 
-        /// <summary>The swing clip's animation events (seconds after the address starts) and the camera's fly-by and celebration clips.</summary>
-        const float SwingHitTime = 1.2f, FlyByTime = 6f;
+        /// <summary>The swing clip's animation events (seconds after the address starts: a backswing held longer fails, as the
+        /// clip comes to the hit before the swipe up) and the camera's fly-by and celebration clips.</summary>
+        const float SwingHitTime = 2f, FlyByTime = 6f;
+
+        /// <summary>Metres in a yard; the width of a target's centre ring (each ring outside it is as much wider), the depth
+        /// of its flat collider on the ground, and the width of a Par 3 hole's cup ring.</summary>
+        const float Yard = 0.9144f, RingWidth = 8f, RingDepth = 0.1f, CupWidth = 6f;
 
         /// <summary>Home's golf objects on the persistent canvas: the results panel (J30) and its loading overlay.</summary>
         static partial void HomeGolf(Transform ui, Transform menu, Transform canvas)
@@ -59,14 +64,20 @@ namespace Host
             var game = GolfController(out var terrain);
             var targets = Make<TargetsManager>("Targets Manager", game.transform.Find("Managers"));
             var root = Make("Targets").transform;
-            targets.practiceTargets = TargetGroup("Practice Targets", root, ("Target", 1));
-            targets.targetGolfTargets = TargetGroup("Target Golf Targets", root, ("Target Middle", 1), ("Target Left", 2), ("Target Right", 2));
-            targets.shrinkingHoleTargets = TargetGroup("Shrinking Hole Targets", root, ("Hole Middle", 1), ("Hole Left", 2));
+            // Down the range from the tee (at the origin, shots go along z): the middle targets straight ahead, the others
+            // 20 degrees to either side.
+            targets.practiceTargets = TargetGroup("Practice Targets", root, ("Target", 1, new Vector3(0f, 0f, 95f)));
+            targets.targetGolfTargets = TargetGroup("Target Golf Targets", root, ("Target Middle", 1, new Vector3(0f, 0f, 95f)),
+                ("Target Left", 2, new Vector3(-48f, 0f, 132f)), ("Target Right", 2, new Vector3(48f, 0f, 132f)));
+            targets.shrinkingHoleTargets = TargetGroup("Shrinking Hole Targets", root, ("Hole Middle", 1, new Vector3(0f, 0f, 95f)),
+                ("Hole Left", 2, new Vector3(-48f, 0f, 132f)));
+            // Yard Wide's zones lie across the range by distance: 50-100, 150-200, 250-300 and past 300 yards.
             var yards = Make("Yard Wide Targets", root);
-            for (int ring = 1; ring <= 4; ring++)
+            foreach (var (ring, from, to) in new[] { (1, 50f, 100f), (2, 150f, 200f), (3, 250f, 300f), (4, 300f, 400f) })
             {
                 var collider = Make<InTheMoneyCollider>("InTheMoneyCollider", Make("Yards" + ring, Make("Zone" + ring, yards.transform).transform).transform);
-                collider.gameObject.AddComponent<SphereCollider>();
+                collider.transform.position = new Vector3(0f, 0f, (from + to) / 2f * Yard);
+                Ground(collider.gameObject, 200f, (to - from) * Yard);
                 Set(collider, "ringNumber", ring);
                 Set(collider, "band", 1);
             }
@@ -104,10 +115,13 @@ namespace Host
                 Label("ElevationText", ui.transform);
                 var cup = Make("Hole", hole.transform);
                 Make("MaskHole", cup.transform);
-                Make<holeCollider>("HoleCollider", cup.transform).gameObject.AddComponent<SphereCollider>();
+                // The cup's trigger and its ring on the green, wide enough for a ball that comes down or rolls onto it.
+                var inHole = Make<holeCollider>("HoleCollider", cup.transform).gameObject.AddComponent<SphereCollider>();
+                inHole.isTrigger = true;
+                inHole.radius = CupWidth / 2f;
                 Make("CameraPos", cup.transform);
                 var money = Make<InTheMoneyCollider>("InTheMoneyCollider", Make("CupRing", cup.transform).transform);
-                money.gameObject.AddComponent<SphereCollider>();
+                Ground(money.gameObject, CupWidth, CupWidth);
                 Set(money, "ringNumber", 1);
                 Set(money, "band", 1);
                 Make<FlagCollider>("Flag", hole.transform);
@@ -133,20 +147,23 @@ namespace Host
             }
         }
 
-        /// <summary>The targets of one mode: each with its rings (CenterRing scores ring 1, ring1..ring4 score 2..5), the glow
-        /// of each ring and the mask; band is the target's multiplier (1 middle, 2 beside it).</summary>
-        static GameObject TargetGroup(string name, Transform parent, params (string name, int band)[] targets)
+        /// <summary>The targets of one mode at their places: each with its rings (CenterRing scores ring 1, ring1..ring4 score
+        /// 2..5), the glow of each ring and the mask; band is the target's multiplier (1 middle, 2 beside it). A ring is a flat
+        /// square on the ground (the engine meets boxes), each wider than the one inside it; a ball that comes down in the
+        /// middle meets them all at once, the centre first, and the first scores.</summary>
+        static GameObject TargetGroup(string name, Transform parent, params (string name, int band, Vector3 at)[] targets)
         {
             var group = Make(name, parent);
-            foreach (var (targetName, band) in targets)
+            foreach (var (targetName, band, at) in targets)
             {
                 var target = Make<Target>(targetName, group.transform).transform;
+                target.position = at;
                 var rings = new[] { "CenterRing", "ring1", "ring2", "ring3", "ring4" };
                 for (int i = 0; i < rings.Length; i++)
                 {
                     var ring = Make(rings[i], target);
                     var collider = Make<InTheMoneyCollider>("InTheMoneyCollider", ring.transform);
-                    collider.gameObject.AddComponent<SphereCollider>();
+                    Ground(collider.gameObject, RingWidth * (i + 1), RingWidth * (i + 1));
                     Set(collider, "ringNumber", i + 1);
                     Set(collider, "band", band);
                     Make<ParticleSystem>("Glow", ring.transform);
@@ -155,6 +172,15 @@ namespace Host
             }
             group.SetActive(false);
             return group;
+        }
+
+        /// <summary>A flat box collider of the given width (x) and length (z) whose top lies on the ground at the object's
+        /// place, so that a ball meets it as it comes down there, not in the air above (a ring's contact stops the ball).</summary>
+        static void Ground(GameObject ring, float width, float length)
+        {
+            var box = ring.AddComponent<BoxCollider>();
+            box.size = new Vector3(width, RingDepth, length);
+            box.center = new Vector3(0f, -RingDepth / 2f, 0f);
         }
 
         /// <summary>What every golf scene holds: the camera rig, the ball on its tee, the golfer (male and female avatars with
@@ -166,13 +192,15 @@ namespace Host
             var g = game.transform;
             var start = Make("BallAndPlayerStartPos", g).transform;
             Make("GolfBallTee", start).SetActive(false);
-            var aimPoint = Make("AimPoint", start).transform;
 
             var ball = Make("Golf Ball", g);
             ball.transform.position = start.position;
             var body = ball.AddComponent<Rigidbody>();
             body.isKinematic = true;
-            ball.AddComponent<SphereCollider>().sharedMaterial = new PhysicMaterial { name = "Golf Ball", bounciness = 1f };
+            // A golf ball's size: on the tee it sits clear of the ground, which it meets when it comes down.
+            var ballShape = ball.AddComponent<SphereCollider>();
+            ballShape.radius = 0.021f;
+            ballShape.sharedMaterial = new PhysicMaterial { name = "Golf Ball", bounciness = 1f };
             ball.AddComponent<BallData>();
             var mover = ball.AddComponent<MoveBall>();
             mover.waterSplashPrefab = Make("WaterSplash", ball.transform);
@@ -191,6 +219,8 @@ namespace Host
             // The golfer: the event marshaller picks the avatar of the profile's gender; the swing clip hits the ball.
             var holder = Make<AnimationEventMarshaller>("Player Avatar Holder", g);
             var characters = Make("PlayerCharacters", holder.transform).transform;
+            // The shot leaves along the aim point's forward, which turns with the golfer as the aim slider turns him.
+            var aimPoint = Make("AimPoint", holder.transform).transform;
             var hands = new List<Transform>();
             var avatars = new List<GameObject>();
             foreach (var who in new[] { "male", "female" })
@@ -238,7 +268,10 @@ namespace Host
             var main = Make("Main", canvas).transform;
             var power = Make<Slider>("Power Slider", main);
             Make<Image>("Fill", Make("Fill Area", power.transform).transform);
-            var aim = Make<Slider>("Aim Slider", main).gameObject.AddComponent<AimControl>();
+            var aimSlider = Make<Slider>("Aim Slider", main);
+            aimSlider.minValue = -1f;
+            var aim = aimSlider.gameObject.AddComponent<AimControl>();
+            aimSlider.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<float>)(_ => aim.Aim()));
             Set(aim, "BallTransform", ball.transform);
             Set(aim, "PlayerAvatarHolderTransform", holder.transform);
             Set(aim, "AimPoint", aimPoint);
@@ -363,7 +396,7 @@ namespace Host
             {
                 var ground = Make<Terrain>(name, grounds);
                 ground.transform.position = new Vector3(-500f, 0f, -100f);
-                ground.gameObject.AddComponent<Collider>();
+                ground.gameObject.AddComponent<TerrainCollider>();
                 // The ground is rough: the ball that lands on it is slowed by the rough's drag until it stops.
                 var rough = new Texture2D(4, 4) { name = "Rough" };
                 ground.terrainData = new TerrainData { terrainLayers = new[] { new TerrainLayer { diffuseTexture = rough } } };

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Host;
 using static Host.Scenes;
 using UnityEngine;
@@ -10,72 +12,42 @@ namespace Program.Tests
 {
     public class GolfTests : TestGame
     {
-        /// <summary>From the start to a golf scene as the launcher opens it: the mode it sets for the launcher's game and mode,
-        /// for an arcade mode what its wager panel sets as it opens (RALVOTIX, the second level) and the wager (0 for Free
-        /// Play; with a wager, Start Game first creates the single-player game on the server), then the bundle's scene,
-        /// loaded as DownloadAssetBundle loads it.</summary>
-        void StartGolf(Action setMode, string scene, GolfArcadeModes? arcade = null, float wager = 0)
+        /// <summary>From the hub's golf portal (E at its trigger) to the launcher's button of a mode; an arcade mode's wager
+        /// panel then starts the game (free play, unless wager says otherwise), and the bundle's scene loads.</summary>
+        void StartGolf(string mode, string scene, Action wager = null)
         {
-            SignUpAndLogIn();
-            setMode();
-            if (arcade is GolfArcadeModes mode)
-            {
-                Assert.True(EngineLoop.RunUntil(() => BlockchainApi.instance.MetakeepWalletTokenDatas.Count > 0, 10), "no wallet balances");
-                BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
-                GameModeSettings.instance.golfWagerOptionSelected = GameModeSettings.instance.GolfArcadeModeSettings[(int)mode].WagerOptions[1];
-                GameModeSettings.instance.WagerAmount = wager;
-                if (wager > 0)
-                {
-                    var game = BlockchainApi.instance.CreateSPGame(wager, BlockchainApi.instance.ActiveTokenData.contractAddress);
-                    Assert.True(EngineLoop.RunUntil(() => game.IsCompleted, 10));
-                    GameModeSettings.instance.CurrentGameId = game.Result;
-                }
-            }
-            LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene(scene));
+            EnterHub();
+            Play("enter Hub/LauncherManager/Triggers/Golf/AllGolfLauncherTrigger", "key E", $"click Hub/LauncherUI/AllGolfUI/{mode}Button", "wait 5");
+            if (wager != null) wager();
+            else if (mode != "GolfPractice") Play("click Hub/PoolUI/WagerPanel/FreePlayButton");
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().path == scene, 10), "the golf scene didn't load");
             EngineLoop.Run(1f);
         }
 
-        static GameController Controller => GameObject.Find("Game Controller").GetComponent<GameController>();
-        static GameObject Ball => GameObject.Find("Golf Ball");
+        /// <summary>Wagers the amount at the open wager panel and starts the game.</summary>
+        void Wager(int amount) => Play($"type Hub/PoolUI/WagerPanel/BetAmount {amount}", "wait 2", "click Hub/PoolUI/WagerPanel/StartButton");
 
-        /// <summary>A swipe: press, drag down (the backswing charges the meter), then up past the press point, and release;
-        /// the swing clip then hits the ball.</summary>
-        void Swing()
+        static GameController Controller => GameObject.Find("Game Controller").GetComponent<GameController>();
+
+        /// <summary>A swipe from the console: aim (the aim slider turns the golfer), press, drag down (the backswing charges the
+        /// meter for the seconds given, which set the power), then up past the press point, and release; the swing clip then
+        /// hits the ball.</summary>
+        void Swing(float charge, float aim = 0f)
         {
             Assert.True(EngineLoop.RunUntil(() => Controller.GetSwingManager().swipeReady, 15), "the swing isn't ready");
-            Input.mousePosition = new Vector3(960f, 600f, 0f);
-            Input.Press(KeyCode.Mouse0);
-            EngineLoop.Step();
-            Input.mousePosition = new Vector3(960f, 300f, 0f);
-            EngineLoop.Run(0.5f);
-            Input.mousePosition = new Vector3(960f, 700f, 0f);
-            EngineLoop.Step();
-            Input.Release(KeyCode.Mouse0);
+            Play($"slide Game Controller/Canvas/Main/Aim Slider {aim}", "mouse 960 600", "press Mouse0", "mouse 960 300", $"wait {charge}",
+                "mouse 960 700", "release Mouse0");
             Assert.True(EngineLoop.RunUntil(() => Controller.GetShotManager().ballHit, 3), "the ball wasn't hit");
         }
 
-        /// <summary>A shot that comes down on the collider at path (the ground, a target's ring, the cup): the engine's contact,
-        /// sent to the scripts on both sides as the ball reaches the ground; when the shot has ended and the ball is back on
-        /// the tee, the contact ends.</summary>
-        void Shot(string path, Action landed = null, Action ended = null)
+        /// <summary>A shot: the swing, the flight and the landing (what the ball meets there is the engine's); when the ball has
+        /// stopped, ended runs before it goes back to the tee.</summary>
+        void Shot(float charge, float aim = 0f, Action ended = null)
         {
-            Swing();
-            Assert.True(EngineLoop.RunUntil(() => Ball.transform.position.y <= 0f, 10), "the ball didn't come down");
-            Contact(path, "OnCollisionEnter");
-            landed?.Invoke();
+            Swing(charge, aim);
             Assert.True(EngineLoop.RunUntil(() => Controller.GetShotManager().shotEnded, 30), "the ball didn't stop");
             ended?.Invoke();
             Assert.True(EngineLoop.RunUntil(() => !Controller.GetShotManager().ballHit, 10), "the shot didn't end");
-            Contact(path, "OnCollisionExit");
-        }
-
-        static void Contact(string path, string message)
-        {
-            var other = GameObject.Find(path);
-            bool trigger = message.StartsWith("OnTrigger");
-            EngineLoop.SendToScripts(other, message, trigger ? Ball.GetComponent<Collider>() : new Collision { collider = Ball.GetComponent<Collider>() });
-            EngineLoop.SendToScripts(Ball, message, trigger ? other.GetComponent<Collider>() : new Collision { collider = other.GetComponent<Collider>() });
         }
 
         /// <summary>The documents of a Firestore collection, as the services hold them.</summary>
@@ -90,45 +62,47 @@ namespace Program.Tests
         static System.Collections.Generic.List<global::Backend.Game> GamesOf(string wallet) =>
             Game.Backend.Games.Where(g => g.Players.Contains(wallet, StringComparer.OrdinalIgnoreCase)).ToList();
 
-        const string Practice = "Targets/Practice Targets/Target/", Middle = "Targets/Target Golf Targets/Target Middle/", Left = "Targets/Target Golf Targets/Target Left/";
-
-        /// <summary>The driving range (the launcher's golf mode 0): each swing counts a shot, a landing on a target's ring shows
-        /// its reward, and the ball comes back to the tee for the next shot.</summary>
+        /// <summary>The driving range (the launcher's golf mode 0, from the hub): each swing counts a shot and shows its distance,
+        /// a landing on a target's ring shows its reward, and the ball comes back to the tee for the next shot.</summary>
         [Fact]
         public void PracticeCountsShotsAndScoresTheTargets()
         {
-            StartGolf(ModeSelector.SetPraticeModeFree, Scenes.GolfTargetScene);
-            var tee = Ball.transform.position;
-            Shot(Practice + "CenterRing/InTheMoneyCollider", () =>
+            SignUpAndLogIn();
+            StartGolf("GolfPractice", Scenes.GolfTargetScene);
+            var tee = Controller.GetMoveBall().transform.position;
+            Shot(0.4f, ended: () =>
             {
                 Assert.Contains("Game Controller/Canvas/Main/FreePlayShots: Shots taken: 1", Screen());
                 Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Ring 1!"), 3), Screen());
             });
-            Assert.Equal(tee, Ball.transform.position);
-            Swing();
-            Assert.Contains("Shots taken: 2", Screen());
+            Assert.Equal(tee, Controller.GetMoveBall().transform.position);
+            Shot(0.5f, ended: () =>
+            {
+                var screen = Screen();
+                Assert.Contains("Shots taken: 2", screen);
+                var shown = Regex.Match(screen, @"BallDistanceCanvas/BallDistance: ([0-9.]+)m");
+                Assert.InRange(float.Parse(shown.Groups[1].Value, CultureInfo.InvariantCulture), 110f, 150f);
+            });
         }
 
-        /// <summary>Target golf with the default level (5 shots, 100 to win): rings score by ring and band, landings in a row
-        /// multiply, a miss scores 0 and breaks the run; the round ends with the result saved and shown.</summary>
+        /// <summary>Target golf with the default level (5 shots, 100 to win), played for free: rings score by ring and band (the
+        /// middle target straight ahead, the left one aimed at), landings in a row multiply, a miss scores 0 and breaks the run;
+        /// the round ends with the result saved and shown.</summary>
         [Fact]
         public void TargetGolfRoundScoresRingsAndEndsWithTheResult()
         {
-            StartGolf(ModeSelector.SetArcadeModeTargetGolf, Scenes.GolfTargetScene, GolfArcadeModes.TargetGolf);
-            // Ring 1 (50) x band 1; ring 2 (40) x 1 x 2 in a row; a miss; ring 5 (10) x band 2; ring 1 (50) x 2 x 2 in a row.
-            var landings = new[] { Middle + "CenterRing/InTheMoneyCollider", Middle + "ring1/InTheMoneyCollider", "Environment/Target Golf Terrain",
-                Left + "ring4/InTheMoneyCollider", Left + "CenterRing/InTheMoneyCollider" };
-            foreach (var landing in landings)
-            {
-                Shot(landing);
-                if (landing == landings[3])
-                {
-                    var board = Screen();
-                    foreach (var (shot, score) in new[] { (1, "50"), (2, "80"), (3, "0"), (4, "20"), (5, "--") })
-                        Assert.Contains($"Scoreboard/Shot{shot}: {score}", board);
-                    Assert.Contains("Scoreboard/Total: 150", board);
-                }
-            }
+            SignUpAndLogIn();
+            StartGolf("TargetGolf", Scenes.GolfTargetScene);
+            // Ring 1 (50) x band 1; ring 2 (40) x 1 x 2 in a row; a miss (long); ring 5 (10) x band 2; ring 1 (50) x 2 x 2 in a row.
+            // The middle target is 95 m out, the left one 140 m out 20 degrees to the left (the aim slider's -0.267 of 75 degrees);
+            // its ring 5 is 16-20 m from its centre, as is a landing 148 m out 26.6 degrees to the left.
+            foreach (var (charge, aim) in new[] { (0.4f, 0f), (0.4f, -0.048f), (0.55f, 0f), (0.6333f, -0.354f) })
+                Shot(charge, aim);
+            var board = Screen();
+            foreach (var (shot, score) in new[] { (1, "50"), (2, "80"), (3, "0"), (4, "20"), (5, "--") })
+                Assert.Contains($"Scoreboard/Shot{shot}: {score}", board);
+            Assert.Contains("Scoreboard/Total: 150", board);
+            Shot(0.6f, -0.267f);
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: You win!", screen);
@@ -149,16 +123,15 @@ namespace Program.Tests
             string wallet = BlockchainApi.instance.GetWalletAddress();
             Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
             Game.Backend.SetBalance(wallet, "MATIC", 1);
-            EnterHub();
-            Play("enter Hub/LauncherManager/Triggers/Golf/AllGolfLauncherTrigger", "key E", "click Hub/LauncherUI/AllGolfUI/YardWideButton", "wait 5");
-            Assert.Contains("Hub/PoolUI/WagerPanel/shotsNumber: 3", Screen());
-            Play("type Hub/PoolUI/WagerPanel/BetAmount 10", "wait 2", "click Hub/PoolUI/WagerPanel/StartButton");
-            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().path == Scenes.GolfTargetScene, 10), "the golf scene didn't load");
-            EngineLoop.Run(1f);
+            StartGolf("YardWide", Scenes.GolfTargetScene, () =>
+            {
+                Assert.Contains("Hub/PoolUI/WagerPanel/shotsNumber: 3", Screen());
+                Wager(10);
+            });
             Assert.Equal(90, Game.Backend.GetBalance(wallet, "RALVOTIX"));
             // 300+ yards (80), then 150-200 (30) x 2 in a row, then 50-100 (10) x 3 in a row: 170.
-            foreach (var ring in new[] { 4, 2, 1 })
-                Shot("Environment/Yard Wide Terrain", () => Contact($"Targets/Yard Wide Targets/Zone{ring}/Yards{ring}/InTheMoneyCollider", "OnCollisionEnter"));
+            foreach (var charge in new[] { 1.3f, 0.6833f, 0.35f })
+                Shot(charge);
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             foreach (var text in new[] { "EndMessage: You win!", "Wager/WagerAmount: 10.00", "WinLoss: Win", "WinLoss/WinLossAmount: +20.00",
@@ -182,16 +155,15 @@ namespace Program.Tests
         [Fact]
         public void Par3ShowsTheDistanceToTheHoleAndCelebratesAHoleInOne()
         {
-            StartGolf(() =>
+            SignUpAndLogIn();
+            StartGolf("HighHill3rd", Scenes.HighHillScene);
+            // The hole is 120 m out; the pitching wedge's short swing comes down about 76 m out, the longer one on the cup.
+            Shot(0.4f, ended: () =>
             {
-                PlayerPrefs.SetInt("Par3HoleSelected", 0);
-                ModeSelector.SetArcadeModePar3();
-                ModeSelector.Par3GameMode = Par3Modes.HighHill3rd;
-            }, Scenes.HighHillScene, GolfArcadeModes.Par3);
-            const string hole = "Course/Hole 3rd/Hole/";
-            Shot("Environment/Course Terrain", ended: () =>
-                Assert.True(EngineLoop.RunUntil(() => Screen().Contains($"BallDistanceCanvas/BallDistance: {Controller.GetPar3Manager().GetDistanceToHole():F2}m"), 1), Screen()));
-            Shot("Environment/Course Terrain", () => { Contact(hole + "HoleCollider", "OnTriggerEnter"); Contact(hole + "CupRing/InTheMoneyCollider", "OnCollisionEnter"); });
+                Assert.True(EngineLoop.RunUntil(() => Screen().Contains($"BallDistanceCanvas/BallDistance: {Controller.GetPar3Manager().GetDistanceToHole():F2}m"), 1), Screen());
+                Assert.InRange(Controller.GetPar3Manager().GetDistanceToHole(), 30f, 60f);
+            });
+            Shot(0.65f);
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Hole in one!"), 2), Screen());
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
@@ -205,21 +177,16 @@ namespace Program.Tests
         [Fact]
         public void WageredShrinkingHolesLossAndAFailedRewager()
         {
-            string wallet = null;
-            StartGolf(() =>
-            {
-                wallet = BlockchainApi.instance.GetWalletAddress();
-                Game.Backend.SetBalance(wallet, "RALVOTIX", 10);
-                var balances = BlockchainApi.instance.GetTokenBalances();
-                Assert.True(EngineLoop.RunUntil(() => balances.IsCompleted, 10));
-                ModeSelector.SetArcadeModeShrinkingHoles();
-            }, Scenes.GolfTargetScene, GolfArcadeModes.ShrinkingHoles, 10);
-            const string hole = "Targets/Shrinking Hole Targets/Hole Middle/";
-            // Size 100 (10), then size 80 (30) x 2 in a row, then three misses: 70, short of 100.
-            Shot(hole + "CenterRing/InTheMoneyCollider");
-            Assert.Equal(80, GameObject.Find(hole.TrimEnd('/')).GetComponent<Target>().decreasedAmount);
-            Shot(hole + "CenterRing/InTheMoneyCollider");
-            for (int i = 0; i < 3; i++) Shot("Environment/Shrinking Holes Terrain");
+            SignUpAndLogIn();
+            string wallet = BlockchainApi.instance.GetWalletAddress();
+            Game.Backend.SetBalance(wallet, "RALVOTIX", 10);
+            Game.Backend.SetBalance(wallet, "MATIC", 1);
+            StartGolf("ShrinkingHoles", Scenes.GolfTargetScene, () => Wager(10));
+            // Size 100 (10), then size 80 (30) x 2 in a row on the middle hole 95 m out, then three long misses: 70, short of 100.
+            Shot(0.4f);
+            Assert.Equal(80, GameObject.Find("Targets/Shrinking Hole Targets/Hole Middle").GetComponent<Target>().decreasedAmount);
+            Shot(0.4f);
+            for (int i = 0; i < 3; i++) Shot(0.55f);
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLoss/WinLossAmount: -10.00",
@@ -230,7 +197,7 @@ namespace Program.Tests
             Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "ShrinkingHoles" && Convert.ToInt64(d["Score"]) == 70);
 
             Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton", "wait 1");
-            Assert.StartsWith("Wagering with RALVOTIX failed.", Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
+            Assert.StartsWith("You don't have enough tokens to place a wager.", Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
             Assert.True(RunUntilReal(() => SceneManager.GetActiveScene().name == "MetaverseHubBuilding"), "not back in the hub");
             Assert.Single(GamesOf(wallet));
         }
