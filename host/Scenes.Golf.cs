@@ -25,7 +25,7 @@ namespace Host
 
         /// <summary>Metres in a yard; the width of a target's centre ring (each ring outside it is as much wider), the depth
         /// of its flat collider on the ground, and the width of a Par 3 hole's cup ring.</summary>
-        const float Yard = 0.9144f, RingWidth = 8f, RingDepth = 0.1f, CupWidth = 6f;
+        const float Yard = 0.9144f, RingWidth = 16f, RingDepth = 0.1f, CupWidth = 10f;
 
         /// <summary>Home's golf objects on the persistent canvas: the results panel (J30) and its loading overlay.</summary>
         static partial void HomeGolf(Transform ui, Transform menu, Transform canvas)
@@ -64,13 +64,13 @@ namespace Host
             var game = GolfController(out var terrain);
             var targets = Make<TargetsManager>("Targets Manager", game.transform.Find("Managers"));
             var root = Make("Targets").transform;
-            // Down the range from the tee (at the origin, shots go along z): the middle targets straight ahead, the others
-            // 20 degrees to either side.
-            targets.practiceTargets = TargetGroup("Practice Targets", root, ("Target", 1, new Vector3(0f, 0f, 95f)));
-            targets.targetGolfTargets = TargetGroup("Target Golf Targets", root, ("Target Middle", 1, new Vector3(0f, 0f, 95f)),
-                ("Target Left", 2, new Vector3(-48f, 0f, 132f)), ("Target Right", 2, new Vector3(48f, 0f, 132f)));
-            targets.shrinkingHoleTargets = TargetGroup("Shrinking Hole Targets", root, ("Hole Middle", 1, new Vector3(0f, 0f, 95f)),
-                ("Hole Left", 2, new Vector3(-48f, 0f, 132f)));
+            // Down the range from the tee (at the origin, shots go along z): the middle targets 100 m straight ahead, the
+            // others 160 m out, 35 degrees to either side.
+            Vector3 middle = new Vector3(0f, 0f, 100f), left = new Vector3(-91.8f, 0f, 131f), right = new Vector3(91.8f, 0f, 131f);
+            targets.practiceTargets = TargetGroup("Practice Targets", root, ("Target", 1, middle));
+            targets.targetGolfTargets = TargetGroup("Target Golf Targets", root, ("Target Middle", 1, middle), ("Target Left", 2, left),
+                ("Target Right", 2, right));
+            targets.shrinkingHoleTargets = TargetGroup("Shrinking Hole Targets", root, ("Hole Middle", 1, middle), ("Hole Left", 2, left));
             // Yard Wide's zones lie across the range by distance: 50-100, 150-200, 250-300 and past 300 yards.
             var yards = Make("Yard Wide Targets", root);
             foreach (var (ring, from, to) in new[] { (1, 50f, 100f), (2, 150f, 200f), (3, 250f, 300f), (4, 300f, 400f) })
@@ -317,12 +317,15 @@ namespace Host
                 club.loft = c.loft;
                 return club;
             }).ToList();
-            var clubDisplay = Make<Button>("ClubDisplay", bag.transform).gameObject;
-            Make<Image>("ClubImage", clubDisplay.transform);
-            var panel = Make("Panel", clubDisplay.transform).transform;
-            Label("ClubNameText", panel);
-            Label("ApproxDistText", panel);
-            clubDisplay.SetActive(false);
+            // The bag's tile (a prefab): the player picks a club by clicking its tile.
+            var clubDisplay = UnityEngine.SceneManagement.SceneManager.MakePrefab("ClubDisplay", tile =>
+            {
+                tile.AddComponent<Button>();
+                Make<Image>("ClubImage", tile.transform);
+                var panel = Make("Panel", tile.transform).transform;
+                Label("ClubNameText", panel);
+                Label("ApproxDistText", panel);
+            });
             Set(display, "ClubDisplay", clubDisplay);
             clubs.ClubSelection = bag.gameObject;
             var clubButton = Make<Button>("ClubSelectButton", main);

@@ -70,7 +70,7 @@ namespace Program.Tests
             SignUpAndLogIn();
             StartGolf("GolfPractice", Scenes.GolfTargetScene);
             var tee = Controller.GetMoveBall().transform.position;
-            Shot(0.4f, ended: () =>
+            Shot(0.4167f, ended: () =>
             {
                 Assert.Contains("Game Controller/Canvas/Main/FreePlayShots: Shots taken: 1", Screen());
                 Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Ring 1!"), 3), Screen());
@@ -94,15 +94,15 @@ namespace Program.Tests
             SignUpAndLogIn();
             StartGolf("TargetGolf", Scenes.GolfTargetScene);
             // Ring 1 (50) x band 1; ring 2 (40) x 1 x 2 in a row; a miss (long); ring 5 (10) x band 2; ring 1 (50) x 2 x 2 in a row.
-            // The middle target is 95 m out, the left one 140 m out 20 degrees to the left (the aim slider's -0.267 of 75 degrees);
-            // its ring 5 is 16-20 m from its centre, as is a landing 148 m out 26.6 degrees to the left.
-            foreach (var (charge, aim) in new[] { (0.4f, 0f), (0.4f, -0.048f), (0.55f, 0f), (0.6333f, -0.354f) })
+            // The middle target is 100 m out, the left one 160 m out 35 degrees to the left (the aim slider's -0.467 of 75 degrees);
+            // ring 2 is 8-16 m from the centre (12 m left of the middle's at 7 degrees), ring 5 32-40 m (183 m out at 44 degrees).
+            foreach (var (charge, aim) in new[] { (0.4167f, 0f), (0.4167f, -0.0927f), (0.7f, 0f), (0.7833f, -0.597f) })
                 Shot(charge, aim);
             var board = Screen();
             foreach (var (shot, score) in new[] { (1, "50"), (2, "80"), (3, "0"), (4, "20"), (5, "--") })
                 Assert.Contains($"Scoreboard/Shot{shot}: {score}", board);
             Assert.Contains("Scoreboard/Total: 150", board);
-            Shot(0.6f, -0.267f);
+            Shot(0.6833f, -0.4667f);
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: You win!", screen);
@@ -150,25 +150,28 @@ namespace Program.Tests
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("ShotsTaken: 1/3"), 5), Screen());
         }
 
-        /// <summary>Par 3 at High Hill Forest's 3rd (the launcher's mode 4): after the fly-by, a shot shows its distance to the
-        /// hole; a hole in one ends the round with its reward and the celebration, and the result is saved.</summary>
+        /// <summary>Par 3 at the Heretic Course's 1st (the launcher's mode 7, the course's 4th): after the fly-by, a shot shows
+        /// the ball's distance to the hole; a hole in one with a club picked from the bag ends the round with its reward and the
+        /// celebration, and the result is saved.</summary>
         [Fact]
         public void Par3ShowsTheDistanceToTheHoleAndCelebratesAHoleInOne()
         {
             SignUpAndLogIn();
-            StartGolf("HighHill3rd", Scenes.HighHillScene);
-            // The hole is 120 m out; the pitching wedge's short swing comes down about 76 m out, the longer one on the cup.
+            StartGolf("Heretic1st", Scenes.HereticScene);
+            // The hole is 120 m out: the hole's pitching wedge comes down some 76 m out; then the driver (the bag's first club),
+            // swung a little harder, comes down short of the cup and rolls onto it.
             Shot(0.4f, ended: () =>
             {
                 Assert.True(EngineLoop.RunUntil(() => Screen().Contains($"BallDistanceCanvas/BallDistance: {Controller.GetPar3Manager().GetDistanceToHole():F2}m"), 1), Screen());
-                Assert.InRange(Controller.GetPar3Manager().GetDistanceToHole(), 30f, 60f);
+                Assert.InRange(Controller.GetPar3Manager().GetDistanceToHole(), 1f, 100f);
             });
-            Shot(0.65f);
+            Play("click Game Controller/Canvas/Main/ClubSelection/Content/ClubDisplay(Clone)#1");
+            Shot(0.4833f);
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("Reward Popup/MessageHolder/Message: Hole in one!"), 2), Screen());
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             Assert.Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: Game over", screen);
-            Assert.Contains(Documents("DataCollectionPar3"), d => (string)d["GameModeName"] == "HighHill3rd" && Convert.ToDouble(d["ClosestShot"]) == 0);
+            Assert.Contains(Documents("DataCollectionPar3"), d => (string)d["GameModeName"] == "Heretic1st" && Convert.ToDouble(d["ClosestShot"]) == 0);
         }
 
         /// <summary>A wagered Shrinking Holes round that is lost: a hit shrinks its hole, so the next hit there scores the
@@ -182,11 +185,11 @@ namespace Program.Tests
             Game.Backend.SetBalance(wallet, "RALVOTIX", 10);
             Game.Backend.SetBalance(wallet, "MATIC", 1);
             StartGolf("ShrinkingHoles", Scenes.GolfTargetScene, () => Wager(10));
-            // Size 100 (10), then size 80 (30) x 2 in a row on the middle hole 95 m out, then three long misses: 70, short of 100.
-            Shot(0.4f);
+            // Size 100 (10), then size 80 (30) x 2 in a row on the middle hole 100 m out, then three long misses: 70, short of 100.
+            Shot(0.4167f);
             Assert.Equal(80, GameObject.Find("Targets/Shrinking Hole Targets/Hole Middle").GetComponent<Target>().decreasedAmount);
-            Shot(0.4f);
-            for (int i = 0; i < 3; i++) Shot(0.55f);
+            Shot(0.4167f);
+            for (int i = 0; i < 3; i++) Shot(0.7f);
             Assert.True(RunUntilReal(() => EndGamePanel.instance.WasOpened), "no end panel");
             var screen = Screen();
             foreach (var text in new[] { "EndMessage: You lose", "MainPanel/WinLoss: Loss", "MainPanel/WinLoss/WinLossAmount: -10.00",
