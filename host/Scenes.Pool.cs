@@ -292,7 +292,7 @@ namespace Host
             rig.cuePivot = Make("CuePivot", rig.transform).transform;
             rig.cuePivot.position = breakSpot.transform.position;
             rig.cueHolder = Make("CueHolder", rig.cuePivot).transform;
-            rig.cueVertical = Make("CueVertical", rig.cueHolder).transform;
+            rig.cueVertical = Make("CueVertical", rig.cuePivot).transform;
             rig.cueDisplacement = Make("CueDisplacement", rig.cueVertical).transform;
             rig.cueSlider = Make("CueSlider", rig.cueDisplacement).transform;
             rig.AfterShotCameraAim = Make("AfterShotCameraAim", rig.transform).transform;
