@@ -231,6 +231,7 @@ namespace Host
             var cloth = Make("Cloth", table);
             cloth.layer = Layer("Cloth");
             cloth.transform.localScale = new Vector3(TableLength - 0.1f, 0.01f, TableWidth - 0.1f);
+            cloth.AddComponent<BoxCollider>();
             cloth.AddComponent<Cushions>();
             var breakBox = Make("FirstMoveSpace", table).transform;
             breakBox.position = new Vector3(-0.95f, 0f, 0f);
@@ -244,8 +245,10 @@ namespace Host
                 pocket.ColourID = i + 1;
                 pocket.gameObject.tag = "Pocket";
                 pocket.gameObject.layer = Layer("Pocket");
-                pocket.gameObject.AddComponent<SphereCollider>().radius = 0.06f;
-                pocket.transform.position = new Vector3((i % 3 - 1) * TableLength / 2f, 0f, (i < 3 ? -1 : 1) * TableWidth / 2f);
+                var mouth = pocket.gameObject.AddComponent<SphereCollider>();
+                mouth.radius = 0.06f;
+                mouth.isTrigger = true;
+                pocket.transform.position = new Vector3((i % 3 - 1) * (TableLength - 0.1f) / 2f, 0f, (i < 3 ? -1 : 1) * (TableWidth - 0.1f) / 2f);
             }
             int ballLayer = Layer("Ball"), cueBallLayer = Layer("CueBall");
             Layer("Board");
@@ -269,7 +272,13 @@ namespace Host
                 listener.body = body;
                 listener.col = collider;
                 listener.physicsManager = physics;
-                Make("Clicker", go.transform).AddComponent<SphereCollider>().radius = BallRadius;
+                // The ball's click target (ShotController turns the cue to a ball clicked on layer 18, tag "Ball").
+                var clicker = Make("Clicker", go.transform);
+                clicker.tag = "Ball";
+                clicker.layer = 18;
+                var target = clicker.AddComponent<SphereCollider>();
+                target.radius = BallRadius;
+                target.isTrigger = true;
                 balls[id] = go.AddComponent<Ball>();
                 balls[id].listener = listener;
             }
@@ -291,6 +300,7 @@ namespace Host
             var rig = Make<SetPlayer>("Player", game);
             rig.cuePivot = Make("CuePivot", rig.transform).transform;
             rig.cuePivot.position = breakSpot.transform.position;
+            rig.cuePivot.rotation = Quaternion.Euler(0f, 90f, 0f);
             rig.cueHolder = Make("CueHolder", rig.cuePivot).transform;
             rig.cueVertical = Make("CueVertical", rig.cuePivot).transform;
             rig.cueDisplacement = Make("CueDisplacement", rig.cueVertical).transform;
@@ -299,7 +309,7 @@ namespace Host
             rig.CueCheck = Make<cueCheck>("CueCheck", rig.cueSlider);
             rig.CueRadiusCheck = Make<cueCheck>("CueRadiusCheck", rig.cueSlider);
             rig.poolPlayerPos = Make<PoolPlayerPosition>("PlayerPosition", rig.transform);
-            rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>();
+            rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             // The cue (under the holder) is hidden after each stroke once it leaves the table, and shown again for the next.
             rig.poolPlayerPos.CueHolder = rig.poolPlayerPos.cueHolder = rig.cueHolder;
             rig.poolPlayerPos.CueStopSlideParent = rig.cuePivot;
@@ -397,6 +407,7 @@ namespace Host
             Set(radius, "s", shot);
             var bounds = radius.gameObject.AddComponent<SphereCollider>();
             bounds.radius = TableLength / 2f;
+            bounds.isTrigger = true;
             Set(radius, "m_Collider", bounds);
 
             var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);

@@ -51,31 +51,40 @@ namespace Program.Tests
             AtTheTable();
         }
 
-        /// <summary>The player's stroke: with the ball in hand it is put down where it lies (the drag onto the cloth needs a
-        /// raycast, which the engine stand-in doesn't do) and confirmed with the place button; then the mouse is pressed on the
-        /// screen below the cue ball (which may have rolled off the cushionless table), pulled down and released. Returns once
-        /// the balls roll.</summary>
-        void Shoot()
+        /// <summary>The `mouse` command that points at this point of the table (or `down` pixels below it) on the screen.</summary>
+        static string PointAt(Vector3 world, float down = 0f)
         {
-            if (Cue.ballInHand)
-            {
-                Cue.isPlacedTable = true;
-                Play("click GameUI/placeBallButton", "wait 1");
-            }
-            var ball = Camera.main.WorldToScreenPoint(Cue.cueBall.position);
-            Input.mousePosition = new Vector3(UnityEngine.Screen.width / 2f, ball.y - 100f, 0f);
-            Input.Press(KeyCode.Mouse0);
-            EngineLoop.Step();
-            for (int i = 0; i < 10; i++)
-            {
-                Input.mousePosition -= new Vector3(0f, 20f, 0f);
-                EngineLoop.Step();
-            }
-            Input.Release(KeyCode.Mouse0);
-            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
+            var p = Camera.main.WorldToScreenPoint(world);
+            return System.FormattableString.Invariant($"mouse {p.x:0} {p.y - down:0}");
         }
 
-        /// <summary>The engine's contacts during a shot: the cue ball touches a ball, balls drop into a pocket.</summary>
+        /// <summary>The player's stroke, from the console. With the ball in hand: a click on the cloth where the cue ball goes
+        /// (`place`, or where it lies) and the place button. A click on ball `aim` turns the cue to it. Then the button is pressed
+        /// below the cue ball, the pointer pulled `pull` pixels down (200 is the cue's full pull) and released. Returns once the
+        /// balls roll.</summary>
+        internal void Shoot(int aim = -1, float pull = 200f, Vector3? place = null)
+        {
+            if (Cue.ballInHand)
+                Play(PointAt(place ?? Cue.cueBall.position), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1", "click GameUI/placeBallButton", "wait 1");
+            if (aim >= 0) Play(PointAt(Ball(aim).transform.position), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
+            var ball = Cue.cueBall.position;
+            Play(PointAt(ball, 50f), "press Mouse0", "wait 0.1", PointAt(ball, 50f + pull), "wait 0.1", "release Mouse0");
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), $"the shot didn't start {Cue.ballInHand} {Cue.isPlacedTable} {Cue.cueBall.position} {Cue.force} {Cue.enabled} {Cue.inShot}");
+        }
+
+        /// <summary>A whole stroke (Shoot), until the balls have stopped and the shot is judged; `during` runs while they roll.</summary>
+        internal void Stroke(int aim = -1, float pull = 200f, Vector3? place = null, System.Action during = null)
+        {
+            Shoot(aim, pull, place);
+            during?.Invoke();
+            Settle();
+        }
+
+        /// <summary>The ids of the balls potted so far.</summary>
+        static int[] Potted() => Enumerable.Range(0, 16).Where(id => Ball(id).alreadyPotted).ToArray();
+
+        /// <summary>Contacts sent by hand, for the ends of a frame (a cleared group, the deciding ball and its hit) that a few
+        /// strokes from the start can't reach, and for the arcade modes' pots.</summary>
         static void Hit(int id) => EngineLoop.SendToScripts(Ball(0).gameObject, "OnCollisionEnter",
             new Collision { collider = Ball(id).col, contacts = new[] { new ContactPoint { point = Ball(id).transform.position } } });
         static void Pot(params int[] ids)
@@ -90,24 +99,27 @@ namespace Program.Tests
         /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
         static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
 
+        /// <summary>The break pots a stripe, which gives the player the stripes and keeps the turn; a soft stroke onto a stripe
+        /// that pots nothing passes the turn, without a foul.</summary>
         [Fact]
-        public void EightBallBreakGivesTheGroupAndAWrongFirstHitPassesTheTurnWithBallInHand()
+        public void EightBallBreakPotsGiveTheGroupAndAMissPassesTheTurn()
         {
             StartAIMatch();
-            Shoot();
-            Hit(1);
-            Pot(3);
-            Settle();
-            Assert.True(AightBallPoolPlayer.mainPlayer.isSolids && AightBallPoolPlayer.otherPlayer.isStripes);
+            Stroke();
+            Assert.Equal(new[] { 11 }, Potted());
+            Assert.True(AightBallPoolPlayer.mainPlayer.isStripes && AightBallPoolPlayer.otherPlayer.isSolids);
             Assert.Equal(0, BallPoolPlayer.turnId);
 
-            Shoot();
-            Hit(9);
-            Settle();
+            Stroke(aim: 15, pull: 20f);
+            Assert.Equal(new[] { 11 }, Potted());
             Assert.Equal(1, BallPoolPlayer.turnId);
-            Assert.True(State.cueBallInHand);
+            Assert.False(State.cueBallInHand);
         }
 
+        /// <summary>After the break (stripes for the player), the black goes down on a stroke onto a stripe: it loses while stripes
+        /// are left; once they are all down (with the break), a stroke that meets the black first and pots it wins, unless the cue
+        /// ball follows it. The cleared group, the black's pot and its hit are sent by hand: a few strokes from the break can't
+        /// reach that end of a frame.</summary>
         [Theory]
         [InlineData(false, false, false)]
         [InlineData(true, false, true)]
@@ -115,39 +127,37 @@ namespace Program.Tests
         public void TheBlackWinsOnlyForAPlayerOnItWithoutAFoul(bool clearGroupFirst, bool cueBallFollows, bool wins)
         {
             StartAIMatch();
-            Shoot();
-            Hit(1);
-            if (clearGroupFirst) Pot(1, 2, 3, 4, 5, 6, 7); else Pot(3);
-            Settle();
-            Shoot();
-            Hit(clearGroupFirst ? 8 : 2);
-            Pot(8);
-            if (cueBallFollows) Pot(0);
-            Settle();
+            Stroke(during: () => { if (clearGroupFirst) { Play("wait 2"); Pot(9, 10, 12, 13, 14, 15); } });
+            Assert.True(AightBallPoolPlayer.mainPlayer.isStripes);
+            Stroke(aim: 15, pull: 60f, during: () => { if (clearGroupFirst) Hit(8); Pot(8); if (cueBallFollows) Pot(0); });
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
             Assert.Equal(wins, AightBallPoolPlayer.mainPlayer.isWinner);
             Assert.Equal(!wins, AightBallPoolPlayer.otherPlayer.isWinner);
         }
-    
+
+        /// <summary>A break that meets another ball before the 1 is a foul: the turn passes with the ball in hand. The AI then
+        /// places the ball and strokes, meeting the 1 first, and a 9 down with that stroke wins it the match.</summary>
         [Fact]
         public void NineBallMustHitTheLowestBallFirstAndTheNineWinsForTheAI()
         {
             StartAIMatch(nineBall: true);
-            Shoot();
-            Hit(2);
-            Settle();
+            Stroke(aim: 7, place: new Vector3(-0.8f, 0f, -0.45f));
             Assert.Equal(1, BallPoolPlayer.turnId);
             Assert.True(State.cueBallInHand);
 
             Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 10), "the AI didn't shoot");
-            Hit(1);
             Pot(9);
             Settle();
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
             Assert.True(AightBallPoolPlayer.otherPlayer.isWinner);
             Assert.False(AightBallPoolPlayer.mainPlayer.isWinner);
         }
-    
+
+        /// <summary>The counter shows the balls potted so far.</summary>
+        static int Pots => Potted().Count(id => id != 0);
+
+        /// <summary>Each stroke that pots counts (the break's own pots too), the first that pots nothing ends the game, and five
+        /// pots at the first level win the odds.</summary>
         [Fact]
         public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
@@ -157,17 +167,9 @@ namespace Program.Tests
             Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
             AtTheTable();
             Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
-            for (int id = 1; id <= 5; id++)
-            {
-                Shoot();
-                Hit(id);
-                Pot(id);
-                Settle();
-            }
-            Assert.Contains("GameUI/PerfectPotterCounter/Count: 5", Screen());
-            Shoot();
-            Hit(6);
-            Settle();
+            for (int id = 1; id <= 5; id++) Stroke(pull: 20f, during: () => Pot(Enumerable.Range(1, 15).First(b => !Ball(b).alreadyPotted)));
+            Assert.Contains($"GameUI/PerfectPotterCounter/Count: {Pots}", Screen());
+            Stroke(pull: 20f);
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
             Assert.Equal(90m + 15m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
@@ -182,14 +184,11 @@ namespace Program.Tests
             AtTheTable();
         }
 
-        /// <summary>A shot that pots these balls, each in the pocket of its colour (Colour Pool's pockets).</summary>
-        void PotShot(params int[] ids)
+        /// <summary>A soft stroke that pots these balls, each in the pocket of its colour (Colour Pool's pockets).</summary>
+        void PotShot(params int[] ids) => Stroke(pull: 20f, during: () =>
         {
-            Shoot();
-            Hit(ids[0]);
             foreach (int id in ids) EngineLoop.SendToScripts(Ball(id).gameObject, "OnTriggerEnter", Object.FindObjectsOfType<PocketListener>().First(p => p.ColourID == id || id == 0).GetComponent<Collider>());
-            Settle();
-        }
+        });
 
         /// <summary>The arcade clock runs out (in one-second frames, as nothing moves), then the result is judged.</summary>
         void TimeUp()
@@ -212,13 +211,7 @@ namespace Program.Tests
         public void ArcadeCountsPotsAgainstTheClockAndPaysTheOddsAtTimeUp(string mode, int ballsToPot, string counter)
         {
             StartArcade(mode);
-            if (mode == "Colour")
-            {
-                Shoot();
-                Hit(6);
-                Pot(6);
-                Settle();
-            }
+            if (mode == "Colour") Stroke(pull: 20f, during: () => Pot(6));
             for (int id = 1; id <= ballsToPot; id++) PotShot(id);
             Assert.Contains($"GameUI/ArcadeCounter/Count: {counter}", Screen());
             float time = Table.ArcadeTime;
@@ -289,15 +282,13 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("GameUI/GameInfo/Text: Practice mode", screen);
             Assert.DoesNotContain("AI PLAYER", screen);
-            Shoot();
-            Hit(1);
-            Pot(1, 2);
-            Settle();
-            Shoot();
-            Settle();
+            Stroke();
+            var potted = Potted();
+            Assert.NotEmpty(potted);
+            Stroke(pull: 20f);
             Assert.Equal(0, BallPoolPlayer.turnId);
             Assert.True(Cue.enabled);
-            Assert.True(Ball(1).alreadyPotted && Ball(2).alreadyPotted);
+            Assert.Equal(potted, Potted());
         }
 
         [Fact]
