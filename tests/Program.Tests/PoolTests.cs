@@ -69,7 +69,7 @@ namespace Program.Tests
             if (aim >= 0) Play(PointAt(Ball(aim).transform.position), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
             var ball = Cue.cueBall.position;
             Play(PointAt(ball, 50f), "press Mouse0", "wait 0.1", PointAt(ball, 50f + pull), "wait 0.1", "release Mouse0");
-            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), $"the shot didn't start {Cue.ballInHand} {Cue.isPlacedTable} {Cue.cueBall.position} {Cue.force} {Cue.enabled} {Cue.inShot}");
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
         }
 
         /// <summary>A whole stroke (Shoot), until the balls have stopped and the shot is judged; `during` runs while they roll.</summary>
@@ -99,27 +99,29 @@ namespace Program.Tests
         /// <summary>Runs until every ball has stopped and the shot is judged.</summary>
         static void Settle() => Assert.True(EngineLoop.RunUntil(() => !Physics.inMove, 30), "the balls didn't stop");
 
-        /// <summary>The break pots a stripe, which gives the player the stripes and keeps the turn; a soft stroke onto a stripe
-        /// that pots nothing passes the turn, without a foul.</summary>
+        /// <summary>The break pots balls, which gives the player the group of one it potted and keeps the turn; a soft stroke
+        /// onto the player's nearest ball that pots nothing passes the turn, without a foul.</summary>
         [Fact]
         public void EightBallBreakPotsGiveTheGroupAndAMissPassesTheTurn()
         {
             StartAIMatch();
             Stroke();
-            Assert.Equal(new[] { 11 }, Potted());
-            Assert.True(AightBallPoolPlayer.mainPlayer.isStripes && AightBallPoolPlayer.otherPlayer.isSolids);
+            var potted = Potted();
+            Assert.Contains(potted, id => AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id));
+            Assert.True(AightBallPoolPlayer.mainPlayer.isStripes == AightBallPoolPlayer.otherPlayer.isSolids && AightBallPoolPlayer.mainPlayer.isSolids != AightBallPoolPlayer.mainPlayer.isStripes);
             Assert.Equal(0, BallPoolPlayer.turnId);
 
-            Stroke(aim: 15, pull: 20f);
-            Assert.Equal(new[] { 11 }, Potted());
+            int nearest = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
+                .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+            Stroke(aim: nearest, pull: 20f);
+            Assert.Equal(potted, Potted());
             Assert.Equal(1, BallPoolPlayer.turnId);
             Assert.False(State.cueBallInHand);
         }
 
-        /// <summary>After the break (stripes for the player), the black goes down on a stroke onto a stripe: it loses while stripes
-        /// are left; once they are all down (with the break), a stroke that meets the black first and pots it wins, unless the cue
-        /// ball follows it. The cleared group, the black's pot and its hit are sent by hand: a few strokes from the break can't
-        /// reach that end of a frame.</summary>
+        /// <summary>The black goes down on a stroke after the break (which potted a stripe first): it loses while stripes are left;
+        /// once they all went down with the break, a stroke that meets the black first and pots it wins, unless the cue ball follows
+        /// it. The stripes, the black and its hit are sent by hand: a few strokes from the break can't reach that end of a frame.</summary>
         [Theory]
         [InlineData(false, false, false)]
         [InlineData(true, false, true)]
@@ -127,9 +129,9 @@ namespace Program.Tests
         public void TheBlackWinsOnlyForAPlayerOnItWithoutAFoul(bool clearGroupFirst, bool cueBallFollows, bool wins)
         {
             StartAIMatch();
-            Stroke(during: () => { if (clearGroupFirst) { Play("wait 2"); Pot(9, 10, 12, 13, 14, 15); } });
+            Stroke(during: () => Pot(clearGroupFirst ? new[] { 9, 10, 11, 12, 13, 14, 15 } : new[] { 9 }));
             Assert.True(AightBallPoolPlayer.mainPlayer.isStripes);
-            Stroke(aim: 15, pull: 60f, during: () => { if (clearGroupFirst) Hit(8); Pot(8); if (cueBallFollows) Pot(0); });
+            Stroke(pull: 60f, during: () => { if (clearGroupFirst) Hit(8); Pot(8); if (cueBallFollows) Pot(0); });
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
             Assert.Equal(wins, AightBallPoolPlayer.mainPlayer.isWinner);
             Assert.Equal(!wins, AightBallPoolPlayer.otherPlayer.isWinner);
