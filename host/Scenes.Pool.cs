@@ -226,13 +226,25 @@ namespace Host
             settings.Table = model.AddComponent<MeshRenderer>();
             Make("NeoTokyoPoolTable", model.transform).SetActive(false);
 
-            // The table: cloth, the break box (firstMoveSpace), the rack's positions, pockets and balls.
+            // The table: cloth (the box the ball in hand is placed on), the break box (firstMoveSpace), the rack's positions,
+            // pockets (triggers at the cloth's corners and sides) and balls.
             var table = Make("Table", game).transform;
             var cloth = Make("Cloth", table);
             cloth.layer = Layer("Cloth");
             cloth.transform.localScale = new Vector3(TableLength - 0.1f, 0.01f, TableWidth - 0.1f);
             cloth.AddComponent<BoxCollider>();
             cloth.AddComponent<Cushions>();
+            // Each cushion's strip, a trigger on the Board layer just past the cloth's edge: a ball that reaches the cushion
+            // leaves it again, which the balls count as a cushion hit.
+            for (int side = 0; side < 4; side++)
+            {
+                var strip = Make("Cushion" + side, table).AddComponent<BoxCollider>();
+                strip.gameObject.layer = Layer("Board");
+                strip.isTrigger = true;
+                float sign = side % 2 == 0 ? -1f : 1f;
+                strip.transform.position = side < 2 ? new Vector3(sign * (TableLength - 0.08f) / 2f, BallRadius, 0f) : new Vector3(0f, BallRadius, sign * (TableWidth - 0.08f) / 2f);
+                strip.size = side < 2 ? new Vector3(0.02f, 0.1f, TableWidth) : new Vector3(TableLength, 0.1f, 0.02f);
+            }
             var breakBox = Make("FirstMoveSpace", table).transform;
             breakBox.position = new Vector3(-0.95f, 0f, 0f);
             breakBox.localScale = new Vector3(0.5f, 0.01f, TableWidth - 0.1f);
@@ -251,7 +263,6 @@ namespace Host
                 pocket.transform.position = new Vector3((i % 3 - 1) * (TableLength - 0.1f) / 2f, 0f, (i < 3 ? -1 : 1) * (TableWidth - 0.1f) / 2f);
             }
             int ballLayer = Layer("Ball"), cueBallLayer = Layer("CueBall");
-            Layer("Board");
             Layer("PocketSides");
             var balls = new Ball[16];
             for (int id = 0; id < 16; id++)
@@ -423,8 +434,9 @@ namespace Host
             foreach (var name in HallNames) UnityEngine.SceneManagement.SceneManager.AddScene(name, () => Make(name));
         }
 
-        /// <summary>The cushions round the cloth, which the engine stand-in doesn't collide: a rolling ball that reaches one
-        /// rebounds, so balls stay on the table as in the game. Their contact messages stay the tests' to send.</summary>
+        /// <summary>The cushions round the cloth, a plain rebound rather than colliders (the engine stand-in bounces only spheres off
+        /// each other): a rolling ball that reaches one rebounds, so balls stay on the table as in the game. Their contacts are
+        /// the cushion strips' (triggers).</summary>
         public class Cushions : MonoBehaviour
         {
             void FixedUpdate()

@@ -274,6 +274,8 @@ namespace Program.Tests
             Assert.Equal("Couldn't start match, please restart the game.", Host.Scenes.Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
         }
 
+        /// <summary>The break pots balls and, with four balls or more onto the cushions, shows its message; a stroke that pots
+        /// nothing keeps the player on the table.</summary>
         [Fact]
         public void PracticeKeepsThePlayerOnTheTableWhateverTheShot()
         {
@@ -287,6 +289,7 @@ namespace Program.Tests
             Stroke();
             var potted = Potted();
             Assert.NotEmpty(potted);
+            Assert.Contains("GameUI/GameInfo/Text: Good break!", Screen());
             Stroke(pull: 20f);
             Assert.Equal(0, BallPoolPlayer.turnId);
             Assert.True(Cue.enabled);
