@@ -108,7 +108,8 @@ namespace Program.Tests
             Stroke();
             var potted = Potted();
             Assert.Contains(potted, id => AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id));
-            Assert.True(AightBallPoolPlayer.mainPlayer.isStripes == AightBallPoolPlayer.otherPlayer.isSolids && AightBallPoolPlayer.mainPlayer.isSolids != AightBallPoolPlayer.mainPlayer.isStripes);
+            Assert.NotEqual(AightBallPoolPlayer.mainPlayer.isSolids, AightBallPoolPlayer.mainPlayer.isStripes);
+            Assert.Equal(AightBallPoolPlayer.mainPlayer.isStripes, AightBallPoolPlayer.otherPlayer.isSolids);
             Assert.Equal(0, BallPoolPlayer.turnId);
 
             int nearest = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
@@ -119,9 +120,9 @@ namespace Program.Tests
             Assert.False(State.cueBallInHand);
         }
 
-        /// <summary>The black goes down on a stroke after the break (which potted a stripe first): it loses while stripes are left;
-        /// once they all went down with the break, a stroke that meets the black first and pots it wins, unless the cue ball follows
-        /// it. The stripes, the black and its hit are sent by hand: a few strokes from the break can't reach that end of a frame.</summary>
+        /// <summary>After a break with a stripe down first, the black potted on the next stroke loses while stripes are left; once
+        /// they all went down with the break, a stroke that meets the black first and pots it wins, unless the cue ball follows it.
+        /// The stripes, the black and its hit are sent by hand: a few strokes from the break can't reach that end of a frame.</summary>
         [Theory]
         [InlineData(false, false, false)]
         [InlineData(true, false, true)]
@@ -158,8 +159,8 @@ namespace Program.Tests
         /// <summary>The counter shows the balls potted so far.</summary>
         static int Pots => Potted().Count(id => id != 0);
 
-        /// <summary>Each stroke that pots counts (the break's own pots too), the first that pots nothing ends the game, and five
-        /// pots at the first level win the odds.</summary>
+        /// <summary>Each stroke that pots counts, the first that pots nothing ends the game, and five pots at the first level win
+        /// the odds.</summary>
         [Fact]
         public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
@@ -169,7 +170,7 @@ namespace Program.Tests
             Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
             AtTheTable();
             Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
-            for (int id = 1; id <= 5; id++) Stroke(pull: 20f, during: () => Pot(Enumerable.Range(1, 15).First(b => !Ball(b).alreadyPotted)));
+            for (int i = 0; i < 5; i++) Stroke(pull: 20f, during: () => Pot(Enumerable.Range(1, 15).First(id => !Ball(id).alreadyPotted)));
             Assert.Contains($"GameUI/PerfectPotterCounter/Count: {Pots}", Screen());
             Stroke(pull: 20f);
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
