@@ -226,12 +226,25 @@ namespace Host
             settings.Table = model.AddComponent<MeshRenderer>();
             Make("NeoTokyoPoolTable", model.transform).SetActive(false);
 
-            // The table: cloth, the break box (firstMoveSpace), the rack's positions, pockets and balls.
+            // The table: cloth (the box the ball in hand is placed on), the break box (firstMoveSpace), the rack's positions,
+            // pockets (triggers at the cloth's corners and sides) and balls.
             var table = Make("Table", game).transform;
             var cloth = Make("Cloth", table);
             cloth.layer = Layer("Cloth");
             cloth.transform.localScale = new Vector3(TableLength - 0.1f, 0.01f, TableWidth - 0.1f);
+            cloth.AddComponent<BoxCollider>();
             cloth.AddComponent<Cushions>();
+            // Each cushion's strip, a trigger on the Board layer just past the cloth's edge: a ball that reaches the cushion
+            // leaves it again, which the balls count as a cushion hit.
+            for (int side = 0; side < 4; side++)
+            {
+                var strip = Make("Cushion" + side, table).AddComponent<BoxCollider>();
+                strip.gameObject.layer = Layer("Board");
+                strip.isTrigger = true;
+                float sign = side % 2 == 0 ? -1f : 1f;
+                strip.transform.position = side < 2 ? new Vector3(sign * (TableLength - 0.08f) / 2f, BallRadius, 0f) : new Vector3(0f, BallRadius, sign * (TableWidth - 0.08f) / 2f);
+                strip.size = side < 2 ? new Vector3(0.02f, 0.1f, TableWidth) : new Vector3(TableLength, 0.1f, 0.02f);
+            }
             var breakBox = Make("FirstMoveSpace", table).transform;
             breakBox.position = new Vector3(-0.95f, 0f, 0f);
             breakBox.localScale = new Vector3(0.5f, 0.01f, TableWidth - 0.1f);
@@ -244,11 +257,12 @@ namespace Host
                 pocket.ColourID = i + 1;
                 pocket.gameObject.tag = "Pocket";
                 pocket.gameObject.layer = Layer("Pocket");
-                pocket.gameObject.AddComponent<SphereCollider>().radius = 0.06f;
-                pocket.transform.position = new Vector3((i % 3 - 1) * TableLength / 2f, 0f, (i < 3 ? -1 : 1) * TableWidth / 2f);
+                var mouth = pocket.gameObject.AddComponent<SphereCollider>();
+                mouth.radius = 0.06f;
+                mouth.isTrigger = true;
+                pocket.transform.position = new Vector3((i % 3 - 1) * (TableLength - 0.1f) / 2f, 0f, (i < 3 ? -1 : 1) * (TableWidth - 0.1f) / 2f);
             }
             int ballLayer = Layer("Ball"), cueBallLayer = Layer("CueBall");
-            Layer("Board");
             Layer("PocketSides");
             var balls = new Ball[16];
             for (int id = 0; id < 16; id++)
@@ -269,7 +283,13 @@ namespace Host
                 listener.body = body;
                 listener.col = collider;
                 listener.physicsManager = physics;
-                Make("Clicker", go.transform).AddComponent<SphereCollider>().radius = BallRadius;
+                // The ball's click target (ShotController turns the cue to a ball clicked on layer 18, tag "Ball").
+                var clicker = Make("Clicker", go.transform);
+                clicker.tag = "Ball";
+                clicker.layer = 18;
+                var target = clicker.AddComponent<SphereCollider>();
+                target.radius = BallRadius;
+                target.isTrigger = true;
                 balls[id] = go.AddComponent<Ball>();
                 balls[id].listener = listener;
             }
@@ -291,15 +311,16 @@ namespace Host
             var rig = Make<SetPlayer>("Player", game);
             rig.cuePivot = Make("CuePivot", rig.transform).transform;
             rig.cuePivot.position = breakSpot.transform.position;
+            rig.cuePivot.rotation = Quaternion.Euler(0f, 90f, 0f);
             rig.cueHolder = Make("CueHolder", rig.cuePivot).transform;
-            rig.cueVertical = Make("CueVertical", rig.cueHolder).transform;
+            rig.cueVertical = Make("CueVertical", rig.cuePivot).transform;
             rig.cueDisplacement = Make("CueDisplacement", rig.cueVertical).transform;
             rig.cueSlider = Make("CueSlider", rig.cueDisplacement).transform;
             rig.AfterShotCameraAim = Make("AfterShotCameraAim", rig.transform).transform;
             rig.CueCheck = Make<cueCheck>("CueCheck", rig.cueSlider);
             rig.CueRadiusCheck = Make<cueCheck>("CueRadiusCheck", rig.cueSlider);
             rig.poolPlayerPos = Make<PoolPlayerPosition>("PlayerPosition", rig.transform);
-            rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>();
+            rig.poolPlayerPos.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             // The cue (under the holder) is hidden after each stroke once it leaves the table, and shown again for the next.
             rig.poolPlayerPos.CueHolder = rig.poolPlayerPos.cueHolder = rig.cueHolder;
             rig.poolPlayerPos.CueStopSlideParent = rig.cuePivot;
@@ -397,6 +418,7 @@ namespace Host
             Set(radius, "s", shot);
             var bounds = radius.gameObject.AddComponent<SphereCollider>();
             bounds.radius = TableLength / 2f;
+            bounds.isTrigger = true;
             Set(radius, "m_Collider", bounds);
 
             var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);
@@ -412,8 +434,9 @@ namespace Host
             foreach (var name in HallNames) UnityEngine.SceneManagement.SceneManager.AddScene(name, () => Make(name));
         }
 
-        /// <summary>The cushions round the cloth, which the engine stand-in doesn't collide: a rolling ball that reaches one
-        /// rebounds, so balls stay on the table as in the game. Their contact messages stay the tests' to send.</summary>
+        /// <summary>The cushions round the cloth, a plain rebound rather than colliders (the engine stand-in bounces only spheres off
+        /// each other): a rolling ball that reaches one rebounds, so balls stay on the table as in the game. Their contacts are
+        /// the cushion strips' (triggers).</summary>
         public class Cushions : MonoBehaviour
         {
             void FixedUpdate()
