@@ -53,6 +53,8 @@ namespace Host
                 case "show": Show(output); return;
                 case "load": SceneManager.LoadScene(arg); break;
                 case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
+                case "receive": RemotePlayers.Receive(arg, output); break;
+                case "remote": RemotePlayers.Execute(arg, output); break;
                 default: output.WriteLine($"! unknown command: {parts[0]}"); return;
             }
             EngineLoop.Step();

@@ -402,6 +402,8 @@ namespace Host
             var arcade = Make<ArcadeModeManager>("ArcadeModeManager", game);
             arcade.man = manager;
             arcade.PocketColours = Make("PocketColours", table);
+
+            PoolTournamentEnd();
         }
 
         /// <summary>The halls the pool rooms' HallSelectManager shows, each an additive scene holding its room.</summary>

@@ -90,6 +90,7 @@ namespace Backend
         readonly List<Nft> nfts = new List<Nft>();
         readonly List<Game> games = new List<Game>();
         readonly Dictionary<int, List<string>> entrants = new Dictionary<int, List<string>>();
+        readonly List<(int Tournament, string Winner)> rounds = new List<(int, string)>();
         readonly Dictionary<string, (byte[] Data, string Type)> uploads = new Dictionary<string, (byte[], string)>();
         readonly Dictionary<string, int> neoHolds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         int nextTokenId = 1, nextGameId = 1;
@@ -180,6 +181,9 @@ namespace Backend
 
         public decimal GetBalance(string wallet, string tokenName) { lock (gate) return Balance(wallet, TokenNamed(tokenName).Contract); }
 
+        /// <summary>Tokens arriving in a wallet from outside the game (a purchase, a transfer): its balance grows by the amount.</summary>
+        public void Deposit(string wallet, string tokenName, decimal amount) { lock (gate) Credit(wallet, TokenNamed(tokenName).Contract, amount); }
+
         /// <summary>Gives a wallet an NFT of the collection of that name (the default avatars' one for a default avatar); returns its token id.</summary>
         public string AddNft(string wallet, string collectionName, JObject metadata, bool isDefault = false, string thumbnail = null)
         {
@@ -197,6 +201,9 @@ namespace Backend
 
         /// <summary>The user ids that joined a tournament.</summary>
         public List<string> Entrants(int tournamentId) { lock (gate) return entrants.GetValueOrDefault(tournamentId)?.ToList() ?? new List<string>(); }
+
+        /// <summary>The winners' wallets of the tournament's settled rounds, oldest first.</summary>
+        public List<string> RoundWinners(int tournamentId) { lock (gate) return rounds.Where(r => r.Tournament == tournamentId).Select(r => r.Winner).ToList(); }
 
         /// <summary>The bytes uploaded under this hash, or null.</summary>
         public byte[] Upload(string hash) { lock (gate) return uploads.TryGetValue(hash, out var u) ? u.Data : null; }
@@ -471,7 +478,15 @@ namespace Backend
         /// <summary>Pays the winner the pot grown by the win percentage (single player: wager × (1 + p/100); two players: both wagers), less RakePercent cut by the reduction percent.</summary>
         Reply SettleGame(Account me, bool multiplayer, string gameId, string winner, string tokenAddress, string percent, string reduction)
         {
-            Game game = games.FirstOrDefault(g => g.Id == gameId && g.Multiplayer == multiplayer);
+            Game game = games.FirstOrDefault(g => g.Id == gameId && g.Multiplayer == multiplayer && g.Players.Any(p => Same(p, me.Wallet)));
+            // A tournament round's game id is the tournament's id: its winner is recorded; the fees stay in the prize.
+            if (game == null && multiplayer && int.TryParse(gameId, out int cup) && entrants.TryGetValue(cup, out List<string> entered) && entered.Contains(me.UserId))
+            {
+                if (!accounts.Values.Any(a => entered.Contains(a.UserId) && Same(a.Wallet, winner))) return Json(new { result = false, msg = "Winner is not an entrant" });
+                rounds.Add((cup, winner));
+                return Json(new { result = true, GameID = gameId, payout = 0 });
+            }
+            game ??= games.FirstOrDefault(g => g.Id == gameId && g.Multiplayer == multiplayer);
             if (game == null) return Json(new { result = false, msg = "Unknown game" });
             if (game.Settled) return Json(new { result = false, msg = "Game already settled" });
             if (!game.Players.Any(p => Same(p, me.Wallet))) return Json(new { result = false, msg = "Not a player of this game" });

@@ -65,6 +65,7 @@ namespace PoolGame.UI.Home
                 if (await BlockchainApi.instance.PlayerJoinTournament(entryPrice, tournamentId))
                 {
                     TournamentNetworkManager.Instance.PlayerTournamentStatus = PlayerTournamentStatus.OnTheLobby;
+                    BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
                     // The lobby is joined by the displayed tournament name, the same text set
                     // above.
                     joinTournament.JointTournamentLobby(tournamentName.text);
