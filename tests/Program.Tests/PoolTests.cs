@@ -25,9 +25,7 @@ namespace Program.Tests
             SignUpAndLogIn();
             if (ralvotix > 0m)
             {
-                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX", ralvotix);
-                Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "MATIC", 1m);
-                Await(BlockchainApi.instance.GetTokenBalances());
+                Play($"receive RALVOTIX {ralvotix}", "receive MATIC 1");
             }
             EnterHub();
             Play(poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
@@ -321,81 +319,53 @@ namespace Program.Tests
             Assert.Equal(red, GameObject.Find("PoolTable3D/PoolTable").GetComponent<MeshRenderer>().materials[0].color);
         }
 
-        /// <summary>A remote player, bob: an account on the backend with 100 RALVOTIX and his profile in Firestore.</summary>
-        internal static string Bob()
-        {
-            using (var http = new System.Net.Http.HttpClient())
-                http.PostAsync(Host.Game.Backend.BaseUrl + "sendtransaction/v1/createdorvemexaccount", new System.Net.Http.StringContent("{\"UserID\":\"bob-uid\",\"userName\":\"bob\"}")).Wait();
-            Host.Game.Backend.SetBalance(Host.Game.Backend.FindAccount("bob-uid").Wallet, "RALVOTIX", 100m);
-            var profile = FirebaseManager.Instance.FirebaseDb.Collection("users").Document("bob-uid").Collection("Profile");
-            Await(profile.Document("PlayerData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
-            Await(profile.Document("PlayerStats").SetAsync(new System.Collections.Generic.Dictionary<string, object> { { "PlayerLevel", 3 } }));
-            return "bob-uid";
-        }
-        internal const string BobData = "{\"id\":\"bob-uid\",\"userName\":\"bob\",\"imageURL\":\"\",\"imageName\":\"\",\"coins\":0,\"prize\":0,\"level\":3,\"xp\":0,\"cueLevel\":1,\"skillPoints\":0}";
-        internal static int View => ((Component)NetworkManager.network).GetComponent<Photon.Pun.PhotonView>().ViewID;
-
-        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with an account on the backend) joins it and
-        /// sends what its client sends: its player data (OnOpponenReadToPlay), who breaks (OnOpponenStartToPlay), that it waits
-        /// for the host's shot, and at last that it has gone home (its back button), which gives the host the match.</summary>
+        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with 100 RALVOTIX arrived in his wallet)
+        /// joins it, and his client answers as the project's network code does: his player data, the game id the host's
+        /// server created, who breaks, and each stroke. The host breaks, bob takes his turn, then leaves (his back button),
+        /// which gives the host the match and the pot less the house fee.</summary>
         [Fact]
         public void APvPMatchWithAWagerIsCreatedPlayedAndPaidToTheWinner()
         {
             EnterPoolRoom(ralvotix: 100m);
-            string bob = Bob();
-            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
+            Play("remote receive bob RALVOTIX 100", "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
                 $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton", "wait 3");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && Photon.Pun.PhotonNetwork.IsMasterClient, "no room was hosted");
-
-            var remote = Photon.Pun.PhotonCloud.NewPlayer(bob, new ExitGames.Client.Photon.Hashtable { { "IsSpectator", false } });
-            Photon.Pun.PhotonCloud.Join(remote, Photon.Pun.PhotonNetwork.CurrentRoom);
-            Play("wait 1");
-            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponenReadToPlay", BobData, false);
-            Play("wait 3");
+            int games = Host.Game.Backend.Games.Count;
+            Play("remote join bob", "wait 3");
             var versus = Screen();
             Assert.Contains("Room/LauncherUI/VersusPanel/playerProfile/PlayerName: ann", versus);
             Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: bob", versus);
-            Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Any(g => g.Multiplayer)), "no game was created");
-            Assert.Equal(90m, Host.Game.Backend.GetBalance(Host.Game.Backend.FindAccount(bob).Wallet, "RALVOTIX"));
+            Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Count > games), "no game was created");
+            var bob = Host.Game.Backend.FindAccount(Host.RemotePlayers.UserIdOf("bob")).Wallet;
+            Assert.Equal(90m, Host.Game.Backend.GetBalance(bob, "RALVOTIX"));
 
-            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponenStartToPlay", 0);
             Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
             Play("wait 3");
             var table = Screen();
             Assert.Contains("GameUI/Player/nameText: ann", table);
             Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", table);
+            Assert.Equal(0, BallPoolPlayer.turnId);
             Shoot();
             Hit(1);
             Pot(3);
             Settle();
             Assert.True(AightBallPoolPlayer.mainPlayer.isSolids);
-            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == remote && r.Method == "StartSimulate");
+            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "StartSimulate");
 
-            Photon.Pun.PhotonCloud.Rpc(remote, View, "OnOpponentForceGoHome");
+            Play("remote leave bob");
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
             Assert.True(AightBallPoolPlayer.mainPlayer.isWinner);
-            Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
+            Assert.Equal(90m + 20m * 0.95m, Ralvotix);
         }
 
-        /// <summary>bob hosts an 8-ball room for a wager of 10 RALVOTIX, as his client's create button does.</summary>
-        static Photon.Realtime.Room BobsRoom(Photon.Realtime.Player bob)
-        {
-            string[] listed = { "map", "gm", "lvl", "frames", "bet", "shottime", "aim", "cue", "matchstarted", "userid", "matchfinished", "tokenname", "avatarpfpname", "scenename" };
-            return Photon.Pun.PhotonCloud.CreateRoom(bob, "bob's room", new Photon.Realtime.RoomOptions
-            {
-                MaxPlayers = 10, CustomRoomPropertiesForLobby = listed, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable {
-                    { "map", (int)MatchTypeSelected.online }, { "gm", 0 }, { "lvl", 0 }, { "frames", 1 }, { "bet", 10f }, { "shottime", 30 }, { "aim", 1 }, { "cue", "" },
-                    { "matchstarted", 0 }, { "userid", "bob-uid" }, { "matchfinished", 0 }, { "tokenname", "RALVOTIX" }, { "avatarpfpname", "" }, { "scenename", "NeoTokyoRoom" } }
-            });
-        }
-
-        /// <summary>A remote player's wagered room is listed in the lobby; joining it needs the wager in the room's token.</summary>
+        /// <summary>bob hosts a room for a wager of 10 RALVOTIX: the lobby lists it; joining it needs the wager in the room's
+        /// token. The deposit of 5 shows in the player's balance.</summary>
         [Fact]
         public void TheLobbyListsARemoteRoomAndRefusesToJoinItWithoutTheWager()
         {
             EnterPoolRoom(ralvotix: 5m);
-            BobsRoom(Photon.Pun.PhotonCloud.NewPlayer("bob-uid"));
-            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3");
+            Assert.Contains("PersistentUI/Canvas/PlayerProfileUI/ProfileBar/RALVOTIX: 05.00", Screen());
+            Play("remote host bob 0 10 RALVOTIX", "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3");
             const string Room = PoolUI + "MultiplayerPanel/RoomsList/JoinButton(Clone)/";
             Assert.Contains(Room + "wagerAmountText: 10.00", Screen());
             Play($"click {Room}JoinRoomButton", "wait 1");
@@ -403,30 +373,22 @@ namespace Program.Tests
             Assert.False(Photon.Pun.PhotonNetwork.InRoom);
         }
 
-        /// <summary>The player joins bob's room from the lobby; bob's client takes him as its opponent (SetNewOpponet), sends
-        /// its player data, then the game id of the match it created and the load of the table.</summary>
+        /// <summary>The player joins bob's wagered room from the lobby; bob's client takes him as its opponent, creates the
+        /// match on the server (both wagers taken), sends its player data and, told who breaks, loads the table for both.</summary>
         [Fact]
         public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable()
         {
             EnterPoolRoom(ralvotix: 100m);
-            var bob = Photon.Pun.PhotonCloud.NewPlayer(Bob());
-            BobsRoom(bob);
-            Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3", $"click {PoolUI}MultiplayerPanel/RoomsList/JoinButton(Clone)/JoinRoomButton", "wait 5");
+            Play("remote receive bob RALVOTIX 100", "remote host bob 0 10 RALVOTIX",
+                "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3", $"click {PoolUI}MultiplayerPanel/RoomsList/JoinButton(Clone)/JoinRoomButton", "wait 5");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && !Photon.Pun.PhotonNetwork.IsMasterClient, "the room wasn't joined");
-            Photon.Pun.PhotonCloud.Rpc(bob, View, "SetNewOpponet", Photon.Pun.PhotonNetwork.LocalPlayer);
-            Play("wait 1");
-            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "OnOpponenReadToPlay");
-            Photon.Pun.PhotonCloud.Rpc(bob, View, "OnOpponenReadToPlay", BobData, false);
-            Play("wait 3");
-            Assert.Contains("Room/LauncherUI/VersusPanel/opponentProfile/PlayerName: bob", Screen());
-            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "OnOpponenStartToPlay");
-            Photon.Pun.PhotonCloud.Rpc(bob, View, "SetGameId", "7");
-            Photon.Pun.PhotonCloud.Rpc(bob, View, "LoadSceneWithAssetBundle");
             Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
             Play("wait 3");
             Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", Screen());
-            Assert.Equal("7", GameModeSettings.instance.CurrentGameId);
+            var game = Host.Game.Backend.Games.Last();
+            Assert.Equal(game.Id, GameModeSettings.instance.CurrentGameId);
             Assert.Equal(10f, GameModeSettings.instance.WagerAmount);
+            Assert.Equal(90m, Ralvotix);
         }
     }
 }

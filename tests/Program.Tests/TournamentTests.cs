@@ -25,27 +25,29 @@ namespace Program.Tests
             base.Dispose();
         }
 
-        /// <summary>From the start through the hub to the Pool Hall and its Tournament portal: the list, the Spring Cup's details,
-        /// and the paid join (entry fee 10 RALVOTIX).</summary>
+        /// <summary>From the start: the fee's tokens arrive in the wallet, then through the hub to the Pool Hall and its
+        /// Tournament portal: the list, the Spring Cup's details, and the paid join (entry fee 10 RALVOTIX).</summary>
         void JoinSpringCup(decimal ralvotix)
         {
             SignUpAndLogIn();
-            Host.Game.Backend.SetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX", ralvotix);
+            Play($"receive RALVOTIX {ralvotix}");
             EnterHub();
             Play("enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger", "key E", "wait 3",
                 "enter Room/LauncherManager/Triggers/Pool/PoolTournamentTrigger", "key E", "wait 3",
                 $"click {UI}TournamentStartPanel/Content/TournamentButton(Clone)/button", "wait 1", $"click {UI}TournamentInfoPanel/joinButton", "wait 5");
         }
 
-        /// <summary>A remote player's client joining the cup, as SubscribeUserToTournament writes it: its entrant record, then
-        /// its id appended to the cup's entrants.</summary>
-        static void RemoteEntrant(string id, string name)
+        /// <summary>Remote players join the cup from their clients, each paying the fee that arrived in its wallet.</summary>
+        void RemoteEntrants(params string[] names)
         {
-            Await(Tournaments.Collection("Spring Cup").Document(id).SetAsync(new TournamentUserData { UserID = id, UserName = name, UserLevel = 4, UserCueName = "Default Cue", UserCardName = "Default Card" }));
-            var cup = Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>();
-            cup.ActiveUsers.Add(id);
-            Await(Cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", cup.ActiveUsers }, { "ActivePlayers", cup.ActivePlayers + 1 } }, SetOptions.MergeAll));
+            foreach (var name in names) Play($"remote receive {name} RALVOTIX 10", $"remote enter {name} Spring Cup");
+            Play("wait 1");
         }
+
+        static string Id(string name) => Host.RemotePlayers.UserIdOf(name);
+
+        /// <summary>The organiser starts the cup (its start time has come).</summary>
+        static void StartCup() => Await(Cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll));
 
         [Fact]
         public void AnEntrantPaysTheFeeAndSeesTheLobbyWithTheOthers()
@@ -56,42 +58,36 @@ namespace Program.Tests
             Assert.Contains($"{UI}TournamentInfoPanel/win1Reward: <sprite=\"ZALRALIN Icon 1\", index=0> 40", info);
             Assert.Equal(15m, Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX"));
             Assert.Contains(Ann, Host.Game.Backend.Entrants(7));
-            RemoteEntrant(Bob, "bob");
-            Play("wait 1");
+            RemoteEntrants("bob");
             var lobby = Screen();
             Assert.Contains($"{UI}TournamentLobbyPanel/tournamentNameText: Spring Cup", lobby);
             var rows = lobby.Split('\n').Where(l => l.Contains("LobbyUser(Clone)/usernameText")).Select(l => l.Substring(l.LastIndexOf(' ') + 1));
             Assert.Equal(new[] { "ann", "bob" }, rows.OrderBy(n => n));
-            Assert.Equal(new List<string> { Ann, Bob }, Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
+            Assert.Equal(new List<string> { Ann, Id("bob") }, Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
             Assert.Equal(PlayerTournamentStatus.OnTheLobby, TournamentNetworkManager.Instance.PlayerTournamentStatus);
         }
 
         /// <summary>When the cup starts, entrants pair by their place in the list: the first (ann) records the pairing and hosts a
         /// hidden room named after herself; bob's client joins it and, told its opponent, sends its player data: the match is
-        /// set up under the cup's id. (Bob's side of the table's start is the PvP path past the versus panel.)</summary>
+        /// set up under the cup's id and the table loads.</summary>
         [Fact]
         public void AtTheStartTheFirstOfAPairHostsTheRoomTheSecondJoins()
         {
             JoinSpringCup(25m);
-            PoolTests.Bob();
-            RemoteEntrant(Bob, "bob");
-            Await(Cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll));
+            RemoteEntrants("bob");
+            StartCup();
             Play("wait 1");
             Assert.Contains($"{UI}TournamentWaitPanel/Text: Waiting for your opponent", Screen());
             Play("wait 10");
             Assert.True(PhotonNetwork.InRoom && PhotonNetwork.IsMasterClient && PhotonNetwork.CurrentRoom.Name == Ann && !PhotonNetwork.CurrentRoom.IsVisible, "ann hosts no hidden room of her own");
-            var pairing = Await(Tournaments.Collection("Spring Cup Roster").Document(Ann + Bob).GetSnapshotAsync()).ConvertTo<TournamentRosterData>();
-            Assert.Equal((Bob, "", false), (pairing.OpponentID, pairing.WinnerID, pairing.IsMatchStarted));
+            var pairing = Await(Tournaments.Collection("Spring Cup Roster").Document(Ann + Id("bob")).GetSnapshotAsync()).ConvertTo<TournamentRosterData>();
+            Assert.Equal((Id("bob"), "", false), (pairing.OpponentID, pairing.WinnerID, pairing.IsMatchStarted));
 
-            var bob = PhotonCloud.NewPlayer(Bob);
-            PhotonCloud.Join(bob, PhotonNetwork.CurrentRoom);
-            Play("wait 3");
-            Assert.Contains(PhotonCloud.SentRpcs, r => r.Target == bob && r.Method == "SetTournamentOpponent");
-            PhotonCloud.Rpc(bob, View, "OnTournamentOpponentReadyToPlay", BobData);
-            Play("wait 3");
+            Play("remote join bob", "wait 3");
             Assert.Equal("bob", OpponentManager.Instance.CurrentOpponent.userName);
             Assert.Equal("7", GameModeSettings.instance.CurrentGameId);
             Assert.True(Await(Tournaments.Collection("Spring Cup").Document(Ann).GetSnapshotAsync()).ConvertTo<TournamentUserData>().IsOnTheMatch);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>(), 15), "the table didn't load");
         }
 
         /// <summary>Without the fee in the wallet the server refuses the entry: nothing is paid, the player is in no tournament
@@ -107,17 +103,26 @@ namespace Program.Tests
             Assert.Empty(Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
         }
 
-        /// <summary>A round's winner (the tournament end panel sets WaitingForNewOpponent, then goes back to the room) sees the
-        /// roster: rounds of 8, 4, 2 and 1 matches, each pair of matches feeding the two sides of one in the next round; and is
-        /// paired again.</summary>
+        /// <summary>Four entrants: ann plays bob, carl plays dave. bob leaves the table: ann wins the round, the server records
+        /// it under the cup's id, and her tournament end panel shows; its Continue takes her back to the room and the roster,
+        /// rounds of 8, 4, 2 and 1 matches, each pair of matches feeding the two sides of one in the next round. Once dave is
+        /// out (carl's win), ann is paired with carl and hosts the next round; carl joins it.</summary>
         [Fact]
-        public void ARoundsWinnerBackInTheRoomSeesTheBracketAndIsPairedAgain()
+        public void ARoundPlayedToItsEndPanelSendsTheWinnerToTheRosterAndTheNextRound()
         {
             JoinSpringCup(25m);
-            RemoteEntrant(Bob, "bob");
-            TournamentNetworkManager.Instance.PlayerTournamentStatus = PlayerTournamentStatus.WaitingForNewOpponent;
-            LoadingPanel.instance.StartCoroutine(LoadingPanel.instance.OpenScene("Pool Hall Interior"));
-            Play("wait 3");
+            RemoteEntrants("bob", "carl", "dave");
+            StartCup();
+            Play("wait 11", "remote join bob");
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>() && Object.FindObjectOfType<GameManager>().shotController.enabled, 20), "the table didn't load");
+            Play("wait 3", "remote leave bob", "wait 3");
+            var end = Screen();
+            Assert.Contains("UI/MainCanvas/TournamentEndGamePanel/titleText: You won the round", end);
+            Assert.Contains("UI/MainCanvas/TournamentEndGamePanel/entryFeeText: 10", end);
+            Assert.Equal(new[] { Host.Game.Backend.FindAccount(Ann).Wallet }, Host.Game.Backend.RoundWinners(7));
+
+            Play("click UI/MainCanvas/TournamentEndGamePanel/continueButton", "wait 3");
+            Assert.Equal("Pool Hall Interior", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             var content = GameObject.Find(UI + "TournamentRosterPanel/Content").transform;
             var rounds = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<TournamentRosterHolder>().Content).ToList();
             Assert.Equal(new[] { 8, 4, 2, 1 }, rounds.Select(r => r.childCount));
@@ -128,9 +133,12 @@ namespace Program.Tests
                 Assert.Same(blocks[8 + k].OpponentPart, blocks[2 * k + 1].targetBlock);
             }
             Assert.Null(blocks[14].targetBlock);
-            Play("wait 10");
-            Assert.Contains(TournamentRosterManager.Instance.RosterDatas, r => r.UserID == Ann && r.OpponentID == Bob);
+
+            Play("remote leave dave", "wait 11");
+            Assert.Contains(TournamentRosterManager.Instance.RosterDatas, r => r.UserID == Ann && r.OpponentID == Id("carl"));
             Assert.Equal(Ann, PhotonNetwork.CurrentRoom?.Name);
+            Play("remote join carl", "wait 3");
+            Assert.Equal("carl", OpponentManager.Instance.CurrentOpponent.userName);
         }
     }
 }
