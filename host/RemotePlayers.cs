@@ -153,8 +153,9 @@ namespace Host
                 UserID = remote.UserId, UserName = remote.Name, UserLevel = remote.Level, UserCueName = "Default Cue", UserCardName = "Default Card", IsOnTheMatch = onTheMatch,
             }).Wait();
 
-        /// <summary>Its back button in a match sends the quit (SendQuitEvent) before it leaves the room; out of a tournament, a
-        /// dismissed entrant's client takes itself off the entrants (UnsubscribeUserToTournament) and deletes its record.</summary>
+        /// <summary>Its back button in a match sends the quit (SendQuitEvent) before it leaves the room. An entrant that leaves is
+        /// out of the tournament, as TournamentEndGamePanel dismisses a round's loser: off the entrants
+        /// (UnsubscribeUserToTournament), its record deleted.</summary>
         static void Leave(Remote remote)
         {
             if (remote.Room != null)

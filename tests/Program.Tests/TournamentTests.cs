@@ -115,7 +115,9 @@ namespace Program.Tests
             StartCup();
             Play("wait 11", "remote join bob");
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>() && Object.FindObjectOfType<GameManager>().shotController.enabled, 20), "the table didn't load");
-            Play("wait 3", "remote leave bob", "wait 3");
+            Play("wait 3", "remote leave bob");
+            Assert.True(RunUntilReal(() => Host.Game.Backend.RoundWinners(7).Count > 0), "no result was sent");
+            Play("wait 1");
             var end = Screen();
             Assert.Contains("UI/MainCanvas/TournamentEndGamePanel/titleText: You won the round", end);
             Assert.Contains("UI/MainCanvas/TournamentEndGamePanel/entryFeeText: 10", end);
