@@ -351,6 +351,13 @@ namespace Program.Tests
             Settle();
             Assert.True(AightBallPoolPlayer.mainPlayer.isSolids);
             Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "StartSimulate");
+            Shoot();
+            Settle();
+            Assert.Equal(1, BallPoolPlayer.turnId);
+            Play("remote stroke bob 0,0,0;0.5,0,0");
+            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 5), "bob's stroke wasn't played");
+            Settle();
+            Assert.Equal(0, BallPoolPlayer.turnId);
 
             Play("remote leave bob");
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
