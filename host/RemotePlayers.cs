@@ -60,6 +60,7 @@ namespace Host
         {
             var words = arg.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 2) throw new ArgumentException("expected: remote VERB NAME ...");
+            if (!new[] { "receive", "host", "join", "enter", "stroke", "leave" }.Contains(words[0])) throw new ArgumentException($"unknown remote command: {words[0]}");
             if (!current) current = new GameObject("RemotePlayers").AddComponent<RemotePlayers>();
             DontDestroyOnLoad(current.gameObject);
             var remote = current.Get(words[1]);
@@ -76,7 +77,6 @@ namespace Host
                 case "enter": Enter(remote, words[2]); break;
                 case "stroke": Send(remote, "StartSimulate", words[2]); break;
                 case "leave": Leave(remote); break;
-                default: throw new ArgumentException($"unknown remote command: {words[0]}");
             }
             output.WriteLine($"{remote.Name} ({remote.UserId}): {arg}");
         }
