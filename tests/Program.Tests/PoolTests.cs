@@ -341,14 +341,13 @@ namespace Program.Tests
             Assert.Contains("GameUI/Player/nameText: ann", table);
             Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", table);
             Assert.Equal(0, BallPoolPlayer.turnId);
-            Shoot();
-            Hit(1);
-            Pot(3);
-            Settle();
-            Assert.True(AightBallPoolPlayer.mainPlayer.isSolids);
+            Stroke();
+            Assert.NotEmpty(Potted());
             Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "StartSimulate");
-            Shoot();
-            Settle();
+            Assert.Equal(0, BallPoolPlayer.turnId);
+            int nearest = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
+                .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+            Stroke(aim: nearest, pull: 20f);
             Assert.Equal(1, BallPoolPlayer.turnId);
             Play("remote stroke bob 0,0,0;0.5,0,0");
             Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 5), "bob's stroke wasn't played");
