@@ -376,7 +376,8 @@ namespace Program.Tests
         }
 
         /// <summary>The player joins bob's wagered room from the lobby; bob's client takes him as its opponent, creates the
-        /// match on the server (both wagers taken), sends its player data and, told who breaks, loads the table for both.</summary>
+        /// match on the server (both wagers taken), sends its player data and, told who breaks (the joiner draws it), loads the
+        /// table for both.</summary>
         [Fact]
         public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable()
         {
@@ -384,7 +385,7 @@ namespace Program.Tests
             Play("remote receive bob RALVOTIX 100", "remote host bob 0 10 RALVOTIX",
                 "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3", $"click {PoolUI}MultiplayerPanel/RoomsList/JoinButton(Clone)/JoinRoomButton", "wait 5");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && !Photon.Pun.PhotonNetwork.IsMasterClient, "the room wasn't joined");
-            Assert.True(EngineLoop.RunUntil(() => Table && Cue.enabled, 15), "the table didn't load");
+            Assert.True(EngineLoop.RunUntil(() => Table, 15), "the table didn't load");
             Play("wait 3");
             Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", Screen());
             var game = Host.Game.Backend.Games.Last();
