@@ -10,7 +10,7 @@ namespace Program.Tests
 {
     public class TournamentTests : TestGame
     {
-        const string UI = "Room/PoolUI/", Bob = "bob-uid";
+        const string UI = "Room/PoolUI/";
         static DocumentReference Tournaments => FirebaseManager.Instance.FirebaseDb.Collection("dorvemexpool").Document("Tournaments");
         static DocumentReference Cup => Tournaments.Collection("Tournaments").Document("Spring Cup");
         static string Ann => AccountProfile.instance.UserData.userid;
