@@ -71,8 +71,12 @@ namespace Host
                 case "host": Host(remote, int.Parse(rest[0]), float.Parse(rest[1], CultureInfo.InvariantCulture), rest[2]); break;
                 case "join":
                     var room = PhotonNetwork.CurrentRoom ?? throw new ArgumentException("the player is in no room");
+                    // In the hub its HubMultiplayerManager names it and its avatar before joining, and spawns its player once in.
+                    bool hub = room.Name.StartsWith("HubRoom_");
+                    if (hub) remote.Player.SetCustomProperties(new Hashtable { { "Username", remote.Name }, { "AvatarMetadata", "{\"image_url\":\"0\"}" } });
                     PhotonCloud.Join(remote.Player, room);
                     remote.Room = room;
+                    if (hub) PhotonCloud.Instantiate(remote.Player, "Player Holder (male)", GameObject.Find("DefaultSpawnPoint").transform.position, Quaternion.identity);
                     break;
                 case "enter": Enter(remote, words[2]); break;
                 case "stroke": Send(remote, "StartSimulate", words[2]); break;

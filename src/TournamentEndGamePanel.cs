@@ -89,9 +89,6 @@ public class TournamentEndGamePanel : MonoBehaviour
             GameModeSettings.instance.ResetAimLine();
 
             TournamentNetworkManager.Instance.PlayerTournamentStatus = PlayerTournamentStatus.NotInterested;
-            // The dismissed player leaves the bracket: off the entrants, its record gone, so the winners pair again.
-            TournamentNetworkManager.Instance.UnsubscribeUserToTournament(tourny.TournamentName);
-            StartCoroutine(TournamentManager.instance.SaveUserData(TournamentManager.instance.UserData));
         }
     }
     private void SetPlayerWinningUI()

@@ -207,9 +207,7 @@ namespace Program.Tests
         {
             var email = SignUpAndLogIn();
             var userId = AuthManager.Instance.User.UserId;
-            var wallet = Game.Backend.FindAccount(userId).Wallet;
-            Game.Backend.SetBalance(wallet, "RALVOTIX", 250m);
-            Game.Backend.SetBalance(wallet, "NEON", 12.5m);
+            Play("receive RALVOTIX 250", "receive NEON 12.5");
             Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1", "click AuthManager/LogInScreen/SignInButton");
             LogIn(email, "Secret123x");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");

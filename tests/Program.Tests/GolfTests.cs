@@ -121,8 +121,7 @@ namespace Program.Tests
         {
             SignUpAndLogIn();
             string wallet = BlockchainApi.instance.GetWalletAddress();
-            Game.Backend.SetBalance(wallet, "RALVOTIX", 100);
-            Game.Backend.SetBalance(wallet, "MATIC", 1);
+            Play("receive RALVOTIX 100", "receive MATIC 1");
             StartGolf("YardWide", Scenes.GolfTargetScene, () =>
             {
                 Assert.Contains("Hub/PoolUI/WagerPanel/shotsNumber: 3", Screen());
@@ -182,8 +181,7 @@ namespace Program.Tests
         {
             SignUpAndLogIn();
             string wallet = BlockchainApi.instance.GetWalletAddress();
-            Game.Backend.SetBalance(wallet, "RALVOTIX", 10);
-            Game.Backend.SetBalance(wallet, "MATIC", 1);
+            Play("receive RALVOTIX 10", "receive MATIC 1");
             StartGolf("ShrinkingHoles", Scenes.GolfTargetScene, () => Wager(10));
             // Size 100 (10), then size 80 (30) x 2 in a row on the middle hole 100 m out, then three long misses: 70, short of 100.
             Shot(0.4167f);

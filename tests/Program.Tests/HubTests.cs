@@ -29,16 +29,12 @@ namespace Program.Tests
             Assert.Equal(new[] { "Basic", "Basic", "Basic", "None" }, AvatarManager.instance.cc_m.StoredCharacterData.ApparelNames);
             Assert.Contains("UI/WorldMap/PlayersList/PlayerTile(Clone): ann", Screen());
 
-            var bob = PhotonCloud.NewPlayer("bob", new Hashtable { { "Username", "bob" }, { "AvatarMetadata", "{\"image_url\":\"0\"}" } });
-            PhotonCloud.Join(bob, PhotonNetwork.CurrentRoom);
-            PhotonCloud.Instantiate(bob, "Player Holder (male)", new Vector3(5f, 0f, 5f), Quaternion.identity);
-            Play("wait 1");
+            Play("remote join bob", "wait 1");
             var screen = Screen();
             Assert.Contains("UI/WorldMap/PlayerEnteredText: bob ENTERED THE GAME", screen);
             Assert.Contains("PlayerTile(Clone): bob", screen);
             Assert.Contains("Player (male)/Canvas/PlayerNameText: bob", screen);
-            PhotonCloud.Leave(bob);
-            Play("wait 4");
+            Play("remote leave bob", "wait 4");
             Assert.DoesNotContain("bob", Screen());
         }
 
