@@ -55,6 +55,7 @@ namespace Host
                 case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
                 case "receive": RemotePlayers.Receive(arg, output); break;
                 case "remote": RemotePlayers.Execute(arg, output); break;
+                case "start": RemotePlayers.StartTournament(arg, output); break;
                 default: output.WriteLine($"! unknown command: {parts[0]}"); return;
             }
             EngineLoop.Step();

@@ -85,6 +85,16 @@ namespace Host
             output.WriteLine($"{remote.Name} ({remote.UserId}): {arg}");
         }
 
+        /// <summary>`start TOURNAMENT`: its organiser starts the tournament, as its start time comes.</summary>
+        public static void StartTournament(string tournament, TextWriter output)
+        {
+            var store = FirebaseFirestore.GetInstance(FirebaseApp.Create(new AppOptions { ProjectId = "organiser" }, "organiser-" + Guid.NewGuid().ToString("N")));
+            var cup = store.Collection("dorvemexpool").Document("Tournaments").Collection("Tournaments").Document(tournament);
+            if (!cup.GetSnapshotAsync().Result.Exists) throw new ArgumentException($"no tournament {tournament}");
+            cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll).Wait();
+            output.WriteLine($"{tournament} started");
+        }
+
         /// <summary>The remote player's user id (its Photon nickname), for a name used with `remote`.</summary>
         public static string UserIdOf(string name) => current && current.remotes.TryGetValue(name, out var r) ? r.UserId : null;
 
@@ -158,8 +168,7 @@ namespace Host
             }).Wait();
 
         /// <summary>Its back button in a match sends the quit (SendQuitEvent) before it leaves the room. An entrant that leaves is
-        /// out of the tournament, as TournamentEndGamePanel dismisses a round's loser: off the entrants
-        /// (UnsubscribeUserToTournament), its record deleted.</summary>
+        /// out of the tournament: off the entrants, its record deleted.</summary>
         static void Leave(Remote remote)
         {
             if (remote.Room != null)

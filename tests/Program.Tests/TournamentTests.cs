@@ -46,8 +46,6 @@ namespace Program.Tests
 
         static string Id(string name) => Host.RemotePlayers.UserIdOf(name);
 
-        /// <summary>The organiser starts the cup (its start time has come).</summary>
-        static void StartCup() => Await(Cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll));
 
         [Fact]
         public void AnEntrantPaysTheFeeAndSeesTheLobbyWithTheOthers()
@@ -75,7 +73,7 @@ namespace Program.Tests
         {
             JoinSpringCup(25m);
             RemoteEntrants("bob");
-            StartCup();
+            Play("start Spring Cup");
             Play("wait 1");
             Assert.Contains($"{UI}TournamentWaitPanel/Text: Waiting for your opponent", Screen());
             Play("wait 10");
@@ -112,7 +110,7 @@ namespace Program.Tests
         {
             JoinSpringCup(25m);
             RemoteEntrants("bob", "carl", "dave");
-            StartCup();
+            Play("start Spring Cup");
             Play("wait 11", "remote join bob");
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>() && Object.FindObjectOfType<GameManager>().shotController.enabled, 20), "the table didn't load");
             Play("wait 3", "remote leave bob");
