@@ -78,6 +78,68 @@ namespace Program.Tests
             Settle();
         }
 
+        const float R = 0.028f;
+
+        /// <summary>The object balls still on the table.</summary>
+        static BallListener[] OnTable() => Physics.AllballsListener.Where(b => b && b.id != 0 && b.gameObject.activeInHierarchy && !b.alreadyPotted).ToArray();
+
+        /// <summary>Whether no ball on the table but those skipped lies within `width` of the segment a-b.</summary>
+        static bool Clear(Vector3 a, Vector3 b, float width, params int[] skip) => Physics.AllballsListener.Where(l => l && l.gameObject.activeInHierarchy && !l.alreadyPotted && !skip.Contains(l.id))
+            .All(l => { var p = l.transform.position; var ab = b - a; float t = Mathf.Clamp01(Vector3.Dot(p - a, ab) / ab.sqrMagnitude); return Vector3.Distance(p, a + t * ab) > width; });
+
+        /// <summary>The pots open to a cue ball here, best first: a ball (of these ids, or any), a pocket that takes it (Colour
+        /// Pool: its colour's), the cut no more than 25 degrees and both paths clear. The cue ball must arrive where it touches
+        /// the ball on the line from the pocket (the ghost ball), as the engine sends the ball along the line of centres.</summary>
+        static System.Collections.Generic.IEnumerable<(Vector3 ball, Vector3 aim, float cut, float length, float score)> Shots(Vector3 cue, int[] ids)
+        {
+            const float Edge = 1.192f, Side = 0.557f;
+            return from b in OnTable() where ids.Length == 0 || ids.Contains(b.id)
+                   from pocket in Object.FindObjectsOfType<PocketListener>()
+                   where !ModeSelector.IsArcadeColourMode() || pocket.ColourID == b.id
+                   let ball = b.transform.position
+                   let to = pocket.transform.position - ball
+                   let u = new Vector3(to.x, 0f, to.z).normalized
+                   let ghost = ball - 2f * R * u
+                   let aim = new Vector3(ghost.x - cue.x, 0f, ghost.z - cue.z)
+                   let cut = Vector3.Angle(aim, u)
+                   // Where the ball's path first meets the cushions: it must be in the pocket's mouth by then.
+                   let reach = Mathf.Min(u.x == 0f ? 9f : (Mathf.Sign(u.x) * Edge - ball.x) / u.x, u.z == 0f ? 9f : (Mathf.Sign(u.z) * Side - ball.z) / u.z)
+                   where cut < 25f && Vector3.Distance(ball + reach * u, new Vector3(pocket.transform.position.x, ball.y, pocket.transform.position.z)) < 0.07f
+                       && Clear(cue, ghost, 2f * R + 0.01f, 0, b.id) && Clear(ball, ball + reach * u, 2f * R + 0.01f, 0, b.id)
+                   let score = aim.magnitude + to.magnitude + cut / 30f
+                   orderby score
+                   select (ball, aim, cut, length: to.magnitude, score);
+        }
+
+        /// <summary>A real pot, the best of Shots; with the ball in hand, the cue ball is first placed (a click on the cloth where
+        /// the player may put it, x below -0.64) where the best shot is. A click on the object ball's top, off its centre, turns
+        /// the cue onto the ghost ball; the pull gives the speed to take the ball to the pocket, with room for the jitter
+        /// BallListener adds. Returns false, without a stroke, where no such shot is.</summary>
+        bool PotStroke(params int[] ids)
+        {
+            if (Cue.ballInHand)
+            {
+                var spots = from x in Enumerable.Range(0, 9) from z in Enumerable.Range(0, 21)
+                            let spot = new Vector3(-1.15f + 0.05f * x, R, -0.5f + 0.05f * z)
+                            where Clear(spot, spot, 3f * R, 0)
+                            let shot = Shots(spot, ids).FirstOrDefault()
+                            where shot.length > 0f
+                            orderby shot.score select spot;
+                Play(PointAt(spots.DefaultIfEmpty(new Vector3(-0.9f, R, 0f)).First()), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1", "click GameUI/placeBallButton", "wait 1");
+            }
+            var cue = Ball(0).transform.position;
+            if (!Shots(cue, ids).Any()) return false;
+            var (target, line, angle, length, _) = Shots(cue, ids).First();
+            var d = line.normalized;
+            var near = cue + Vector3.Dot(target - cue, d) * d;
+            float off = Vector3.Distance(new Vector3(near.x, target.y, near.z), target);
+            var p = Camera.main.WorldToScreenPoint(new Vector3(near.x, target.y + System.MathF.Sqrt(R * R - off * off), near.z));
+            float speed = (0.5f * length + 0.45f) / System.MathF.Cos(angle * System.MathF.PI / 180f) + 0.5f * line.magnitude + 0.05f;
+            Play(System.FormattableString.Invariant($"mouse {p.x:0.00} {p.y:0.00}"), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
+            Stroke(pull: Mathf.Min(200f, speed / 6f * 200f));
+            return true;
+        }
+
         /// <summary>The ids of the balls potted so far.</summary>
         static int[] Potted() => Enumerable.Range(0, 16).Where(id => Ball(id).alreadyPotted).ToArray();
 
@@ -204,17 +266,25 @@ namespace Program.Tests
         decimal Ralvotix => Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX");
 
         /// <summary>Each pot shows on the counter (Colour Pool counts only balls in their colour's pocket), the clock stands
-        /// while the balls roll and runs between shots; when it runs out the level's balls to pot win the odds (1.5).</summary>
+        /// while the balls roll and runs between shots; when it runs out the level's balls to pot win the odds (1.5). Speed is
+        /// played for real: the break, then a pot wherever one is found, else a stroke onto the nearest ball that spreads them.
+        /// Combo's row needs pots in a row and Colour Pool each ball in one pocket, which such play doesn't make steadily (the
+        /// spreading strokes send Colour Pool's few balls into other pockets): their pots are sent by hand.</summary>
         [Theory]
-        [InlineData("Speed", 6, "6 /10")]
-        [InlineData("Combo", 5, "5")]
-        [InlineData("Colour", 4, "4 /6")]
-        public void ArcadeCountsPotsAgainstTheClockAndPaysTheOddsAtTimeUp(string mode, int ballsToPot, string counter)
+        [InlineData("Speed", 6, " /10")]
+        [InlineData("Combo", 5, "")]
+        [InlineData("Colour", 4, " /6")]
+        public void ArcadeCountsPotsAgainstTheClockAndPaysTheOddsAtTimeUp(string mode, int ballsToPot, string ofBalls)
         {
             StartArcade(mode);
+            var counted = ArcadeModeManager.Instance;
             if (mode == "Colour") Stroke(pull: 20f, during: () => Pot(6));
-            for (int id = 1; id <= ballsToPot; id++) PotShot(id);
-            Assert.Contains($"GameUI/ArcadeCounter/Count: {counter}", Screen());
+            if (mode == "Speed") Stroke();
+            else for (int id = 1; id <= ballsToPot; id++) PotShot(id);
+            for (int i = 0; i < 20 && counted.CurrentBestBallCount < ballsToPot; i++)
+                if (!PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+            Assert.Contains($"GameUI/ArcadeCounter/Count: {counted.CurrentBestBallCount}{ofBalls}", Screen());
+            Assert.InRange(counted.CurrentBestBallCount, ballsToPot, mode == "Colour" ? Pots - 1 : Pots);
             float time = Table.ArcadeTime;
             Play("wait 2");
             Assert.InRange(time - Table.ArcadeTime, 1.9f, 2.1f);
