@@ -180,9 +180,10 @@ namespace Program.Tests
             Assert.False(State.cueBallInHand);
         }
 
-        /// <summary>After a break with a stripe down first, the black potted on the next stroke loses while stripes are left; once
-        /// they all went down with the break, a stroke that meets the black first and pots it wins, unless the cue ball follows it.
-        /// The stripes, the black and its hit are sent by hand: a few strokes from the break can't reach that end of a frame.</summary>
+        /// <summary>After a break that gives the player the stripes, the black potted on the next stroke loses while stripes are
+        /// left; once they all went down with the break, a stroke that meets the black first and pots it wins, unless the cue ball
+        /// follows it. The cleared group, the black and its hit are sent by hand: from where the break leaves the cue ball no
+        /// clear pot of the black is found (nor after real pots of stripes), and a cleared group is seven pots.</summary>
         [Theory]
         [InlineData(false, false, false)]
         [InlineData(true, false, true)]
@@ -190,7 +191,7 @@ namespace Program.Tests
         public void TheBlackWinsOnlyForAPlayerOnItWithoutAFoul(bool clearGroupFirst, bool cueBallFollows, bool wins)
         {
             StartAIMatch();
-            Stroke(during: () => Pot(clearGroupFirst ? new[] { 9, 10, 11, 12, 13, 14, 15 } : new[] { 9 }));
+            Stroke(during: () => { if (clearGroupFirst) Pot(9, 10, 11, 12, 13, 14, 15); });
             Assert.True(AightBallPoolPlayer.mainPlayer.isStripes);
             Stroke(pull: 60f, during: () => { if (clearGroupFirst) Hit(8); Pot(8); if (cueBallFollows) Pot(0); });
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
@@ -220,7 +221,7 @@ namespace Program.Tests
         static int Pots => Potted().Count(id => id != 0);
 
         /// <summary>Each stroke that pots counts, the first that pots nothing ends the game, and five pots at the first level win
-        /// the odds.</summary>
+        /// the odds. A break from the left of the spot pots one and leaves pots that PotStroke finds, one a stroke.</summary>
         [Fact]
         public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
@@ -230,7 +231,8 @@ namespace Program.Tests
             Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
             AtTheTable();
             Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
-            for (int i = 0; i < 5; i++) Stroke(pull: 20f, during: () => Pot(Enumerable.Range(1, 15).First(id => !Ball(id).alreadyPotted)));
+            Stroke(aim: 1, pull: 120f, place: new Vector3(-0.8f, 0f, -0.3f));
+            for (int i = 0; i < 5 && Pots < 5; i++) Assert.True(PotStroke(), "no pot was found");
             Assert.Contains($"GameUI/PerfectPotterCounter/Count: {Pots}", Screen());
             Stroke(pull: 20f);
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete);
