@@ -117,6 +117,8 @@ namespace Program.Tests
         /// BallListener adds. Returns false, without a stroke, where no such shot is.</summary>
         bool PotStroke(params int[] ids)
         {
+            // After a foul the player takes the ball in hand with its button.
+            if (State.cueBallInHand && !Cue.ballInHand) Play("click GameUI/BallInHandButton", "wait 1");
             if (Cue.ballInHand)
             {
                 var spots = from x in Enumerable.Range(0, 9) from z in Enumerable.Range(0, 21)
@@ -125,7 +127,9 @@ namespace Program.Tests
                             let shot = Shots(spot, ids).FirstOrDefault()
                             where shot.length > 0f
                             orderby shot.score select spot;
+                // The place button confirms the first placement of a frame; later ones, the ball-in-hand button.
                 Play(PointAt(spots.DefaultIfEmpty(new Vector3(-0.9f, R, 0f)).First()), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1", "click GameUI/placeBallButton", "wait 1");
+                if (Cue.ballInHand) Play("click GameUI/BallInHandButton", "wait 1");
             }
             var cue = Ball(0).transform.position;
             if (!Shots(cue, ids).Any()) return false;
@@ -140,11 +144,24 @@ namespace Program.Tests
             return true;
         }
 
+        /// <summary>Real strokes until `done` holds: a pot where PotStroke finds one, else a firmer stroke onto the nearest ball,
+        /// which spreads the balls.</summary>
+        void PlayUntil(System.Func<bool> done)
+        {
+            for (int i = 0; i < 20 && !done(); i++)
+                if (!PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+            Assert.True(done(), "not done in 20 strokes");
+        }
+
+        /// <summary>A break from left of the spot onto the 1, into a full rack: it pots the 11 and leaves pots that PotStroke
+        /// finds, one a stroke, five in a row.</summary>
+        void BreakFromTheLeft() => Stroke(aim: 1, pull: 120f, place: new Vector3(-0.8f, 0f, -0.3f));
+
         /// <summary>The ids of the balls potted so far.</summary>
         static int[] Potted() => Enumerable.Range(0, 16).Where(id => Ball(id).alreadyPotted).ToArray();
 
         /// <summary>Contacts sent by hand, for the ends of a frame (a cleared group, the deciding ball and its hit) that a few
-        /// strokes from the start can't reach, and for the arcade modes' pots.</summary>
+        /// strokes from the start can't reach, for Colour Pool's pots and for a pot of the cue ball.</summary>
         static void Hit(int id) => EngineLoop.SendToScripts(Ball(0).gameObject, "OnCollisionEnter",
             new Collision { collider = Ball(id).col, contacts = new[] { new ContactPoint { point = Ball(id).transform.position } } });
         static void Pot(params int[] ids)
@@ -231,7 +248,7 @@ namespace Program.Tests
             Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
             AtTheTable();
             Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
-            Stroke(aim: 1, pull: 120f, place: new Vector3(-0.8f, 0f, -0.3f));
+            BreakFromTheLeft();
             for (int i = 0; i < 5 && Pots < 5; i++) Assert.True(PotStroke(), "no pot was found");
             Assert.Contains($"GameUI/PerfectPotterCounter/Count: {Pots}", Screen());
             Stroke(pull: 20f);
@@ -268,10 +285,10 @@ namespace Program.Tests
         decimal Ralvotix => Host.Game.Backend.GetBalance(BlockchainApi.instance.GetWalletAddress(), "RALVOTIX");
 
         /// <summary>Each pot shows on the counter (Colour Pool counts only balls in their colour's pocket), the clock stands
-        /// while the balls roll and runs between shots; when it runs out the level's balls to pot win the odds (1.5). Speed is
-        /// played for real: the break, then a pot wherever one is found, else a stroke onto the nearest ball that spreads them.
-        /// Combo's row needs pots in a row and Colour Pool each ball in one pocket, which such play doesn't make steadily (the
-        /// spreading strokes send Colour Pool's few balls into other pockets): their pots are sent by hand.</summary>
+        /// while the balls roll and runs between shots; when it runs out the level's balls to pot win the odds (1.5). Speed and
+        /// Combo are played for real: the break, then a pot wherever one is found, else a stroke onto the nearest ball that
+        /// spreads them. Colour Pool's pots are sent by hand: no break found leaves more than one ball to pot into its own
+        /// pocket, and the spreading strokes send its few balls into other pockets.</summary>
         [Theory]
         [InlineData("Speed", 6, " /10")]
         [InlineData("Combo", 5, "")]
@@ -280,11 +297,14 @@ namespace Program.Tests
         {
             StartArcade(mode);
             var counted = ArcadeModeManager.Instance;
-            if (mode == "Colour") Stroke(pull: 20f, during: () => Pot(6));
-            if (mode == "Speed") Stroke();
-            else for (int id = 1; id <= ballsToPot; id++) PotShot(id);
-            for (int i = 0; i < 20 && counted.CurrentBestBallCount < ballsToPot; i++)
-                if (!PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+            if (mode == "Colour")
+            {
+                Stroke(pull: 20f, during: () => Pot(6));
+                for (int id = 1; id <= ballsToPot; id++) PotShot(id);
+            }
+            else if (mode == "Combo") BreakFromTheLeft();
+            else Stroke();
+            PlayUntil(() => counted.CurrentBestBallCount >= ballsToPot);
             Assert.Contains($"GameUI/ArcadeCounter/Count: {counted.CurrentBestBallCount}{ofBalls}", Screen());
             Assert.InRange(counted.CurrentBestBallCount, ballsToPot, mode == "Colour" ? Pots - 1 : Pots);
             float time = Table.ArcadeTime;
@@ -297,15 +317,18 @@ namespace Program.Tests
         }
 
         /// <summary>Combo: potting the cue ball ends the row (the best row stays), and a best row short of the level's balls
-        /// to pot loses the wager when the clock runs out.</summary>
+        /// to pot loses the wager when the clock runs out. The pots are real strokes; the cue ball's pot is sent by hand (a
+        /// stroke aims only at a ball, and from where it leaves the cue ball no path into a pocket is found).</summary>
         [Fact]
         public void ComboRowEndsWithTheCueBallAndTooShortARowLosesAtTimeUp()
         {
             StartArcade("Combo");
-            for (int id = 1; id <= 3; id++) PotShot(id);
-            PotShot(4, 0);
-            PotShot(5);
-            Assert.Contains("GameUI/ArcadeCounter/Count: 1", Screen());
+            BreakFromTheLeft();
+            for (int i = 0; i < 3; i++) Assert.True(PotStroke(), "no pot was found");
+            PotShot(0);
+            Assert.Equal(0, GameModeSettings.instance.ArcadeRowCount);
+            PlayUntil(() => GameModeSettings.instance.ArcadeRowCount > 0);
+            Assert.Contains($"GameUI/ArcadeCounter/Count: {GameModeSettings.instance.ArcadeRowCount}", Screen());
             Assert.Equal(4, ArcadeModeManager.Instance.CurrentBestBallCount);
             TimeUp();
             Assert.False(BallPoolPlayer.mainPlayer.isWinner);
