@@ -22,6 +22,9 @@ namespace Host
             PublishBundles();
             EngineLoop.Reset();
             Input.Reset();
+            // The player's window opens at the display's resolution with a free cursor, whatever an earlier run set.
+            Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+            Cursor.lockState = CursorLockMode.None;
             Application.version = "1.0";
             Application.persistentDataPath = Path.Combine(userFolder, "persistent");
             Application.temporaryCachePath = Path.Combine(userFolder, "cache");

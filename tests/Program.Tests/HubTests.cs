@@ -121,7 +121,7 @@ namespace Program.Tests
             Assert.True(scooter.GetComponent<Vehicle2Wheel>().Running);
             Assert.Same(scooter.transform, player.transform.parent);
             Assert.Equal(new Vector3(-10f, 0.5f, -22f), player.transform.position);
-            Play("leave Hub/Scooter");
+            Play("leave Hub/Scooter", "wait 0.5");
             Assert.False(scooter.GetComponent<Vehicle2Wheel>().Running);
             Assert.Same(GameObject.Find("Player Holder (male)").transform, player.transform.parent);
             Assert.Equal(new Vector3(-8.5f, 0f, -22f), PlayerPosition);
