@@ -89,7 +89,7 @@ namespace Host
         public static void StartTournament(string tournament, TextWriter output)
         {
             var store = FirebaseFirestore.GetInstance(FirebaseApp.Create(new AppOptions { ProjectId = "organiser" }, "organiser-" + Guid.NewGuid().ToString("N")));
-            var cup = store.Collection("dorvemexpool").Document("Tournaments").Collection("Tournaments").Document(tournament);
+            var cup = Tournaments(store).Collection("Tournaments").Document(tournament);
             if (!cup.GetSnapshotAsync().Result.Exists) throw new ArgumentException($"no tournament {tournament}");
             cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll).Wait();
             output.WriteLine($"{tournament} started");
@@ -140,13 +140,13 @@ namespace Host
             });
         }
 
-        static DocumentReference Tournaments(Remote remote) => remote.Store.Collection("dorvemexpool").Document("Tournaments");
+        static DocumentReference Tournaments(FirebaseFirestore store) => store.Collection("dorvemexpool").Document("Tournaments");
 
         /// <summary>Its paid join (TournamentInfoPanel): the fee to the server, then SubscribeUserToTournament's writes: its
         /// entrant record, its id appended to the tournament's entrants.</summary>
         static void Enter(Remote remote, string tournament)
         {
-            var cup = Tournaments(remote).Collection("Tournaments").Document(tournament);
+            var cup = Tournaments(remote.Store).Collection("Tournaments").Document(tournament);
             var data = cup.GetSnapshotAsync().Result.ConvertTo<TournamentData>() ?? throw new ArgumentException($"no tournament {tournament}");
             var joined = JObject.Parse(Post("tx/JoinTournament", new JObject
             {
@@ -162,7 +162,7 @@ namespace Host
 
         /// <summary>TournamentManager.SaveUserData: its entrant record, on a match or not.</summary>
         static void Entrant(Remote remote, bool onTheMatch) =>
-            Tournaments(remote).Collection(remote.Tournament).Document(remote.UserId).SetAsync(new TournamentUserData
+            Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).SetAsync(new TournamentUserData
             {
                 UserID = remote.UserId, UserName = remote.Name, UserLevel = remote.Level, UserCueName = "Default Cue", UserCardName = "Default Card", IsOnTheMatch = onTheMatch,
             }).Wait();
@@ -181,11 +181,11 @@ namespace Host
             remote.Opponent = null;
             remote.Playing = false;
             if (remote.Tournament == null) return;
-            var cup = Tournaments(remote).Collection("Tournaments").Document(remote.Tournament);
+            var cup = Tournaments(remote.Store).Collection("Tournaments").Document(remote.Tournament);
             var data = cup.GetSnapshotAsync().Result.ConvertTo<TournamentData>();
             data.ActiveUsers.Remove(remote.UserId);
             cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers - 1 } }, SetOptions.MergeAll).Wait();
-            Tournaments(remote).Collection(remote.Tournament).Document(remote.UserId).DeleteAsync().Wait();
+            Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).DeleteAsync().Wait();
             remote.Tournament = null;
         }
 

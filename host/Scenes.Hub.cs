@@ -132,12 +132,14 @@ namespace Host
         /// mask on the player's pin.</summary>
         static void HubObjects(Transform root, Transform ui)
         {
-            T Usable<T>(string name, string prompt, Vector3 at) where T : Interactable
+            // A body, where asked, is there before the thing's Awake (a pickup takes it as PickuP_RB).
+            T Usable<T>(string name, string prompt, Vector3 at, bool body = false) where T : Interactable
             {
                 var go = Make(name, root);
                 go.layer = 9;
                 go.transform.position = at;
                 go.AddComponent<SphereCollider>().isTrigger = true;
+                if (body) go.AddComponent<Rigidbody>();
                 var usable = go.AddComponent<T>();
                 usable.Prompt = prompt;
                 return usable;
@@ -153,13 +155,7 @@ namespace Host
             Set(seat, "SitRot", new Vector3(0f, 180f, 0f));
             Set(seat, "StartDelay", 0.5f);
 
-            // The crate's body is there before its Awake, which takes it as PickuP_RB.
-            var crate = Make("Crate", root);
-            crate.layer = 9;
-            crate.transform.position = new Vector3(-10f, 0f, -16f);
-            crate.AddComponent<SphereCollider>().isTrigger = true;
-            crate.AddComponent<Rigidbody>();
-            crate.AddComponent<RandomPickUp>().Prompt = "PICK UP";
+            Usable<RandomPickUp>("Crate", "PICK UP", new Vector3(-10f, 0f, -16f), body: true);
 
             var scooter = Usable<VehicleInteract>("Scooter", "RIDE", new Vector3(-10f, 0f, -22f));
             Set(scooter, "Vehicle", scooter.gameObject.AddComponent<Vehicle2Wheel>());

@@ -159,6 +159,9 @@ namespace Program.Tests
 
         /// <summary>The ids of the balls potted so far.</summary>
         static int[] Potted() => Enumerable.Range(0, 16).Where(id => Ball(id).alreadyPotted).ToArray();
+        /// <summary>The ball of the player's group, still on the table, nearest the cue ball.</summary>
+        static int NearestOwnBall() => Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
+            .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
 
         /// <summary>Contacts sent by hand, for the ends of a frame (a cleared group, the deciding ball and its hit) that a few
         /// strokes from the start can't reach, for Colour Pool's pots and for a pot of the cue ball.</summary>
@@ -189,8 +192,7 @@ namespace Program.Tests
             Assert.Equal(AightBallPoolPlayer.mainPlayer.isStripes, AightBallPoolPlayer.otherPlayer.isSolids);
             Assert.Equal(0, BallPoolPlayer.turnId);
 
-            int nearest = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
-                .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+            int nearest = NearestOwnBall();
             Stroke(aim: nearest, pull: 20f);
             Assert.Equal(potted, Potted());
             Assert.Equal(1, BallPoolPlayer.turnId);
@@ -441,8 +443,7 @@ namespace Program.Tests
             Assert.NotEmpty(Potted());
             Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "StartSimulate");
             Assert.Equal(0, BallPoolPlayer.turnId);
-            int nearest = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
-                .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+            int nearest = NearestOwnBall();
             Stroke(aim: nearest, pull: 20f);
             Assert.Equal(1, BallPoolPlayer.turnId);
             Play("remote stroke bob 0,0,0;0.5,0,0");

@@ -146,8 +146,9 @@ namespace UnityEngine
                 foreach (var old in touching)
                 {
                     if (found.ContainsKey(old.Key) || !now.TryGetValue(old.Key.Item1, out var a) || !now.TryGetValue(old.Key.Item2, out var b)) continue;
-                    if (a.candidate || b.candidate) { old.Value.a = a; old.Value.b = b; messages.Add((old.Value, "Exit")); }
-                    else { old.Value.a = a; old.Value.b = b; found[old.Key] = old.Value; }
+                    old.Value.a = a; old.Value.b = b;
+                    if (a.candidate || b.candidate) messages.Add((old.Value, "Exit"));
+                    else found[old.Key] = old.Value;
                 }
                 touching = found;
                 foreach (var (pair, phase) in messages)
