@@ -142,8 +142,9 @@ namespace Host
 
         static DocumentReference Tournaments(FirebaseFirestore store) => store.Collection("dorvemexpool").Document("Tournaments");
 
-        /// <summary>Its paid join (TournamentInfoPanel): the fee to the server, then SubscribeUserToTournament's writes: its
-        /// entrant record, its id appended to the tournament's entrants.</summary>
+        /// <summary>Its paid join (TournamentInfoPanel): the fee to the server, then SubscribeUserToTournament's writes: its id
+        /// appended to the tournament's entrants and counted, then its entrant record (its client holds the new count before
+        /// that record's snapshot comes, and so do the other clients' lobbies, which count on that snapshot).</summary>
         static void Enter(Remote remote, string tournament)
         {
             var cup = Tournaments(remote.Store).Collection("Tournaments").Document(tournament);
@@ -155,9 +156,9 @@ namespace Host
             }, remote.Token));
             if (!(bool)joined["result"]) throw new ArgumentException($"{remote.Name} couldn't join {tournament}: {joined["msg"]}");
             remote.Tournament = tournament;
-            Entrant(remote, false);
             data.ActiveUsers.Add(remote.UserId);
             cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers + 1 } }, SetOptions.MergeAll).Wait();
+            Entrant(remote, false);
         }
 
         /// <summary>TournamentManager.SaveUserData: its entrant record, on a match or not.</summary>

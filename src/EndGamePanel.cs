@@ -156,6 +156,7 @@ public class EndGamePanel : MonoBehaviour
         {
             tournamentEndGamePanel = GameObject.Find("UI/MainCanvas/TournamentEndGamePanel").GetComponent<TournamentEndGamePanel>();
             tournamentEndGamePanel.Show(player);
+            LoadingResultPanel.instance.ClosePanel();
             return;
         }
         

@@ -101,15 +101,17 @@ namespace Program.Tests
             Assert.Empty(Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
         }
 
-        /// <summary>Four entrants: ann plays bob, carl plays dave. bob leaves the table: ann wins the round, the server records
-        /// it under the cup's id, and her tournament end panel shows; its Continue takes her back to the room and the roster,
-        /// rounds of 8, 4, 2 and 1 matches, each pair of matches feeding the two sides of one in the next round. Once dave is
-        /// out (carl's win), ann is paired with carl and hosts the next round; carl joins it.</summary>
+        /// <summary>Four entrants, counted in the lobby: ann plays bob, carl plays dave. bob leaves the table: ann wins the
+        /// round, the server records it under the cup's id, and her tournament end panel shows; its Continue takes her back to
+        /// the room, the results' overlay closed, and the roster, rounds of 8, 4, 2 and 1 matches, each pair of matches feeding
+        /// the two sides of one in the next round. Once dave is out (carl's win), ann is paired with carl and hosts the next
+        /// round; carl joins it.</summary>
         [Fact]
         public void ARoundPlayedToItsEndPanelSendsTheWinnerToTheRosterAndTheNextRound()
         {
             JoinSpringCup(25m);
             RemoteEntrants("bob", "carl", "dave");
+            Assert.Contains($"{UI}TournamentLobbyPanel/playerCountText: 4/8", Screen());
             Play("start Spring Cup");
             Play("wait 11", "remote join bob");
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>() && Object.FindObjectOfType<GameManager>().shotController.enabled, 20), "the table didn't load");
@@ -123,6 +125,7 @@ namespace Program.Tests
 
             Play("click UI/MainCanvas/TournamentEndGamePanel/continueButton", "wait 3");
             Assert.Equal("Pool Hall Interior", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain("Loading results", Screen());
             var content = GameObject.Find(UI + "TournamentRosterPanel/Content").transform;
             var rounds = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<TournamentRosterHolder>().Content).ToList();
             Assert.Equal(new[] { 8, 4, 2, 1 }, rounds.Select(r => r.childCount));
