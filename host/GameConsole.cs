@@ -51,6 +51,7 @@ namespace Host
                 case "enter": Contact(arg, "OnTriggerEnter"); break;
                 case "leave": Contact(arg, "OnTriggerExit"); break;
                 case "show": Show(output); return;
+                case "where": Where(arg, output); return;
                 case "load": SceneManager.LoadScene(arg); break;
                 case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
                 case "receive": RemotePlayers.Receive(arg, output); break;
@@ -132,6 +133,15 @@ namespace Host
             EngineLoop.SendToScripts(player, message, triggerCollider);
             var body = collider ? collider.attachedRigidbody : null;
             if (body && body.gameObject != player) EngineLoop.SendToScripts(body.gameObject, message, triggerCollider);
+        }
+
+        /// <summary>Where an object is on the screen: its position through the main camera in pixels, as `mouse` takes them,
+        /// and whether it is in view (in front of the camera and within the screen).</summary>
+        static void Where(string path, TextWriter output)
+        {
+            var p = Camera.main.WorldToScreenPoint(Find(path).transform.position);
+            bool seen = p.z > 0f && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+            output.WriteLine(FormattableString.Invariant($"{path}: {p.x:0} {p.y:0} {(seen ? "in view" : "out of view")}"));
         }
 
         /// <summary>The active scene, then each active text with its path.</summary>

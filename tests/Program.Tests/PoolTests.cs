@@ -56,6 +56,16 @@ namespace Program.Tests
             return System.FormattableString.Invariant($"mouse {p.x:0} {p.y - down:0}");
         }
 
+        /// <summary>The `mouse` command that points at the object at this path where `where` shows it, in view.</summary>
+        static string PointAt(string path)
+        {
+            var where = new System.IO.StringWriter();
+            Host.GameConsole.Execute("where " + path, where);
+            Assert.EndsWith("in view", where.ToString().Trim());
+            var words = where.ToString().Split(' ');
+            return $"mouse {words[^4]} {words[^3]}";
+        }
+
         /// <summary>The player's stroke, from the console. With the ball in hand: a click on the cloth where the cue ball goes
         /// (`place`, or where it lies) and the place button. A click on ball `aim` turns the cue to it. Then the button is pressed
         /// below the cue ball, the pointer pulled `pull` pixels down (200 is the cue's full pull) and released. Returns once the
@@ -64,7 +74,7 @@ namespace Program.Tests
         {
             if (Cue.ballInHand)
                 Play(PointAt(place ?? Cue.cueBall.position), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1", "click GameUI/placeBallButton", "wait 1");
-            if (aim >= 0) Play(PointAt(Ball(aim).transform.position), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
+            if (aim >= 0) Play(PointAt($"AightBallPool/Table/Ball{aim}"), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
             var ball = Cue.cueBall.position;
             Play(PointAt(ball, 50f), "press Mouse0", "wait 0.1", PointAt(ball, 50f + pull), "wait 0.1", "release Mouse0");
             Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 2), "the shot didn't start");
