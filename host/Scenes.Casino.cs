@@ -15,12 +15,12 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>CasinoRoom: the player with its camera, the launcher that locks the controls and shows the table
-        /// panels (triggers -5 and -6), the casino manager with its card decks and the local wallet texts, and the two
+        /// panels (triggers -5 and -6) and, on Escape, the go-home panel, the loading panel, the casino manager with its card decks and the local wallet texts, and the two
         /// tables, each with its camera spot, card positions and panels.</summary>
         static partial void CasinoRoom()
         {
             EventSystem();
-            var ui = Canvas("UI").transform;
+            var ui = HubUI();
             var launcher = CasinoLauncher(ui);
             var casino = Make<CasinoManager>("CasinoManager");
             casino.currentWalletText = Label("Wallet", ui);
@@ -93,6 +93,16 @@ namespace Host
             Set(prompt, "interactText", text);
             Set(prompt, "interactButton", text.gameObject.AddComponent<Button>());
             Set(launcher, "launcherUIManager", prompt);
+            // "Hub UI": Escape opens the go-home panel, whose yes goes Home; QuitGameManager also reads the versus panel.
+            var quit = Make<QuitGameManager>("Hub UI");
+            var home = Make("GoHomeUI", ui);
+            Button("YesButton", home.transform, quit.ExitToMenu, "Go home");
+            Button("NoButton", home.transform, launcher.HideGoHomeUI, "Stay");
+            home.SetActive(false);
+            Set(launcher, "goHomeUI", home);
+            var versus = Make("VersusPanel", ui);
+            versus.SetActive(false);
+            Set(launcher, "VersusPanel", versus.AddComponent<PoolGame.UI.Home.VersusPanel>());
             return launcher;
         }
 

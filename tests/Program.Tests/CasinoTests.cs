@@ -51,6 +51,12 @@ namespace Program.Tests
             Assert.Contains("UI/Wallet: Wallet: 1012.5", screen);
             Assert.Contains("UI/LastTransaction: Previous: 1000 (+12.5)", screen);
             Assert.Equal(1012.5f, PlayerPrefs.GetFloat("CasinoWalletCurrentBalance"));
+
+            // Up from the table, Escape opens the go-home panel, and its yes goes Home.
+            Play($"click {HoL}Win Loss/Continue Button", "wait 1", $"click {HoL}Choice/Back Button", "wait 5", "key Escape");
+            Assert.Contains("UI/GoHomeUI/YesButton/Text: Go home", Screen());
+            Play("click UI/GoHomeUI/YesButton");
+            Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 10), "not back Home");
         }
 
         void Bet(string table, string choice, float seconds = 6) =>
