@@ -184,10 +184,12 @@ namespace Host
         }
 
         /// <summary>What every golf scene holds: the camera rig, the ball on its tee, the golfer (male and female avatars with
-        /// their swing clip), the cursor, the pop-up messages, and the "Game Controller" with its managers and HUD.</summary>
+        /// their swing clip), the cursor, the pop-up messages, the "Game Controller" with its managers and HUD, and the UI canvas
+        /// with its loading panel (the end panel's Play Again writes there).</summary>
         static GameObject GolfController(out Func<string, GameObject> terrain)
         {
             EventSystem();
+            HubUI();
             var game = Make<GameController>("Game Controller").gameObject;
             var g = game.transform;
             var start = Make("BallAndPlayerStartPos", g).transform;

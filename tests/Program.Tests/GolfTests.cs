@@ -198,7 +198,7 @@ namespace Program.Tests
             Assert.Contains(Documents("DataCollectionGolf"), d => (string)d["GameModeName"] == "ShrinkingHoles" && Convert.ToInt64(d["Score"]) == 70);
 
             Play("click PersistentUI/Canvas/EndGamePanel/PlayAgainButton", "wait 1");
-            Assert.StartsWith("You don't have enough tokens to place a wager.", Get<TMPro.TMP_Text>(LoadingPanel.instance, "infoText").text);
+            Assert.Contains("UI/LoadingPanel/Holder/InfoText: You don't have enough tokens to place a wager. Returning to the hub.", Screen());
             Assert.True(RunUntilReal(() => SceneManager.GetActiveScene().name == "MetaverseHubBuilding"), "not back in the hub");
             Assert.Single(GamesOf(wallet));
         }
