@@ -65,7 +65,8 @@ namespace Host
             Button("PrivacyPolicyButton", main, manager.OpenPrivacyPolicy, "Privacy Policy");
             Button("CloseButton", main, () => manager.gameObject.SetActive(false), "Close");
             var delete = manager.deleteAccountPanel = Make("DeleteAccountPanel", manager.transform);
-            Button("DeleteAccountButton", main, () => delete.SetActive(true), "Delete Account");
+            // A deletion closes both panels: the button opens both, for the next account's deletion.
+            Button("DeleteAccountButton", main, () => { delete.SetActive(true); manager.confirmDeletionPanel.SetActive(true); }, "Delete Account");
             var confirm = (manager.confirmDeletionPanel = Make("ConfirmDeletionPanel", delete.transform)).transform;
             Label("Question", confirm, "Enter your password to delete your account");
             manager.passwordInputField = Input("Password", confirm);

@@ -174,8 +174,9 @@ namespace Program.Tests
         public void DeleteAccountAsksThePasswordThenRemovesTheAccount()
         {
             var email = SignUpAndLogIn();
-            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/DeleteAccountButton",
+            void Delete() => Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/DeleteAccountButton",
                 "type " + Panel + "DeleteAccountPanel/ConfirmDeletionPanel/Password Secret123x", "click " + Panel + "DeleteAccountPanel/ConfirmDeletionPanel/ConfirmDeletionButton");
+            Delete();
             Assert.True(EngineLoop.RunUntil(() => PlayerProfileManager.FindObjectOfType<PlayerProfileManager>().message.text != "", 5));
             var screen = Screen();
             Assert.Contains("ConfirmDeletionPanel/Message: Account deleted successfully.", screen);
@@ -184,6 +185,16 @@ namespace Program.Tests
             Thread.Sleep(3100); // the message stays three seconds (real time), then the panel closes
             Play("wait 0.1");
             Assert.DoesNotContain(Panel, Screen());
+
+            // A second account in the same session: its profile and deletion open again.
+            email = NewEmail();
+            SignUp(email);
+            Play("wait 5", $"confirm {email}");
+            LogIn(email, "Secret123x");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
+            Delete();
+            Assert.True(EngineLoop.RunUntil(() => Screen().Contains("ConfirmDeletionPanel/Message: Account deleted successfully."), 5), Screen());
+            Assert.Empty(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email).Result);
         }
 
         [Fact]
