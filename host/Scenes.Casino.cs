@@ -15,8 +15,9 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>CasinoRoom: the player with its camera, the launcher that locks the controls and shows the table
-        /// panels (triggers -5 and -6) and, on Escape, the go-home panel, the loading panel, the casino manager with its card decks and the local wallet texts, and the two
-        /// tables, each with its camera spot, card positions and panels.</summary>
+        /// panels (triggers -5 and -6), the casino manager with its card decks and the local wallet texts, and the two
+        /// tables, each with its camera spot, card positions and panels; the UI canvas with its loading panel, and the
+        /// go-home panel that Escape opens ("Hub UI").</summary>
         static partial void CasinoRoom()
         {
             EventSystem();

@@ -26,6 +26,14 @@ namespace Host
             Set(notifier, "quitButton", Make<Button>("QuitButton", notifier.transform));
             notifier.gameObject.SetActive(false);
             Set(Object.FindObjectOfType<VersionController>(true), "versionNotifier", notifier);
+            // Escape asks whether to exit the game (a Fader panel, closed until then).
+            var exit = Make<ExitGameListener>("ExitGameListener", ui);
+            var exitPanel = Make<Fader>("ExitPanel", exit.transform);
+            Label("Text", exitPanel.transform, "Do you want to exit the game?");
+            Set(exit, "YesButton", Button("YesButton", exitPanel.transform, null, "Yes"));
+            Set(exit, "NoButton", Button("NoButton", exitPanel.transform, null, "No"));
+            Set(exit, "ExitPanel", exitPanel);
+            exitPanel.gameObject.SetActive(false);
             // PlayerProfileUI takes the XP bar from its own object as it wakes.
             Make<XpSlider>("PlayerProfileUI", ui).gameObject.AddComponent<PlayerProfileUI>();
             var persistent = Make("PersistentUI");
@@ -195,6 +203,9 @@ namespace Host
             Button("SendButton", forgot.transform, auth.SendButton, "Send");
             Button("BackButton", forgot.transform, () => Show(forgot, signIn));
             auth.signOutButton = Make("SignOutButton", auth.startScreen.transform);
+            // Tab moves to the next field.
+            signIn.AddComponent<TabNavigation>().selectableFields = new() { auth.emailLoginField, auth.passwordLoginField };
+            signUp.AddComponent<TabNavigation>().selectableFields = new() { auth.emailSignUpField, auth.userNameSignUpField, auth.passwordSignUpField, auth.confirmPasswordSignUpField };
         }
 
         /// <summary>The loading overlay with the first-launch download consent. Its holder starts closed (OpenPanel opens it),
