@@ -33,6 +33,7 @@ namespace Host
             switch (parts[0])
             {
                 case "wait": EngineLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return;
+                case "realwait": RealWait(double.Parse(arg, CultureInfo.InvariantCulture)); return;
                 case "key": { var k = Key(arg); Input.Press(k); EngineLoop.Step(); Input.Release(k); break; }
                 case "hold":
                 {
@@ -53,6 +54,7 @@ namespace Host
                 case "show": Show(output); return;
                 case "load": SceneManager.LoadScene(arg); break;
                 case "confirm": output.WriteLine(Firebase.Auth.FirebaseAuth.ConfirmEmail(arg) ? $"confirmed {arg}" : $"! no verification mail for {arg}"); break;
+                case "reset": { var (email, password) = First(arg); output.WriteLine(Firebase.Auth.FirebaseAuth.ResetPassword(email, password) ? $"reset {email}" : $"! no reset mail for {email}, or a weak password"); break; }
                 case "receive": RemotePlayers.Receive(arg, output); break;
                 case "remote": RemotePlayers.Execute(arg, output); break;
                 case "start": RemotePlayers.StartTournament(arg, output); break;
@@ -99,13 +101,25 @@ namespace Host
             else throw new ArgumentException($"{target.name} has no dropdown");
         }
 
+        /// <summary>Runs the loop for that many real seconds, a frame each FrameTime of real time, for the game's real-time
+        /// waits (Task.Delay), which simulated seconds don't wait for.</summary>
+        static void RealWait(double seconds)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            for (int frame = 1; watch.Elapsed.TotalSeconds < seconds && !EngineLoop.QuitRequested; frame++)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(frame * EngineLoop.FrameTime * 1000 - watch.ElapsedMilliseconds)));
+            }
+        }
+
         static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
         /// <summary>Finds an active object by its hierarchy path; a part that ends in #N is the Nth (from 1) of the siblings of that name.</summary>
         public static GameObject Find(string path)
         {
             int mark = path.IndexOf('#');
-            if (mark < 0) return GameObject.Find(path) ?? throw new ArgumentException($"no active object at {path}");
+            if (mark < 0) return GameObject.Find(path) is GameObject go && go.activeInHierarchy ? go : throw new ArgumentException($"no active object at {path}");
             int cut = path.LastIndexOf('/', mark);
             var found = cut < 0 ? null : Find(path.Substring(0, cut)).transform;
             foreach (var part in path.Substring(cut + 1).Split('/'))

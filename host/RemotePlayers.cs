@@ -42,13 +42,21 @@ namespace Host
         readonly Dictionary<string, Remote> remotes = new Dictionary<string, Remote>();
         int handled;
 
-        /// <summary>`receive TOKEN AMOUNT`: the amount of the token arrives in the signed-in player's wallet.</summary>
+        /// <summary>`receive TOKEN AMOUNT`: the amount of the token arrives in the signed-in player's wallet; `receive COLLECTION
+        /// [THUMBNAIL] METADATA`: an NFT of that collection with that metadata (JSON) and thumbnail URL does.</summary>
         public static void Receive(string arg, TextWriter output)
         {
-            var words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length != 2) throw new ArgumentException("expected: receive TOKEN AMOUNT");
+            int json = arg.IndexOf('{');
+            var words = (json < 0 ? arg : arg.Substring(0, json)).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (json < 0 ? words.Length != 2 : words.Length is 0 or > 2) throw new ArgumentException("expected: receive TOKEN AMOUNT, or receive COLLECTION [THUMBNAIL] METADATA");
             var user = FirebaseManager.Instance ? FirebaseManager.Instance.FirebaseAuth?.CurrentUser : null;
             var account = Game.Backend.FindAccount(user?.UserId) ?? throw new ArgumentException("no player is signed in");
+            if (json >= 0)
+            {
+                var id = Game.Backend.AddNft(account.Wallet, words[0], JObject.Parse(arg.Substring(json)), thumbnail: words.ElementAtOrDefault(1));
+                output.WriteLine($"{words[0]} #{id} arrived in {account.Wallet}");
+                return;
+            }
             Game.Backend.Deposit(account.Wallet, words[0], decimal.Parse(words[1], CultureInfo.InvariantCulture));
             output.WriteLine($"{words[1]} {words[0]} arrived in {account.Wallet}");
         }

@@ -172,7 +172,10 @@ namespace Host
             auth.confirmPasswordSignUpField = Input("ConfirmPassword", signUp.transform);
             var validator = Make<PasswordValidator>("PasswordValidator", signUp.transform);
             auth.passwordSignUpField.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<string>)validator.ValidatePassword);
-            Make<showPassword>("ShowPassword", signUp.transform).passwordInputField = auth.passwordSignUpField;
+            // The eye button beside the password: its click shows or hides the password.
+            var eye = Make<showPassword>("ShowPassword", signUp.transform);
+            eye.passwordInputField = auth.passwordSignUpField;
+            eye.gameObject.AddComponent<Button>().onClick.AddPersistentListener(eye.TogglePasswordVisibility);
             auth.dobToggle = Make<Toggle>("LegalAgeToggle", signUp.transform);
             auth.dobToggle.isOn = false;
             auth.monthDropdown = Make<TMP_Dropdown>("Month", signUp.transform);

@@ -20,11 +20,14 @@ namespace Host
                     if (TextOf(c) is string s && s.Trim() != "") yield return (PathOf(c.transform), s.Replace("\n", " "));
         }
 
-        /// <summary>The text of an enabled UI text component (Text, TMP_Text), or null.</summary>
+        /// <summary>The text of an enabled UI text component (Text, TMP_Text), or an input field's shown text (masked, one * a
+        /// character, where it is a password field), or null.</summary>
         public static string TextOf(Component c) => c switch
         {
             TMPro.TMP_Text t when t.enabled => t.text,
             UnityEngine.UI.Text t when t.enabled => t.text,
+            TMPro.TMP_InputField f when f.enabled => f.contentType == TMPro.TMP_InputField.ContentType.Password || f.inputType == TMPro.TMP_InputField.InputType.Password ? new string('*', f.text.Length) : f.text,
+            UnityEngine.UI.InputField f when f.enabled => f.text,
             _ => null
         };
     }

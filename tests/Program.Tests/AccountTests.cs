@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -52,6 +51,12 @@ namespace Program.Tests
         {
             var email = NewEmail();
             Start();
+            // The password shows masked, and in plain after a click on its eye button.
+            Play("click AuthManager/LogInScreen/SignUpButton", $"type {Up}Password Secret123x");
+            Assert.Contains(Up + "Password: **********\n", Screen());
+            Play($"click {Up}ShowPassword");
+            Assert.Contains(Up + "Password: Secret123x\n", Screen());
+            Play($"click {Up}BackButton");
             SignUp(email);
             Assert.Contains(Up + "WarningBox/Warning: Welcome to Versus-X!", Screen());
             Play("wait 5");
@@ -139,7 +144,12 @@ namespace Program.Tests
             Assert.Contains("Failed to send password reset email! Error: UserNotFound", Screen());
             Play("wait 3", "type AuthManager/ForgotPasswordScreen/Email " + email, "click AuthManager/ForgotPasswordScreen/SendButton", "wait 0.5");
             Assert.Contains("ForgotPasswordScreen/Warning: Password reset email has been sent! Please, check your inbox", Screen());
-            Assert.True(Firebase.Auth.FirebaseAuth.ResetPassword(email, "Better456y"));
+            // The mail's link sets a new password: the old one is refused, the new one logs in.
+            Play($"reset {email} Better456y", $"confirm {email}", "click AuthManager/ForgotPasswordScreen/BackButton");
+            LogIn(email, "Secret123x");
+            Assert.Contains(In + "WarningBox/Warning: Wrong Password", Screen());
+            LogIn(email, "Better456y");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
 
         [Fact]
@@ -181,8 +191,7 @@ namespace Program.Tests
             Assert.Contains("ConfirmDeletionPanel/Message: Account deleted successfully.", screen);
             Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
             Assert.Empty(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email).Result);
-            Thread.Sleep(3100); // the message stays three seconds (real time), then the panel closes
-            Play("wait 0.1");
+            Play("realwait 3.1"); // the message stays three seconds (real time), then the panel closes
             Assert.DoesNotContain(Panel, Screen());
         }
 

@@ -33,8 +33,8 @@ namespace Program.Tests
         string GiveHighRollerAndLogInAgain(string email)
         {
             var wallet = BlockchainApi.instance.GetWalletAddress();
-            Game.Backend.AddNft(wallet, "RALVOTIX_HIGH_ROLLERS", HighRoller());
-            Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
+            Play("receive RALVOTIX_HIGH_ROLLERS " + HighRoller().ToString(Newtonsoft.Json.Formatting.None),
+                "click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
                 "click AuthManager/LogInScreen/SignInButton", $"type AuthManager/SignInScreen/Email {email}",
                 "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Firebase.Firestore;
 using Host;
 using Newtonsoft.Json.Linq;
@@ -11,15 +12,17 @@ namespace Program.Tests
     {
         string email, uid, wallet;
 
-        static JObject Item(string name, int strength = 5, int accuracy = 6, int control = 7) =>
-            new JObject { ["name"] = name, ["strength"] = strength, ["accuracy"] = accuracy, ["control"] = control };
+        static string Item(string name, int strength = 5, int accuracy = 6, int control = 7) =>
+            new JObject { ["name"] = name, ["strength"] = strength, ["accuracy"] = accuracy, ["control"] = control }.ToString(Newtonsoft.Json.Formatting.None);
 
-        /// <summary>Signs up and logs in, so the backend account and its wallet exist; then logs out for the test to set up.</summary>
-        void SignUpThenLogOut()
+        /// <summary>Signs up and logs in, so the backend account and its wallet exist; the NFTs (`receive` commands' arguments,
+        /// made once the game has booted) arrive, then the player logs out for the test to set up.</summary>
+        void SignUpThenLogOut(System.Func<string[]> nfts = null)
         {
             email = SignUpAndLogIn("ann");
             uid = AuthManager.Instance.User.UserId;
             wallet = Game.Backend.FindAccount(uid).Wallet;
+            foreach (var nft in nfts?.Invoke() ?? new string[0]) Play("receive " + nft);
             AuthManager.Instance.LogOut();
             EngineLoop.Run(1);
         }
@@ -37,16 +40,13 @@ namespace Program.Tests
         [Fact]
         public void LoginCreatesTheProfileThenLoadsTheNftsAndPhoto()
         {
-            SignUpThenLogOut();
+            SignUpThenLogOut(() => new[] { $"CUES {Game.Backend.BaseUrl}img/cue.png {Item("Red Cue")}", "CHIPS {\"name\":\"XP Chip\"}", "GOLFCLUBS " + Item("Driver") });
             Assert.Equal(1L, ProfileDoc("PlayerStats")["PlayerLevel"]);
             Assert.Equal(1000L, ProfileDoc("PlayerStats")["LevelUpXP"]);
             Assert.Equal(0L, ProfileDoc("attributes")["strength"]);
             Assert.Equal(true, ProfileDoc("PlayerData")["UsingSolriLiaPFP"]);
 
             Game.Backend.Files["img/cue.png"] = new Texture2D(64, 32).EncodeToPNG();
-            Game.Backend.AddNft(wallet, "CUES", Item("Red Cue"), thumbnail: Game.Backend.BaseUrl + "img/cue.png");
-            Game.Backend.AddNft(wallet, "CHIPS", new JObject { ["name"] = "XP Chip" });
-            Game.Backend.AddNft(wallet, "GOLFCLUBS", Item("Driver"));
             var photos = FirebaseManager.Instance.FirebaseStorage.GetReferenceFromUrl(BlockchainApi.instance.BlockchainData.UserPhotosPath);
             photos.Child(uid + ".jpeg").PutBytesAsync(new Texture2D(40, 20).EncodeToPNG(), new Firebase.Storage.MetadataChange());
             FirebaseManager.Instance.FirebaseDb.Collection("users").Document(uid).Collection("Profile").Document("PlayerStats")
@@ -70,11 +70,10 @@ namespace Program.Tests
             SignUpThenLogOut();
             LogInAgain();
             SettingsSetter.instance.SetCurrentPFPType(false);
+            Play($"receive RALVOTIX_HIGH_ROLLERS {{\"name\":\"High Roller 7\",\"isdefault\":false,\"image_url\":\"{Game.Backend.BaseUrl}img/avatar.png\"}}");
             AuthManager.Instance.LogOut();
             EngineLoop.Run(1);
             Game.Backend.Files["img/avatar.png"] = new Texture2D(128, 64).EncodeToPNG();
-            Game.Backend.AddNft(wallet, "RALVOTIX_HIGH_ROLLERS",
-                new JObject { ["name"] = "High Roller 7", ["isdefault"] = false, ["image_url"] = Game.Backend.BaseUrl + "img/avatar.png" });
             LogInAgain();
             Assert.Equal("High Roller 7", InventoryManager.Instance.CurrentAvatar.title);
             Assert.Equal(16, AccountProfile.instance.ProfilePic.texture.width);
@@ -151,11 +150,8 @@ namespace Program.Tests
         [Fact]
         public void InventoryEquipsTheClickedCueAndKeepsItAtTheNextLogin()
         {
-            SignUpThenLogOut();
-            Game.Backend.AddNft(wallet, "CUES", Item("Red Cue"));
-            var blue = Game.Backend.AddNft(wallet, "CUES", Item("Blue Cue", 8, 9, 10));
-            Game.Backend.AddNft(wallet, "GOLFCLUBS", Item("Driver"));
-            Game.Backend.AddNft(wallet, "CHIPS", new JObject { ["name"] = "XP Chip" });
+            SignUpThenLogOut(() => new[] { "CUES " + Item("Red Cue"), "CUES " + Item("Blue Cue", 8, 9, 10), "GOLFCLUBS " + Item("Driver"), "CHIPS {\"name\":\"XP Chip\"}" });
+            var blue = Game.Backend.NftsOf(wallet).Single(n => n.Name == "Blue Cue").Id;
             LogInAgain();
             Play("click UI/MainCanvas/HomeMenu/InventoryButton");
             var tiles = GameObject.Find("UI/MainCanvas/HomeMenu/InventoryPanel/NFT Scroll View/Content").transform;
@@ -181,9 +177,8 @@ namespace Program.Tests
         [Fact]
         public void SavedCueSelectionIsFoundByIdElseTheFirstCue()
         {
-            SignUpThenLogOut();
-            Game.Backend.AddNft(wallet, "CUES", Item("Red Cue"));
-            var blue = Game.Backend.AddNft(wallet, "CUES", Item("Blue Cue"));
+            SignUpThenLogOut(() => new[] { "CUES " + Item("Red Cue"), "CUES " + Item("Blue Cue") });
+            var blue = Game.Backend.NftsOf(wallet).Single(n => n.Name == "Blue Cue").Id;
             LogInAgain();
             var inventory = InventoryManager.Instance;
             foreach (var (index, id, expected) in new[] { (0, blue, "Blue Cue"), (1, "sold", "Red Cue"), (5, "", "Red Cue"), (1, "Default", "Red Cue") })

@@ -169,15 +169,18 @@ namespace Program.Tests
         [Fact]
         public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHomeOnce()
         {
-            // The player wears the game's non-NFT avatar (a default one); their minted avatar has 3 skill-boost points when
-            // the profile loads.
-            string neonFox = null;
-            AuthManager.AccountAuth give = () => neonFox = Host.Game.Backend.AddNft(Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet, "RALVOTIX_AVATARS",
-                new Newtonsoft.Json.Linq.JObject { ["name"] = "Neon Fox", ["skill_boost"] = 3, ["nft_type"] = "Avatar", ["isdefault"] = false, ["image_url"] = "" });
-            AuthManager.LoggedIn += give;
-            string email;
-            try { email = SignUpAndLogIn("ann"); }
-            finally { AuthManager.LoggedIn -= give; }
+            // The player wears the game's non-NFT avatar (a default one); an avatar NFT with 3 skill-boost points arrives in
+            // their wallet, and the profile finds it at the next login.
+            var email = SignUpAndLogIn("ann");
+            void LogInAgain()
+            {
+                Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
+                    "click AuthManager/LogInScreen/SignInButton", "type AuthManager/SignInScreen/Email " + email,
+                    "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
+                Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
+            }
+            Play("receive RALVOTIX_AVATARS {\"name\":\"Neon Fox\",\"skill_boost\":3,\"nft_type\":\"Avatar\",\"isdefault\":false,\"image_url\":\"\"}");
+            LogInAgain();
             Play("wait 2");
             Assert.True((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"]);
             var popup = "PersistentUI/Canvas/NotificationManager/Notification(Clone)/Panel/";
@@ -189,11 +192,8 @@ namespace Program.Tests
             Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)/OkButton");
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
             var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
-            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Id == neonFox).Metadata.Contains("\"skill_boost\":0")));
-            Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",
-                "click AuthManager/LogInScreen/SignInButton", "type AuthManager/SignInScreen/Email " + email,
-                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
-            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load again");
+            Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Name == "Neon Fox").Metadata.Contains("\"skill_boost\":0")));
+            LogInAgain();
             Assert.Null(UtilityManager.instance.ReturnAvatarWithSkillBoost());
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
         }
