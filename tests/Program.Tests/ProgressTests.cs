@@ -170,7 +170,7 @@ namespace Program.Tests
         public void AnAvatarsSkillBoostIsClaimedFromItsPopupOnHomeOnce()
         {
             // The player wears the game's non-NFT avatar (a default one); an avatar NFT with 3 skill-boost points arrives in
-            // their wallet, and the profile finds it at the next login.
+            // their wallet, the profile lists it at the next login, and the popup shows at the next load of Home (from the hub).
             var email = SignUpAndLogIn("ann");
             void LogInAgain()
             {
@@ -181,7 +181,8 @@ namespace Program.Tests
             }
             Play("receive RALVOTIX_AVATARS {\"name\":\"Neon Fox\",\"skill_boost\":3,\"nft_type\":\"Avatar\",\"isdefault\":false,\"image_url\":\"\"}");
             LogInAgain();
-            Play("wait 2");
+            EnterHub();
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
             Assert.True((bool)InventoryManager.Instance.CurrentAvatar.metadata["isdefault"]);
             var popup = "PersistentUI/Canvas/NotificationManager/Notification(Clone)/Panel/";
             var screen = Screen();
