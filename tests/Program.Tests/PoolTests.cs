@@ -128,7 +128,8 @@ namespace Program.Tests
                             where shot.length > 0f
                             orderby shot.score select spot;
                 // The place button confirms the first placement of a frame; later ones, the ball-in-hand button.
-                Play(PointAt(spots.DefaultIfEmpty(new Vector3(-0.9f, R, 0f)).First()), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1", "click GameUI/placeBallButton", "wait 1");
+                Play(PointAt(spots.DefaultIfEmpty(new Vector3(-0.9f, R, 0f)).First()), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1",
+                    GameObject.Find("GameUI/placeBallButton").activeInHierarchy ? "click GameUI/placeBallButton" : "wait 0", "wait 1");
                 if (Cue.ballInHand) Play("click GameUI/BallInHandButton", "wait 1");
             }
             var cue = Ball(0).transform.position;
