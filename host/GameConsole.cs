@@ -148,7 +148,7 @@ namespace Host
             if (body && body.gameObject != player) EngineLoop.SendToScripts(body.gameObject, message, triggerCollider);
         }
 
-        /// <summary>The active scene, then each active text with its path.</summary>
+        /// <summary>The active scene, then each active text and input field with its path.</summary>
         static void Show(TextWriter output)
         {
             output.WriteLine($"Scene: {SceneManager.GetActiveScene().name}");
