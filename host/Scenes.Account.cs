@@ -70,6 +70,7 @@ namespace Host
             var confirm = (manager.confirmDeletionPanel = Make("ConfirmDeletionPanel", delete.transform)).transform;
             Label("Question", confirm, "Enter your password to delete your account");
             manager.passwordInputField = Input("Password", confirm);
+            manager.passwordInputField.contentType = TMP_InputField.ContentType.Password;
             manager.confirmDeletionButton = Button("ConfirmDeletionButton", confirm, manager.DeleteAccount, "Delete");
             manager.message = Label("Message", confirm);
             delete.SetActive(false);

@@ -169,6 +169,7 @@ namespace Host
 
             auth.emailLoginField = Input("Email", signIn.transform);
             auth.passwordLoginField = Input("Password", signIn.transform);
+            auth.passwordLoginField.contentType = TMP_InputField.ContentType.Password;
             auth.warningLoginText = Label("Warning", Make("WarningBox", signIn.transform).transform);
             Button("LoginButton", signIn.transform, auth.LoginButton, "Log In");
             Button("ForgotPasswordButton", signIn.transform, () => Show(signIn, forgot), "Forgot password?");
@@ -178,6 +179,7 @@ namespace Host
             auth.userNameSignUpField = Input("UserName", signUp.transform);
             auth.passwordSignUpField = Input("Password", signUp.transform);
             auth.confirmPasswordSignUpField = Input("ConfirmPassword", signUp.transform);
+            auth.confirmPasswordSignUpField.contentType = TMP_InputField.ContentType.Password;
             var validator = Make<PasswordValidator>("PasswordValidator", signUp.transform);
             auth.passwordSignUpField.onValueChanged.AddPersistentListener((UnityEngine.Events.UnityAction<string>)validator.ValidatePassword);
             // The eye button beside the password: its click shows or hides the password.
