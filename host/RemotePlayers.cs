@@ -90,8 +90,8 @@ namespace Host
         {
             var store = FirebaseFirestore.GetInstance(FirebaseApp.Create(new AppOptions { ProjectId = "organiser" }, "organiser-" + Guid.NewGuid().ToString("N")));
             var cup = Tournaments(store).Collection("Tournaments").Document(tournament);
-            if (!cup.GetSnapshotAsync().Result.Exists) throw new ArgumentException($"no tournament {tournament}");
-            cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll).Wait();
+            if (!EngineLoop.Await(cup.GetSnapshotAsync()).Exists) throw new ArgumentException($"no tournament {tournament}");
+            EngineLoop.Await(cup.SetAsync(new Dictionary<string, object> { { "IsTournamentStarted", true } }, SetOptions.MergeAll));
             output.WriteLine($"{tournament} started");
         }
 
@@ -105,13 +105,13 @@ namespace Host
             if (remotes.TryGetValue(name, out var known)) return known;
             var app = FirebaseApp.Create(new AppOptions { ProjectId = "remote" }, "remote-" + Guid.NewGuid().ToString("N"));
             string email = $"{name}-{Guid.NewGuid().ToString("N").Substring(0, 6)}@remote.example.com", password = "Secret123x";
-            var user = FirebaseAuth.GetAuth(app).CreateUserWithEmailAndPasswordAsync(email, password).Result.User;
+            var user = EngineLoop.Await(FirebaseAuth.GetAuth(app).CreateUserWithEmailAndPasswordAsync(email, password)).User;
             var remote = new Remote { Name = name, UserId = user.UserId, Store = FirebaseFirestore.GetInstance(app) };
             remote.Wallet = Post("sendtransaction/v1/createdorvemexaccount", new JObject { ["UserID"] = user.UserId, ["userName"] = name }, null);
             remote.Token = (string)JObject.Parse(Post("api/auth/login", new JObject { ["email"] = email, ["password"] = password }, null, "remote-" + name))["token"];
             var profile = remote.Store.Collection("users").Document(user.UserId).Collection("Profile");
-            profile.Document("PlayerData").SetAsync(new Dictionary<string, object> { { "UsingSolriLiaPFP", true } }).Wait();
-            profile.Document("PlayerStats").SetAsync(new Dictionary<string, object> { { "PlayerLevel", remote.Level } }).Wait();
+            EngineLoop.Await(profile.Document("PlayerData").SetAsync(new Dictionary<string, object> { { "UsingSolriLiaPFP", true } }));
+            EngineLoop.Await(profile.Document("PlayerStats").SetAsync(new Dictionary<string, object> { { "PlayerLevel", remote.Level } }));
             remote.Player = PhotonCloud.NewPlayer(user.UserId, new Hashtable { { "IsPlayerReady", false }, { "IsSpectator", false }, { "Opponent", "" } });
             return remotes[name] = remote;
         }
@@ -147,7 +147,7 @@ namespace Host
         static void Enter(Remote remote, string tournament)
         {
             var cup = Tournaments(remote.Store).Collection("Tournaments").Document(tournament);
-            var data = cup.GetSnapshotAsync().Result.ConvertTo<TournamentData>() ?? throw new ArgumentException($"no tournament {tournament}");
+            var data = EngineLoop.Await(cup.GetSnapshotAsync()).ConvertTo<TournamentData>() ?? throw new ArgumentException($"no tournament {tournament}");
             var joined = JObject.Parse(Post("tx/JoinTournament", new JObject
             {
                 ["UserID"] = remote.UserId, ["Player"] = remote.Wallet, ["TournamentID"] = data.TournamentID.ToString(),
@@ -157,15 +157,15 @@ namespace Host
             remote.Tournament = tournament;
             Entrant(remote, false);
             data.ActiveUsers.Add(remote.UserId);
-            cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers + 1 } }, SetOptions.MergeAll).Wait();
+            EngineLoop.Await(cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers + 1 } }, SetOptions.MergeAll));
         }
 
         /// <summary>TournamentManager.SaveUserData: its entrant record, on a match or not.</summary>
         static void Entrant(Remote remote, bool onTheMatch) =>
-            Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).SetAsync(new TournamentUserData
+            EngineLoop.Await(Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).SetAsync(new TournamentUserData
             {
                 UserID = remote.UserId, UserName = remote.Name, UserLevel = remote.Level, UserCueName = "Default Cue", UserCardName = "Default Card", IsOnTheMatch = onTheMatch,
-            }).Wait();
+            }));
 
         /// <summary>Its back button in a match sends the quit (SendQuitEvent) before it leaves the room. An entrant that leaves is
         /// out of the tournament: off the entrants, its record deleted.</summary>
@@ -182,10 +182,10 @@ namespace Host
             remote.Playing = false;
             if (remote.Tournament == null) return;
             var cup = Tournaments(remote.Store).Collection("Tournaments").Document(remote.Tournament);
-            var data = cup.GetSnapshotAsync().Result.ConvertTo<TournamentData>();
+            var data = EngineLoop.Await(cup.GetSnapshotAsync()).ConvertTo<TournamentData>();
             data.ActiveUsers.Remove(remote.UserId);
-            cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers - 1 } }, SetOptions.MergeAll).Wait();
-            Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).DeleteAsync().Wait();
+            EngineLoop.Await(cup.SetAsync(new Dictionary<string, object> { { "ActiveUsers", data.ActiveUsers }, { "ActivePlayers", data.ActivePlayers - 1 } }, SetOptions.MergeAll));
+            EngineLoop.Await(Tournaments(remote.Store).Collection(remote.Tournament).Document(remote.UserId).DeleteAsync());
             remote.Tournament = null;
         }
 

@@ -51,20 +51,23 @@ namespace Firebase
         public int ErrorCode { get; }
     }
 
-    /// <summary>Runs a call at once and hands back its task, which ends (completed, or faulted with what it threw) a moment
-    /// later on another thread, as Firebase's tasks end; the player loop's frames wait for it.</summary>
+    /// <summary>Runs a call at once and hands back its task, which ends (completed, or faulted with what it threw) later, as a
+    /// reply over the network does: called on the player loop's thread, through the loop's queue, after the caller has looked at
+    /// its task (EngineLoop.Await waits for it on that thread); called elsewhere (a server's thread), a moment later on another
+    /// thread, and the loop's frames wait for it.</summary>
     internal static class FirebaseCall
     {
         internal static Task Run(Action action) => Run<bool>(() => { action(); return true; });
 
         internal static Task<T> Run<T>(Func<T> func)
         {
-            Task<T> done;
-            try { done = Task.FromResult(func()); }
-            catch (Exception e) { done = Task.FromException<T>(e); }
-            Task<T> later = Task.Run(() => done);
-            UnityEngine.EngineLoop.Track(later);
-            return later;
+            var reply = new TaskCompletionSource<T>();
+            Action answer;
+            try { T result = func(); answer = () => reply.SetResult(result); }
+            catch (Exception e) { answer = () => reply.SetException(e); }
+            if (System.Threading.SynchronizationContext.Current is System.Threading.SynchronizationContext loop) loop.Post(_ => answer(), null);
+            else UnityEngine.EngineLoop.Track(Task.Run(answer));
+            return reply.Task;
         }
     }
 }

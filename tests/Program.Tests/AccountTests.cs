@@ -180,7 +180,7 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("ConfirmDeletionPanel/Message: Account deleted successfully.", screen);
             Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", screen);
-            Assert.Empty(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email).Result);
+            Assert.Empty(EngineLoop.Await(AuthManager.Instance.auth.FetchProvidersForEmailAsync(email)));
             Thread.Sleep(3100); // the message stays three seconds (real time), then the panel closes
             Play("wait 0.1");
             Assert.DoesNotContain(Panel, Screen());

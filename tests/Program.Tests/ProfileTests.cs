@@ -31,8 +31,8 @@ namespace Program.Tests
             Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
 
-        Dictionary<string, object> ProfileDoc(string name) => FirebaseManager.Instance.FirebaseDb.Collection("users").Document(uid)
-            .Collection("Profile").Document(name).GetSnapshotAsync().Result.ToDictionary();
+        Dictionary<string, object> ProfileDoc(string name) => EngineLoop.Await(FirebaseManager.Instance.FirebaseDb.Collection("users").Document(uid)
+            .Collection("Profile").Document(name).GetSnapshotAsync()).ToDictionary();
 
         [Fact]
         public void LoginCreatesTheProfileThenLoadsTheNftsAndPhoto()

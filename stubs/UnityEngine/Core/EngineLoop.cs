@@ -64,6 +64,11 @@ namespace UnityEngine
             task.ContinueWith(_ => EndWork(), System.Threading.Tasks.TaskScheduler.Default);
         }
 
+        /// <summary>Waits on the loop thread for a task that ends through the loop's queue (a service's reply), running what is
+        /// posted meanwhile; then throws what the task failed with, as Task.Wait does.</summary>
+        public static void Await(System.Threading.Tasks.Task task) { while (!task.IsCompleted) if (!context.TryRun()) Thread.Sleep(1); task.Wait(); }
+        public static T Await<T>(System.Threading.Tasks.Task<T> task) { Await((System.Threading.Tasks.Task)task); return task.Result; }
+
         /// <summary>Runs frames until the simulated seconds have passed or Application.Quit was called.</summary>
         public static void Run(float seconds)
         {
