@@ -14,9 +14,9 @@ namespace Host
         /// <summary>The game's backend stand-in on this machine, started once for the process.</summary>
         public static Backend.BackendServer Backend { get; private set; }
 
-        /// <summary>Resets the engine, points the folders at userFolder, starts the services, registers the scenes and
-        /// opens the first one.</summary>
-        public static void Boot(string userFolder)
+        /// <summary>Resets the engine, points the folders at userFolder, starts the services with the data they keep in
+        /// serversFolder (by default userFolder's servers/), registers the scenes and opens the first one.</summary>
+        public static void Boot(string userFolder, string serversFolder = null)
         {
             Backend ??= global::Backend.BackendServer.Start();
             PublishBundles();
@@ -35,10 +35,17 @@ namespace Host
             Directory.CreateDirectory(Application.dataPath);
             // The user folder stands for this machine: Windows paths the game names (C:\Program Files (x86)) resolve under it.
             Directory.SetCurrentDirectory(userFolder);
-            // The seed documents point at this machine: the backend stand-in's address stands in for theirs.
+            // The seed documents point at this machine: the backend stand-in's address stands in for theirs. So do the servers'
+            // saved data, written at an earlier start whose backend had another port.
             var seed = Path.Combine(Application.temporaryCachePath, "firestore-seed.json");
             File.WriteAllText(seed, File.ReadAllText(Path.Combine(DataFolder, "firestore-seed.json")).Replace("http://127.0.0.1:5080/", Backend.BaseUrl));
-            Firebase.Firestore.FirebaseFirestore.LoadSeed(seed);
+            var servers = Directory.CreateDirectory(serversFolder ?? Path.Combine(userFolder, "servers")).FullName;
+            foreach (var file in Directory.GetFiles(servers))
+                File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), @"http://127\.0\.0\.1:\d+/", Backend.BaseUrl));
+            Firebase.Firestore.FirebaseFirestore.Open(Path.Combine(servers, "firestore.json"), seed);
+            Firebase.Storage.FirebaseStorage.Open(Path.Combine(servers, "storage.json"));
+            Firebase.Auth.FirebaseAuth.Open(Path.Combine(servers, "auth.json"), Path.Combine(userFolder, "firebase-session.json"));
+            Backend.Open(Path.Combine(servers, "backend.json"));
             UnityEngine.UI.UIStandIns.Register();
             UnityEngine.Localization.Settings.LocalizationSettings.LoadTables(Path.Combine(DataFolder, "Localization", "strings.json"));
             UnityEngine.Localization.Settings.LocalizationSettings.LoadVariables(Path.Combine(DataFolder, "Localization", "variables.json"));

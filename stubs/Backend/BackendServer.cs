@@ -1,4 +1,4 @@
-// Stand-in for the game's backend servers ({API} and {TX} of BlockchainData, the transaction server of StakingIntegrate/NftIntegrate, the 1kin API, the Neo holder check): one plain HTTP server on 127.0.0.1 holding accounts, sessions, balances, NFTs, games and uploads: only what src/ calls.
+// Stand-in for the game's backend servers ({API} and {TX} of BlockchainData, the transaction server of StakingIntegrate/NftIntegrate, the 1kin API, the Neo holder check): one plain HTTP server on 127.0.0.1 holding accounts, sessions, balances, NFTs, games and uploads, kept in a JSON file: only what src/ calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -76,24 +76,27 @@ namespace Backend
     /// The server. Start() binds a free port; point BlockchainData.API at BaseUrl, TransactionAPI at BaseUrl + "tx/",
     /// the transaction server constant at BaseUrl + "stake/", the Neo check at BaseUrl + "neo/", the 1kin URLs at
     /// BaseUrl + "1kin/myCollectibles" and BaseUrl + "1kin/claimCompleted", and the connectivity check at BaseUrl.
-    /// Host-side members change and read the state; they take the same lock as the requests.
+    /// Host-side members change and read the state; they take the same lock as the requests. The state (the members marked
+    /// JsonProperty) is saved to the file Open names after each request and each host-side change.
     /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
     public sealed class BackendServer
     {
         readonly object gate = new object();
         readonly HttpListener listener;
         readonly FirebaseApp admin = FirebaseApp.Create(new AppOptions { ProjectId = "backend" }, "backend-admin");
-        readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
-        readonly List<Session> sessions = new List<Session>();
-        readonly HashSet<string> openDevices = new HashSet<string>();
-        readonly Dictionary<string, decimal> balances = new Dictionary<string, decimal>();  // "wallet|contract", lower case
-        readonly List<Nft> nfts = new List<Nft>();
-        readonly List<Game> games = new List<Game>();
-        readonly Dictionary<int, List<string>> entrants = new Dictionary<int, List<string>>();
-        readonly List<(int Tournament, string Winner)> rounds = new List<(int, string)>();
-        readonly Dictionary<string, (byte[] Data, string Type)> uploads = new Dictionary<string, (byte[], string)>();
-        readonly Dictionary<string, int> neoHolds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-        int nextTokenId = 1, nextGameId = 1;
+        [JsonProperty] readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+        [JsonProperty] readonly List<Session> sessions = new List<Session>();
+        [JsonProperty] readonly HashSet<string> openDevices = new HashSet<string>();
+        [JsonProperty] readonly Dictionary<string, decimal> balances = new Dictionary<string, decimal>();  // "wallet|contract", lower case
+        [JsonProperty] readonly List<Nft> nfts = new List<Nft>();
+        [JsonProperty] readonly List<Game> games = new List<Game>();
+        [JsonProperty] readonly Dictionary<int, List<string>> entrants = new Dictionary<int, List<string>>();
+        [JsonProperty] readonly List<(int Tournament, string Winner)> rounds = new List<(int, string)>();
+        [JsonProperty] readonly Dictionary<string, (byte[] Data, string Type)> uploads = new Dictionary<string, (byte[], string)>();
+        [JsonProperty] readonly Dictionary<string, int> neoHolds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        [JsonProperty] int nextTokenId = 1, nextGameId = 1;
+        string file;
 
         BackendServer(HttpListener listener, string baseUrl)
         {
@@ -137,7 +140,7 @@ namespace Backend
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
         /// <summary>1kin collectibles; myCollectibles lists the unclaimed ones.</summary>
-        public List<Collectible> Collectibles { get; } = new List<Collectible>();
+        [JsonProperty] public List<Collectible> Collectibles { get; } = new List<Collectible>();
 
         /// <summary>Binds a free port on 127.0.0.1 and starts answering.</summary>
         public static BackendServer Start()
@@ -167,22 +170,37 @@ namespace Backend
 
         // ---------------- host side ----------------
 
+        /// <summary>At a start: the state is kept in this file from now on, loaded from it when it exists (else empty).</summary>
+        public void Open(string path)
+        {
+            lock (gate)
+            {
+                accounts.Clear(); sessions.Clear(); openDevices.Clear(); balances.Clear(); nfts.Clear(); games.Clear();
+                entrants.Clear(); rounds.Clear(); uploads.Clear(); neoHolds.Clear(); Collectibles.Clear();
+                nextTokenId = nextGameId = 1;
+                if (File.Exists(path)) JsonConvert.PopulateObject(File.ReadAllText(path), this);
+                file = path;
+            }
+        }
+
+        void Save() => File.WriteAllText(file, JsonConvert.SerializeObject(this));
+
         public Account FindAccount(string userId) { lock (gate) return accounts.GetValueOrDefault(userId ?? ""); }
 
         /// <summary>A disabled account cannot log in, its token stops working, and its heartbeat answers "User account disabled".</summary>
-        public void SetDisabled(string userId, bool disabled = true) { lock (gate) accounts[userId].Disabled = disabled; }
+        public void SetDisabled(string userId, bool disabled = true) { lock (gate) { accounts[userId].Disabled = disabled; Save(); } }
 
         public List<Session> SessionsOf(string userId) { lock (gate) return sessions.Where(s => s.UserId == userId).ToList(); }
 
         /// <summary>Whether app/start came from this device and app/close has not followed.</summary>
         public bool IsAppOpen(string deviceId) { lock (gate) return openDevices.Contains(deviceId ?? ""); }
 
-        public void SetBalance(string wallet, string tokenName, decimal amount) { lock (gate) balances[Key(wallet, TokenNamed(tokenName).Contract)] = amount; }
+        public void SetBalance(string wallet, string tokenName, decimal amount) { lock (gate) { balances[Key(wallet, TokenNamed(tokenName).Contract)] = amount; Save(); } }
 
         public decimal GetBalance(string wallet, string tokenName) { lock (gate) return Balance(wallet, TokenNamed(tokenName).Contract); }
 
         /// <summary>Tokens arriving in a wallet from outside the game (a purchase, a transfer): its balance grows by the amount.</summary>
-        public void Deposit(string wallet, string tokenName, decimal amount) { lock (gate) Credit(wallet, TokenNamed(tokenName).Contract, amount); }
+        public void Deposit(string wallet, string tokenName, decimal amount) { lock (gate) { Credit(wallet, TokenNamed(tokenName).Contract, amount); Save(); } }
 
         /// <summary>Gives a wallet an NFT of the collection of that name (the default avatars' one for a default avatar); returns its token id.</summary>
         public string AddNft(string wallet, string collectionName, JObject metadata, bool isDefault = false, string thumbnail = null)
@@ -191,7 +209,9 @@ namespace Backend
             {
                 // A default avatar goes to the default avatars' collection of that name, as the mint endpoint does.
                 Collection collection = Collections.Where(c => c.Name == collectionName).OrderBy(c => c.DefaultAvatars != isDefault).First();
-                return Mint(collection, wallet, metadata, isDefault, thumbnail).Id;
+                string id = Mint(collection, wallet, metadata, isDefault, thumbnail).Id;
+                Save();
+                return id;
             }
         }
 
@@ -209,7 +229,7 @@ namespace Backend
         public byte[] Upload(string hash) { lock (gate) return uploads.TryGetValue(hash, out var u) ? u.Data : null; }
 
         /// <summary>How many Neo Tokyo NFTs an address holds, for the holder check.</summary>
-        public void SetNeoHolds(string address, int count) { lock (gate) neoHolds[address] = count; }
+        public void SetNeoHolds(string address, int count) { lock (gate) { neoHolds[address] = count; Save(); } }
 
         // ---------------- HTTP ----------------
 
@@ -243,7 +263,11 @@ namespace Backend
             {
                 byte[] raw;
                 using (var memory = new MemoryStream()) { request.InputStream.CopyTo(memory); raw = memory.ToArray(); }
-                lock (gate) reply = Route(request, raw);
+                lock (gate)
+                {
+                    reply = Route(request, raw);
+                    Save();
+                }
             }
             catch (Exception e)
             {

@@ -1,10 +1,13 @@
-// Stand-in for Firebase Auth (Firebase.Auth): email/password accounts kept in memory, with a mailbox for verification and reset mails: only what src/ calls.
+// Stand-in for Firebase Auth (Firebase.Auth): email/password accounts kept in a JSON file, with a mailbox for verification and reset
+// mails, and the device's signed-in users kept for its next start: only what src/ calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace Firebase.Auth
 {
@@ -39,12 +42,12 @@ namespace Firebase.Auth
     /// <summary>An account; one object per account, so CurrentUser compares by reference.</summary>
     public sealed class FirebaseUser
     {
-        internal string Password;
+        [JsonProperty] internal string Password;
         internal bool Deleted;
 
-        public string UserId { get; internal set; }
-        public string Email { get; internal set; }
-        public bool IsEmailVerified { get; internal set; }
+        [JsonProperty] public string UserId { get; internal set; }
+        [JsonProperty] public string Email { get; internal set; }
+        [JsonProperty] public bool IsEmailVerified { get; internal set; }
 
         public bool IsValid() => !Deleted;
 
@@ -63,6 +66,7 @@ namespace Firebase.Auth
             FirebaseAuth.CheckLive(this);
             FirebaseAuth.CheckPassword(password);
             Password = password;
+            FirebaseAuth.Save();
         });
 
         /// <summary>Removes the account and signs it out wherever it is signed in.</summary>
@@ -76,16 +80,48 @@ namespace Firebase.Auth
         static readonly Dictionary<string, FirebaseUser> accounts = new Dictionary<string, FirebaseUser>(StringComparer.OrdinalIgnoreCase);
         static readonly List<(string Email, string Kind)> mailbox = new List<(string, string)>();
         static readonly Regex emailForm = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+        // The app names' signed-in user ids, as the SDK keeps them on the device.
+        static readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
+        static string accountsFile, sessionsFile;
 
         readonly List<(EventHandler Handler, SynchronizationContext Context)> stateHandlers = new List<(EventHandler, SynchronizationContext)>();
+        string appName;
 
+        /// <summary>The app's instance; a new one has the user that was signed in to this app at the device's last start.</summary>
         public static FirebaseAuth GetAuth(FirebaseApp app)
         {
             lock (gate)
             {
-                if (!instances.TryGetValue(app, out FirebaseAuth auth)) instances[app] = auth = new FirebaseAuth();
+                if (!instances.TryGetValue(app, out FirebaseAuth auth))
+                {
+                    instances[app] = auth = new FirebaseAuth { appName = app.Name };
+                    if (sessions.TryGetValue(app.Name, out string userId)) auth.CurrentUser = accounts.Values.FirstOrDefault(u => u.UserId == userId);
+                }
                 return auth;
             }
+        }
+
+        /// <summary>Host side, at a start: the accounts and the mailbox are kept in the servers' file, the device's signed-in users
+        /// in its own file, from now on; both are loaded where they exist. The instances of an earlier start are forgotten.</summary>
+        public static void Open(string serversFile, string deviceFile)
+        {
+            lock (gate)
+            {
+                instances.Clear(); accounts.Clear(); mailbox.Clear(); sessions.Clear();
+                if (File.Exists(serversFile))
+                {
+                    var saved = JsonConvert.DeserializeAnonymousType(File.ReadAllText(serversFile), new { Accounts = new List<FirebaseUser>(), Mailbox = new List<(string, string)>() });
+                    foreach (FirebaseUser user in saved.Accounts) accounts[user.Email] = user;
+                    mailbox.AddRange(saved.Mailbox);
+                }
+                if (File.Exists(deviceFile)) foreach (var s in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(deviceFile))) sessions[s.Key] = s.Value;
+                (accountsFile, sessionsFile) = (serversFile, deviceFile);
+            }
+        }
+
+        internal static void Save()
+        {
+            lock (gate) File.WriteAllText(accountsFile, JsonConvert.SerializeObject(new { Accounts = accounts.Values, Mailbox = mailbox }));
         }
 
         public FirebaseUser CurrentUser { get; private set; }
@@ -106,6 +142,7 @@ namespace Firebase.Auth
                 CheckPassword(password);
                 if (accounts.ContainsKey(email)) throw Error(AuthError.EmailAlreadyInUse, "The email address is already in use by another account.");
                 accounts[email] = user = new FirebaseUser { UserId = NewId(), Email = email, Password = password };
+                Save();
             }
             SetUser(user);
             return new AuthResult { User = user };
@@ -154,6 +191,7 @@ namespace Firebase.Auth
             {
                 if (!TakeMail(email, "verify") || !accounts.TryGetValue(email, out FirebaseUser user)) return false;
                 user.IsEmailVerified = true;
+                Save();
                 return true;
             }
         }
@@ -165,6 +203,7 @@ namespace Firebase.Auth
             {
                 if (newPassword == null || newPassword.Length < 6 || !accounts.TryGetValue(email, out FirebaseUser user) || !TakeMail(email, "reset")) return false;
                 user.Password = newPassword;
+                Save();
                 return true;
             }
         }
@@ -188,6 +227,7 @@ namespace Firebase.Auth
             {
                 CheckLive(user);
                 mailbox.Add((user.Email, kind));
+                Save();
             }
         }
 
@@ -199,6 +239,7 @@ namespace Firebase.Auth
                 user.Deleted = true;
                 accounts.Remove(user.Email);
                 mailbox.RemoveAll(m => string.Equals(m.Email, user.Email, StringComparison.OrdinalIgnoreCase));
+                Save();
             }
             foreach (FirebaseAuth auth in Instances()) if (auth.CurrentUser == user) auth.SetUser(null);
         }
@@ -234,6 +275,12 @@ namespace Firebase.Auth
         {
             if (CurrentUser == user) return;
             CurrentUser = user;
+            lock (gate)
+            {
+                if (user == null) sessions.Remove(appName);
+                else sessions[appName] = user.UserId;
+                File.WriteAllText(sessionsFile, JsonConvert.SerializeObject(sessions));
+            }
             (EventHandler, SynchronizationContext)[] handlers;
             lock (stateHandlers) handlers = stateHandlers.ToArray();
             foreach (var entry in handlers) Notify(entry);

@@ -1,4 +1,4 @@
-// Stand-in for Cloud Firestore (Firebase.Firestore): one in-memory document store for the process, with listeners and a JSON seed loader: only what src/ calls.
+// Stand-in for Cloud Firestore (Firebase.Firestore): one document store for the process, kept in a JSON file, with listeners and a JSON seed loader: only what src/ calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,7 @@ namespace Firebase.Firestore
 {
     public sealed class FirebaseFirestoreSettings
     {
-        /// <summary>Kept for the caller; the store is in memory either way.</summary>
+        /// <summary>Kept for the caller; reads go to the store either way.</summary>
         public bool PersistenceEnabled { get; set; } = true;
     }
 
@@ -20,6 +20,7 @@ namespace Firebase.Firestore
         // Document path -> fields. A stored map is never changed in place (writes store a new one), so snapshots can share it.
         static readonly SortedDictionary<string, Dictionary<string, object>> documents = new SortedDictionary<string, Dictionary<string, object>>(StringComparer.Ordinal);
         static readonly List<ListenerRegistration> listeners = new List<ListenerRegistration>();
+        static string file;
 
         public static FirebaseFirestore GetInstance(FirebaseApp app)
         {
@@ -37,17 +38,42 @@ namespace Firebase.Firestore
         /// <summary>Every collection with this id, at any depth.</summary>
         public Query CollectionGroup(string collectionId) => new Query(null, collectionId);
 
+        /// <summary>Host side: the store is kept in this file from now on (a map of document paths to their fields, saved at each
+        /// write): loaded from it when it exists, else from the seed.</summary>
+        public static void Open(string path, string seedPath)
+        {
+            lock (documents)
+            {
+                file = null;
+                documents.Clear();
+                if (!File.Exists(path)) LoadSeed(seedPath);
+                else foreach (JProperty document in ReadJson(path).Properties()) documents[document.Name] = (Dictionary<string, object>)FromJson(document.Value);
+                file = path;
+            }
+        }
+
+        static JObject ReadJson(string path)
+        {
+            using var reader = new JsonTextReader(File.OpenText(path)) { DateParseHandling = DateParseHandling.DateTime };
+            return (JObject)JToken.ReadFrom(reader);
+        }
+
+        /// <summary>A stored value as JSON writes it: a Timestamp as its ISO-8601 date, which the loader reads back as one.</summary>
+        static object ToJson(object value) => value switch
+        {
+            Timestamp t => t.ToDateTime(),
+            Dictionary<string, object> map => map.ToDictionary(e => e.Key, e => ToJson(e.Value)),
+            List<object> list => list.Select(ToJson).ToList(),
+            _ => value,
+        };
+
         /// <summary>
         /// Host side: loads a JSON file into the store. Its top level maps collection ids to collections; a collection maps
         /// document ids to documents; a document maps field names to values, and may hold its subcollections under the key
         /// "__collections__" (shaped as the top level). Integers are stored as long, other numbers as double, ISO-8601 date
         /// strings as Timestamp. A document holding only "__collections__" is not created itself.
         /// </summary>
-        public static void LoadSeed(string jsonPath)
-        {
-            using var reader = new JsonTextReader(File.OpenText(jsonPath)) { DateParseHandling = DateParseHandling.DateTime };
-            SeedCollections("", (JObject)JToken.ReadFrom(reader));
-        }
+        public static void LoadSeed(string jsonPath) => SeedCollections("", ReadJson(jsonPath));
 
         static void SeedCollections(string parent, JObject collections)
         {
@@ -96,6 +122,7 @@ namespace Firebase.Firestore
             {
                 if (data == null) documents.Remove(path);
                 else documents[path] = merge && documents.TryGetValue(path, out var old) ? FirestoreConvert.Merge(old, data) : data;
+                if (file != null) File.WriteAllText(file, JsonConvert.SerializeObject(documents.ToDictionary(d => d.Key, d => ToJson(d.Value))));
                 watching = listeners.ToArray();
             }
             foreach (ListenerRegistration listener in watching) listener.Changed(path);

@@ -1,8 +1,10 @@
-// Stand-in for Cloud Storage for Firebase (Firebase.Storage): files kept in memory by their URL: only what src/ calls.
+// Stand-in for Cloud Storage for Firebase (Firebase.Storage): files kept by their URL in a JSON file: only what src/ calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace Firebase.Storage
 {
@@ -10,6 +12,18 @@ namespace Firebase.Storage
     {
         static readonly Dictionary<FirebaseApp, FirebaseStorage> instances = new Dictionary<FirebaseApp, FirebaseStorage>();
         internal static readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+        internal static string SaveFile;
+
+        /// <summary>Host side: the files are kept in this JSON file from now on (URL to base64 bytes, saved at each upload), loaded from it when it exists.</summary>
+        public static void Open(string path)
+        {
+            lock (Files)
+            {
+                Files.Clear();
+                if (File.Exists(path)) foreach (var f in JsonConvert.DeserializeObject<Dictionary<string, byte[]>>(File.ReadAllText(path))) Files[f.Key] = f.Value;
+                SaveFile = path;
+            }
+        }
 
         public static FirebaseStorage GetInstance(FirebaseApp app)
         {
@@ -46,7 +60,11 @@ namespace Firebase.Storage
 
         public Task<StorageMetadata> PutBytesAsync(byte[] bytes, MetadataChange customMetadata) => FirebaseCall.Run(() =>
         {
-            lock (FirebaseStorage.Files) FirebaseStorage.Files[url] = (byte[])bytes.Clone();
+            lock (FirebaseStorage.Files)
+            {
+                FirebaseStorage.Files[url] = (byte[])bytes.Clone();
+                File.WriteAllText(FirebaseStorage.SaveFile, JsonConvert.SerializeObject(FirebaseStorage.Files));
+            }
             return new StorageMetadata { Md5Hash = Convert.ToBase64String(MD5.HashData(bytes)) };
         });
     }

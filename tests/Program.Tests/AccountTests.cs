@@ -109,8 +109,8 @@ namespace Program.Tests
             Assert.True(RunUntilReal(() => Screen().Contains("UI/LoadingPanel/Holder/InfoText: We’ve detected that you are playing from multiple devices at the same time.")));
             Assert.True(RunUntilReal(() => EngineLoop.QuitRequested));
             Game.Backend.SetDisabled(userId, false);
-            AuthManager.Instance.auth.SignOut(); // a second machine: no saved session, its own device id
-            Game.Boot(System.IO.Path.Combine(UserFolder, "second"));
+            // A second machine: no saved session, its own device id; the same servers.
+            Game.Boot(System.IO.Path.Combine(UserFolder, "second"), System.IO.Path.Combine(UserFolder, "servers"));
             PlayerPrefs.SetString("DeviceID", "second-device");
             int limit = Game.Backend.DeviceLimit;
             Game.Backend.DeviceLimit = 1;
@@ -219,6 +219,27 @@ namespace Program.Tests
             Assert.Contains(Panel + "MainPanel/UserID: " + userId, screen);
             Assert.Contains(Panel + "MainPanel/Copied: Copied to clipboard", screen);
             Assert.Equal(userId, GUIUtility.systemCopyBuffer);
+        }
+
+        [Fact]
+        public void TheNextStartRestoresTheSessionAndTheDataUntilALogOut()
+        {
+            var email = SignUpAndLogIn("ann");
+            Play("receive RALVOTIX 250");
+            Restart();
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 30), "the session wasn't restored");
+            Play("wait 3");
+            var screen = Screen();
+            Assert.Contains(Bar + "userName: ann", screen);
+            Assert.Contains(Bar + "RALVOTIX: 250.00", screen);
+            Assert.DoesNotContain("AuthManager/LogInScreen", screen);
+            Play("click " + Menu + "ProfileButton", "click " + Panel + "MainPanel/LogOutButton", "wait 1");
+            Restart();
+            Play("wait 8");
+            Assert.Contains("AuthManager/LogInScreen/SignInButton/Text: Sign In", Screen());
+            Play("click AuthManager/LogInScreen/SignInButton");
+            LogIn(email, "Secret123x");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "the profile didn't load");
         }
 
         /// <summary>From the start to the login screen, with the download accepted.</summary>

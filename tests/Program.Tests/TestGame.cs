@@ -79,18 +79,29 @@ namespace Program.Tests
 
         public virtual void Dispose()
         {
-            // A new machine for the next test: no saved Firebase session, no objects, no Photon rooms.
-            if (AuthManager.Instance && AuthManager.Instance.auth != null) AuthManager.Instance.auth.SignOut();
-            // FirebaseManager's too, for a test that ends before AuthManager took the auth; both are kept across scenes.
-            if (FirebaseManager.Instance && FirebaseManager.Instance.FirebaseAuth != null) FirebaseManager.Instance.FirebaseAuth.SignOut();
+            // A new machine for the next test (its own user folder holds no saved session): no objects, no Photon rooms.
             EngineLoop.Reset();
+            NewProcess();
+            try { Directory.Delete(UserFolder, true); } catch (IOException) { }
+        }
+
+        /// <summary>Quits as the end of the console's input does, then starts again in the same user folder.</summary>
+        protected void Restart()
+        {
+            GameConsole.Run(new StringReader(""), TextWriter.Null);
+            NewProcess();
+            Boot();
+        }
+
+        /// <summary>As a new process would: no Photon connection or rooms, and the game's static events lose the handlers of the
+        /// objects destroyed.</summary>
+        static void NewProcess()
+        {
             Photon.Pun.PhotonCloud.Reset();
-            // As a new process would: the game's static events lose the handlers of the objects just destroyed.
             foreach (var type in typeof(AuthManager).Assembly.GetTypes())
                 if (!type.ContainsGenericParameters)
                     foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
                         if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
-            try { Directory.Delete(UserFolder, true); } catch (IOException) { }
         }
     }
 }

@@ -15,16 +15,6 @@ namespace Program.Tests
         static DocumentReference Cup => Tournaments.Collection("Tournaments").Document("Spring Cup");
         static string Ann => AccountProfile.instance.UserData.userid;
 
-        /// <summary>The store is the process's, as the cloud's is: the cup's entrants and pairings of this run go, as the
-        /// seed holds none.</summary>
-        public override void Dispose()
-        {
-            if (FirebaseManager.Instance)
-                foreach (var name in new[] { "Spring Cup", "Spring Cup Roster" })
-                    foreach (var entry in Await(Tournaments.Collection(name).GetSnapshotAsync()).Documents) Await(entry.Reference.DeleteAsync());
-            base.Dispose();
-        }
-
         /// <summary>From the start: the fee's tokens arrive in the wallet, then through the hub to the Pool Hall and its
         /// Tournament portal: the list, the Spring Cup's details, and the paid join (entry fee 10 RALVOTIX).</summary>
         void JoinSpringCup(decimal ralvotix)
