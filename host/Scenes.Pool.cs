@@ -148,6 +148,42 @@ namespace Host
             var warning = Make("WarningFrame", wager.transform);
             Set(wager, "warningFrame", warning);
             Set(wager, "warningMessageText", Label("Warning", warning.transform));
+            // The mode's rules (RulePanel: the seed's Rules texts through the launcher's dynamic texts) and its XP system
+            // (XpSystemPanel): a tile for the XP each result pays, the level-up rule with its wager blocks, the XP multipliers.
+            var rules = PoolPanel<RulePanel>("RulePanel", wager.transform);
+            Set(wager, "rulesButton", Button("RulesButton", wager.transform, null, "Rules"));
+            Set(wager, "rulesPanel", rules.gameObject);
+            Set(rules, "rulesText", Localized("RulesText", rules.transform, "Rules Text").GetComponent<TMPro.TextMeshProUGUI>());
+            Set(rules, "rulesDynamicText", launcher.GetComponent<DynamicTexts>());
+            Set(rules, "xpSystemButton", Button("XpSystemButton", rules.transform, null, "XP system"));
+            Set(rules, "backButton", Button("BackButton", rules.transform, null, "Back"));
+            Set(rules, "wagerPanel", wager.gameObject);
+            var xp = PoolPanel<XpSystemPanel>("XpSystemPanel", wager.transform);
+            Set(rules, "xpSystemPanel", xp.gameObject);
+            Set(xp, "tileXpRewardPrefab", UnityEngine.SceneManagement.SceneManager.MakePrefab("XpRewardTile", go => { go.AddComponent<Image>(); go.AddComponent<XpRewardTile>(); }));
+            var golf = (GolfGameRewardNames[])Enum.GetValues(typeof(GolfGameRewardNames));
+            foreach (var (field, prefix) in new[] { ("targetGolfRewards", "TG"), ("shrinkingHolesRewards", "DH"), ("yardWideRewards", "YW"), ("par3Rewards", "Par3") })
+                Set(xp, field, Array.FindAll(golf, n => n.ToString().StartsWith(prefix)));
+            Set(xp, "poolRewards", (PoolGameRewardNames[])Enum.GetValues(typeof(PoolGameRewardNames)));
+            foreach (var (tab, label) in new[] { ("xpRewards", "XP rewards"), ("levelUp", "Level up"), ("xpMultipliers", "Multipliers") })
+            {
+                var button = Button(tab + "Button", xp.transform, null, label);
+                button.gameObject.AddComponent<Image>();
+                Set(xp, tab + "Button", button);
+                Set(xp, tab + "Frame", Make(tab + "Frame", xp.transform));
+            }
+            Set(xp, "backButton", Button("BackButton", xp.transform, null, "Back"));
+            Set(xp, "xpRewardsScrollView", Make<ScrollRect>("ScrollView", Get<GameObject>(xp, "xpRewardsFrame").transform));
+            Label("Title", Get<GameObject>(xp, "levelUpFrame").transform, "Level up");
+            Label("Text", Get<GameObject>(xp, "levelUpFrame").transform);
+            // The wager's XP multipliers (RewardManager): the sixth row is left out in PvP, whose wagers go on past 600.
+            var multipliers = Make<ScrollRect>("ScrollView", Get<GameObject>(xp, "xpMultipliersFrame").transform);
+            Set(xp, "xpMultipliersScrollView", multipliers);
+            foreach (var (row, text) in new[] { ("PvE1", "Wager 1-49: XP x1.25"), ("PvE50", "Wager 50-149: XP x1.5"), ("PvE150", "Wager 150-299: XP x1.75"),
+                ("PvE300", "Wager 300-449: XP x2"), ("PvE450", "Wager 450-599: XP x2.5"), ("PvE600", "Wager 600 and more: XP x3"), ("600", "Wager 600-999: XP x3"),
+                ("1000", "Wager 1000-1999: XP x3.5"), ("2000", "Wager 2000-3999: XP x4"), ("4000", "Wager 4000-5999: XP x5"), ("6000", "Wager 6000-7999: XP x6"),
+                ("8000", "Wager 8000-9999: XP x7"), ("10000", "Wager 10000 and more: XP x7.5"), ("PvP", "Against a player: XP x2") })
+                Label(row, multipliers.content, text);
             Set(menu, "WagerPanel", wager);
             Set(launcher, "wagerPanel", wager.gameObject);
 
@@ -411,7 +447,14 @@ namespace Host
                 panel.SetActive(false);
                 Set(manager, name, panel);
             }
-            manager.FrameMenu = Make("FrameMenu", ui);
+            // The screen between the frames of a match (FrameEnd): frames won and lost, the XP gained on the level slider, the
+            // level (a localized entry of the table's dynamic texts); it pays the WinFrame reward.
+            var frameEnd = Make<FrameEnd>("FrameMenu", ui);
+            Set(frameEnd, "levelDynamicText", screen.dynamicTexts);
+            var level = UIText("LevelT", frameEnd.transform);
+            level.gameObject.AddComponent<LocalizeStringEvent>().StringReference = new UnityEngine.Localization.LocalizedString("dorveMex_String_Table", "Frame Level");
+            Set(frameEnd, "LevelT", level);
+            manager.FrameMenu = frameEnd.gameObject;
             manager.FrameMenu.SetActive(false);
 
             var radius = Make<TableRadius>("TableRadius", table);

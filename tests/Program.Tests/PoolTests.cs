@@ -31,21 +31,24 @@ namespace Program.Tests
             Play(poolHall ? "enter Hub/LauncherManager/Triggers/PoolRoom/PoolRoomTrigger" : "enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
         }
 
-        /// <summary>At the PvP portal: the lobby's "Play the AI", the match settings (8-ball or 9-ball), then free play.</summary>
-        void ChooseAIMatch(bool nineBall = false)
+        /// <summary>At the PvP portal: the lobby's "Play the AI", the match settings (8-ball or 9-ball), then free play; three frames
+        /// are chosen on the wager panel, whose PvP defaults reset the frames of the match settings.</summary>
+        void ChooseAIMatch(bool nineBall = false, bool threeFrames = false)
         {
             Play("enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/PlayAIButton", "wait 1");
             if (nineBall) Play($"click {PoolUI}MatchModePanel/NineBallButton");
-            Play($"click {PoolUI}MatchModePanel/StartButton", "wait 3", $"click {PoolUI}WagerPanel/FreePlayButton");
+            Play($"click {PoolUI}MatchModePanel/StartButton", "wait 3");
+            if (threeFrames) Play($"click {PoolUI}WagerPanel/threeFramesButton");
+            Play($"click {PoolUI}WagerPanel/FreePlayButton");
         }
 
         /// <summary>Waits for the table: ball in hand for the break.</summary>
         static void AtTheTable() => Assert.True(EngineLoop.RunUntil(() => Table && Cue.ballInHand, 15), "no ball in hand for the break");
 
-        void StartAIMatch(bool nineBall = false)
+        void StartAIMatch(bool nineBall = false, bool threeFrames = false)
         {
             EnterPoolRoom();
-            ChooseAIMatch(nineBall);
+            ChooseAIMatch(nineBall, threeFrames);
             AtTheTable();
         }
 
@@ -236,18 +239,58 @@ namespace Program.Tests
             Assert.False(AightBallPoolPlayer.mainPlayer.isWinner);
         }
 
+        /// <summary>The first frame of a three-frame match ends on the frame screen (FrameEnd). After the break the player pots the
+        /// black as soon as a pot of it is found, with real strokes, the AI playing its turns: the black before the group loses the
+        /// frame. The screen shows the frames before this one's (its animation pops up the new count) and the XP gained: FrameEnd
+        /// pays the WinFrame reward whenever the frames won differ from the frames played, so after this lost frame too (100 XP,
+        /// or its token where the reward's roll gives the token).</summary>
+        [Fact]
+        public void TheFirstFrameOfAThreeFrameMatchEndsOnTheFrameScreenWithTheWinFrameReward()
+        {
+            StartAIMatch(threeFrames: true);
+            Stroke();
+            var frame = Table.aightBallPoolGameManager;
+            for (int i = 0; i < 10 && !frame.IsGameComplete; i++)
+            {
+                if (!PotStroke(8) && !PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+                Assert.True(EngineLoop.RunUntil(() => frame.IsGameComplete || BallPoolPlayer.turnId == 0 && !Physics.inMove, 60), "the AI didn't end its turn");
+            }
+            Assert.True(frame.IsGameComplete && AightBallPoolPlayer.otherPlayer.isWinner, "the black wasn't potted");
+            Play("wait 1");
+            var screen = Screen();
+            Assert.Contains("GameUI/PopUp: Frame won!", screen);
+            Assert.Contains("GameUI/FrameMenu/winnerName: ann", screen);
+            Assert.Contains("GameUI/FrameMenu/FramesWon: 0", screen);
+            Assert.Contains("GameUI/FrameMenu/FramesLost: 0", screen);
+            Assert.Contains($"GameUI/FrameMenu/gainXP: +{(GameModeSettings.instance.GainedTokens == 1 ? 0 : 100)}", screen);
+        }
+
         /// <summary>The counter shows the balls potted so far.</summary>
         static int Pots => Potted().Count(id => id != 0);
 
-        /// <summary>Each stroke that pots counts, the first that pots nothing ends the game, and five pots at the first level win
-        /// the odds. A break from the left of the spot pots one and leaves pots that PotStroke finds, one a stroke.</summary>
+        /// <summary>The wager panel's Rules show the mode's rules, and their XP system the XP each result pays, the level-up rule
+        /// with its wager blocks and the multipliers of a wager against the table (not a player's). Each stroke that pots counts,
+        /// the first that pots nothing ends the game, and five pots at the first level win the odds. A break from the left of the
+        /// spot pots one and leaves pots that PotStroke finds, one a stroke.</summary>
         [Fact]
         public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
             EnterPoolRoom(poolHall: true, ralvotix: 100m);
             Play("enter Room/LauncherManager/Triggers/Pool/PoolPerfectPotterTrigger", "key E", "wait 3");
             Assert.Contains($"{PoolUI}WagerPanel/gameTitle: Perfect Potter", Screen());
-            Play($"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
+            const string Xp = PoolUI + "WagerPanel/XpSystemPanel/";
+            Play($"click {PoolUI}WagerPanel/RulesButton", "wait 1");
+            Assert.Contains($"{PoolUI}WagerPanel/RulePanel/RulesText: Pot every ball without a miss.", Screen());
+            Play($"click {PoolUI}WagerPanel/RulePanel/XpSystemButton", "wait 1");
+            const string Tile = Xp + "xpRewardsFrame/ScrollView/Content/XpRewardTile(Clone)/";
+            Assert.Contains($"{Tile}rewardName: Win a frame\n{Tile}rewardXP: 100 XP", Screen());
+            Play($"click {Xp}levelUpButton", "wait 1");
+            Assert.Contains("Level 10: Wager a total of $10 worth of RALVOTIX", Screen());
+            Play($"click {Xp}xpMultipliersButton", "wait 1");
+            var multipliers = Screen();
+            Assert.Contains($"{Xp}xpMultipliersFrame/ScrollView/Content/PvE600: Wager 600 and more: XP x3", multipliers);
+            Assert.DoesNotContain("Against a player", multipliers);
+            Play($"click {Xp}BackButton", $"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
             AtTheTable();
             Assert.Equal(10m, Host.Game.Backend.Games.Last().Wager);
             BreakFromTheLeft();
