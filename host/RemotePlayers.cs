@@ -54,13 +54,13 @@ namespace Host
         }
 
         /// <summary>`remote VERB NAME ...`: receive TOKEN AMOUNT, host LEVEL WAGER TOKEN (an 8-ball room the lobby lists),
-        /// join (the local player's room), enter TOURNAMENT (its paid entry), stroke IMPULSE (its shot, as
-        /// DataManager.ImpulseToString writes it), leave (its room, quitting a match it plays, and a tournament it entered).</summary>
+        /// join (the local player's room), enter TOURNAMENT (its paid entry), stroke AIM POWER (its shot: Stroke), emoji KIND (its
+        /// emoji, such as happy), leave (its room, quitting a match it plays, and a tournament it entered).</summary>
         public static void Execute(string arg, TextWriter output)
         {
             var words = arg.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 2) throw new ArgumentException("expected: remote VERB NAME ...");
-            if (!new[] { "receive", "host", "join", "enter", "stroke", "leave" }.Contains(words[0])) throw new ArgumentException($"unknown remote command: {words[0]}");
+            if (!new[] { "receive", "host", "join", "enter", "stroke", "emoji", "leave" }.Contains(words[0])) throw new ArgumentException($"unknown remote command: {words[0]}");
             if (!current) current = new GameObject("RemotePlayers").AddComponent<RemotePlayers>();
             DontDestroyOnLoad(current.gameObject);
             var remote = current.Get(words[1]);
@@ -79,7 +79,8 @@ namespace Host
                     if (hub) PhotonCloud.Instantiate(remote.Player, "Player Holder (male)", GameObject.Find("DefaultSpawnPoint").transform.position, Quaternion.identity);
                     break;
                 case "enter": Enter(remote, words[2]); break;
-                case "stroke": Send(remote, "StartSimulate", words[2]); break;
+                case "stroke": Stroke(remote, float.Parse(rest[0], CultureInfo.InvariantCulture), float.Parse(rest[1], CultureInfo.InvariantCulture)); break;
+                case "emoji": Send(remote, "RPCOtherEmoji", rest[0]); break;
                 case "leave": Leave(remote); break;
             }
             output.WriteLine($"{remote.Name} ({remote.UserId}): {arg}");
@@ -189,6 +190,18 @@ namespace Host
             remote.Tournament = null;
         }
 
+        /// <summary>Its stroke as its ShotController sends it: the cue control (the cue turned AIM degrees on the table, 0 up the top
+        /// camera's screen and 90 to its right, level, struck at its centre and pulled back POWER of its full pull, POWER its
+        /// force from 0 to 1), then StartSimulate with the shot that its cue ball takes (its table is the player's).</summary>
+        static void Stroke(Remote remote, float aim, float power)
+        {
+            var shot = GameUIController.Instance.gameManager.shotController;
+            var physics = shot.physicsManager;
+            Send(remote, "OnForceSendCueControl", aim, 0f, Vector2.zero, -power * Scenes.Get<float>(shot, "cueSlidingMaxDisplacement"), power);
+            var impulse = new BallPool.Mechanics.Impulse(shot.cueBall.position, power * physics.ballMaxVelocity * physics.ballMass * (Quaternion.Euler(0f, aim, 0f) * Vector3.forward));
+            Send(remote, "StartSimulate", NetworkManagement.DataManager.ImpulseToString(impulse));
+        }
+
         static void Send(Remote remote, string method, params object[] args) => PhotonCloud.Rpc(remote.Player, NetworkView, method, args);
 
         /// <summary>Its player data, as NetworkManager.PlayerToString writes it.</summary>
@@ -270,6 +283,15 @@ namespace Host
                     Send(remote, "OnOpponenWaitingForYourTurn");
                     break;
                 case "CheckSTtus": Send(remote, "CheckSTtus", 1); break;
+                case "RPCReadyUp": Send(remote, "RPCReadyUp", 1); break; // its player readies up too
+                case "GameOverEvent": // its table's match ends the same: the winner's side posts the result (CheckWin)
+                    remote.Playing = false;
+                    if (remote.GameId != null && BallPool.AightBallPoolPlayer.otherPlayer.isWinner) Post("sendtransaction/v1/SetMPGameResult", new JObject
+                    {
+                        ["GameID"] = remote.GameId, ["Type"] = 1, ["UserID"] = remote.UserId, ["WinAddress"] = remote.Wallet, ["ReductionFee"] = "0",
+                        ["TokenAddress"] = Game.Backend.Tokens.First(t => t.Name == (string)remote.Room.CustomProperties["tokenname"]).Contract,
+                    }, remote.Token);
+                    break;
                 case "BootPlayer": PhotonCloud.Leave(remote.Player); remote.Room = null; break;
             }
         }

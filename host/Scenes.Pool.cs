@@ -426,6 +426,29 @@ namespace Host
             arcade.PocketColours = Make("PocketColours", table);
 
             PoolTournamentEnd();
+            OnlineMatchUI(ui);
+        }
+
+        /// <summary>An online match's ready-up (its panel: the Ready button, the ready text and the countdown) and emojis (the
+        /// button that opens the box of six, and the player's and the opponent's emoji, a text standing for each picture).</summary>
+        static void OnlineMatchUI(Transform ui)
+        {
+            var ready = Make<ReadyUpPVPController>("ReadyUp", ui);
+            var panel = Make("ReadyUpPanel", ready.transform);
+            Set(ready, "readyUpPanel", panel);
+            Set(ready, "readyUpButton", Button("ReadyButton", panel.transform, null, "Ready"));
+            Set(ready, "readyText", Label("ReadyText", panel.transform));
+            Label("CountdownText", panel.transform);
+            var emojis = Make<EmojiUIController>("Emojis", ui);
+            Set(emojis, "emojiButton", Button("EmojiButton", emojis.transform, emojis.ToggleEmojiBox, "Emoji").gameObject);
+            var box = Make("EmojiBox", emojis.transform);
+            Set(emojis, "emojiBox", box);
+            foreach (var kind in new[] { "Happy", "Cry", "Sad", "Angry", "Flat", "Cheers" })
+            {
+                Button(kind, box.transform, () => emojis.SetEmojiType(kind.ToLowerInvariant()), kind);
+                Set(emojis, "emoji" + kind, Label("Emoji" + kind, emojis.transform, kind.ToLowerInvariant()).gameObject);
+                Set(emojis, "opponentEmoji" + kind, Label("OpponentEmoji" + kind, emojis.transform, kind.ToLowerInvariant()).gameObject);
+            }
         }
 
         /// <summary>The halls the pool rooms' HallSelectManager shows, each an additive scene holding its room.</summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace NetworkManagement
 {
     /// <summary>
-    /// Hands the opponent's eight-ball messages to the table in play: the shot clock, the shot, the
+    /// Hands the opponent's eight-ball messages to the table in play: the shot clock, the cue, the shot, the
     /// cue ball in hand, ball states and the opponent leaving. Messages arriving with no table are
     /// dropped.
     /// </summary>
@@ -111,6 +111,23 @@ namespace NetworkManagement
             if (game)
             {
                 game.shotController.MoveBallFromNetwork(ballPosition);
+            }
+        }
+
+        /// <summary>
+        /// The opponent's cue as it strikes: its turn, tilt, tip and pull set the current player's cue,
+        /// and its force the shot controller's, so the next StartSimulate replays its aim and power.
+        /// </summary>
+        public void OnSendCueControl(float cuePivotLocalRotationY, float cueVerticalLocalRotationX, Vector2 cueDisplacementLocalPositionXY, float cueSliderLocalPositionZ, float force)
+        {
+            if (game)
+            {
+                SetPlayer cue = game.shotController.CurrentPlayerController;
+                cue.cuePivot.localRotation = Quaternion.Euler(0f, cuePivotLocalRotationY, 0f);
+                cue.cueVertical.localRotation = Quaternion.Euler(cueVerticalLocalRotationX, 0f, 0f);
+                cue.cueDisplacement.localPosition = new Vector3(cueDisplacementLocalPositionXY.x, cueDisplacementLocalPositionXY.y, cue.cueDisplacement.localPosition.z);
+                cue.cueSlider.localPosition = new Vector3(cue.cueSlider.localPosition.x, cue.cueSlider.localPosition.y, cueSliderLocalPositionZ);
+                game.shotController.force = force;
             }
         }
 

@@ -68,6 +68,35 @@ namespace BallPool.Mechanics
         }
 
         /// <summary>
+        /// BallListener reports contacts only on the side in control. On the side that watches the
+        /// opponent's shot replayed, the replay's own contacts are reported here: the cue ball's hit
+        /// of a ball, and a ball's drop into a pocket.
+        /// </summary>
+        private static bool watching
+        {
+            get { return BallPoolGameLogic.controlFromNetwork && !ModeSelector.IsSpectating; }
+        }
+
+        private void OnCollisionEnter(Collision other)
+        {
+            BallListener ball = other.gameObject.GetComponent<BallListener>();
+            if (watching && id == 0 && ball)
+            {
+                listener.OnHitBall(ball);
+            }
+        }
+
+        private void OnTriggerEnter(Collider other)
+        {
+            PocketListener pocket = other.GetComponent<PocketListener>();
+            if (watching && pocket && !listener.alreadyPotted)
+            {
+                listener.alreadyPotted = true;
+                listener.OnEnterPocket(pocket);
+            }
+        }
+
+        /// <summary>
         /// SetState stops the ball where it stands, ExitFromPocket puts it back in play at its position.
         /// </summary>
         public void OnState(BallState state)
