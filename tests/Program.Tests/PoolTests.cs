@@ -138,10 +138,48 @@ namespace Program.Tests
             var near = cue + Vector3.Dot(target - cue, d) * d;
             float off = Vector3.Distance(new Vector3(near.x, target.y, near.z), target);
             var p = Camera.main.WorldToScreenPoint(new Vector3(near.x, target.y + System.MathF.Sqrt(R * R - off * off), near.z));
-            float speed = (0.5f * length + 0.45f) / System.MathF.Cos(angle * System.MathF.PI / 180f) + 0.5f * line.magnitude + 0.05f;
             Play(System.FormattableString.Invariant($"mouse {p.x:0.00} {p.y:0.00}"), "press Mouse0", "wait 0.1", "release Mouse0", "wait 1");
-            Stroke(pull: Mathf.Min(200f, speed / 6f * 200f));
+            Stroke(pull: Mathf.Min(200f, Speed(line, angle, length) / 6f * 200f));
             return true;
+        }
+
+        /// <summary>The cue ball's speed that takes the ball of a pot (Shots) to its pocket.</summary>
+        static float Speed(Vector3 line, float angle, float length) => (0.5f * length + 0.45f) / System.MathF.Cos(angle * System.MathF.PI / 180f) + 0.5f * line.magnitude + 0.05f;
+
+        /// <summary>The balls a player aims at: any but the black on an open table, then its group's left, then the black.</summary>
+        static int[] Targets(AightBallPoolPlayer player)
+        {
+            var group = Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && (State.playersHasBallType ? AightBallPoolPlayer.HasPlayerCorrectBallType(player, id) : id != 8)).ToArray();
+            return group.Length > 0 ? group : new[] { 8 };
+        }
+
+        static int Nearest(int[] ids) => ids.OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+
+        /// <summary>Real strokes from both sides until the frame ends: on each turn a pot of the player's targets where Shots finds
+        /// one, else a soft stroke onto its nearest; the player's from the console, the remote player's by `remote stroke`, its cue
+        /// turned onto the ghost ball with PotStroke's speed. Returns the balls the remote player's strokes potted.</summary>
+        internal int PlayTheFrame(string remote)
+        {
+            int pots = 0;
+            for (int i = 0; i < 40 && !Table.aightBallPoolGameManager.IsGameComplete; i++)
+            {
+                if (BallPoolPlayer.mainPlayer.myTurn)
+                {
+                    if (!PotStroke(Targets(AightBallPoolPlayer.mainPlayer))) Stroke(aim: Nearest(Targets(AightBallPoolPlayer.mainPlayer)), pull: 60f);
+                    continue;
+                }
+                var ids = Targets(AightBallPoolPlayer.otherPlayer);
+                var cue = Ball(0).transform.position;
+                var (_, line, angle, length, _) = Shots(cue, ids).DefaultIfEmpty((Vector3.zero, Ball(Nearest(ids)).transform.position - cue, 0f, 0f, 0f)).First();
+                float power = length > 0f ? Mathf.Min(1f, Speed(line, angle, length) / 6f) : 0.3f;
+                int before = Pots;
+                Play(System.FormattableString.Invariant($"remote stroke {remote} {Mathf.Atan2(line.x, line.z) * Mathf.Rad2Deg:0.00} {power:0.000}"));
+                Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 5), "the remote stroke wasn't played");
+                Settle();
+                pots += Pots - before;
+            }
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete, "the frame didn't end in 40 strokes");
+            return pots;
         }
 
         /// <summary>Real strokes until `done` holds: a pot where PotStroke finds one, else a firmer stroke onto the nearest ball,
@@ -155,13 +193,12 @@ namespace Program.Tests
 
         /// <summary>A break from left of the spot onto the 1, into a full rack: it pots the 11 and leaves pots that PotStroke
         /// finds, one a stroke, five in a row.</summary>
-        void BreakFromTheLeft() => Stroke(aim: 1, pull: 120f, place: new Vector3(-0.8f, 0f, -0.3f));
+        internal void BreakFromTheLeft() => Stroke(aim: 1, pull: 120f, place: new Vector3(-0.8f, 0f, -0.3f));
 
         /// <summary>The ids of the balls potted so far.</summary>
         static int[] Potted() => Enumerable.Range(0, 16).Where(id => Ball(id).alreadyPotted).ToArray();
         /// <summary>The ball of the player's group, still on the table, nearest the cue ball.</summary>
-        static int NearestOwnBall() => Enumerable.Range(1, 15).Where(id => !Ball(id).alreadyPotted && AightBallPoolPlayer.HasPlayerCorrectBallType(AightBallPoolPlayer.mainPlayer, id))
-            .OrderBy(id => Vector3.Distance(Ball(id).transform.position, Ball(0).transform.position)).First();
+        static int NearestOwnBall() => Nearest(Targets(AightBallPoolPlayer.mainPlayer));
 
         /// <summary>Contacts sent by hand, for the ends of a frame (a cleared group, the deciding ball and its hit) that a few
         /// strokes from the start can't reach, for Colour Pool's pots and for a pot of the cue ball.</summary>
@@ -415,8 +452,9 @@ namespace Program.Tests
 
         /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with 100 RALVOTIX arrived in his wallet)
         /// joins it, and his client answers as the project's network code does: his player data, the game id the host's
-        /// server created, who breaks, and each stroke. The host breaks, bob takes his turn, then leaves (his back button),
-        /// which gives the host the match and the pot less the house fee.</summary>
+        /// server created, who breaks, the ready-up and each stroke. The ready-up's countdown and an emoji each way show on the
+        /// table. The host breaks, then both play the frame with real strokes, bob's aimed and struck from the console: his
+        /// pots and the black win him the match, and his client's result pays him the pot less the house fee.</summary>
         [Fact]
         public void APvPMatchWithAWagerIsCreatedPlayedAndPaidToTheWinner()
         {
@@ -438,23 +476,30 @@ namespace Program.Tests
             var table = Screen();
             Assert.Contains("GameUI/Player/nameText: ann", table);
             Assert.Contains("GameUI/PlayersUI/bob/nameText: bob", table);
+            Assert.Contains("GameUI/ReadyUp/ReadyUpPanel/ReadyText: Ready to Play?", table);
+            Play("click GameUI/ReadyUp/ReadyUpPanel/ReadyButton", "wait 1");
+            Assert.Contains("GameUI/ReadyUp/ReadyUpPanel/CountdownText: The Game is Starting!", Screen());
+            Play("wait 2.5");
+            Assert.Contains("GameUI/ReadyUp/ReadyUpPanel/CountdownText: 3", Screen());
+            Play("wait 3");
+            Assert.DoesNotContain("ReadyUpPanel", Screen());
+            Play("click GameUI/Emojis/EmojiButton", "click GameUI/Emojis/EmojiBox/Happy", "remote emoji bob cheers", "wait 0.5");
+            var emojis = Screen();
+            Assert.Contains("GameUI/Emojis/EmojiHappy: happy", emojis);
+            Assert.Contains("GameUI/Emojis/OpponentEmojiCheers: cheers", emojis);
+
+            Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "RPCOtherEmoji" && (string)r.Args[0] == "happy");
+
             Assert.Equal(0, BallPoolPlayer.turnId);
             Stroke();
             Assert.NotEmpty(Potted());
             Assert.Contains(Photon.Pun.PhotonCloud.SentRpcs, r => r.Target?.NickName == Host.RemotePlayers.UserIdOf("bob") && r.Method == "StartSimulate");
-            Assert.Equal(0, BallPoolPlayer.turnId);
-            int nearest = NearestOwnBall();
-            Stroke(aim: nearest, pull: 20f);
-            Assert.Equal(1, BallPoolPlayer.turnId);
-            Play("remote stroke bob 0,0,0;0.5,0,0");
-            Assert.True(EngineLoop.RunUntil(() => Physics.inMove, 5), "bob's stroke wasn't played");
-            Settle();
-            Assert.Equal(0, BallPoolPlayer.turnId);
-
-            Play("remote leave bob");
+            Assert.True(PlayTheFrame("bob") > 0, "bob's strokes potted nothing");
+            Assert.Contains(8, Potted());
             Assert.True(RunUntilReal(() => Host.Game.Backend.Games.Last().Settled), "no result was sent");
-            Assert.True(AightBallPoolPlayer.mainPlayer.isWinner);
-            Assert.Equal(90m + 20m * 0.95m, Ralvotix);
+            Assert.True(AightBallPoolPlayer.otherPlayer.isWinner);
+            Assert.Equal(90m, Ralvotix);
+            Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(bob, "RALVOTIX"));
         }
 
         /// <summary>bob hosts a room for a wager of 10 RALVOTIX: the lobby lists it; joining it needs the wager in the room's

@@ -101,10 +101,11 @@ namespace Program.Tests
             Assert.Empty(Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
         }
 
-        /// <summary>Four entrants: ann plays bob, carl plays dave. bob leaves the table: ann wins the round, the server records
-        /// it under the cup's id, and her tournament end panel shows; its Continue takes her back to the room and the roster,
-        /// rounds of 8, 4, 2 and 1 matches, each pair of matches feeding the two sides of one in the next round. Once dave is
-        /// out (carl's win), ann is paired with carl and hosts the next round; carl joins it.</summary>
+        /// <summary>Four entrants: ann plays bob, carl plays dave. Both play the frame with real strokes (PoolTests'): ann wins the
+        /// round on the black, the server records it under the cup's id, and her tournament end panel shows; its Continue takes
+        /// her back to the room and the roster, rounds of 8, 4, 2 and 1 matches, each pair of matches feeding the two sides of
+        /// one in the next round. Once bob, dismissed, and dave (carl's win) are out, ann is paired with carl and hosts the
+        /// next round; carl joins it.</summary>
         [Fact]
         public void ARoundPlayedToItsEndPanelSendsTheWinnerToTheRosterAndTheNextRound()
         {
@@ -113,7 +114,10 @@ namespace Program.Tests
             Play("start Spring Cup");
             Play("wait 11", "remote join bob");
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>() && Object.FindObjectOfType<GameManager>().shotController.enabled, 20), "the table didn't load");
-            Play("wait 3", "remote leave bob");
+            Play("wait 3");
+            var pool = new PoolTests();
+            pool.Stroke(aim: 2);
+            pool.PlayTheFrame("bob");
             Assert.True(RunUntilReal(() => Host.Game.Backend.RoundWinners(7).Count > 0), "no result was sent");
             Play("wait 1");
             var end = Screen();
@@ -134,7 +138,7 @@ namespace Program.Tests
             }
             Assert.Null(blocks[14].targetBlock);
 
-            Play("remote leave dave", "wait 11");
+            Play("remote leave bob", "remote leave dave", "wait 11");
             Assert.Contains(TournamentRosterManager.Instance.RosterDatas, r => r.UserID == Ann && r.OpponentID == Id("carl"));
             Assert.Equal(Ann, PhotonNetwork.CurrentRoom?.Name);
             Play("remote join carl", "wait 3");
