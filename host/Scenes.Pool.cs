@@ -454,6 +454,14 @@ namespace Host
             var level = UIText("LevelT", frameEnd.transform);
             level.gameObject.AddComponent<LocalizeStringEvent>().StringReference = new UnityEngine.Localization.LocalizedString("dorveMex_String_Table", "Frame Level");
             Set(frameEnd, "LevelT", level);
+            // Its clip's event puts in the last frame's full count and pops it.
+            frameEnd.gameObject.AddComponent<Animator>().ClipEvents.Add(("", 1.5f, "setFrames"));
+            foreach (var count in new[] { "FramesWon", "FramesLost" })
+            {
+                var text = UIText(count, frameEnd.transform);
+                text.gameObject.AddComponent<DisplayPopUp>().enabled = false;
+                Set(frameEnd, count, text);
+            }
             manager.FrameMenu = frameEnd.gameObject;
             manager.FrameMenu.SetActive(false);
 

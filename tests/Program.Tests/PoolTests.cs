@@ -311,6 +311,8 @@ namespace Program.Tests
             Assert.Contains("GameUI/FrameMenu/FramesWon: 0", screen);
             Assert.Contains("GameUI/FrameMenu/FramesLost: 0", screen);
             Assert.Contains($"GameUI/FrameMenu/gainXP: +{(GameModeSettings.instance.GainedTokens == 1 ? 0 : 100)}", screen);
+            Play("wait 1"); // the screen's clip then puts in the lost frame
+            Assert.Contains("GameUI/FrameMenu/FramesLost: 1", Screen());
         }
 
         /// <summary>The counter shows the balls potted so far.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animator (Unity engine): keeps the parameters and state the scripts set; nothing animates,
-// but the animation events of the clip a parameter starts fire at their times, as the host lists them (ClipEvents).
+// but the animation events of the clip a parameter starts, or of the default state's clip when the object turns active,
+// fire at their times, as the host lists them (ClipEvents).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +11,9 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         /// <summary>The state last started with Play ("" after Rebind).</summary>
         public string CurrentState { get; private set; } = "";
-        /// <summary>Host-side: the events of the clip that a parameter starts (a bool turning true, or a trigger). After
-        /// time seconds, while the parameter is still set and the animator enabled, function is sent to the object's scripts.
+        /// <summary>Host-side: the events of the clip that a parameter starts (a bool turning true, or a trigger; "" for the
+        /// default state's clip, started when the object turns active). After time seconds, while the parameter is still set
+        /// and the animator enabled, function is sent to the object's scripts.
         /// Not readonly, so that Instantiate copies them with a prefab's animator.</summary>
         public List<(string parameter, float time, string function)> ClipEvents = new List<(string, float, string)>();
 
@@ -28,11 +30,13 @@ namespace UnityEngine
         public void Rebind() { bools.Clear(); CurrentState = ""; }
         public void Update(float deltaTime) { }
 
+        internal void StartDefaultClip() => StartClip("");
+
         void StartClip(string parameter)
         {
             foreach (var (p, time, function) in ClipEvents)
                 if (p == parameter)
-                    EngineLoop.Schedule(time, () => { if (this && isActiveAndEnabled && GetBool(p)) EngineLoop.SendToScripts(gameObject, function, null); });
+                    EngineLoop.Schedule(time, () => { if (this && isActiveAndEnabled && (p == "" || GetBool(p))) EngineLoop.SendToScripts(gameObject, function, null); });
         }
     }
 }

@@ -193,6 +193,7 @@ namespace UnityEngine
                     routines.RemoveAll(r => r.owner == mb);
                 }
             }
+            if (nowActive) foreach (var animator in go.GetComponentsInChildren<Animator>()) animator.StartDefaultClip();
         }
 
         internal static void QueueDestroy(Object obj) { if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj); }
