@@ -261,7 +261,7 @@ namespace Host
                     if (wager > 0f)
                     {
                         var local = Game.Backend.FindAccount(PhotonNetwork.LocalPlayer.NickName);
-                        var token = Game.Backend.Tokens.First(t => t.Name == (string)remote.Room.CustomProperties["tokenname"]);
+                        var token = Game.Backend.TokenNamed((string)remote.Room.CustomProperties["tokenname"]);
                         var created = JObject.Parse(Post("sendtransaction/v1/CreateMPGame", new JObject
                         {
                             ["CreatePlayer"] = remote.Wallet, ["JoinPlayer"] = local?.Wallet, ["UserID_Creator"] = remote.UserId, ["UserID_Joiner"] = local?.UserId,
@@ -298,7 +298,7 @@ namespace Host
                     if (remote.GameId != null && BallPool.AightBallPoolPlayer.otherPlayer.isWinner) Post("sendtransaction/v1/SetMPGameResult", new JObject
                     {
                         ["GameID"] = remote.GameId, ["Type"] = 1, ["UserID"] = remote.UserId, ["WinAddress"] = remote.Wallet, ["ReductionFee"] = "0",
-                        ["TokenAddress"] = Game.Backend.Tokens.First(t => t.Name == (string)remote.Room.CustomProperties["tokenname"]).Contract,
+                        ["TokenAddress"] = Game.Backend.TokenNamed((string)remote.Room.CustomProperties["tokenname"]).Contract,
                     }, remote.Token);
                     break;
                 case "BootPlayer": PhotonCloud.Leave(remote.Player); remote.Room = null; break;

@@ -462,7 +462,8 @@ namespace Backend
 
         void Credit(string wallet, string contract, decimal amount) => balances[Key(wallet, contract)] = Balance(wallet, contract) + amount;
 
-        Token TokenNamed(string name) => Tokens.First(t => t.Name == name);
+        /// <summary>The token of that name.</summary>
+        public Token TokenNamed(string name) => Tokens.First(t => t.Name == name);
 
         Token TokenAt(string contract) => Tokens.FirstOrDefault(t => Same(t.Contract, contract));
 

@@ -201,7 +201,7 @@ namespace Program.Tests
         void PlayUntil(System.Func<bool> done)
         {
             for (int i = 0; i < 20 && !done(); i++)
-                if (!PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+                if (!PotStroke()) Stroke(aim: Nearest(OnTable().Select(b => b.id).ToArray()), pull: 60f);
             Assert.True(done(), "not done in 20 strokes");
         }
 
@@ -300,7 +300,7 @@ namespace Program.Tests
             var frame = Table.aightBallPoolGameManager;
             for (int i = 0; i < 10 && !frame.IsGameComplete; i++)
             {
-                if (!PotStroke(8) && !PotStroke()) Stroke(aim: OnTable().OrderBy(b => Vector3.Distance(b.transform.position, Ball(0).transform.position)).First().id, pull: 60f);
+                if (!PotStroke(8) && !PotStroke()) Stroke(aim: Nearest(OnTable().Select(b => b.id).ToArray()), pull: 60f);
                 Assert.True(EngineLoop.RunUntil(() => frame.IsGameComplete || BallPoolPlayer.turnId == 0 && !Physics.inMove, 60), "the AI didn't end its turn");
             }
             Assert.True(frame.IsGameComplete && AightBallPoolPlayer.otherPlayer.isWinner, "the black wasn't potted");
