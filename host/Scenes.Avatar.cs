@@ -174,11 +174,12 @@ namespace Host
             var utilities = Make<AvatarUtilityPanel>("Utilities", wardrobeMenu);
             Set(wardrobe, "avatarUtilityPanel", utilities);
 
-            var mint = Button("MintButton", ui, customiser.MintAvatar, "Mint Avatar").gameObject;
+            var mint = Button("MintButton", editor, customiser.MintAvatar, "Mint Avatar").gameObject;
             var save = Button("SaveButton", ui, wardrobe.UpdateNFTDataOnClick, "Save");
             Label("ApparelChangedText", save.transform, "Changes not saved").gameObject.SetActive(false);
             save.gameObject.SetActive(false);
             var back = Button("BackButton", ui, customiser.BackButtonPress, "Back").gameObject;
+            Make<QuitGameManager>("QuitGameManager");  // Back outside the editor finds it by name
             customiser.mintButton = wardrobe.mintButton = mint;
             customiser.saveButton = wardrobe.saveButton = save.gameObject;
             wardrobe.backButton = back;
@@ -215,6 +216,7 @@ namespace Host
             customiser.backgroundUI = Stepper("Background", editor, customiser.DecrementBackground, customiser.IncrementBackground, "Blue");
             foreach (var name in new[] { "upperClothing", "lowerClothing", "footwear", "accessory" }) Set(customiser, name + "Options", Make(name, editor));
             Gender(customiser, tabs, editor);
+            editor.gameObject.SetActive(false);  // the scene opens on its first tab, the wardrobe; Edit or a first mint's defaults open the editor
         }
 
         /// <summary>What the male creator's SwapGender switches to: the female character beside the male one and the female

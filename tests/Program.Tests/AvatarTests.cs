@@ -57,9 +57,9 @@ namespace Program.Tests
             Assert.True(AvatarManager.instance.PlayerHasHighRollerNFT);
 
             OpenWardrobe();
-            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", "click Canvas/MintButton");
+            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", $"click {Editor}MintButton");
             Assert.True(RunUntilReal(() => Screen().Contains("SUCCESSFULLY MINTED: Default Avatar"), 60), Screen());
-            Assert.True(RunUntilReal(() => GameObject.Find("Canvas/BackButton") != null, 10), "the wardrobe didn't come back");
+            Assert.True(RunUntilReal(() => GameObject.Find("Canvas/BackButton").activeSelf, 10), "the wardrobe didn't come back");
 
             var nfts = Game.Backend.NftsOf(wallet);
             var avatar = nfts.Single(n => n.Name == "Default Avatar (TEST)");
@@ -88,6 +88,17 @@ namespace Program.Tests
             Assert.True(GameObject.Find("Avatar Creator (Female)").activeSelf);
             Assert.True(GameObject.Find("CustomizableCharacters/F_Avaturn").activeSelf);
             Assert.Null(GameObject.Find("Avatar Creator (Male)"));
+
+            // Back closes the editor, then leaves for the hub at the wardrobe's portal; the next opening shows the wardrobe's tab alone.
+            Play("click Canvas/BackButton", "click Canvas/BackButton");
+            Assert.True(EngineLoop.RunUntil(() => HubMultiplayerManager.playerSpawned, 10), "the hub player didn't spawn");
+            Play("wait 1");
+            Assert.Equal(new Vector3(0f, 0f, 20f), GameObject.Find("Player Holder (male)/Player (male)").transform.position);
+            Play("enter Hub/LauncherManager/Triggers/Wardrobe/WardrobeLauncherTrigger", "key E", "wait 4");
+            var screen = Screen();
+            Assert.Contains("Scene: AvatarCustomiser", screen);
+            Assert.Contains("Canvas/Tabs/Menus/WardrobeMenu/Avatars/Default Avatar Tile(Clone)", screen);
+            Assert.DoesNotContain("AvatarEditorMenu", screen);
         }
     
         [Fact]
