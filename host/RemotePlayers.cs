@@ -279,8 +279,9 @@ namespace Host
                     Send(remote, "OnOpponenStartToPlay", 0);
                     if (method == "OnTournamentOpponentReadyToPlay") Entrant(remote, true);
                     break;
-                case "OnOpponenStartToPlay" when master: // the host loads the table for both
+                case "OnOpponenStartToPlay" when master: // the host loads the table for both, its own too
                     Send(remote, "LoadSceneWithAssetBundle");
+                    remote.Playing = true;
                     break;
                 case "SetGameId": remote.GameId = (string)args[0]; break;
                 case "LoadSceneWithAssetBundle": // its table starts (GameManager.Start)

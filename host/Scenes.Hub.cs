@@ -217,7 +217,8 @@ namespace Host
         }
 
         /// <summary>A room the launcher travels to: its canvas and loading panel, the player (in the scene, not networked),
-        /// the launcher with a Home portal (back to the hub), and the spawn manager.</summary>
+        /// the launcher with a Home portal (back to the hub) and the pool game as its scene value (its other portals are
+        /// pool's; a tournament's next round loads by it), and the spawn manager.</summary>
         static (Transform root, LauncherManager launcher) Room(Vector3 spawnPosition)
         {
             Camera();
@@ -230,6 +231,7 @@ namespace Host
             var launcher = Launcher(root);
             launcher.tpc = tpc;
             Set(launcher, "tpc_m", tpc);
+            Set(launcher, "gameIndex", (int)LauncherManager.GameType.Pool);
             LaunchTrigger(launcher, "Home/HomeTrigger", -1, 0, new Vector3(0f, 0f, -20f));
             HubSpawner(root, ui, spawn, tpc);
             return (root, launcher);

@@ -41,11 +41,12 @@ namespace Host
             return label;
         }
 
-        /// <summary>Home's pool objects: the online engine ("Network", for the first pool room's HomeMenuController to reset),
-        /// the spectator and tournament state kept across scenes, and the result panels on the persistent canvas.</summary>
+        /// <summary>Home's pool objects: the online engine ("Network", for the first pool room's HomeMenuController to reset)
+        /// where none is alive (a pool room's, kept, is the one), the spectator and tournament state kept across scenes, and the
+        /// result panels on the persistent canvas.</summary>
         static partial void HomePool(Transform ui, Transform menu, Transform canvas)
         {
-            Make<Pun2network>("Network");
+            if (!NetworkManagement.NetworkManager.network) Make<Pun2network>("Network");
             Make<SpectatorPlayers>("SpectatorPlayers");
             TournamentNetwork();
             LoadingResultPanel(canvas);

@@ -506,7 +506,8 @@ namespace Program.Tests
             Assert.Equal(red, GameObject.Find("PoolTable3D/PoolTable").GetComponent<MeshRenderer>().materials[0].color);
         }
 
-        /// <summary>The player hosts a wagered 8-ball room; a remote player (bob, with 100 RALVOTIX arrived in his wallet)
+        /// <summary>After a visit Home and back (one online engine stays alive), the player hosts a wagered 8-ball room; a remote
+        /// player (bob, with 100 RALVOTIX arrived in his wallet)
         /// joins it, and his client answers as the project's network code does: his player data, the game id the host's
         /// server created, who breaks, the ready-up and each stroke. The ready-up's countdown and an emoji each way show on the
         /// table. The host breaks, then both play the frame with real strokes, bob's aimed and struck from the console: his
@@ -515,6 +516,9 @@ namespace Program.Tests
         public void APvPMatchWithAWagerIsCreatedPlayedAndPaidToTheWinner()
         {
             EnterPoolRoom(ralvotix: 100m);
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
+            EnterHub();
+            Play("enter Hub/LauncherManager/Triggers/NeoTokyo/NeoTokyoTrigger", "key E", "wait 3");
             Play("remote receive bob RALVOTIX 100", "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 1", $"click {PoolUI}MultiplayerPanel/CreateButton", "wait 3",
                 $"type {PoolUI}WagerPanel/BetAmount 10", "wait 2", $"click {PoolUI}WagerPanel/StartButton", "wait 3");
             Assert.True(Photon.Pun.PhotonNetwork.InRoom && Photon.Pun.PhotonNetwork.IsMasterClient, "no room was hosted");
@@ -575,7 +579,7 @@ namespace Program.Tests
 
         /// <summary>The player joins bob's wagered room from the lobby; bob's client takes him as its opponent, creates the
         /// match on the server (both wagers taken), sends its player data and, told who breaks (the joiner draws it), loads the
-        /// table for both.</summary>
+        /// table for both. Once readied up, bob's leave ends the match: the player wins and is paid the pot less the fee.</summary>
         [Fact]
         public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable()
         {
@@ -590,6 +594,11 @@ namespace Program.Tests
             Assert.Equal(game.Id, GameModeSettings.instance.CurrentGameId);
             Assert.Equal(10f, GameModeSettings.instance.WagerAmount);
             Assert.Equal(90m, Ralvotix);
+            Play("click GameUI/ReadyUp/ReadyUpPanel/ReadyButton", "wait 7", "remote leave bob", "wait 2");
+            Assert.Contains("GameUI/PopUp: Your opponent left the game", Screen());
+            Assert.True(Table.aightBallPoolGameManager.IsGameComplete && BallPoolPlayer.mainPlayer.isWinner, "bob's leave didn't end the match");
+            Assert.True(RunUntilReal(() => game.Settled), "no result was sent");
+            Assert.Equal(90m + 20m * 0.95m, Ralvotix);
         }
     }
 }

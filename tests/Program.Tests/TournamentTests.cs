@@ -95,7 +95,7 @@ namespace Program.Tests
         /// (PoolTests'): ann wins the round on the black, the server records it under the cup's id, and her tournament end panel
         /// shows; its Continue takes her back to the room, the results' overlay closed, and the roster, rounds of 8, 4, 2 and 1
         /// matches, each pair of matches feeding the two sides of one in the next round. Once bob, dismissed, and dave (carl's
-        /// win) are out, ann is paired with carl and hosts the next round; carl joins it.</summary>
+        /// win) are out, ann is paired with carl and hosts the next round; carl joins it, and its pool table loads.</summary>
         [Fact]
         public void ARoundPlayedToItsEndPanelSendsTheWinnerToTheRosterAndTheNextRound()
         {
@@ -135,6 +135,7 @@ namespace Program.Tests
             Assert.Equal(Ann, PhotonNetwork.CurrentRoom?.Name);
             Play("remote join carl", "wait 3");
             Assert.Equal("carl", OpponentManager.Instance.CurrentOpponent.userName);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>(), 15), "the next round's table didn't load");
         }
     }
 }
