@@ -15,7 +15,8 @@ namespace Host
         public static bool CreateExcelFiles;
 
         /// <summary>Home's progress objects: the quests (definitions, prefab, notices), the quest, leaderboards and settings
-        /// panels on the persistent canvas (opened from the home menu), the notification popups, the bug report and the
+        /// panels on the persistent canvas (opened from the home menu; the leaderboards by HomeMenuController, which fetches every
+        /// player's boards first, its Awake resetting Home's online engine), the notification popups, the bug report and the
         /// data collection.</summary>
         static partial void HomeProgress(Transform ui, Transform menu, Transform canvas)
         {
@@ -26,7 +27,7 @@ namespace Host
             foreach (var quests in Object.FindObjectsOfType<QuestManager>()) Quests(quests, canvas);
             foreach (var notifications in Object.FindObjectsOfType<NotificationManager>()) Notifications(notifications, canvas);
             Panel<QuestUIManager>("QuestPanel", canvas, menu, "QuestsButton", "Quests", QuestPanel);
-            Panel<LeaderboardUIManager>("LeaderboardsPanel", canvas, menu, "LeaderboardsButton", "Leaderboards", LeaderboardsPanel);
+            Panel<LeaderboardUIManager>("LeaderboardsPanel", canvas, menu, "LeaderboardsButton", "Leaderboards", LeaderboardsPanel, Make<PoolGame.UI.HomeMenuController>("HomeMenuController", ui).OpenLeaderboards);
             Panel<SettingsPage>("SettingsPanel", canvas, menu, "SettingsButton", "Settings", SettingsPanel);
             // One bug report, on "PersistentUI" where the profile bar reads it; built once (kept when Home loads again).
             var report = canvas.parent.GetComponent<SendBugReport>();
@@ -37,8 +38,8 @@ namespace Host
         }
 
         /// <summary>An inactive panel holding T on the persistent canvas, filled by content before it first wakes (kept when
-        /// Home loads again), and the home menu's button that opens it.</summary>
-        static void Panel<T>(string name, Transform canvas, Transform menu, string button, string label, System.Action<T> content) where T : Component
+        /// Home loads again), and the home menu's button that opens it (or calls open).</summary>
+        static void Panel<T>(string name, Transform canvas, Transform menu, string button, string label, System.Action<T> content, UnityAction open = null) where T : Component
         {
             var panel = Object.FindObjectOfType<T>(true)?.gameObject;
             if (panel == null)
@@ -48,7 +49,7 @@ namespace Host
                 content(panel.AddComponent<T>());
                 Button("CloseButton", panel.transform, () => panel.SetActive(false), "Close");
             }
-            Button(button, menu, () => panel.SetActive(true), label);
+            Button(button, menu, open ?? (() => panel.SetActive(true)), label);
         }
 
         static void Quests(QuestManager quests, Transform canvas)

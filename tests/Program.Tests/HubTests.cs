@@ -42,7 +42,10 @@ namespace Program.Tests
         public void LauncherTravelsToNeoTokyoAndGoingHomeFromThereReturnsToItsPortal()
         {
             LogInAndEnterHub();
-            Play($"enter {Launcher}NeoTokyo/NeoTokyoTrigger");
+            // Fast travel from the golf portal straight to NeoTokyo's: the first is left before the second is entered.
+            Play("pick UI/FastTravelDropdown 3", "wait 3");
+            Assert.Contains("Press 'E' to play Golf?", Screen());
+            Play("pick UI/FastTravelDropdown 5", "wait 3");
             Assert.Contains("Hub/LauncherUI/InteractionText: Press 'E' to go to NeoTokyo Bytes Bar", Screen());
             Play("key E", "wait 3");
             Assert.Contains("Scene: NeoTokyoRoom", Screen());

@@ -82,9 +82,8 @@ namespace Program.Tests
             Wait(db.Collection("users").Document(rival).Collection("Profile").Document("ProfileData").SetAsync(new System.Collections.Generic.Dictionary<string, object> { ["userName"] = rival }).ContinueWith(_ => 0));
             Wait(db.Collection("DorvemexGlobalLeaderBoards").Document(rival).Collection("Leaderboards").Document("AllTimeLeaderboard")
                 .SetAsync(new System.Collections.Generic.Dictionary<string, object> { ["ExperiencePoints"] = 900000 }).ContinueWith(_ => 0));
-            // Opening the boards fetches every player's (the collection-group query), as the rooms' menu does.
-            board.StartCoroutine(board.GetAllUserLeaderboardDataCO());
-            Play("wait 1", "click UI/MainCanvas/HomeMenu/LeaderboardsButton", "wait 1");
+            // Opening the boards fetches every player's (the collection-group query) first, as the rooms' menu does.
+            Play("click UI/MainCanvas/HomeMenu/LeaderboardsButton", "wait 1");
             var tiles = "PersistentUI/Canvas/LeaderboardsPanel/NFT Scroll View/Content/LeaderboardTile(Clone)/";
             var screen = Screen();
             Assert.True(screen.IndexOf(tiles + "name: " + rival) >= 0 && screen.IndexOf(tiles + "name: " + rival) < screen.IndexOf(tiles + "name: ann"));

@@ -151,7 +151,8 @@ namespace UnityEngine
                     else found[old.Key] = old.Value;
                 }
                 touching = found;
-                foreach (var (pair, phase) in messages)
+                // The Exits first, then the Enters and Stays: a body moved from one trigger into another leaves the first before it enters the second.
+                foreach (var (pair, phase) in messages.OrderBy(m => m.phase != "Exit"))
                 {
                     Tell(pair.a, pair.b, pair, phase, -pair.normal);
                     Tell(pair.b, pair.a, pair, phase, pair.normal);
