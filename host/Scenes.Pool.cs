@@ -41,8 +41,8 @@ namespace Host
             return label;
         }
 
-        /// <summary>Home's pool objects: the online engine ("Network", for the first pool room's HomeMenuController to reset)
-        /// where none is alive (a pool room's, kept, is the one), the spectator and tournament state kept across scenes, and the
+        /// <summary>Home's pool objects: the online engine ("Network", for Home's HomeMenuController to reset) where none is
+        /// alive (a pool room's, kept, is the one), the spectator and tournament state kept across scenes, and the
         /// result panels on the persistent canvas.</summary>
         static partial void HomePool(Transform ui, Transform menu, Transform canvas)
         {
