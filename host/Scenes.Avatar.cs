@@ -207,7 +207,9 @@ namespace Host
                 ("noseDepth", "mod_nose_tip", customiser.SetNoseDepth), ("noseTip", "mod_nose_tip_angle", customiser.SetNoseTip),
                 ("eyebrowHeight", "mod_brow_height", customiser.SetEyebrowHeight) })
                 Set(customiser, field + "Options", SliderOption(field, editor, property, setter));
-            customiser.eyeColourOptions = Make<Option_Color_Picker>("EyeColour", editor).gameObject;
+            var eyeColour = Make<Option_Color_Picker>("EyeColour", editor);
+            eyeColour.HueSlider = eyeColour.gameObject.AddComponent<Slider>();  // the picker's serialized hue slider, there from the load
+            customiser.eyeColourOptions = eyeColour.gameObject;
             customiser.eyebrowStyleOptions = PickerOption("EyebrowStyle", editor, Option_Picker.Type.Blendshape, "brow_0", "brow_1", "brow_2");
             customiser.hairStyleOptions = PickerOption("HairStyle", editor, Option_Picker.Type.Blendshape, "hair_0", "hair_1", "hair_2");
             customiser.facialHairOptions = PickerOption("FacialHair", editor, Option_Picker.Type.Blendshape, "beard_0", "beard_1", "beard_2");

@@ -60,8 +60,6 @@ namespace CC
         public Slider HueSlider;
         float hue, sat, val = 1f;
 
-        void Awake() { if (HueSlider == null) HueSlider = gameObject.AddComponent<Slider>(); }
-
         public void setHue(float h) { hue = h; Apply(); }
         public void setSat(float s) { sat = s; Apply(); }
         public void setVal(float v) { val = v; Apply(); }

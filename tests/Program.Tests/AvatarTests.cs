@@ -57,7 +57,7 @@ namespace Program.Tests
             Assert.True(AvatarManager.instance.PlayerHasHighRollerNFT);
 
             OpenWardrobe();
-            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", $"click {Editor}MintButton");
+            Play("wait 4", $"slide {Editor}Muscle/Slider 0.5", $"click {Editor}Background/Next", $"click {Editor}HairColour/Next", $"click {Editor}MintButton");
             Assert.True(RunUntilReal(() => Screen().Contains("SUCCESSFULLY MINTED: Default Avatar"), 60), Screen());
             Assert.True(RunUntilReal(() => GameObject.Find("Canvas/BackButton").activeSelf, 10), "the wardrobe didn't come back");
 
@@ -99,6 +99,11 @@ namespace Program.Tests
             Assert.Contains("Scene: AvatarCustomiser", screen);
             Assert.Contains("Canvas/Tabs/Menus/WardrobeMenu/Avatars/Default Avatar Tile(Clone)", screen);
             Assert.DoesNotContain("AvatarEditorMenu", screen);
+            // There the default avatar's Edit shows its stored values, and its hair colour steps on from them.
+            Play($"click {Avatars}Default Avatar Tile(Clone)/Edit Button");
+            Assert.Contains(Editor + "HairColour/TextOption: Brown", Screen());
+            Play($"click {Editor}HairColour/Next");
+            Assert.Contains(Editor + "HairColour/TextOption: Blonde", Screen());
         }
     
         [Fact]
