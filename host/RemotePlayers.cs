@@ -294,9 +294,10 @@ namespace Host
                     break;
                 case "CheckSTtus": Send(remote, "CheckSTtus", 1); break;
                 case "RPCReadyUp": Send(remote, "RPCReadyUp", 1); break; // its player readies up too
+                case "OnOpponentForceGoHome" when remote.Playing: // the player's back button (SendQuitEvent): it stays, so it wins
                 case "GameOverEvent": // its table's match ends the same: the winner's side posts the result (CheckWin)
                     remote.Playing = false;
-                    if (remote.GameId != null && BallPool.AightBallPoolPlayer.otherPlayer.isWinner) Post("sendtransaction/v1/SetMPGameResult", new JObject
+                    if (remote.GameId != null && (method == "OnOpponentForceGoHome" || BallPool.AightBallPoolPlayer.otherPlayer.isWinner)) Post("sendtransaction/v1/SetMPGameResult", new JObject
                     {
                         ["GameID"] = remote.GameId, ["Type"] = 1, ["UserID"] = remote.UserId, ["WinAddress"] = remote.Wallet, ["ReductionFee"] = "0",
                         ["TokenAddress"] = Game.Backend.TokenNamed((string)remote.Room.CustomProperties["tokenname"]).Contract,

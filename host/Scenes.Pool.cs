@@ -253,6 +253,8 @@ namespace Host
                 panel.SetActive(false);
                 Set(screen, name, panel);
             }
+            // The back button: the player leaves the match before its end (its listeners settle the quit) for the pool room.
+            Button("BackButton", ui, screen.ForceGoToHome, "Back");
 
             // The room around the table (the GameEnvironmentManager shows the one the match was started from) and the table's
             // model, whose cloth takes the colour the player chose (TableSettings).

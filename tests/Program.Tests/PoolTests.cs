@@ -431,6 +431,7 @@ namespace Program.Tests
             Assert.Equal(90m, Ralvotix);
         }
 
+        /// <summary>After the break, the table's back button leaves the match for the pool room.</summary>
         [Fact]
         public void PlayingTheAIShowsTheVersusPanelThenSeatsBothAtTheTable()
         {
@@ -446,6 +447,9 @@ namespace Program.Tests
             Assert.Equal(MatchTypeSelected.AI, ModeSelector.MatchType);
             Assert.Equal(GameModeSettings.instance.CurrentGameId, Host.Game.Backend.Games.Last().Id);
             Assert.Equal(0, BallPoolPlayer.turnId);
+            Stroke();
+            Play("click GameUI/BackButton", "wait 3");
+            Assert.Equal("NeoTokyoRoom", SceneManager.GetActiveScene().name);
         }
 
         /// <summary>The message goes to the loading panel's info text; the panel itself stays closed, as it never reopens
@@ -579,9 +583,13 @@ namespace Program.Tests
 
         /// <summary>The player joins bob's wagered room from the lobby; bob's client takes him as its opponent, creates the
         /// match on the server (both wagers taken), sends its player data and, told who breaks (the joiner draws it), loads the
-        /// table for both. Once readied up, bob's leave ends the match: the player wins and is paid the pot less the fee.</summary>
-        [Fact]
-        public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable()
+        /// table for both. Once readied up, bob's leave ends the match: the player wins and is paid the pot less the fee. Or the
+        /// player leaves by the table's back button: bob's client wins and is paid, and the player's side, back in the pool room,
+        /// shows the loss on its end panel.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void JoiningARemoteRoomFromTheLobbySeatsThePlayerAtTheHostsTable(bool playerLeaves)
         {
             EnterPoolRoom(ralvotix: 100m);
             Play("remote receive bob RALVOTIX 100", "remote host bob 0 10 RALVOTIX",
@@ -594,7 +602,15 @@ namespace Program.Tests
             Assert.Equal(game.Id, GameModeSettings.instance.CurrentGameId);
             Assert.Equal(10f, GameModeSettings.instance.WagerAmount);
             Assert.Equal(90m, Ralvotix);
-            Play("click GameUI/ReadyUp/ReadyUpPanel/ReadyButton", "wait 7", "remote leave bob", "wait 2");
+            Play("click GameUI/ReadyUp/ReadyUpPanel/ReadyButton", "wait 7", playerLeaves ? "click GameUI/BackButton" : "remote leave bob", "wait 2");
+            if (playerLeaves)
+            {
+                Assert.True(RunUntilReal(() => game.Settled && Screen().Contains("PersistentUI/Canvas/EndGamePanel/EndMessage: You lose")), "the match wasn't settled");
+                Assert.Equal("NeoTokyoRoom", SceneManager.GetActiveScene().name);
+                Assert.Equal(90m, Ralvotix);
+                Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(Host.Game.Backend.FindAccount(Host.RemotePlayers.UserIdOf("bob")).Wallet, "RALVOTIX"));
+                return;
+            }
             Assert.Contains("GameUI/PopUp: Your opponent left the game", Screen());
             Assert.True(Table.aightBallPoolGameManager.IsGameComplete && BallPoolPlayer.mainPlayer.isWinner, "bob's leave didn't end the match");
             Assert.True(RunUntilReal(() => game.Settled), "no result was sent");
