@@ -221,7 +221,7 @@ namespace Host
         }.ToString(Newtonsoft.Json.Formatting.None);
 
         /// <summary>Each frame: a remote host takes the local player who joined its room as its opponent
-        /// (CheckAndAddOpponent), and every remote answers the RPCs the local client sent it since the last frame.</summary>
+        /// and marks its room started (CheckAndAddOpponent, SetMatchFull), and every remote answers the RPCs the local client sent it since the last frame.</summary>
         void Update()
         {
             foreach (var remote in remotes.Values)
@@ -230,6 +230,7 @@ namespace Host
                     remote.Opponent = PhotonNetwork.LocalPlayer;
                     Send(remote, "SendCueName", "Default Cue");
                     Send(remote, "SetNewOpponet", PhotonNetwork.LocalPlayer);
+                    remote.Room.SetCustomProperties(new Hashtable { { "matchstarted", 1 } }); // SetMatchFull
                 }
             if (handled > PhotonCloud.SentRpcs.Count) handled = 0;
             while (handled < PhotonCloud.SentRpcs.Count)
@@ -302,6 +303,11 @@ namespace Host
                         ["GameID"] = remote.GameId, ["Type"] = 1, ["UserID"] = remote.UserId, ["WinAddress"] = remote.Wallet, ["ReductionFee"] = "0",
                         ["TokenAddress"] = Game.Backend.TokenNamed((string)remote.Room.CustomProperties["tokenname"]).Contract,
                     }, remote.Token);
+                    if (!master) break;
+                    remote.Room.SetCustomProperties(new Hashtable { { "matchfinished", 1 } }); // its LeaveRoom: finished, closed, hidden, left
+                    remote.Room.IsOpen = false;
+                    remote.Room.IsVisible = false;
+                    Leave(remote);
                     break;
                 case "BootPlayer": PhotonCloud.Leave(remote.Player); remote.Room = null; break;
             }

@@ -585,7 +585,7 @@ namespace Program.Tests
         /// match on the server (both wagers taken), sends its player data and, told who breaks (the joiner draws it), loads the
         /// table for both. Once readied up, bob's leave ends the match: the player wins and is paid the pot less the fee. Or the
         /// player leaves by the table's back button: bob's client wins and is paid, and the player's side, back in the pool room,
-        /// shows the loss on its end panel.</summary>
+        /// shows the loss on its end panel; bob's room, its match over, is gone from the lobby.</summary>
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -609,6 +609,9 @@ namespace Program.Tests
                 Assert.Equal("NeoTokyoRoom", SceneManager.GetActiveScene().name);
                 Assert.Equal(90m, Ralvotix);
                 Assert.Equal(90m + 20m * 0.95m, Host.Game.Backend.GetBalance(Host.Game.Backend.FindAccount(Host.RemotePlayers.UserIdOf("bob")).Wallet, "RALVOTIX"));
+                Play("remote host tomas 0 25 RALVOTIX", "enter Room/LauncherManager/NeoTokyoPoolPVPTrigger", "key E", "wait 3");
+                Assert.Contains("JoinButton(Clone)/wagerAmountText: 25.00", Screen());
+                Assert.DoesNotContain("JoinButton(Clone)/wagerAmountText: 10.00", Screen());
                 return;
             }
             Assert.Contains("GameUI/PopUp: Your opponent left the game", Screen());
