@@ -221,7 +221,8 @@ namespace Host
         }.ToString(Newtonsoft.Json.Formatting.None);
 
         /// <summary>Each frame: a remote host takes the local player who joined its room as its opponent
-        /// and marks its room started (CheckAndAddOpponent, SetMatchFull), and every remote answers the RPCs the local client sent it since the last frame.</summary>
+        /// and marks its room started (CheckAndAddOpponent, SetMatchFull), and every remote answers the RPCs the local
+        /// client sent it since the last frame.</summary>
         void Update()
         {
             foreach (var remote in remotes.Values)
