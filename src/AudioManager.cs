@@ -44,9 +44,9 @@ public class AudioManager : MonoBehaviour
 
         DontDestroyOnLoad(gameObject);
 
-        // IsMuted is true when the saved "MusicOn" is 1, the default, so fresh installs begin
-        // muted here.
-        IsMuted = PlayerPrefs.GetInt("MusicOn", 1) == 1;
+        // IsMuted is true when the saved "MusicOn" is 1, which SoundToggle saves when muting; the
+        // default is 0, so fresh installs begin unmuted here.
+        IsMuted = PlayerPrefs.GetInt("MusicOn", 0) == 1;
 
         BackgroundMusic.volume = (IsMuted ? 0f : PlayerPrefs.GetFloat("MusicVol", 0.5f));
         SoundVolume = (IsMuted ? 0f : PlayerPrefs.GetFloat("SoundVol", 1f));
