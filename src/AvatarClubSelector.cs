@@ -21,12 +21,12 @@ public class AvatarClubSelector : MonoBehaviour
     {
         foreach (GameObject obj in clubs)
         {
-            obj.transform.SetParent(ClubHolderTransform);
+            obj.transform.SetParent(ClubHolderTransform, false);
             obj.SetActive(false);
         }
         
         clubs[clubNo].SetActive(true);
-        clubs[clubNo].transform.SetParent(ClubInHandTransforms[currentPlayerAvatarNo]);
+        clubs[clubNo].transform.SetParent(ClubInHandTransforms[currentPlayerAvatarNo], false);
         ActiveClubNo = clubNo;
 
     }
@@ -39,14 +39,14 @@ public class AvatarClubSelector : MonoBehaviour
             // later indices.
             for (int i = ClubInHandTransforms[currentPlayerAvatarNo].childCount - 1; i >= 0; i--)
             {
-                ClubInHandTransforms[currentPlayerAvatarNo].GetChild(i).SetParent( ClubHolderTransform );                
+                ClubInHandTransforms[currentPlayerAvatarNo].GetChild(i).SetParent( ClubHolderTransform, false );                
                 
             }
         }
         currentPlayerAvatarNo = charNo;
         
         // The active club moves to the new hand and keeps its active state.
-        clubs[ActiveClubNo].transform.SetParent(ClubInHandTransforms[currentPlayerAvatarNo]);
+        clubs[ActiveClubNo].transform.SetParent(ClubInHandTransforms[currentPlayerAvatarNo], false);
         
     }
 
