@@ -442,6 +442,8 @@ public class AvatarGenerator : MonoBehaviour
 
         buttons.SetActive(false);
 
+        try
+        {
         ///////////////////// Set Apparel //////////////
         SetRequiredMetadata(currentAvatarIndex);
 
@@ -517,6 +519,13 @@ public class AvatarGenerator : MonoBehaviour
         buttons.transform.Find("MintButton").GetComponent<Button>().interactable = false;
 
         Debug.LogError(avatarData.ToString());
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
+            buttons.SetActive(true);
+            mintingText.transform.parent.gameObject.SetActive(false);
+        }
     }
 
     public int GetAvatarsGenerated()
@@ -597,7 +606,14 @@ public class AvatarGenerator : MonoBehaviour
 
         DeactivatePFPCam();
 
-        return await UploadToIPFS(pfp);
+        try
+        {
+            return await UploadToIPFS(pfp);
+        }
+        finally
+        {
+            Destroy(pfp);
+        }
     }
 
     private async Task<string> UploadToIPFS(Texture2D image)
