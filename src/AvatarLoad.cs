@@ -9,8 +9,8 @@ public class AvatarLoad : MonoBehaviour
         spawnData[0] = 0;
         spawnData[1] = 0;
         spawnData[2] = true;
-        // A room object belongs to the room rather than the calling player; the spawn data is read
+        // The avatar belongs to the calling player; the spawn data is read
         // on the spawned object.
-        PhotonNetwork.InstantiateRoomObject("PlayerAvatar", pos, Quaternion.identity, 0, spawnData);
+        PhotonNetwork.Instantiate("PlayerAvatar", pos, Quaternion.identity, 0, spawnData);
     }
 }
