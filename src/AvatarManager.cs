@@ -1091,7 +1091,7 @@ public class AvatarManager : MonoBehaviour
             string fileName = "";
             foreach (string name in names)
             {
-                if (name.Contains(clothingNames[bundleIndex]))
+                if (name.Contains(clothingNames[bundleIndex].ToLowerInvariant()))
                 {
                     fileName = name;
                     break;
