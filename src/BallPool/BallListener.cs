@@ -454,7 +454,7 @@ public class BallListener : MonoBehaviour
     public void Deactivate()
     {
         Debug.Log("deaxt");
-        this.isActive = true;
+        this.isActive = false;
         this.body.isKinematic = true;
         this.body.Sleep();
         startPosition = new Vector2(transform.position.x, transform.position.z);
