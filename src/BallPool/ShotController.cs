@@ -510,7 +510,7 @@ namespace BallPool
                     inShot = true;
                     inMove = true;
                     shotFromAI = false;
-                    StartCoroutine(WaitAndStartShot());
+                    StartCoroutine("WaitAndStartShot");
                 }
                 else if (enabled || ModeSelector.MatchType == MatchTypeSelected.Practice)
                 {
@@ -531,7 +531,7 @@ namespace BallPool
                                 inShot = true;
                                 inMove = true;
                                 shotFromAI = false;
-                                StartCoroutine(WaitAndStartShot());
+                                StartCoroutine("WaitAndStartShot");
                             }
                         }
                     }
@@ -1321,7 +1321,7 @@ namespace BallPool
             if (BallPoolGameLogic.controlFromNetwork)
             {
                 impulseFromNetwork = NetworkManagement.DataManager.ImpulseFromString(impulse);
-                StartCoroutine(WaitAndStartShot());
+                StartCoroutine("WaitAndStartShot");
             }
         }
 
@@ -2091,7 +2091,7 @@ namespace BallPool
                     enabled = false;
                     inShot = true;
                     shotFromAI = false;
-                    StartCoroutine(WaitAndStartShot());
+                    StartCoroutine("WaitAndStartShot");
                 }
                 else
                 {
@@ -2373,7 +2373,7 @@ namespace BallPool
                 this.inShot = true;
                 this.inMove = true;
                 physicsManager.SetImpulse(new Impulse(shotPoint, force * (maxVelocity * physicsManager.ballMass) * CurrentPlayerController.cueSlider.forward));
-                StartCoroutine(WaitAndStartShot());
+                StartCoroutine("WaitAndStartShot");
 
             }
             if (!enabled || !InputOutput.inUsedCameraScreen && mouseState != MouseState.Up)
@@ -2417,7 +2417,7 @@ namespace BallPool
                 {
                     inShot = true;
                     inMove = true;
-                    StartCoroutine(WaitAndStartShot());
+                    StartCoroutine("WaitAndStartShot");
                 }
             }
         }
@@ -2627,7 +2627,7 @@ namespace BallPool
                         // the whole cloth. In both cases the clamp keeps a full radius inside.
                         Vector3 pos = BallPool.Mechanics.Geometry.ClampPositionInCube(pos1, cueBallRadius, AightBallPoolGameLogic.gameState.tableIsOpened ? firstMoveSpace : clothSpace);
                         StopCoroutine("MoveCueBall");
-                        StartCoroutine(MoveCueBall(pos));
+                        StartCoroutine("MoveCueBall", pos);
                     }
                 }
             }
