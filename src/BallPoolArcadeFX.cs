@@ -340,8 +340,9 @@ public class ArcadeModeManager : SingletonBase<ArcadeModeManager>
                 break;
         }
 
-        // Best scores are compared against ArcadeRowCount, which ResetArcadeManager does not
-        // clear.
+        // Colour and speed best scores are compared against ArcadeRowCount, which
+        // ResetArcadeManager does not clear; the combo best uses CurrentBestBallCount, so it is
+        // checked before the reset.
         CheckSaveHighScores();
         ResetArcadeManager();
 
@@ -379,7 +380,7 @@ public class ArcadeModeManager : SingletonBase<ArcadeModeManager>
                 float odd = GameModeSettings.instance.poolWagerOptionSelected.Odds;
                 // Odds become a whole percentage profit; e.g. odds 1.75 give 75, and the cast
                 // truncates 1.755 to 75.
-                int percent = (int)((odd - 1) * 100);
+                int percent = (int)(((decimal)odd - 1) * 100);
                 // The payout includes the stake, e.g. wager 10 at odds 1.75 gives 17.5.
                 GameModeSettings.instance.WinAmount = GameModeSettings.instance.WagerAmount * odd;
                 await BlockchainApi.instance.SetSPGameResult(GameModeSettings.instance.CurrentGameId, percent);
@@ -466,9 +467,9 @@ public class ArcadeModeManager : SingletonBase<ArcadeModeManager>
                 }
                 break;
             case PoolArcadeModes.Combo:
-                if (GameModeSettings.instance.ArcadeRowCount > GameModeSettings.instance.BestScores.ComboBest)
+                if (CurrentBestBallCount > GameModeSettings.instance.BestScores.ComboBest)
                 {
-                    GameModeSettings.instance.BestScores.ComboBest = GameModeSettings.instance.ArcadeRowCount;
+                    GameModeSettings.instance.BestScores.ComboBest = CurrentBestBallCount;
                 }
                 // The current combo is stored every time, whether or not it beat the best.
                 GameModeSettings.instance.BestScores.ComboCurrent = GameModeSettings.instance.ArcadeRowCount;
@@ -506,9 +507,9 @@ public class ArcadeModeManager : SingletonBase<ArcadeModeManager>
                 }
                 break;
             case PoolArcadeModes.Combo:
-                if (GameModeSettings.instance.ArcadeRowCount > GameModeSettings.instance.BestScores.ComboBest)
+                if (CurrentBestBallCount > GameModeSettings.instance.BestScores.ComboBest)
                 {
-                    GameModeSettings.instance.BestScores.ComboBest = GameModeSettings.instance.ArcadeRowCount;
+                    GameModeSettings.instance.BestScores.ComboBest = CurrentBestBallCount;
                     hasHighScore = true;
 
                 }

@@ -429,6 +429,10 @@ namespace Program.Tests
             Assert.False(BallPoolPlayer.mainPlayer.isWinner);
             Assert.False(Host.Game.Backend.Games.Last().Settled);
             Assert.Equal(90m, Ralvotix);
+            // The next Combo table shows the match's best row (4) as the best, not the row the match ended on.
+            Play("click GameUI/BackButton", "wait 3", "enter Room/LauncherManager/Triggers/Pool/PoolComboTrigger", "key E", "wait 3", $"click {PoolUI}WagerPanel/FreePlayButton");
+            AtTheTable();
+            Assert.Contains("GameUI/ArcadeCounter/Best: BEST - 4", Screen());
         }
 
         /// <summary>After the break, the table's back button leaves the match for the pool room.</summary>
