@@ -49,6 +49,8 @@ public class Blackjack : CasinoGameMode
 
 	private bool trimmedAce2;
 
+	private int extraTrimmedAces;
+
 	private void Start()
 	{
 		cardsInHand = new List<CasinoPlayingCard.CardNumbers>();
@@ -81,6 +83,8 @@ public class Blackjack : CasinoGameMode
 		else
 		{
 			((TMP_Text)((Component)blackjackChoiceUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "YOU DO NOT HAVE THE FUNDS TO PLAY AT THIS TABLE.";
+			((Component)blackjackChoiceUI.transform.Find("Hit Button")).GetComponent<Button>().onClick.RemoveAllListeners();
+			((Component)blackjackChoiceUI.transform.Find("Stick Button")).GetComponent<Button>().onClick.RemoveAllListeners();
 		}
 		Button component3 = blackjackBackUI.GetComponent<Button>();
 		component3.onClick.RemoveAllListeners();
@@ -404,13 +408,13 @@ public class Blackjack : CasinoGameMode
 			bool flag2 = false;
 			if (flag)
 			{
-				if (!trimmedAce1 && num2 == 1)
+				if (!trimmedAce1 && num2 >= 1)
 				{
 					currentHand -= 10;
 					trimmedAce1 = true;
 					flag2 = true;
 				}
-				else if (!trimmedAce2 && num2 == 2)
+				else if (!trimmedAce2 && num2 >= 2)
 				{
 					if (!trimmedAce1)
 					{
@@ -429,6 +433,12 @@ public class Blackjack : CasinoGameMode
 						currentHand += 10;
 						trimmedAce2 = false;
 					}
+				}
+				else if (trimmedAce1 && trimmedAce2 && extraTrimmedAces < num2 - 2)
+				{
+					currentHand -= 10;
+					extraTrimmedAces++;
+					flag2 = true;
 				}
 				if (flag2)
 				{
@@ -477,7 +487,13 @@ public class Blackjack : CasinoGameMode
 		List<GameObject> list = new List<GameObject>(CasinoManager.instance.allBlackjackCardPrefabs);
 		for (int i = 0; i < 10; i++)
 		{
-			list.Sort(new Comparison<GameObject>((GameObject first, GameObject second) => 1 - 2 * UnityEngine.Random.Range(0, list.Count)));
+			for (int j = list.Count - 1; j > 0; j--)
+			{
+				int k = UnityEngine.Random.Range(0, j + 1);
+				GameObject swap = list[j];
+				list[j] = list[k];
+				list[k] = swap;
+			}
 			foreach (GameObject item in list)
 			{
 				presetCardList.Add("Card_List" + i + "_" + item.GetComponent<BlackjackPlayingCard>().CardNumber, item.GetComponent<BlackjackPlayingCard>().CardNumber.ToString());
@@ -601,5 +617,6 @@ public class Blackjack : CasinoGameMode
 		betPlaced = false;
 		trimmedAce1 = false;
 		trimmedAce2 = false;
+		extraTrimmedAces = 0;
 	}
 }

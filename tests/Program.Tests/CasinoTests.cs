@@ -118,6 +118,20 @@ namespace Program.Tests
             Assert.Contains($"{BJ}Win Loss/MessageText: YOU WIN! YOU PROFITED 1 $RALVOTIX!", screen);
             Assert.Contains("Blackjack Table/StreakText: STREAK: 1", screen);
             Assert.Contains("UI/Wallet: Wallet: 1001", screen);
+
+            // Rounds that bust on a second hit take the wallet under the fee; the table then says so, and Hit opens no wager to charge.
+            Continue(BJ);
+            for (int round = 0; !Screen().Contains("YOU DO NOT HAVE THE FUNDS"); round++)
+            {
+                Assert.True(round < 100, "the wallet didn't fall below the fee");
+                Bet(BJ, "Hit", 4);
+                Bet(BJ, "Hit", 6);
+                Continue(BJ);
+            }
+            Play($"click {BJ}Choice/Hit Button");
+            screen = Screen();
+            Assert.DoesNotContain($"{BJ}Confirm Wager/", screen);
+            Assert.Contains("UI/Wallet: Wallet: 1" + System.Environment.NewLine, screen);
         }
 
         [Fact]
