@@ -59,7 +59,6 @@ public class BlockchainApi : MonoBehaviour
 
     private void Awake()
     {
-        NFTAttributeUpdater.OnNftUpdateNeeded += OnUpdateNftNeeded;
         
         if (instance != null && instance != this)
         {
@@ -70,6 +69,7 @@ public class BlockchainApi : MonoBehaviour
 
         instance = this;
         DontDestroyOnLoad(gameObject);
+        NFTAttributeUpdater.OnNftUpdateNeeded += OnUpdateNftNeeded;
 
         if (PlayerPrefs.HasKey("ApiBearerToken"))
         {
