@@ -103,7 +103,7 @@ public class CameraFollow : MonoBehaviour
     public void SetOffset()
     {
         transform.localEulerAngles = startRot;
-        transform.position = startPos;
+        transform.localPosition = startPos;
     }
 
     void Update()
