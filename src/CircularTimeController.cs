@@ -45,9 +45,9 @@ public class CircularTimeController : TimeController
 					// 90% of the time, e.g. time01 0.5 gives a 0.6 blend.
 					slider1.color = UnityEngine.Color.Lerp(c, UnityEngine.Color.red, UnityEngine.Mathf.Clamp01(time01 + 0.1f));
 					slider1.color = new UnityEngine.Color(slider1.color.r, slider1.color.g, slider1.color.b, slider1.color.a);
-					if (slider2.color != c)
+					if (slider2.color != c2)
 					{
-						slider2.color = c;
+						slider2.color = c2;
 					}
 
 					// time01 counts up, so the fill empties as time runs out; the idle dial is
