@@ -296,8 +296,10 @@ public class CueSelector : MonoBehaviour {
     }
     public void LoadCue() {
         Debug.Log("load c");
-        // Clears both sides before reloading so earlier instances and handles are released first.
-        Clear();
+        // Clears the sides about to be reloaded so earlier instances and handles are released first.
+        RemovePreviousCue(false);
+        if (ModeSelector.MatchType == MatchTypeSelected.online)
+            RemovePreviousCue(true);
         if (!ModeSelector.IsSpectating) {
             CurrentPlayerCueName = InventoryManager.Instance.CurrentNFTCue.title;
             CurrentOppenentCueName = OpponentManager.Instance.CurrentOpponentCue;
