@@ -144,11 +144,11 @@ public class DataCollectionManager : MonoBehaviour
     /// <summary>
     /// Files go under Application.dataPath, so each run overwrites the previous export.
     /// </summary>
-    private readonly string poolFileName = Application.dataPath + "/" + "Data_Pool" + ".csv";
-    private readonly string golfFileName = Application.dataPath + "/" + "Data_Golf" + ".csv";
-    private readonly string par3FileName = Application.dataPath + "/" + "Data_Par3" + ".csv";
-    private readonly string arcadeMachineFileName = Application.dataPath + "/" + "Data_ArcadeMachine" + ".csv";
-    private readonly string cheatersFileName = Application.dataPath + "/" + "Data_Cheaters" + ".csv";
+    private string poolFileName;
+    private string golfFileName;
+    private string par3FileName;
+    private string arcadeMachineFileName;
+    private string cheatersFileName;
 
     #endregion
 
@@ -158,6 +158,12 @@ public class DataCollectionManager : MonoBehaviour
 
     private void Awake()
     {
+        poolFileName = Application.dataPath + "/" + "Data_Pool" + ".csv";
+        golfFileName = Application.dataPath + "/" + "Data_Golf" + ".csv";
+        par3FileName = Application.dataPath + "/" + "Data_Par3" + ".csv";
+        arcadeMachineFileName = Application.dataPath + "/" + "Data_ArcadeMachine" + ".csv";
+        cheatersFileName = Application.dataPath + "/" + "Data_Cheaters" + ".csv";
+
         // Only subscribes when the flag is set in the Inspector before Awake; turning it on later
         // has no effect.
         if (createExcelFiles)
