@@ -1054,7 +1054,7 @@ public class DatabaseManager : MonoBehaviour
         // Wait until the snapshot is ready
         yield return new WaitUntil(() => snapshot.IsCompleted == true);
 
-        if (snapshot.Result.Exists)
+        if (snapshot.IsCanceled || snapshot.IsFaulted || snapshot.Result.Exists)
         {
             if (snapshot.IsCanceled == false && snapshot.IsFaulted == false)
             {
@@ -1093,7 +1093,7 @@ public class DatabaseManager : MonoBehaviour
         // Wait until the snapshot is ready
         yield return new WaitUntil(() => snapshot.IsCompleted == true);
 
-        if (snapshot.Result.Exists)
+        if (snapshot.IsCanceled || snapshot.IsFaulted || snapshot.Result.Exists)
         {
             if (snapshot.IsCanceled == false && snapshot.IsFaulted == false)
             {
@@ -1132,7 +1132,7 @@ public class DatabaseManager : MonoBehaviour
         // Wait until the snapshot is ready
         yield return new WaitUntil(() => snapshot.IsCompleted == true);
 
-        if (snapshot.Result.Exists)
+        if (snapshot.IsCanceled || snapshot.IsFaulted || snapshot.Result.Exists)
         {
             if (snapshot.IsCanceled == false && snapshot.IsFaulted == false)
             {
@@ -1269,7 +1269,7 @@ public class DatabaseManager : MonoBehaviour
         // Wait until the snapshot is ready
         yield return new WaitUntil(() => snapshot.IsCompleted == true);
 
-        if (snapshot.Result.Exists)
+        if (snapshot.IsCanceled || snapshot.IsFaulted || snapshot.Result.Exists)
         {
             if (snapshot.IsCanceled == false && snapshot.IsFaulted == false)
             {
@@ -1306,7 +1306,7 @@ public class DatabaseManager : MonoBehaviour
         yield return new WaitUntil(() => snapshot.IsCompleted == true);
 
         // A quest with no save returns a fresh QuestData.
-        if (snapshot.Result.Exists)
+        if (snapshot.IsCanceled || snapshot.IsFaulted || snapshot.Result.Exists)
         {
             if (snapshot.IsCanceled == false && snapshot.IsFaulted == false)
             {
@@ -1362,23 +1362,48 @@ public class DatabaseManager : MonoBehaviour
 
         // Only the argument that matches gameName is written. An unlisted gameName creates no
         // document.
+        object result = null;
         switch (gameName)
         {
             case "Pool":
-                yield return docRef.SetAsync(poolResult, SetOptions.MergeAll);
+                result = poolResult;
                 break;
             case "Golf":
-                yield return docRef.SetAsync(golfResult, SetOptions.MergeAll);
+                result = golfResult;
                 break;
             case "Par3":
-                yield return docRef.SetAsync(par3Result, SetOptions.MergeAll);
+                result = par3Result;
                 break;
             case "ArcadeMachine":
-                yield return docRef.SetAsync(arcadeMachineResult, SetOptions.MergeAll);
+                result = arcadeMachineResult;
                 break;
             case "Cheating":
-                yield return docRef.SetAsync(cheatingResult, SetOptions.MergeAll);
+                result = cheatingResult;
                 break;
+        }
+
+        int number = documentNumber;
+        while (result != null)
+        {
+            Task<bool> write = db.RunTransactionAsync(transaction => transaction.GetSnapshotAsync(docRef).ContinueWith(read =>
+            {
+                if (read.Result.Exists)
+                {
+                    return false;
+                }
+                transaction.Set(docRef, result);
+                return true;
+            }));
+            yield return new WaitUntil(() => write.IsCompleted);
+
+            if (write.IsFaulted || write.IsCanceled || write.Result)
+            {
+                break;
+            }
+
+            // The name is already taken, so the next number is tried.
+            number++;
+            docRef = db.Collection(collectionName).Document("Result " + number.ToString());
         }
     }
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -37,6 +38,26 @@ namespace Firebase.Firestore
 
         /// <summary>Every collection with this id, at any depth.</summary>
         public Query CollectionGroup(string collectionId) => new Query(null, collectionId);
+
+        /// <summary>Runs the callback, then stores its writes together unless a document it read has changed since; then it runs
+        /// again, up to 5 times in all.</summary>
+        public Task<T> RunTransactionAsync<T>(Func<Transaction, Task<T>> callback) => Task.Run(async () =>
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                var transaction = new Transaction();
+                T result = await callback(transaction);
+                lock (documents)
+                {
+                    if (transaction.Reads.All(read => documents.GetValueOrDefault(read.Key) == read.Value))
+                    {
+                        foreach (var write in transaction.Writes) Write(write.Key, write.Value, false);
+                        return result;
+                    }
+                }
+                if (attempt == 5) throw new InvalidOperationException("The transaction's documents kept changing.");
+            }
+        });
 
         /// <summary>Host side: the store is kept in this file from now on (a map of document paths to their fields, saved at each
         /// write): loaded from it when it exists, else from the seed.</summary>
@@ -104,6 +125,12 @@ namespace Firebase.Firestore
             }
         }
 
+        /// <summary>The document's stored map (null when missing), which a write replaces and never changes.</summary>
+        internal static Dictionary<string, object> Stored(string path)
+        {
+            lock (documents) return documents.GetValueOrDefault(path);
+        }
+
         internal static DocumentSnapshot Read(string path)
         {
             lock (documents) return new DocumentSnapshot(new DocumentReference(path), documents.GetValueOrDefault(path));
@@ -132,5 +159,21 @@ namespace Firebase.Firestore
         {
             lock (documents) { if (on) listeners.Add(listener); else listeners.Remove(listener); }
         }
+    }
+
+    /// <summary>A transaction's reads (the stored maps it saw) and its writes, stored when it commits.</summary>
+    public sealed class Transaction
+    {
+        internal readonly Dictionary<string, Dictionary<string, object>> Reads = new Dictionary<string, Dictionary<string, object>>();
+        internal readonly Dictionary<string, Dictionary<string, object>> Writes = new Dictionary<string, Dictionary<string, object>>();
+
+        public Task<DocumentSnapshot> GetSnapshotAsync(DocumentReference document)
+        {
+            Dictionary<string, object> data = FirebaseFirestore.Stored(document.Path);
+            Reads[document.Path] = data;
+            return Task.FromResult(new DocumentSnapshot(document, data));
+        }
+
+        public void Set(DocumentReference document, object documentData) => Writes[document.Path] = FirestoreConvert.ToDocument(documentData);
     }
 }
