@@ -116,11 +116,15 @@ public class FirebaseManager : MonoBehaviour
 
         Debug.Log("FirebaseManager:: Project ID: " + firebaseApp.Options.ProjectId);
 
+        // All three service instances are taken after the dependency check.
+        var dependencyTask = FirebaseApp.CheckAndFixDependenciesAsync();
+        yield return new WaitUntil(() => dependencyTask.IsCompleted);
+        if (dependencyTask.IsFaulted || dependencyTask.IsCanceled || dependencyTask.Result != DependencyStatus.Available)
+        {
+            Debug.LogError("FirebaseManager:: Could not resolve Firebase dependencies: " + (dependencyTask.IsFaulted || dependencyTask.IsCanceled ? dependencyTask.Exception?.ToString() : dependencyTask.Result.ToString()));
+            yield break;
+        }
         FirebaseDb = FirebaseFirestore.GetInstance(firebaseApp);
-
-        // The Firestore instance is taken before the dependency check, and Auth and Storage after
-        // it.
-        yield return FirebaseApp.CheckAndFixDependenciesAsync();
         FirebaseAuth = FirebaseAuth.GetAuth(firebaseApp);
         FirebaseStorage = FirebaseStorage.GetInstance(firebaseApp);
 
