@@ -364,14 +364,13 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The lookup here assigns the free play manager, not databaseManager. The returned field
-	/// therefore stays null unless something else sets it.
+	/// Finds the database manager in the scene on first use and caches it in databaseManager.
 	/// </summary>
 	public DatabaseManager GetDatabaseManager()
 	{
 		if (!this.databaseManager)
 		{
-			SetFreePlayManager(transform.Find("Managers").Find("Free Play Manager").GetComponent<FreePlayManager>());
+			SetDatabaseManager(FindObjectOfType<DatabaseManager>());
 		}
 
 		return this.databaseManager;
