@@ -27,9 +27,8 @@ public class GameDownloadButton : GameListing
 
     private void OnEnable()
     {
-        // The null check comes after the flag is read and the object used, so a missing image
-        // still throws.
-        IsAlreadyDownloadedImage.SetActive(IsAlreadyDownloaded && IsAlreadyDownloadedImage != null);
+        // The image is checked for null before it is used, so a missing image is skipped.
+        if (IsAlreadyDownloadedImage != null) IsAlreadyDownloadedImage.SetActive(IsAlreadyDownloaded);
         PlayButton.gameObject.SetActive(IsAlreadyDownloaded);
         DownloadButton.gameObject.SetActive(!IsAlreadyDownloaded);
         DownloadedingPanel.SetActive(false);
