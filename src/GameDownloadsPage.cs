@@ -65,15 +65,6 @@ public class GameDownloadsPage : PoolGame.UI.Home.HomeMenuPanel
         {
             CurrentDownloadsData = (List<GameInstallationData>)Result;
         }
-        if (CurrentDownloads.Count > 0)
-        {
-            for (int i = 0; i < CurrentDownloads.Count; i++)
-            {
-                GameDownloadUI downloadui = Instantiate(DownloadUI, GameListHolder);
-                CurrentDownloads.Add(downloadui);
-                downloadui.SetGameData(CurrentDownloadsData[i]);
-            }
-        }
         for (int i = 0; i < CurrentDownloadsData.Count; i++)
         {
             GameDownloadUI downloadui = Instantiate(DownloadUI, GameListHolder);
@@ -119,6 +110,7 @@ public class GameDownloadsPage : PoolGame.UI.Home.HomeMenuPanel
     {
         Debug.Log("REMOPVE");
         CurrentDownloadsData.Remove(gamedata.gamedata);
+        CurrentDownloads.Remove(gamedata);
         Destroy(gamedata.gameObject);
         RemoveInstallation(gamedata.gamedata);
     }
@@ -129,7 +121,12 @@ public class GameDownloadsPage : PoolGame.UI.Home.HomeMenuPanel
     public void RemoveDownloadOnCompletetion(GameInstallationData gamedata)
     {
         Debug.Log("RemoveDownloadOnCompletetion");
-        Destroy(CurrentDownloads.Find(x => x.gamedata.GameName == gamedata.GameName).gameObject);
+        GameDownloadUI row = CurrentDownloads.Find(x => x != null && x.gamedata.GameName == gamedata.GameName);
+        if (row != null)
+        {
+            CurrentDownloads.Remove(row);
+            Destroy(row.gameObject);
+        }
         RemoveInstallation(gamedata);
     }
 }
