@@ -1370,12 +1370,12 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The push-out is sent to the opponent only outside online matches.
+    /// The push-out is sent to the opponent only in online matches.
     /// </summary>
     public void DelcareNineBallPushOut()
     {
         PushOutDeclared = true;
-        if (ModeSelector.MatchType != MatchTypeSelected.online)
+        if (ModeSelector.MatchType == MatchTypeSelected.online)
         {
             NetworkManager.network.SendRemoteMessage("DeclarePush", PushOutDeclared);
         }
