@@ -42,7 +42,8 @@ public class GameServerIntegrate : MonoBehaviour
         string api = BlockchainApi.instance.BlockchainData.API + "sendtransaction/v1/CreateSPGame";
 
         var tokenPowTen = BigInteger.Pow(10,18);
-        var wagerAmount = new BigInteger((double)tokenPowTen * _amount);
+        var decAmount = decimal.Parse(_amount.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture);
+        var wagerAmount = new BigInteger(decimal.Truncate(decAmount)) * tokenPowTen + new BigInteger((decAmount - decimal.Truncate(decAmount)) * (decimal)tokenPowTen);
         var wagerAmountString = wagerAmount.ToString();
 
         CreateSPGameData apiData = new CreateSPGameData
@@ -71,7 +72,8 @@ public class GameServerIntegrate : MonoBehaviour
         string api = BlockchainApi.instance.BlockchainData.API + "sendtransaction/v1/CreateMPGame";
 
         var tokenPowTen = BigInteger.Pow(10,18);
-        var wagerAmount = new BigInteger((double)tokenPowTen * _amount);
+        var decAmount = decimal.Parse(_amount.ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture);
+        var wagerAmount = new BigInteger(decimal.Truncate(decAmount)) * tokenPowTen + new BigInteger((decAmount - decimal.Truncate(decAmount)) * (decimal)tokenPowTen);
         var wagerAmountString = wagerAmount.ToString();
 
         CreateMPGameData apiData = new CreateMPGameData

@@ -325,7 +325,12 @@ namespace Program.Tests
         [Fact]
         public void PerfectPotterWithAWagerCountsPotsEndsAtTheFirstMissAndPaysTheOdds()
         {
-            EnterPoolRoom(poolHall: true, ralvotix: 100m);
+            EnterPoolRoom(poolHall: true, ralvotix: 10.1m);
+            // A wager of the whole balance, 10.1, opens the table (no "Insufficient balance") and is taken as exactly 10.1.
+            Play("enter Room/LauncherManager/Triggers/Pool/PoolPerfectPotterTrigger", "key E", "wait 3", $"click {PoolUI}WagerPanel/previousLevelButton", $"type {PoolUI}WagerPanel/BetAmount 10.1", "wait 2", $"click {PoolUI}WagerPanel/StartButton");
+            AtTheTable();
+            Assert.Equal(10.1m, Host.Game.Backend.Games.Last().Wager);
+            Play("receive RALVOTIX 100", "click GameUI/BackButton", "wait 3");
             Play("enter Room/LauncherManager/Triggers/Pool/PoolPerfectPotterTrigger", "key E", "wait 3");
             Assert.Contains($"{PoolUI}WagerPanel/gameTitle: Perfect Potter", Screen());
             const string Xp = PoolUI + "WagerPanel/XpSystemPanel/";
