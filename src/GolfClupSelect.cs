@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Swaps this button's sprite between default, hover and clicked. isSelected is never read.
 /// </summary>
-public class GolfClupSelect : MonoBehaviour
+public class GolfClupSelect : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
 {
     public Sprite DefaultSprite;
     public Sprite HoverSprite;
@@ -24,6 +24,11 @@ public class GolfClupSelect : MonoBehaviour
 
     }
     
+    void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData)
+    {
+        OnPointerOver(eventData);
+    }
+
     public void OnPointerOver(PointerEventData eventData)
     {
         Debug.Log("hover");
