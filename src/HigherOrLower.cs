@@ -385,9 +385,14 @@ public class HigherOrLower : CasinoGameMode
         // and card name, so a duplicate rank inside one pass would make Add throw.
         for (int i = 0; i < 10; i++)
         {
-            // This comparer returns random values, so it only loosely shuffles the order for each
-            // pass.
-            temp.Sort((a, b) => 1 - 2 * Random.Range(0, temp.Count));
+            // Shuffles the order for each pass.
+            for (int j = temp.Count - 1; j > 0; j--)
+            {
+                int k = Random.Range(0, j + 1);
+                GameObject swap = temp[j];
+                temp[j] = temp[k];
+                temp[k] = swap;
+            }
 
             foreach (GameObject item in temp)
             {
