@@ -41,13 +41,13 @@ public class HubManager : MonoBehaviour
 
     void FindAndLoadGames(GameListing gameListing)
     {
-        // Games named in localGameList are launched through the first configured UnityEvent rather
-        // than as installed programs.
+        // Games named in localGameList are launched through the UnityEvent at the same index in
+        // localGameEvent rather than as installed programs.
         var gametolaunch = localGameList.Find(x => x == gameListing.GameName);
 
         if(gametolaunch != null )
         {
-            localGameEvent[0].Invoke();
+            localGameEvent[localGameList.IndexOf(gametolaunch)].Invoke();
         }
         else
         {
@@ -132,6 +132,8 @@ public class HubManager : MonoBehaviour
             // Prevents duplicate entries when the same install completes twice.
             if (!FindAvailableLocalGames.Contains(gamedata))
                 FindAvailableLocalGames.Add(gamedata);
+            if (!AllGamesInstalled.Contains(gamedata))
+                AllGamesInstalled.Add(gamedata);
 
             EventManager.OnGameInstallationComplete(gamedata);
         }

@@ -144,6 +144,10 @@ namespace Program.Tests
             var installed = Path.Combine(UserFolder, "C:", "Program Files (x86)", "Tiny Quest", "bin");
             Assert.True(File.Exists(Path.Combine(installed, "tinyquest.sh")));
             Assert.DoesNotContain(Library + "Downloads/List/", Screen());
+            // The player starts the game just installed from My Games, without a restart, and it runs.
+            Play($"click {Library}MyGames/List/Game Tile(Clone)/StartButton");
+            Assert.True(RunUntilReal(() => File.Exists(Path.Combine(installed, "played.txt")), 10), "the game installed this session didn't run");
+            File.Delete(Path.Combine(installed, "played.txt"));  // so the check after the restart sees a fresh run
 
             Boot();  // the next start finds the game installed and can launch it
             Assert.True(RunUntilReal(() => Screen().Contains(Library + "MyGames/List/Game Tile(Clone)/GameTitleText: Tiny Quest"), 10), Screen());
