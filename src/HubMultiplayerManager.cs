@@ -131,6 +131,7 @@ public class HubMultiplayerManager : MonoBehaviourPunCallbacks
 
         //temporarily save playersData
         JObject tempAvatarData = AvatarManager.instance.CurrentAvatarData;
+        CC.CharacterCustomization tempCharacter = AvatarManager.instance.cc_m;
 
         //set current avatar to remote avatar data
         AvatarManager.instance.CurrentAvatarData = JObject.Parse(remoteAvatarData);
@@ -165,6 +166,7 @@ public class HubMultiplayerManager : MonoBehaviourPunCallbacks
 
         //revert playerData
         AvatarManager.instance.CurrentAvatarData = tempAvatarData;
+        AvatarManager.instance.cc_m = tempCharacter;
 
         //unlock load
         isLoadingAvatar = false;
