@@ -27,7 +27,7 @@ public class IPickUp : Interactable
         isHeld = false;
         if (StartParent == null)
         {
-            transform.SetParent(transform.root);
+            transform.SetParent(null);
             
            
            
@@ -63,6 +63,7 @@ public class IPickUp : Interactable
         // The 0.5 second wait gives the grab time to play before physics is frozen and the item is
         // assigned.
         yield return new WaitForSeconds(0.5f);
+        if (!isHeld) yield break;
         Debug.Log("pick up");
         
         if (PickuP_RB)
