@@ -28,9 +28,9 @@ public class InputManager : MonoBehaviour
 
 	private void Start()
 	{
-		// The method is fixed to Swipe here, so the else branch using currentInput is never
-		// reached.
-		string inputMethod = "Swipe";
+		// The saved method is used if present; otherwise the else branch falls back to
+		// currentInput.
+		string inputMethod = PlayerPrefs.GetString("inputMethod", "");
 
 		if (inputMethod != "")
 		{

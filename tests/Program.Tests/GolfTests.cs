@@ -85,6 +85,17 @@ namespace Program.Tests
             });
         }
 
+        /// <summary>The input picked on Home's settings page is the one golf starts with.</summary>
+        [Fact]
+        public void GolfStartsWithTheInputPickedInSettings()
+        {
+            SignUpAndLogIn();
+            Play("click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1", "click PersistentUI/Canvas/SettingsPanel/InputButton", "click PersistentUI/Canvas/SettingsPanel/CloseButton");
+            StartGolf("GolfPractice", Scenes.GolfTargetScene);
+            // The driving range shows the three-click input picked, not the swipe.
+            Assert.Contains("Game Controller/Canvas/Main/CurrentInputText: Input: Three Click", Screen());
+        }
+
         /// <summary>Target golf with the default level (5 shots, 100 to win), played for free: rings score by ring and band (the
         /// middle target straight ahead, the left one aimed at), landings in a row multiply, a miss scores 0 and breaks the run;
         /// the round ends with the result saved and shown.</summary>
