@@ -219,7 +219,7 @@ public class Interactor : MonoBehaviour
     {
         // Colliders tagged "Vehicle" never end the current interaction on exit.
         if (!other.CompareTag("Vehicle")){
-        if ((interactionMask.value & 1 <<other.transform.gameObject.layer) > 0)
+        if ((interactionMask.value & 1 <<other.transform.gameObject.layer) > 0 && other.transform.GetComponent<Interactable>() == CurrentInteractObject)
         {
             CanInteract = false;
             HideMessage();
