@@ -321,7 +321,7 @@ public class InventoryManager : MonoBehaviour
             // was saved.
             if (string.IsNullOrEmpty(currentClubSelectedID) ||(currentClubSelectedID == "Default"))
             {
-                currentClubSelectedID = AllClubNFTs[_currentClubSelected].id;
+                currentClubSelectedID = AllClubNFTs[_currentClubSelected < AllClubNFTs.Count ? _currentClubSelected : 0].id;
             }
 
             if (AllClubNFTs.Contains(AllClubNFTs.Find(x => x.id == currentClubSelectedID)))
@@ -346,7 +346,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentCardSelectedID) || (currentCardSelectedID == "Default"))
             {
-                currentCardSelectedID = AllChipNFTs[_currentCardSelected].id;
+                currentCardSelectedID = AllChipNFTs[_currentCardSelected < AllChipNFTs.Count ? _currentCardSelected : 0].id;
             }
 
             if (AllChipNFTs.Contains(AllChipNFTs.Find(x => x.id == currentCardSelectedID)))
@@ -371,7 +371,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentUpperSelectedID) || (currentUpperSelectedID == "Default"))
             {
-                currentUpperSelectedID = AllAppUpperNFTs[CurrentUpperSelected].id;
+                currentUpperSelectedID = AllAppUpperNFTs[CurrentUpperSelected < AllAppUpperNFTs.Count ? CurrentUpperSelected : 0].id;
             }
 
             if (AllAppUpperNFTs.Contains(AllAppUpperNFTs.Find(x => x.id == currentUpperSelectedID)))
@@ -391,7 +391,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentLowerSelectedID) || (currentLowerSelectedID == "Default"))
             {
-                currentLowerSelectedID = AllAppLowerNFTs[CurrentLowerSelected].id;
+                currentLowerSelectedID = AllAppLowerNFTs[CurrentLowerSelected < AllAppLowerNFTs.Count ? CurrentLowerSelected : 0].id;
             }
 
             if (AllAppLowerNFTs.Contains(AllAppLowerNFTs.Find(x => x.id == currentLowerSelectedID)))
@@ -411,7 +411,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentFootwearSelectedID) || (currentFootwearSelectedID == "Default"))
             {
-                currentFootwearSelectedID = AllFootwearNFTs[CurrentFootwearSelected].id;
+                currentFootwearSelectedID = AllFootwearNFTs[CurrentFootwearSelected < AllFootwearNFTs.Count ? CurrentFootwearSelected : 0].id;
             }
 
             if (AllFootwearNFTs.Contains(AllFootwearNFTs.Find(x => x.id == currentFootwearSelectedID)))
@@ -431,7 +431,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentAccessorySelectedID) || (currentAccessorySelectedID == "Default"))
             {
-                currentAccessorySelectedID = AllAccessoryNFTs[CurrentAccessorySelected].id;
+                currentAccessorySelectedID = AllAccessoryNFTs[CurrentAccessorySelected < AllAccessoryNFTs.Count ? CurrentAccessorySelected : 0].id;
             }
 
             if (AllAccessoryNFTs.Contains(AllAccessoryNFTs.Find(x => x.id == currentAccessorySelectedID)))
@@ -451,7 +451,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (string.IsNullOrEmpty(currentAvatarSelectedID) || (currentAvatarSelectedID == "Default"))
             {
-                currentAvatarSelectedID = AllAvatarNFTs[CurrentAvatarSelected].id;
+                currentAvatarSelectedID = AllAvatarNFTs[CurrentAvatarSelected < AllAvatarNFTs.Count ? CurrentAvatarSelected : 0].id;
             }
 
             if (AllAvatarNFTs.Contains(AllAvatarNFTs.Find(x => x.id == currentAvatarSelectedID)))
@@ -521,7 +521,7 @@ public class InventoryManager : MonoBehaviour
                     CurrentNFTCue = DefaultCue;
                 }
                 _currentCueSelected = number;
-                PlayerPrefs.SetString("cueselectedID", AllCueNFTs[_currentCueSelected].id);
+                PlayerPrefs.SetString("cueselectedID", AllCueNFTs.Count > 0 ? AllCueNFTs[_currentCueSelected].id : "Default");
                 PlayerPrefs.SetInt("cueselected", number);
                 PlayerPrefs.Save();
                 break;
@@ -541,7 +541,7 @@ public class InventoryManager : MonoBehaviour
                 }
                 _currentClubSelected = number;
 
-                PlayerPrefs.SetString("clubselectedID", AllClubNFTs[_currentClubSelected].id);
+                PlayerPrefs.SetString("clubselectedID", AllClubNFTs.Count > 0 ? AllClubNFTs[_currentClubSelected].id : "Default");
                 PlayerPrefs.SetInt("clubselected", number);
                 PlayerPrefs.Save();
                 break;
@@ -560,7 +560,7 @@ public class InventoryManager : MonoBehaviour
                     CurrentNFTChip = DefaultChip;
                 }
 
-                PlayerPrefs.SetString("cardSelectedID", AllChipNFTs[_currentCardSelected].id);
+                PlayerPrefs.SetString("cardSelectedID", AllChipNFTs.Count > 0 ? AllChipNFTs[_currentCardSelected].id : "Default");
                 PlayerPrefs.SetInt("Cardselected", number);
                 break;
             case NFTTypes.App_Upper:
@@ -576,7 +576,7 @@ public class InventoryManager : MonoBehaviour
                     number = 0;
                 }
 
-                PlayerPrefs.SetString("upperSelectedID", AllAppUpperNFTs[_currentUpperSelected].id);
+                PlayerPrefs.SetString("upperSelectedID", AllAppUpperNFTs.Count > 0 ? AllAppUpperNFTs[_currentUpperSelected].id : "Default");
                 PlayerPrefs.SetInt("upperSelected", number);
                 break;
             case NFTTypes.App_Lower:
@@ -592,7 +592,7 @@ public class InventoryManager : MonoBehaviour
                     number = 0;
                 }
 
-                PlayerPrefs.SetString("lowerSelectedID", AllAppLowerNFTs[_currentLowerSelected].id);
+                PlayerPrefs.SetString("lowerSelectedID", AllAppLowerNFTs.Count > 0 ? AllAppLowerNFTs[_currentLowerSelected].id : "Default");
                 PlayerPrefs.SetInt("lowerSelected", number);
                 break;
             case NFTTypes.Footwear:
@@ -609,7 +609,7 @@ public class InventoryManager : MonoBehaviour
                     number = 0;
                 }
 
-                PlayerPrefs.SetString("footwearSelectedID", AllFootwearNFTs[_currentFootwearSelected].id);
+                PlayerPrefs.SetString("footwearSelectedID", AllFootwearNFTs.Count > 0 ? AllFootwearNFTs[_currentFootwearSelected].id : "Default");
                 PlayerPrefs.SetInt("footwearSelected", number);
                 break;
             case NFTTypes.Accessory:
@@ -626,7 +626,7 @@ public class InventoryManager : MonoBehaviour
                     number = 0;
                 }
 
-                PlayerPrefs.SetString("accessorySelectedID", AllAccessoryNFTs[_currentAccessorySelected].id);
+                PlayerPrefs.SetString("accessorySelectedID", AllAccessoryNFTs.Count > 0 ? AllAccessoryNFTs[_currentAccessorySelected].id : "Default");
                 PlayerPrefs.SetInt("accessorySelected", number);
                 break;
             case NFTTypes.Avatar:
