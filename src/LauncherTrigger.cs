@@ -89,6 +89,9 @@ public class LauncherTrigger : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
+            if (SceneManager.GetActiveScene().name == "MetaverseHubBuilding" && !other.transform.parent.parent.parent.GetComponent<PhotonView>().IsMine)
+                return;
+
             HideInteractDisplay();
             launcherManager.canInteractWithTrigger = false;
         }
