@@ -37,6 +37,7 @@ public class LevelManager : MonoBehaviour
     public void SetallLevels(int prize, string n, int lvlNo)
     {
 
+        currentLevelName = n;
         currentLeveNumber = lvlNo;
         currentLevePrize = prize;
 
