@@ -66,8 +66,8 @@ public class MultiplayerButton : MonoBehaviour
         if(!versusPanel)
         {
             versusPanel = GameObject.FindObjectOfType<VersusPanel>(true);
-            versusPanel.selectedLobbyData = this;
         }
+        versusPanel.selectedLobbyData = this;
         
         if(matchHasStarted)
         {        
@@ -133,9 +133,9 @@ public class MultiplayerButton : MonoBehaviour
         Debug.Log("Getting User Data");
         
         yield return new WaitUntil(() => hostID != null);
-        // Runs on CoroutineHandler so the profile load keeps going when this button's own
+        // Runs on this button so the profile load stops when this button's own
         // coroutines are stopped.
-        yield return CoroutineHandler.Instance.StartCoroutine(SetUser());
+        yield return StartCoroutine(SetUser());
     }
  
     public IEnumerator SetUser()
