@@ -18,9 +18,10 @@ public class NftIntegrate : MonoBehaviour
     }
 
     public static string hash = "";
-    private static bool isComplete = false;
+    private static volatile bool isComplete = false;
     private static string URL = "https://gameserver.example/sendTransaction/v1/";
     public static string setActionResult = "";
+    private static readonly System.Threading.SemaphoreSlim sendLock = new System.Threading.SemaphoreSlim(1, 1);
 
     private class PostData
     {
@@ -100,33 +101,49 @@ public class NftIntegrate : MonoBehaviour
     }
     public static async Task<string> updateTokenUri(string _tokenId, string _tokenURI, string wallet)
     {
-        setActionResult = "";
-        instance.StartCoroutine(instance.SendNFTTransaction("UpdateTokenUri", wallet, _tokenId, _tokenURI));
-        await wait();
-
-        if (setActionResult == "true")
+        await sendLock.WaitAsync();
+        try
         {
-            Debug.Log("NFTIntegrate::updateTokenUri()::TransResult :  " + hash);
-            return hash;
-        }
+            setActionResult = "";
+            instance.StartCoroutine(instance.SendNFTTransaction("UpdateTokenUri", wallet, _tokenId, _tokenURI));
+            await wait();
 
-        Debug.Log("NFTIntegrate::updateTokenUri()::TransResult : failed ");
-        return "Network is busy. Transaction failed";
+            if (setActionResult == "true")
+            {
+                Debug.Log("NFTIntegrate::updateTokenUri()::TransResult :  " + hash);
+                return hash;
+            }
+
+            Debug.Log("NFTIntegrate::updateTokenUri()::TransResult : failed ");
+            return "Network is busy. Transaction failed";
+        }
+        finally
+        {
+            sendLock.Release();
+        }
     }
 
     public static async Task<string> createDefaultToken(string wallet)
     {
-        setActionResult = "";
-        instance.StartCoroutine(instance.SendNFTTransaction("CreateDefaultToken", wallet, "", ""));
-        await wait();
-
-        if (setActionResult == "true")
+        await sendLock.WaitAsync();
+        try
         {
-            Debug.Log("NFTIntegrate::createDefaultToken()::TransResult :  " + hash);
-            return hash;
-        }
+            setActionResult = "";
+            instance.StartCoroutine(instance.SendNFTTransaction("CreateDefaultToken", wallet, "", ""));
+            await wait();
 
-        Debug.Log("NFTIntegrate::createDefaultToken()::TransResult : failed ");
-        return "Network is busy. Transaction failed";
+            if (setActionResult == "true")
+            {
+                Debug.Log("NFTIntegrate::createDefaultToken()::TransResult :  " + hash);
+                return hash;
+            }
+
+            Debug.Log("NFTIntegrate::createDefaultToken()::TransResult : failed ");
+            return "Network is busy. Transaction failed";
+        }
+        finally
+        {
+            sendLock.Release();
+        }
     }
 }
