@@ -20,6 +20,7 @@ public static class OneKinAPIIntegrate
     public static async Task<List<OneKinCollectible>> GetCollectibles()
     {
         using var webRequest = new UnityWebRequest(GET_COLLECTIBLES, "POST");
+        webRequest.downloadHandler = new DownloadHandlerBuffer();
         await webRequest.SendWebRequest();
 
         if(webRequest.result != UnityWebRequest.Result.Success)
@@ -36,7 +37,7 @@ public static class OneKinAPIIntegrate
 
         // The whole response body is parsed as a list of collectibles; an empty list skips the log
         // below and is returned as it is.
-        var response = JsonUtility.FromJson<List<OneKinCollectible>>(webRequest.downloadHandler.text);
+        var response = JsonConvert.DeserializeObject<List<OneKinCollectible>>(webRequest.downloadHandler.text);
 
 
         if(response.Count > 0)
@@ -87,7 +88,7 @@ public static class OneKinAPIIntegrate
 /// <summary>
 /// Fields are public so JSON parsing can fill them by name.
 /// </summary>
-public class OneKinCollectible : MonoBehaviour
+public class OneKinCollectible
 {
     public string collectibleId;
     public string gameUserId;
