@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Photon.Pun;
+using Photon.Realtime;
 using TMPro;
 using UnityEngine;
 
@@ -16,6 +17,8 @@ public class PUNServerSelector : MonoBehaviourPunCallbacks
     List<string> allRegions;
 
     public static event Action OnRegionChanged;
+
+    static bool reconnectPending;
 
     private void Awake()
     {
@@ -33,6 +36,15 @@ public class PUNServerSelector : MonoBehaviourPunCallbacks
         Debug.Log("Server region is: " + PhotonNetwork.CloudRegion);
         // Runs again once connected, since the delayed call may have found no region yet.
         SetDropdownToCloudRegion();
+    }
+
+    public override void OnDisconnected(DisconnectCause cause)
+    {
+        if (reconnectPending)
+        {
+            reconnectPending = false;
+            PhotonNetwork.ConnectUsingSettings();
+        }
     }
 
     static void ResetPresettings()
@@ -142,13 +154,20 @@ public class PUNServerSelector : MonoBehaviourPunCallbacks
     static void SetPhotonServerSettings(string server)
     {
         // Disconnect first so the new FixedRegion is used by the fresh ConnectUsingSettings call.
-        PhotonNetwork.Disconnect();
         PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion = server;
         PhotonNetwork.PhotonServerSettings.DevRegion = server;
-        PhotonNetwork.ConnectUsingSettings();
+        if (PhotonNetwork.IsConnected)
+        {
+            reconnectPending = true;
+            PhotonNetwork.Disconnect();
+        }
+        else
+        {
+            PhotonNetwork.ConnectUsingSettings();
+        }
 
         OnRegionChanged?.Invoke();
-        // Saved only after reconnecting; ResetPresettings reads it back on the next Awake.
+        // Saved after the reconnect is requested; ResetPresettings reads it back on the next Awake.
         SaveServerName(server);
     }
 
