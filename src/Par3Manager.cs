@@ -375,9 +375,8 @@ public class Par3Manager : MonoBehaviour
     public async Task<bool> CheckWin()
     {
         // Both values at 0 is read as "no shot taken", so it returns false before any result is
-        // saved. A hole-in-one also leaves bestDistance at 0, so it lands here too if prevDistance
-        // is 0.
-        if (prevDistance == 0 && bestDistance == 0)
+        // saved. A hole-in-one also leaves bestDistance at 0, so it is let through here.
+        if (prevDistance == 0 && bestDistance == 0 && !gotAHoleInOne)
             return false;
         
         bool playerWon = false;
@@ -448,7 +447,7 @@ public class Par3Manager : MonoBehaviour
                 float odds = GameModeSettings.instance.golfWagerOptionSelected.Odds;
                 // Odds are stored as a multiplier and sent as a percentage of profit. For example,
                 // odds of 1.75 send 75, and a wager of 10 pays 17.5.
-                int oddsRaw = (int)((odds - 1) * 100);
+                int oddsRaw = (int)(((decimal)odds - 1) * 100);
                 GameModeSettings.instance.WinAmount = GameModeSettings.instance.WagerAmount * odds;
                 // The win amount is set before the server call, so it is stored even if that call
                 // throws.
@@ -582,8 +581,8 @@ public class Par3Manager : MonoBehaviour
             convertedDistance = distance;
         }
 
-        // The value is formatted to two decimals in the chosen unit, but the unit label is looked
-        // up with the distance in metres, while the other display code passes 0.
+        // The value is formatted to two decimals in the chosen unit, and the unit label is looked
+        // up with the distance in metres, so it reads "ft" where ConvertMetersToYards gives feet.
         prevDistanceFlag.transform.Find("PrevDistanceFlagUI").Find("PrevDistanceText").GetComponent<TextMeshProUGUI>().text = convertedDistance.ToString("F2") + gameController.GetUnitMeasurementManager().GetCurrentUnit(distance);
     }
 
