@@ -31,6 +31,11 @@ public class PlayerAvatar : MonoBehaviour
         EventManager.DisablePlayer += DisablePlayer;
     }
 
+    private void OnDestroy()
+    {
+        Destroy();
+    }
+
     private void Destroy()
     {
         QuickTravelManager.TravelToArea -= TravelToArea;
