@@ -91,12 +91,13 @@ namespace PoolGame.Logic
             // SetBreakInfo clears isFirstShot.
             SetBreakInfo();
             ActiveGameMode.OnEndShot();
+            cueBallHasHitSomeBall = false;
         }
 
         public void OnCueBallHitBall(int ballId)
         {
-            // Only the first contact per shot is recorded. cueBallHasHitSomeBall is never cleared
-            // here, so later shots keep the first hit unless something else resets it.
+            // Only the first contact per shot is recorded. cueBallHasHitSomeBall is cleared in
+            // OnEndShot, so each shot records its own first hit.
             if(cueBallHasHitSomeBall)
             {
                 return;
