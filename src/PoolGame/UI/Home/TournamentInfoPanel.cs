@@ -54,15 +54,26 @@ namespace PoolGame.UI.Home
             // Listeners are cleared first because this method runs for each tournament shown;
             // otherwise one click would join several.
             joinButton.onClick.RemoveAllListeners();
+            joinButton.enabled = true;
 
             joinButton.onClick.AddListener(async () =>
             {
                 var entryPrice = tournamentData.EntryFee;
                 var tournamentId = tournamentData.TournamentID;
                 // Disabling the button stops a second payment while the first call is waiting; it
-                // is not turned back on in this method.
+                // is turned back on only if the join does not succeed.
                 joinButton.enabled = false;
-                if (await BlockchainApi.instance.PlayerJoinTournament(entryPrice, tournamentId))
+                bool joined;
+                try
+                {
+                    joined = await BlockchainApi.instance.PlayerJoinTournament(entryPrice, tournamentId);
+                }
+                catch
+                {
+                    joinButton.enabled = true;
+                    throw;
+                }
+                if (joined)
                 {
                     TournamentNetworkManager.Instance.PlayerTournamentStatus = PlayerTournamentStatus.OnTheLobby;
                     BlockchainApi.instance.SetActiveTokenData("RALVOTIX");
@@ -74,6 +85,7 @@ namespace PoolGame.UI.Home
                 else
                 {
                     Debug.LogError("Couldnt join tournament. Server error!!!");
+                    joinButton.enabled = true;
                 }
             });
         }
