@@ -187,8 +187,9 @@ namespace PoolGame.UI.Home
         /// </summary>
         private void OnDisable()
         {
-            multitokenDropdown.options.Clear();
+            multitokenDropdown.ClearOptions();
             tokenOptionsList.Clear();
+            selectedOptionText = null;
             // SetTextWithoutNotify avoids firing the value-changed handler, which would otherwise
             // start a wager-limit coroutine while the panel is closing.
             betAmountInputField.SetTextWithoutNotify("0.00");
@@ -273,6 +274,9 @@ namespace PoolGame.UI.Home
             }
             else
             {
+                warningFrame.SetActive(false);
+                multitokenDropdown.interactable = true;
+                betAmountInputField.interactable = true;
                 multitokenDropdown.gameObject.SetActive(true);
                 betAmountInputField.gameObject.SetActive(true);
                 SetMultitokenDropdownOptions();
@@ -449,7 +453,7 @@ namespace PoolGame.UI.Home
                     yield return new WaitForSeconds(2);
                     // Each retry runs the whole method again, so the active token data and balance
                     // are read again before the next price fetch.
-                    yield return StartCoroutine(SetMinMaxWagerAmounts(tokenName, retries - 1));
+                    yield return SetMinMaxWagerAmounts(tokenName, retries - 1);
                     yield break;
                 }
 
@@ -731,10 +735,10 @@ namespace PoolGame.UI.Home
         IEnumerator SetSelectedTokenForWageringCO()
         {
             SetTokenLogo(selectedOptionText);
-            yield return StartCoroutine(SetMinMaxWagerAmounts(selectedOptionText));
+            yield return SetMinMaxWagerAmounts(selectedOptionText);
             // Setting text here notifies listeners, which sends the new minimum through the usual
             // limit check.
-            betAmountInputField.text = activeTokenMinWagerAmount.ToString("0.00");
+            betAmountInputField.text = activeTokenMinWagerAmount.ToString("0.00", CultureInfo.InvariantCulture);
         }
 
         private void SetTokenLogo(string tokenName)
@@ -759,7 +763,7 @@ namespace PoolGame.UI.Home
         private void SetInputField()
         {
             betAmountInputField.contentType = TMP_InputField.ContentType.DecimalNumber;
-            betAmountInputField.text = activeTokenMinWagerAmount.ToString("0.00");
+            betAmountInputField.text = activeTokenMinWagerAmount.ToString("0.00", CultureInfo.InvariantCulture);
         }
 
         public void SetInputValueForWagering(string value)
@@ -830,6 +834,7 @@ namespace PoolGame.UI.Home
                 StartCoroutine(DisplayLimitMessage(value, message));
             }
 
+            startGameButton.interactable = value <= (decimal)activeTokenBalance;
             DisplayWagerUsdEquivalent(value);
             SetWagerAmount(value);
         }
