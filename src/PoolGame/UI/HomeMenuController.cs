@@ -72,7 +72,7 @@ namespace PoolGame.UI
             // mainTexture to Texture2D.
             yield return new WaitUntil(() => AccountProfile.instance.ProfilePic != null);
             yield return new WaitUntil(() => AccountProfile.instance.ProfilePic.mainTexture != null);
-            // These handlers are added each time this runs and are never removed here.
+            // These handlers are added each time this runs and are removed in OnDestroy.
             NetworkManager.OnMainPlayerLoaded += NetworkManager_OnMainPlayerLoaded;
             NetworkManager.network.OnNetwork += NetworkManager_network_OnNetwork;
             StartCoroutine(NetworkManager.LoadMainPlayer(AccountProfile.instance.ProfilePic.mainTexture as Texture2D));
@@ -93,6 +93,13 @@ namespace PoolGame.UI
         private void NetworkManager_OnMainPlayerLoaded(PlayerProfile player)
         {
             networkGameAdapter.OnMainPlayerLoaded(0, AccountProfile.instance.UserData.userName, player.coins, AccountProfile.instance.ProfilePic, player.imageURL, player.prize, player.XP, player.Level, player.CueLevel);
+        }
+
+        private void OnDestroy()
+        {
+            NetworkManager.OnMainPlayerLoaded -= NetworkManager_OnMainPlayerLoaded;
+            if (NetworkManager.network != null)
+                NetworkManager.network.OnNetwork -= NetworkManager_network_OnNetwork;
         }
 
         public void Init()
