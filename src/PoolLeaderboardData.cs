@@ -99,6 +99,7 @@ public class PoolLeaderboardData
         get; 
         private set; 
     }
+    [FirestoreProperty]
     public object AIGamesWonTimeStamp { 
         get; 
         private set; 
@@ -113,6 +114,7 @@ public class PoolLeaderboardData
         get; 
         private set; 
     }
+    [FirestoreProperty]
     public object AIGamesLostTimeStamp { 
         get; 
         private set; 
