@@ -657,6 +657,10 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         }
         else
         {
+            if (newPlayer.CustomProperties.TryGetValue("IsSpectator", out object isSpec) && (bool)isSpec)
+            {
+                return;
+            }
             await Task.Delay(2000);
             photonView.RPC("BootPlayer", newPlayer);
         }
@@ -1676,7 +1680,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         if (PhotonNetwork.IsMasterClient)
         {
             PhotonNetwork.AutomaticallySyncScene = true;
-            photonView.RPC("SendNextFrameClients", RpcTarget.All);
+            photonView.RPC("SendNextFrameClients", RpcTarget.Others);
             Debug.Log("MASTER LOAD LEVEL");
             PhotonNetwork.LoadLevel(2);
         }
@@ -1699,7 +1703,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
     [PunRPC]
     public override void CancelGame()
     {
-        if (ModeSelector.IsSpectating)
+        if (ModeSelector.IsSpectating || IsPlayerCanceled)
         {
             return;
         }
