@@ -755,6 +755,12 @@ public class Quest : MonoBehaviour
         arcadeWins = loadedQuestData.QuestArcadeWins;
         pvpWins = loadedQuestData.QuestPvPWins;
 
+        // XP quests rebuild their counter from the stored percentage.
+        if (questType == QuestType.GainXP)
+        {
+            xpGained = questProgress / 100.0f * valNeededToComplete;
+        }
+
         InitQuest();
     }
     #endregion
