@@ -393,9 +393,16 @@ public class ScoreManager : MonoBehaviour
         popUpRewardTexts[0].gameObject.SetActive(false);
     }
 
-    public void TriggerCheckWin()
+    public async void TriggerCheckWin()
     {
-        CheckWin();
+        try
+        {
+            await CheckWin();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
     }
 
     public async Task<bool> CheckWin() 
@@ -454,7 +461,7 @@ public class ScoreManager : MonoBehaviour
             if (GameModeSettings.instance.WagerAmount > 0f) 
             {
                 float odds = GameModeSettings.instance.golfWagerOptionSelected.Odds;
-                int scaledOdds = (int)((odds - 1) * 100);
+                int scaledOdds = (int)(((decimal)odds - 1) * 100);
                 GameModeSettings.instance.WinAmount = GameModeSettings.instance.WagerAmount * odds;
                 await BlockchainApi.instance.SetSPGameResult(GameModeSettings.instance.CurrentGameId, scaledOdds);
             } 
