@@ -22,7 +22,7 @@ public class SoundToggle : MonoBehaviour
 
     void OnEnable()
     {
-        int MusicOn = PlayerPrefs.GetInt("MusicOn", 1);
+        int MusicOn = PlayerPrefs.GetInt("MusicOn", 0);
 
         //Is it the intro cutscene or the main menu
         if (SceneManager.GetActiveScene().name != "Home" 

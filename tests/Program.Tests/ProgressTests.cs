@@ -98,11 +98,12 @@ namespace Program.Tests
         public void SettingsAreStoredAsThePlayerChangesThem()
         {
             SignUpAndLogIn("ann");
+            Assert.False(AudioManager.instance.IsMuted);
             var page = "PersistentUI/Canvas/SettingsPanel/";
             Play("click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
             Assert.Contains(page + "UnitsButton/Text: Metric", Screen());
             Play("click " + page + "UnitsButton", "click " + page + "CameraButton", "pick " + page + "QualityDropdown 0",
-                "pick " + page + "ServerDropdown 3", "click " + page + "Audio/SoundSwitch", "slide " + page + "Audio/Music Volume/Slider Music 0.2", "wait 1");
+                "pick " + page + "ServerDropdown 3", "click " + page + "Audio/SoundSwitch", "click " + page + "Audio/SoundSwitch", "slide " + page + "Audio/Music Volume/Slider Music 0.2", "wait 1");
             Assert.Contains(page + "UnitsButton/Text: Imperial", Screen());
             Assert.Equal("yds", PlayerPrefs.GetString("measurementUnit"));
             Assert.Equal(1, PlayerPrefs.GetInt("is3DCamera"));
@@ -110,7 +111,7 @@ namespace Program.Tests
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.Equal("eu", PlayerPrefs.GetString("Server Region"));
             Assert.Equal("eu", Photon.Pun.PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion);
-            // A fresh install starts muted ("MusicOn" 1); the switch unmutes, and the slider then sets the music volume.
+            // A fresh install starts unmuted ("MusicOn" 0); the switch mutes and unmutes, and the slider then sets the music volume.
             Assert.Equal(0, PlayerPrefs.GetInt("MusicOn"));
             Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVol"));
             Assert.Equal(0.2f, AudioManager.instance.BackgroundMusic.volume);
@@ -121,6 +122,10 @@ namespace Program.Tests
             Assert.Contains(page + "DisplayModeButton/Text: Fullscreen", Screen());
             Assert.Equal((1600, 900, true), (UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen));
             Assert.Equal((1, 1), (PlayerPrefs.GetInt("positionInResolutionList"), PlayerPrefs.GetInt("isFullScreen")));
+            // The next start reads the sound switch as saved: sound on, at the music volume set.
+            Restart();
+            Play("wait 6");
+            Assert.Equal((false, 0.2f), (AudioManager.instance.IsMuted, AudioManager.instance.BackgroundMusic.volume));
         }
 
         [Fact]
