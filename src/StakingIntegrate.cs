@@ -19,9 +19,10 @@ public class StakingIntegrate : MonoBehaviour
     }
 
     public static string hash = "";
-    private static bool isComplete = false;
+    private static volatile bool isComplete = false;
     private static string URL = "https://gameserver.example/sendTransaction/v1/";
     public static string setActionResult = "";
+    private static readonly System.Threading.SemaphoreSlim sendLock = new System.Threading.SemaphoreSlim(1, 1);
 
     private class PostData
     {
@@ -118,18 +119,26 @@ public class StakingIntegrate : MonoBehaviour
             _amounts = "0";
         }
 
-        setActionResult = "";
-        instance.StartCoroutine(instance.SendCryptoTransaction("SendSport", _fromAddress, _toAddress, _amounts));
-        await wait();
-
-        if (setActionResult == "true")
+        await sendLock.WaitAsync();
+        try
         {
-            Debug.Log("StakingIntegrate::SendSport()::TransResult :  " + hash);
-            return hash;
-        }
+            setActionResult = "";
+            instance.StartCoroutine(instance.SendCryptoTransaction("SendSport", _fromAddress, _toAddress, _amounts));
+            await wait();
 
-        Debug.Log("StakingIntegrate::SendSport()::TransResult : failed ");
-        return "Network is busy. Transaction failed";
+            if (setActionResult == "true")
+            {
+                Debug.Log("StakingIntegrate::SendSport()::TransResult :  " + hash);
+                return hash;
+            }
+
+            Debug.Log("StakingIntegrate::SendSport()::TransResult : failed ");
+            return "Network is busy. Transaction failed";
+        }
+        finally
+        {
+            sendLock.Release();
+        }
     }
     public static async Task<string> SendEsg(float _amount, string _fromAddress, string _toAddress)
     {
@@ -152,18 +161,26 @@ public class StakingIntegrate : MonoBehaviour
             _amounts = "0";
         }
 
-        setActionResult = "";
-        instance.StartCoroutine(instance.SendCryptoTransaction("SendEsg", _fromAddress, _toAddress, _amounts));
-        await wait();
-
-        if (setActionResult == "true")
+        await sendLock.WaitAsync();
+        try
         {
-            Debug.Log("StakingIntegrate::SendEsg()::TransResult :  " + hash);
-            return hash;
-        }
+            setActionResult = "";
+            instance.StartCoroutine(instance.SendCryptoTransaction("SendEsg", _fromAddress, _toAddress, _amounts));
+            await wait();
 
-        Debug.Log("StakingIntegrate::SendEsg()::TransResult : failed ");
-        return "Network is busy. Transaction failed";
+            if (setActionResult == "true")
+            {
+                Debug.Log("StakingIntegrate::SendEsg()::TransResult :  " + hash);
+                return hash;
+            }
+
+            Debug.Log("StakingIntegrate::SendEsg()::TransResult : failed ");
+            return "Network is busy. Transaction failed";
+        }
+        finally
+        {
+            sendLock.Release();
+        }
     }
 
     public static async Task<string> SendMatic(float _amount, string _fromAddress, string _toAddress)
@@ -187,18 +204,26 @@ public class StakingIntegrate : MonoBehaviour
             _amounts = "0";
         }
 
-        setActionResult = "";
-        instance.StartCoroutine(instance.SendCryptoTransaction("SendMatic", _fromAddress, _toAddress, _amounts));
-        await wait();
-
-        if (setActionResult == "true")
+        await sendLock.WaitAsync();
+        try
         {
-            Debug.Log("StakingIntegrate::SendSport()::TransResult :  " + hash);
-            return hash;
-        }
+            setActionResult = "";
+            instance.StartCoroutine(instance.SendCryptoTransaction("SendMatic", _fromAddress, _toAddress, _amounts));
+            await wait();
 
-        Debug.Log("StakingIntegrate::SendSport()::TransResult : failed ");
-        return "Network is busy. Transaction failed";
+            if (setActionResult == "true")
+            {
+                Debug.Log("StakingIntegrate::SendSport()::TransResult :  " + hash);
+                return hash;
+            }
+
+            Debug.Log("StakingIntegrate::SendSport()::TransResult : failed ");
+            return "Network is busy. Transaction failed";
+        }
+        finally
+        {
+            sendLock.Release();
+        }
     }
 
 
