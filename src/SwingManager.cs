@@ -40,6 +40,7 @@ public class SwingManager : MonoBehaviour
     float swipeDownDistance, finalSwipeDownDistance;
     bool justClicked;
     Coroutine justClickedRoutine;
+    Coroutine cursorLineDisableRoutine;
     float originalCursorMarkerSize;
     [Header("Anti-Cheat Settings")]
     [SerializeField] private float maxHumanMouseSpeed = 100000f;
@@ -51,6 +52,7 @@ public class SwingManager : MonoBehaviour
     List<Vector2> mouseTrajectory = new List<Vector2>();
     List<float> frameTimings = new List<float>();
     int consecutivePerfectShots = 0;
+    bool shotRecordedSinceCheck = false;
     float lastFrameTime = 0;
     List<float> recentAccuracies = new List<float>();
     List<float> recentPowers = new List<float>();
@@ -94,7 +96,8 @@ public class SwingManager : MonoBehaviour
             if (gameController.GetUIManager().IsHoveringUI)
             {
                 // -- Checks after it lingers for a bit
-                StartCoroutine(DelayedCursorLineDisable());
+                if (cursorLineDisableRoutine == null)
+                    cursorLineDisableRoutine = StartCoroutine(DelayedCursorLineDisable());
                 // While the pointer is over UI, all swipe and anti-cheat input handling is skipped
                 // for this frame.
                 return;
@@ -118,6 +121,11 @@ public class SwingManager : MonoBehaviour
             // ---- Code under here only runs when the controls are fully visible/interactable
             HandleSwipeInput();
         }
+    }
+
+    private void OnDisable()
+    {
+        cursorLineDisableRoutine = null;
     }
 
     private void HandleSwipeInput()
@@ -287,6 +295,9 @@ public class SwingManager : MonoBehaviour
     private IEnumerator DelayedCursorLineDisable()
     {
         yield return new WaitForSeconds(2);
+        cursorLineDisableRoutine = null;
+        if (!gameController.GetUIManager().IsHoveringUI)
+            yield break;
         startedSwipeOutOfArea = true;
         cursorBehaviour.GetComponent<TrailRenderer>().Clear();
         cursorBehaviour.GetComponent<TrailRenderer>().enabled = false;
@@ -392,9 +403,9 @@ public class SwingManager : MonoBehaviour
         // error; inside it counts as perfect and the deviation is left unchanged.
         if (accuracyLineRenderer.Points[1].x >= guideLine.sizeDelta.x / 2 || accuracyLineRenderer.Points[1].x <= -guideLine.sizeDelta.x / 2)
         {
-            // Half the guide width is subtracted on both sides, so on the left side the result
-            // grows more negative.
-            var originalSwipe_X = accuracyLineRenderer.Points[1].x - guideLine.sizeDelta.x / 2;
+            // Half the guide width is taken off toward the centre on either side, so only the
+            // excess beyond the guide counts.
+            var originalSwipe_X = accuracyLineRenderer.Points[1].x - Mathf.Sign(accuracyLineRenderer.Points[1].x) * guideLine.sizeDelta.x / 2;
             LeftRightAccUp += (originalSwipe_X / 1000f);
 
             //Adds extra inaccuracy depending on your accuracy attribute: 0 is the most accurate (+0 swipe dev)
@@ -741,15 +752,18 @@ public class SwingManager : MonoBehaviour
     bool CheckStatisticalAnomalies()
     {
         // If player has maintained perfect accuracy for multiple shots
+        bool newShot = shotRecordedSinceCheck;
+        shotRecordedSinceCheck = false;
         if (recentAccuracies.Count >= 5)
         {
             // Check for perfect shots
             if (recentAccuracies.Average() > suspiciousAccuracyThreshold)
             {
-                // This runs every frame the button is held, so the counter rises per check rather
-                // than per shot while the average of the last 5 to 10 shots stays above the
+                // This runs every frame the button is held, but the counter rises once per
+                // recorded shot while the average of the last 5 to 10 shots stays above the
                 // threshold.
-                consecutivePerfectShots++;
+                if (newShot)
+                    consecutivePerfectShots++;
                 if (consecutivePerfectShots >= maxPerfectShots)
                 {
                     return true;
@@ -780,7 +794,9 @@ public class SwingManager : MonoBehaviour
     // Triggers report to database so we may determine the time&place of suspicious/cheat activity (doesn't ban anyone from this alone)
     void SendSuspiciousActivityReport(string reason)
     {
-        // Reads the profile directly; the report assumes AccountProfile.instance is set.
+        // Reads the profile directly; no report is sent when AccountProfile.instance is not set.
+        if (AccountProfile.instance == null)
+            return;
         CheatingResult result = new CheatingResult
         {
             PlayerID = AccountProfile.instance.UserData.userid,
@@ -810,6 +826,7 @@ public class SwingManager : MonoBehaviour
         // Record this shot's data for future statistical analysis
         float accuracy = 1.0f - Mathf.Abs(LeftRightAccUp); // Convert deviation to accuracy
         recentAccuracies.Add(accuracy);
+        shotRecordedSinceCheck = true;
         if (recentAccuracies.Count > 10)
             recentAccuracies.RemoveAt(0);
 
