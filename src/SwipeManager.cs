@@ -86,6 +86,7 @@ public class SwipeManager : MonoBehaviour
                         CheckFullDeviationAgainstGuideLine();
                         gameController.GetPopupFailShotMessage().DisplayPopupFailShot("While holding the mouse button, Swipe Up after you Swipe Down...");
                         HitShot();
+                        swipeReady = false;
                     }
                 }
                 cursorBehaviour.GetComponent<TrailRenderer>().enabled = true;
@@ -312,9 +313,9 @@ public class SwipeManager : MonoBehaviour
             float distBehind;
             upPos = accuracyLineRenderer.Points[1];
             offset = guideLine.sizeDelta.x / 2;
-            // Distance is measured from the right edge even for a point past the left edge, so a
-            // left miss grows by the full guide width.
-            distBehind = upPos.x - offset;
+            // Distance is measured from the edge the point passed, so left and right misses
+            // grow alike.
+            distBehind = upPos.x > 0 ? upPos.x - offset : upPos.x + offset;
             LeftRightAccUp += distBehind / 100;
             float accPoints = 0;
           
@@ -342,7 +343,7 @@ public class SwipeManager : MonoBehaviour
         if (accuracyLineRenderer.Points[0].x >= guideLine.sizeDelta.x / 2 ||
                 accuracyLineRenderer.Points[0].x <= -guideLine.sizeDelta.x / 2)
         {
-            LeftRightAccDown = (accuracyLineRenderer.Points[0].x - (guideLine.sizeDelta.x / 2));
+            LeftRightAccDown = accuracyLineRenderer.Points[0].x > 0 ? (accuracyLineRenderer.Points[0].x - (guideLine.sizeDelta.x / 2)) : (accuracyLineRenderer.Points[0].x + (guideLine.sizeDelta.x / 2));
             LeftRightAccDown /= 100f;
             // Downswing miss is clamped to at least -1, and anything from 0.85 up snaps to 1.
             if (LeftRightAccDown < -1f)
