@@ -35,7 +35,7 @@ public class TableSettings : MonoBehaviour
         {
             for (int i = 0; i < 4; i++)
             {
-                s_color[i] = float.Parse(colors[i]);
+                s_color[i] = float.Parse(colors[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
