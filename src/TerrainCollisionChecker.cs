@@ -20,6 +20,7 @@ public class TerrainCollisionChecker : MonoBehaviour
 
     private terrainCollisionData tcd;
     private Coroutine ballPhysicsChecker = null;
+    private Coroutine ballDragUpdater = null;
 
     private int terrainTextureIndex = 0;
     private bool hasUpdatedBounce = false;
@@ -150,8 +151,7 @@ public class TerrainCollisionChecker : MonoBehaviour
     }
     
     /// <summary>
-    /// Nothing stores this coroutine or stops it, so every ShotStart adds another loop that keeps
-    /// running; extra loops mean extra drag added per physics step.
+    /// Started on ShotStart and stopped on ShotEnd, so drag is added once per physics step.
     /// </summary>
     private IEnumerator TerrainTextureUpdater()
     {
@@ -181,6 +181,7 @@ public class TerrainCollisionChecker : MonoBehaviour
             isAboutToHitGround = true;
             if (hasUpdatedBounce == false)
             {
+                terrainTextureIndex = GetDominantTextureIndexAt(golfBall.transform.position);
                 UpdateBallBouncePhysics();
                 hasUpdatedBounce = true;
             }
@@ -275,7 +276,7 @@ public class TerrainCollisionChecker : MonoBehaviour
     {
         ResetBallPhysics();
         StartCoroutine(DelayedTerrainCheckerStart());
-        StartCoroutine(TerrainTextureUpdater());
+        ballDragUpdater = StartCoroutine(TerrainTextureUpdater());
     }
     
     private void ShotEnd()
@@ -285,6 +286,11 @@ public class TerrainCollisionChecker : MonoBehaviour
             StopCoroutine(ballPhysicsChecker);
         }
         ballPhysicsChecker = null;
+        if (ballDragUpdater != null)
+        {
+            StopCoroutine(ballDragUpdater);
+        }
+        ballDragUpdater = null;
         ResetBallPhysics();
     }
     

@@ -158,6 +158,11 @@ namespace Program.Tests
             Assert.Equal(99, Game.Backend.GetBalance(wallet, "RALVOTIX"));
             Assert.Equal(GamesOf(wallet)[1].Id, GameModeSettings.instance.CurrentGameId);
             Assert.True(EngineLoop.RunUntil(() => Screen().Contains("ShotsTaken: 1/3"), 5), Screen());
+            // The same swing played again shows the same distance (within 1.4 m); the replay's first swing is left out, as it is hit twice.
+            var shown = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 3; i++)
+                Shot(0.675f, ended: () => shown.Add(float.Parse(Regex.Match(Screen(), @"BallDistanceCanvas/BallDistance: ([0-9.]+)m").Groups[1].Value, CultureInfo.InvariantCulture)));
+            Assert.InRange(shown[2], shown[1] - 1.4f, shown[1] + 1.4f);
         }
 
         /// <summary>Par 3 at the Heretic Course's 1st (the launcher's mode 7, the course's 4th): after the fly-by, a shot shows
