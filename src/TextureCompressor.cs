@@ -42,7 +42,7 @@ public class TextureCompressor : MonoBehaviour
 
         // ReadPixels copies from RenderTexture.active, so it must run while rendTemp is still
         // active.
-        Texture2D resizedTexture = new Texture2D(newWidth, newHeight, texture.format, false);
+        Texture2D resizedTexture = new Texture2D(newWidth, newHeight, TextureFormat.RGBA32, false);
         resizedTexture.ReadPixels(new Rect(0, 0, newWidth, newHeight), 0, 0);
         resizedTexture.Apply();
 
