@@ -316,7 +316,7 @@ public class ThreeClickManager : MonoBehaviour
 
          if (topAccuracy < 0)
          {
-            topAccuracy -= currentLineDeviation;
+            topAccuracy -= Mathf.Abs(currentLineDeviation);
          }
          else if (topAccuracy >= 0)
          {
