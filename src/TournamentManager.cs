@@ -48,12 +48,11 @@ public class TournamentManager : MonoBehaviour
     }
 
     /// <summary>
-    /// AddAsync gives the document a generated id, so the id does not match TournamentName, while
-    /// SaveTournament addresses documents by name.
+    /// The document id is TournamentName, matching how SaveTournament addresses documents by name.
     /// </summary>
     public void CreateTournament(TournamentData tournamentData)
     {
-        db.Collection("dorvemexpool").Document("Tournaments").Collection("Tournaments").AddAsync(tournamentData);
+        db.Collection("dorvemexpool").Document("Tournaments").Collection("Tournaments").Document(tournamentData.TournamentName).SetAsync(tournamentData);
     }
     /// <summary>
     /// Waits until the profile and its user id exist, then registers the listener again.
