@@ -99,6 +99,7 @@ public class TournamentNetworkManager : MonoBehaviourPunCallbacks
 
         // Each snapshot rebuilds userDatas from the full collection, and pairing starts once no
         // entrant is marked as still in a match.
+        userListener?.Stop();
         userListener = tournamentUserCollection.Listen(snapshot =>
         {
             userDatas.Clear();
@@ -113,6 +114,8 @@ public class TournamentNetworkManager : MonoBehaviourPunCallbacks
             }
             if (IsAllUsersReady())
             {
+                userListener?.Stop();
+                userListener = null;
                 MatchWithPlayer();
             }
         });

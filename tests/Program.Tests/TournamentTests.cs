@@ -89,13 +89,17 @@ namespace Program.Tests
             Assert.Equal(PlayerTournamentStatus.NotInTournament, TournamentNetworkManager.Instance.PlayerTournamentStatus);
             Assert.DoesNotContain("TournamentLobbyPanel", Screen());
             Assert.Empty(Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
+            // Once the fee has arrived, the same panel's join button takes the entry.
+            Play("receive RALVOTIX 10", $"click {UI}TournamentInfoPanel/joinButton", "wait 5");
+            Assert.Contains(Ann, Host.Game.Backend.Entrants(7));
         }
 
         /// <summary>Four entrants, counted in the lobby: ann plays bob, carl plays dave. Both play the frame with real strokes
         /// (PoolTests'): ann wins the round on the black, the server records it under the cup's id, and her tournament end panel
         /// shows; its Continue takes her back to the room, the results' overlay closed, and the roster, rounds of 8, 4, 2 and 1
-        /// matches, each pair of matches feeding the two sides of one in the next round. Once bob, dismissed, and dave (carl's
-        /// win) are out, ann is paired with carl and hosts the next round; carl joins it, and its pool table loads.</summary>
+        /// matches, each pair of matches feeding the two sides of one in the next round. Once bob, dismissed, is out, ann is
+        /// paired with carl and hosts the next round; dave's leave (carl's win) then leaves her room as it is; carl joins it, and
+        /// its pool table loads.</summary>
         [Fact]
         public void ARoundPlayedToItsEndPanelSendsTheWinnerToTheRosterAndTheNextRound()
         {
@@ -130,9 +134,11 @@ namespace Program.Tests
             }
             Assert.Null(blocks[14].targetBlock);
 
-            Play("remote leave bob", "remote leave dave", "wait 11");
+            Play("remote leave bob", "wait 11");
             Assert.Contains(TournamentRosterManager.Instance.RosterDatas, r => r.UserID == Ann && r.OpponentID == Id("carl"));
             Assert.Equal(Ann, PhotonNetwork.CurrentRoom?.Name);
+            Play("remote leave dave", "wait 1");
+            Assert.True(PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.Name == Ann, "ann left her room to pair again");
             Play("remote join carl", "wait 3");
             Assert.Equal("carl", OpponentManager.Instance.CurrentOpponent.userName);
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<GameManager>(), 15), "the next round's table didn't load");
