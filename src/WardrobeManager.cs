@@ -834,7 +834,7 @@ public class WardrobeManager : MonoBehaviour
     private void ChangeAccessoryApparel(string newUid)
     {
         equippedAccessory = GetAccessoryNFTData(newUid);
-        unequippedAccessory = GetAccessoryNFTData(InventoryManager.Instance.CurrentAvatar.metadata["accessory"].ToString());
+        unequippedAccessory = GetAccessoryNFTData(InventoryManager.Instance.CurrentAvatar.metadata["accessory"]?.ToString());
 
         InventoryManager.Instance.CurrentAvatar.metadata["accessory"] = newUid;
 
@@ -1012,7 +1012,7 @@ public class WardrobeManager : MonoBehaviour
                 return;
             }
             else if (currentSelectedAvatarData.metadata["accessory"].ToString() == "" ||
-             currentSelectedAvatarData.metadata["accessory"].ToString() != "0")
+             currentSelectedAvatarData.metadata["accessory"].ToString() == "0")
             {
                 currentSelectedAccessory = 0;
                 InventoryManager.Instance.SetCurrentAccessory(0);
@@ -1021,6 +1021,7 @@ public class WardrobeManager : MonoBehaviour
 
                 return;
             }
+            uid = currentSelectedAvatarData.metadata["accessory"].ToString();
         }
 
         int nativeCounter = 0;
