@@ -90,6 +90,7 @@ public class tokenBalanceUIUpdater : MonoBehaviour
 	{
 		initialNumber = currentNumber;
 		desiredNumber = value;
+		UpdateBalance = true;
 	}
 
 	void Update()
