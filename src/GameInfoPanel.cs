@@ -38,7 +38,7 @@ public class GameInfoPanel : PoolGame.UI.Home.HomeMenuPanel
     private void OnEnable() 
     {
 
-        IsAlreadyDownloadedImage.SetActive(IsAlreadyDownloaded && IsAlreadyDownloadedImage != null) ;
+        if (IsAlreadyDownloadedImage != null) IsAlreadyDownloadedImage.SetActive(IsAlreadyDownloaded);
 
         DownloadingPanel.SetActive(false);
     }
