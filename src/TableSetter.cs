@@ -28,7 +28,7 @@ public class TableSetter : MonoBehaviour
             colors = SavedColor.Split(',');
             for (int i = 0; i < 4; i++)
             {
-                s_color[i] = float.Parse(colors[i]);
+                s_color[i] = float.Parse(colors[i], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             Debug.Log(s_color);
