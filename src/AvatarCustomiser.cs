@@ -141,7 +141,7 @@ public class AvatarCustomiser : MonoBehaviour
         string upperApparelName = FindCorrespondingApparel(0, AvatarManager.instance.FindCorrespondingUpperApparel(avatarData["upper_clothing"].ToString(), cc, false));
         string lowerApparelName = FindCorrespondingApparel(1, AvatarManager.instance.FindCorrespondingLowerApparel(avatarData["lower_clothing"].ToString(), cc, false));
         string footwearApparelName = FindCorrespondingApparel(2, AvatarManager.instance.FindCorrespondingFootwearApparel(avatarData["footwear"].ToString(), cc, false));
-        string accessoryName = FindCorrespondingApparel(3, AvatarManager.instance.FindCorrespondingAccessoryApparel(avatarData["accessory"].ToString(), cc, false));
+        string accessoryName = FindCorrespondingApparel(3, AvatarManager.instance.FindCorrespondingAccessoryApparel(avatarData["accessory"]?.ToString() ?? "", cc, false));
 
         attributes = new List<Attribute>()
         {
