@@ -69,36 +69,36 @@ public class Blackjack : CasinoGameMode
 		base.StartGame();
 		if (!gameIsActive)
 		{
-			((MonoBehaviour)this).StartCoroutine(CasinoManager.instance.ActivateGameplayControls(this));
+			StartCoroutine(CasinoManager.instance.ActivateGameplayControls(this));
 		}
 		if (CasinoManager.instance.currentWallet >= playFee)
 		{
-			Button component = ((Component)blackjackChoiceUI.transform.Find("Hit Button")).GetComponent<Button>();
-			component.onClick.RemoveAllListeners();
-			component.onClick.AddListener(TriggerHitMe);
-			Button component2 = ((Component)blackjackChoiceUI.transform.Find("Stick Button")).GetComponent<Button>();
-			component2.onClick.RemoveAllListeners();
-			component2.onClick.AddListener(TriggerStick);
+			Button hitButton = blackjackChoiceUI.transform.Find("Hit Button").GetComponent<Button>();
+			hitButton.onClick.RemoveAllListeners();
+			hitButton.onClick.AddListener(TriggerHitMe);
+			Button stickButton = blackjackChoiceUI.transform.Find("Stick Button").GetComponent<Button>();
+			stickButton.onClick.RemoveAllListeners();
+			stickButton.onClick.AddListener(TriggerStick);
 		}
 		else
 		{
-			((TMP_Text)((Component)blackjackChoiceUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "YOU DO NOT HAVE THE FUNDS TO PLAY AT THIS TABLE.";
-			((Component)blackjackChoiceUI.transform.Find("Hit Button")).GetComponent<Button>().onClick.RemoveAllListeners();
-			((Component)blackjackChoiceUI.transform.Find("Stick Button")).GetComponent<Button>().onClick.RemoveAllListeners();
+			blackjackChoiceUI.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "YOU DO NOT HAVE THE FUNDS TO PLAY AT THIS TABLE.";
+			blackjackChoiceUI.transform.Find("Hit Button").GetComponent<Button>().onClick.RemoveAllListeners();
+			blackjackChoiceUI.transform.Find("Stick Button").GetComponent<Button>().onClick.RemoveAllListeners();
 		}
-		Button component3 = blackjackBackUI.GetComponent<Button>();
-		component3.onClick.RemoveAllListeners();
-		component3.onClick.AddListener(CasinoManagerDeactivateTrigger);
-		Button component4 = ((Component)confirmWagerUI.transform.Find("Yes Button")).GetComponent<Button>();
-		component4.onClick.RemoveAllListeners();
-		Button component5 = ((Component)confirmWagerUI.transform.Find("No Button")).GetComponent<Button>();
-		component5.onClick.RemoveAllListeners();
-		component5.onClick.AddListener(DeclineConfirm);
-		Button component6 = ((Component)winLossPanel.transform.Find("Continue Button")).GetComponent<Button>();
-		component6.onClick.RemoveAllListeners();
-		component6.onClick.AddListener(PlayAgain);
-		cardPosition = ((Component)this).transform.Find("Positions/CardPosition");
-		cardDrawPosition = ((Component)this).transform.Find("CardStack/TopCardPositionHolder");
+		Button backButton = blackjackBackUI.GetComponent<Button>();
+		backButton.onClick.RemoveAllListeners();
+		backButton.onClick.AddListener(CasinoManagerDeactivateTrigger);
+		Button yesButton = confirmWagerUI.transform.Find("Yes Button").GetComponent<Button>();
+		yesButton.onClick.RemoveAllListeners();
+		Button noButton = confirmWagerUI.transform.Find("No Button").GetComponent<Button>();
+		noButton.onClick.RemoveAllListeners();
+		noButton.onClick.AddListener(DeclineConfirm);
+		Button continueButton = winLossPanel.transform.Find("Continue Button").GetComponent<Button>();
+		continueButton.onClick.RemoveAllListeners();
+		continueButton.onClick.AddListener(PlayAgain);
+		cardPosition = transform.Find("Positions/CardPosition");
+		cardDrawPosition = transform.Find("CardStack/TopCardPositionHolder");
 		LoadPresetCardListJSON();
 		if (currentListIndex >= presetCardListObj.Count)
 		{
@@ -110,14 +110,14 @@ public class Blackjack : CasinoGameMode
 
 	private void PlayAgain()
 	{
-		if ((UnityEngine.Object)currentPlayerCard != (UnityEngine.Object)null)
+		if (currentPlayerCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentPlayerCard).gameObject);
+			UnityEngine.Object.Destroy(currentPlayerCard.gameObject);
 			currentPlayerCard = null;
 		}
-		if ((UnityEngine.Object)currentTopCard != (UnityEngine.Object)null)
+		if (currentTopCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentTopCard).gameObject);
+			UnityEngine.Object.Destroy(currentTopCard.gameObject);
 			currentTopCard = null;
 		}
 		winLossPanel.SetActive(value: false);
@@ -129,19 +129,19 @@ public class Blackjack : CasinoGameMode
 
 	private void EnableStickButton()
 	{
-		((Behaviour)((Component)blackjackChoiceUI.transform.Find("Stick Button")).GetComponent<Button>()).enabled = true;
-		((Component)blackjackChoiceUI.transform.Find("Stick Button/Disabled Sprite")).gameObject.SetActive(value: false);
+		blackjackChoiceUI.transform.Find("Stick Button").GetComponent<Button>().enabled = true;
+		blackjackChoiceUI.transform.Find("Stick Button/Disabled Sprite").gameObject.SetActive(value: false);
 	}
 
 	private void DisableStickButton()
 	{
-		((Behaviour)((Component)blackjackChoiceUI.transform.Find("Stick Button")).GetComponent<Button>()).enabled = false;
-		((Component)blackjackChoiceUI.transform.Find("Stick Button/Disabled Sprite")).gameObject.SetActive(value: true);
+		blackjackChoiceUI.transform.Find("Stick Button").GetComponent<Button>().enabled = false;
+		blackjackChoiceUI.transform.Find("Stick Button/Disabled Sprite").gameObject.SetActive(value: true);
 	}
 
 	private void CasinoManagerDeactivateTrigger()
 	{
-		((MonoBehaviour)this).StartCoroutine(CasinoManager.instance.DeactivateGameplayControls(this));
+		StartCoroutine(CasinoManager.instance.DeactivateGameplayControls(this));
 	}
 
 	private void DeclineConfirm()
@@ -152,33 +152,33 @@ public class Blackjack : CasinoGameMode
 
 	private void TriggerHitMe()
 	{
-		((TMP_Text)((Component)confirmWagerUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "You choose to (HIT) with a hand of (" + currentHand + ")";
+		confirmWagerUI.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "You choose to (HIT) with a hand of (" + currentHand + ")";
 		if (gameIsActive)
 		{
-			TextMeshProUGUI component = ((Component)confirmWagerUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>();
-			((TMP_Text)component).text = ((TMP_Text)component).text + "\nYou will wager (" + playFee + " $RALVOTIX)";
+			TextMeshProUGUI messageText = confirmWagerUI.transform.Find("MessageText").GetComponent<TextMeshProUGUI>();
+			messageText.text = messageText.text + "\nYou will wager (" + playFee + " $RALVOTIX)";
 		}
 		blackjackChoiceUI.SetActive(value: false);
-		Button component2 = ((Component)confirmWagerUI.transform.Find("Yes Button")).GetComponent<Button>();
-		component2.onClick.RemoveAllListeners();
-		component2.onClick.AddListener(PlaceBet);
-		component2.onClick.AddListener(TriggerDrawPlayerCard);
+		Button yesButton = confirmWagerUI.transform.Find("Yes Button").GetComponent<Button>();
+		yesButton.onClick.RemoveAllListeners();
+		yesButton.onClick.AddListener(PlaceBet);
+		yesButton.onClick.AddListener(TriggerDrawPlayerCard);
 		DisplayConfirmWagerPanel();
 		gameIsActive = true;
 	}
 
 	private void TriggerStick()
 	{
-		((TMP_Text)((Component)confirmWagerUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "You choose to (STICK) with a hand of (" + currentHand + ")";
+		confirmWagerUI.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "You choose to (STICK) with a hand of (" + currentHand + ")";
 		if (gameIsActive)
 		{
-			TextMeshProUGUI component = ((Component)confirmWagerUI.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>();
-			((TMP_Text)component).text = ((TMP_Text)component).text + "\nYou will wager  (" + playFee + " $RALVOTIX)";
+			TextMeshProUGUI messageText = confirmWagerUI.transform.Find("MessageText").GetComponent<TextMeshProUGUI>();
+			messageText.text = messageText.text + "\nYou will wager  (" + playFee + " $RALVOTIX)";
 		}
 		blackjackChoiceUI.SetActive(value: false);
-		Button component2 = ((Component)confirmWagerUI.transform.Find("Yes Button")).GetComponent<Button>();
-		component2.onClick.RemoveAllListeners();
-		component2.onClick.AddListener(CheckCardWin);
+		Button yesButton = confirmWagerUI.transform.Find("Yes Button").GetComponent<Button>();
+		yesButton.onClick.RemoveAllListeners();
+		yesButton.onClick.AddListener(CheckCardWin);
 		DisplayConfirmWagerPanel();
 		gameIsActive = true;
 	}
@@ -189,7 +189,7 @@ public class Blackjack : CasinoGameMode
 		{
 			CasinoManager.instance.prevWallet = CasinoManager.instance.currentWallet;
 			CasinoManager.instance.currentWallet -= playFee;
-			CasinoManager.instance.winAmount = (float)(-playFee);
+			CasinoManager.instance.winAmount = -playFee;
 			UpdateCurrentWallet();
 			betPlaced = true;
 		}
@@ -197,31 +197,31 @@ public class Blackjack : CasinoGameMode
 
 	private void DrawTopCard()
 	{
-		if ((UnityEngine.Object)currentTopCard != (UnityEngine.Object)null)
+		if (currentTopCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentTopCard).gameObject);
+			UnityEngine.Object.Destroy(currentTopCard.gameObject);
 			currentTopCard = null;
 		}
-		((MonoBehaviour)this).StartCoroutine(UpdatePrevCards());
-		GameObject val = UnityEngine.Object.Instantiate<GameObject>(presetCardListObj[currentListIndex], ((Component)this).transform.Find("Cards"));
-		val.transform.position = cardPosition.position;
-		currentTopCard = val.GetComponent<CasinoPlayingCard>();
-		currentCardSymbol = val.GetComponent<CasinoPlayingCard>().CardNumber;
+		StartCoroutine(UpdatePrevCards());
+		GameObject card = UnityEngine.Object.Instantiate<GameObject>(presetCardListObj[currentListIndex], transform.Find("Cards"));
+		card.transform.position = cardPosition.position;
+		currentTopCard = card.GetComponent<CasinoPlayingCard>();
+		currentCardSymbol = card.GetComponent<CasinoPlayingCard>().CardNumber;
 		cardsInHand.Add(currentTopCard.CardNumber);
 		SetOddsText(currentTopCard);
 		SetWagerAmountText();
-		currentHand += ((BlackjackPlayingCard)val.GetComponent(typeof(BlackjackPlayingCard))).priority;
-		((TMP_Text)currentHandText).text = "CURRENT HAND\n" + currentHand;
+		currentHand += card.GetComponent<BlackjackPlayingCard>().priority;
+		currentHandText.text = "CURRENT HAND\n" + currentHand;
 	}
 
 	private IEnumerator UpdatePrevCards()
 	{
-		((MonoBehaviour)this).StartCoroutine(ClearPrevCards());
+		StartCoroutine(ClearPrevCards());
 		List<CasinoPlayingCard.CardNumbers> tmpCardsInHand = new List<CasinoPlayingCard.CardNumbers>(cardsInHand);
 		tmpCardsInHand.Reverse();
 		for (int i = 1; i < tmpCardsInHand.Count; i++)
 		{
-			yield return (object)new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(0.1f);
 			GameObject prevCardObj = null;
 			foreach (GameObject allBlackjackCardPrefab in CasinoManager.instance.allBlackjackCardPrefabs)
 			{
@@ -230,8 +230,8 @@ public class Blackjack : CasinoGameMode
 					prevCardObj = allBlackjackCardPrefab;
 				}
 			}
-			GameObject prevCard = UnityEngine.Object.Instantiate<GameObject>(prevCardObj, ((Component)prevCardPositions[i]).transform);
-			prevCard.transform.position = ((Component)prevCardPositions[i - 1]).transform.position;
+			GameObject prevCard = UnityEngine.Object.Instantiate<GameObject>(prevCardObj, prevCardPositions[i].transform);
+			prevCard.transform.position = prevCardPositions[i - 1].transform.position;
 			prevCard.transform.localEulerAngles = Vector3.zero;
 		}
 	}
@@ -242,10 +242,10 @@ public class Blackjack : CasinoGameMode
 		{
 			if (prevCardPosition.childCount > 1)
 			{
-				yield return (object)new WaitForSeconds(0.1f);
+				yield return new WaitForSeconds(0.1f);
 				if (prevCardPosition.childCount > 1)
 				{
-					UnityEngine.Object.Destroy((UnityEngine.Object)(object)((Component)prevCardPosition.GetChild(1)).gameObject);
+					UnityEngine.Object.Destroy(prevCardPosition.GetChild(1).gameObject);
 				}
 			}
 		}
@@ -253,49 +253,49 @@ public class Blackjack : CasinoGameMode
 
 	private void SetOddsText(CasinoPlayingCard newCard)
 	{
-		float num = 0f;
+		float stickingPays = 0f;
 		if (currentHand == 16)
 		{
-			num = 1f;
+			stickingPays = 1f;
 		}
 		else if (currentHand == 17)
 		{
-			num = 10f;
+			stickingPays = 10f;
 		}
 		else if (currentHand == 18)
 		{
-			num = 50f;
+			stickingPays = 50f;
 		}
 		else if (currentHand == 19)
 		{
-			num = 100f;
+			stickingPays = 100f;
 		}
 		else if (currentHand == 20)
 		{
-			num = 200f;
+			stickingPays = 200f;
 		}
 		else if (currentHand == 21)
 		{
-			num = 300f;
+			stickingPays = 300f;
 		}
-		((TMP_Text)stickingPaysText).text = "STICKING PAYS\n" + num + " RALVOTIX";
+		stickingPaysText.text = "STICKING PAYS\n" + stickingPays + " RALVOTIX";
 	}
 
 	private void SetWagerAmountText()
 	{
-		((TMP_Text)wagerAmountText).text = "WAGER AMOUNT: " + playFee + " $RALVOTIX";
+		wagerAmountText.text = "WAGER AMOUNT: " + playFee + " $RALVOTIX";
 	}
 
 	private void TriggerDrawPlayerCard()
 	{
-		((MonoBehaviour)this).StartCoroutine(DrawPlayerCard());
+		StartCoroutine(DrawPlayerCard());
 	}
 
 	private IEnumerator DrawPlayerCard()
 	{
-		if ((UnityEngine.Object)currentPlayerCard != (UnityEngine.Object)null)
+		if (currentPlayerCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentPlayerCard).gameObject);
+			UnityEngine.Object.Destroy(currentPlayerCard.gameObject);
 			currentPlayerCard = null;
 		}
 		currentListIndex++;
@@ -304,21 +304,21 @@ public class Blackjack : CasinoGameMode
 		{
 			currentListIndex = 0;
 		}
-		GameObject Card = UnityEngine.Object.Instantiate<GameObject>(presetCardListObj[currentListIndex], ((Component)this).transform.Find("Cards"));
+		GameObject Card = UnityEngine.Object.Instantiate<GameObject>(presetCardListObj[currentListIndex], transform.Find("Cards"));
 		currentPlayerCard = Card.GetComponent<CasinoPlayingCard>();
 		Card.transform.position = cardDrawPosition.position;
 		Card.transform.rotation = cardDrawPosition.rotation;
 		cardsInHand.Add(currentPlayerCard.CardNumber);
 		confirmWagerUI.SetActive(value: false);
-		if ((UnityEngine.Object)currentTopCard != (UnityEngine.Object)null)
+		if (currentTopCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentTopCard).gameObject);
+			UnityEngine.Object.Destroy(currentTopCard.gameObject);
 		}
-		((MonoBehaviour)this).StartCoroutine(UpdatePrevCards());
+		StartCoroutine(UpdatePrevCards());
 		isCardInPosition = false;
-		yield return (object)new WaitUntil((Func<bool>)(() => isCardInPosition));
-		currentHand += ((BlackjackPlayingCard)Card.GetComponent(typeof(BlackjackPlayingCard))).priority;
-		((TMP_Text)currentHandText).text = "CURRENT HAND\n" + currentHand;
+		yield return new WaitUntil(() => isCardInPosition);
+		currentHand += Card.GetComponent<BlackjackPlayingCard>().priority;
+		currentHandText.text = "CURRENT HAND\n" + currentHand;
 		if (currentHand == 21)
 		{
 			CheckCardWin();
@@ -334,53 +334,53 @@ public class Blackjack : CasinoGameMode
 	{
 		if (currentHand >= 16 && currentHand <= 21)
 		{
-			float num = 0f;
+			float profit = 0f;
 			if (currentHand == 16)
 			{
-				num = 1f;
+				profit = 1f;
 			}
 			else if (currentHand == 17)
 			{
-				num = 10f;
+				profit = 10f;
 			}
 			else if (currentHand == 18)
 			{
-				num = 50f;
+				profit = 50f;
 			}
 			else if (currentHand == 19)
 			{
-				num = 100f;
+				profit = 100f;
 			}
 			else if (currentHand == 20)
 			{
-				num = 200f;
+				profit = 200f;
 			}
 			else if (currentHand == 21)
 			{
-				num = 300f;
+				profit = 300f;
 			}
 			if (currentHand == 21)
 			{
 				if (cardsInHand.Count == 2)
 				{
-					((TMP_Text)((Component)winLossPanel.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "BLACKJACK! YOU PROFITED " + num + " $RALVOTIX!";
+					winLossPanel.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "BLACKJACK! YOU PROFITED " + profit + " $RALVOTIX!";
 				}
 				else
 				{
-					((TMP_Text)((Component)winLossPanel.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "21! YOU PROFITED " + num + " $RALVOTIX!";
+					winLossPanel.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "21! YOU PROFITED " + profit + " $RALVOTIX!";
 				}
 			}
 			else
 			{
-				((TMP_Text)((Component)winLossPanel.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "YOU WIN! YOU PROFITED " + num + " $RALVOTIX!";
+				winLossPanel.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "YOU WIN! YOU PROFITED " + profit + " $RALVOTIX!";
 			}
-			CasinoManager.instance.winAmount = (float)playFee + num;
+			CasinoManager.instance.winAmount = playFee + profit;
 			CasinoManager.instance.prevWallet = CasinoManager.instance.currentWallet;
 			CasinoManager.instance.currentWallet += CasinoManager.instance.winAmount;
 			UpdateCurrentWallet();
 			IncrementWinStreak();
 			confirmWagerUI.SetActive(value: false);
-			((MonoBehaviour)this).StartCoroutine(EnableWinLossContinueButton());
+			StartCoroutine(EnableWinLossContinueButton());
 		}
 	}
 
@@ -389,44 +389,44 @@ public class Blackjack : CasinoGameMode
 		confirmWagerUI.SetActive(value: false);
 		if (currentHand > 21)
 		{
-			int num = 0;
-			int num2 = 0;
-			bool flag = false;
+			int cardsCounted = 0;
+			int aceCount = 0;
+			bool hasAce = false;
 			foreach (CasinoPlayingCard.CardNumbers item in cardsInHand)
 			{
 				if (item == CasinoPlayingCard.CardNumbers.Ace)
 				{
-					num2++;
-					flag = true;
+					aceCount++;
+					hasAce = true;
 				}
-				num++;
-				if (num >= cardsInHand.Count)
+				cardsCounted++;
+				if (cardsCounted >= cardsInHand.Count)
 				{
 					break;
 				}
 			}
-			bool flag2 = false;
-			if (flag)
+			bool aceTrimmed = false;
+			if (hasAce)
 			{
-				if (!trimmedAce1 && num2 >= 1)
+				if (!trimmedAce1 && aceCount >= 1)
 				{
 					currentHand -= 10;
 					trimmedAce1 = true;
-					flag2 = true;
+					aceTrimmed = true;
 				}
-				else if (!trimmedAce2 && num2 >= 2)
+				else if (!trimmedAce2 && aceCount >= 2)
 				{
 					if (!trimmedAce1)
 					{
 						currentHand -= 10;
 						trimmedAce1 = true;
-						flag2 = true;
+						aceTrimmed = true;
 					}
 					else
 					{
 						currentHand -= 10;
 						trimmedAce2 = true;
-						flag2 = true;
+						aceTrimmed = true;
 					}
 					if (currentHand <= 0)
 					{
@@ -434,13 +434,13 @@ public class Blackjack : CasinoGameMode
 						trimmedAce2 = false;
 					}
 				}
-				else if (trimmedAce1 && trimmedAce2 && extraTrimmedAces < num2 - 2)
+				else if (trimmedAce1 && trimmedAce2 && extraTrimmedAces < aceCount - 2)
 				{
 					currentHand -= 10;
 					extraTrimmedAces++;
-					flag2 = true;
+					aceTrimmed = true;
 				}
-				if (flag2)
+				if (aceTrimmed)
 				{
 					if (currentHand == 21)
 					{
@@ -448,16 +448,16 @@ public class Blackjack : CasinoGameMode
 					}
 					else
 					{
-						((TMP_Text)currentHandText).text = "CURRENT HAND\n" + currentHand;
+						currentHandText.text = "CURRENT HAND\n" + currentHand;
 						blackjackChoiceUI.SetActive(value: true);
 					}
 					return;
 				}
 			}
-			((TMP_Text)((Component)winLossPanel.transform.Find("MessageText")).GetComponent<TextMeshProUGUI>()).text = "YOU BUST! NICE TRY...";
+			winLossPanel.transform.Find("MessageText").GetComponent<TextMeshProUGUI>().text = "YOU BUST! NICE TRY...";
 			ResetWinStreak();
 			ResetGameMode();
-			((MonoBehaviour)this).StartCoroutine(EnableWinLossContinueButton());
+			StartCoroutine(EnableWinLossContinueButton());
 		}
 		else
 		{
@@ -476,9 +476,9 @@ public class Blackjack : CasinoGameMode
 	private IEnumerator EnableWinLossContinueButton()
 	{
 		DisplayWinLossPanel();
-		((Component)winLossPanel.transform.Find("Continue Button")).gameObject.SetActive(false);
-		yield return (object)new WaitForSeconds(2f);
-		((Component)winLossPanel.transform.Find("Continue Button")).gameObject.SetActive(true);
+		winLossPanel.transform.Find("Continue Button").gameObject.SetActive(false);
+		yield return new WaitForSeconds(2f);
+		winLossPanel.transform.Find("Continue Button").gameObject.SetActive(true);
 	}
 
 	private void SetPresetCardList()
@@ -564,49 +564,49 @@ public class Blackjack : CasinoGameMode
 	public void LoadPresetCardListJSON()
 	{
 		currentListIndex = PlayerPrefs.GetInt("BlackjackListIndex");
-		string text = Application.persistentDataPath + "/Casino/Blackjack/";
-		if (!Directory.Exists(text))
+		string folder = Application.persistentDataPath + "/Casino/Blackjack/";
+		if (!Directory.Exists(folder))
 		{
 			SetPresetCardList();
 			SavePresetCardListJSON();
 		}
-		if (File.ReadAllText(text + "PresetCardList.txt") != "")
+		if (File.ReadAllText(folder + "PresetCardList.txt") != "")
 		{
 			presetCardList = new JObject();
-			string text2 = File.ReadAllText(text + "PresetCardList.txt");
-			presetCardList = JObject.Parse(text2);
+			string savedList = File.ReadAllText(folder + "PresetCardList.txt");
+			presetCardList = JObject.Parse(savedList);
 		}
 		GetPresetCardListObjs();
 	}
 
 	public void SavePresetCardListJSON()
 	{
-		string text = Application.persistentDataPath + "/Casino/Blackjack/";
-		if (!Directory.Exists(text))
+		string folder = Application.persistentDataPath + "/Casino/Blackjack/";
+		if (!Directory.Exists(folder))
 		{
-			Directory.CreateDirectory(text);
+			Directory.CreateDirectory(folder);
 		}
-		string text2 = text + "PresetCardList.txt";
-		File.WriteAllText(text2, ((object)presetCardList).ToString());
+		string file = folder + "PresetCardList.txt";
+		File.WriteAllText(file, presetCardList.ToString());
 	}
 
 	public override void ResetGameMode()
 	{
 		base.ResetGameMode();
-		if ((UnityEngine.Object)currentPlayerCard != (UnityEngine.Object)null)
+		if (currentPlayerCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentPlayerCard).gameObject);
+			UnityEngine.Object.Destroy(currentPlayerCard.gameObject);
 		}
 		currentPlayerCard = null;
-		if ((UnityEngine.Object)currentTopCard != (UnityEngine.Object)null)
+		if (currentTopCard != null)
 		{
-			UnityEngine.Object.Destroy(((Component)currentTopCard).gameObject);
+			UnityEngine.Object.Destroy(currentTopCard.gameObject);
 		}
 		currentTopCard = null;
 		currentHand = 0;
-		((TMP_Text)stickingPaysText).text = "STICKING PAYS\n0 RALVOTIX";
-		((TMP_Text)currentHandText).text = "CURRENT HAND\n0";
-		((MonoBehaviour)this).StartCoroutine(ClearPrevCards());
+		stickingPaysText.text = "STICKING PAYS\n0 RALVOTIX";
+		currentHandText.text = "CURRENT HAND\n0";
+		StartCoroutine(ClearPrevCards());
 		cardsInHand.Clear();
 		currentListIndex++;
 		PlayerPrefs.SetInt("BlackjackListIndex", currentListIndex);
