@@ -70,7 +70,7 @@ public abstract class CasinoGameMode : MonoBehaviour
 	public void IncrementWinStreak()
 	{
 		CasinoManager.instance.IncrementWinStreak(winStreakText, this);
-		((TMP_Text)winStreakText).text = "STREAK: " + GetWinStreak();
+		winStreakText.text = "STREAK: " + GetWinStreak();
 	}
 
 	public void UpdateCurrentWallet()
@@ -82,9 +82,9 @@ public abstract class CasinoGameMode : MonoBehaviour
 	{
 		Vector3 position = Vector3.Lerp(currentPlayerCard.position, cardPosition.position, Time.deltaTime * transitionSpeed);
 		Quaternion rotation = Quaternion.Slerp(currentPlayerCard.rotation, cardPosition.rotation, Time.deltaTime * transitionSpeed * 1.25f);
-		((Component)currentPlayerCard).transform.SetPositionAndRotation(position, rotation);
+		currentPlayerCard.transform.SetPositionAndRotation(position, rotation);
 		bool result = false;
-		if (Vector3.Distance(((Component)currentPlayerCard).transform.position, cardPosition.position) < 0.005f)
+		if (Vector3.Distance(currentPlayerCard.transform.position, cardPosition.position) < 0.005f)
 		{
 			currentPlayerCard.position = cardPosition.position;
 			currentPlayerCard.rotation = cardPosition.rotation;

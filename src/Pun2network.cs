@@ -545,7 +545,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         if (SettingsSetter.isVersusXPFP == false)
             photonView.RPC("SendAvatarPFPName", opponentPlayer,
-            ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+            InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
 
         photonView.RPC("OnTournamentOpponentReadyToPlay", opponentPlayer,
             NetworkManager.PlayerToString(NetworkManager.mainPlayer));
@@ -576,7 +576,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
             }
 
             if (SettingsSetter.isVersusXPFP == false)
-                photonView.RPC("SendAvatarPFPName", opponentPlayer, ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                photonView.RPC("SendAvatarPFPName", opponentPlayer, InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
             photonView.RPC("OnOpponenReadToPlay", opponentPlayer, NetworkManager.PlayerToString(NetworkManager.mainPlayer), PoolGameNetworkAdapter.is3DGraphics);
         }
 
@@ -647,7 +647,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
                 if (SettingsSetter.isVersusXPFP == false)
                 {
                     photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                        ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                        InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
                 }
 
                 photonView.RPC("SendCueName", opponentPlayer, InventoryManager.Instance.CurrentNFTCue.title);
@@ -794,7 +794,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
         try
         {
             if (InventoryManager.Instance.CurrentAvatar != null)
-                roomProps.Add("avatarpfpname", ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                roomProps.Add("avatarpfpname", InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
             else
                 roomProps.Add("avatarpfpname", "");
         }
@@ -1287,7 +1287,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         if (SettingsSetter.isVersusXPFP == false)
             photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
 
         await IEnumeratorAwaitExtensions.GetAwaiter(OpponentManager.Instance.AddOppenent(opponentPlayer.NickName));
 
@@ -1336,7 +1336,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
             photonView.RPC("SendCueName", opponentPlayer, InventoryManager.Instance.CurrentNFTCue.title);
             if (SettingsSetter.isVersusXPFP == false)
                 photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                    ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                    InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
         }
         
         await IEnumeratorAwaitExtensions.GetAwaiter(OpponentManager.Instance.AddOppenent(opponentPlayer.NickName));
@@ -1430,7 +1430,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         if (SettingsSetter.isVersusXPFP == false)
             photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
         
         if (InventoryManager.Instance.CurrentNFTCue != null)
         {
@@ -1460,7 +1460,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         if (SettingsSetter.isVersusXPFP == false)
             photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
 
         if (InventoryManager.Instance.CurrentNFTCue != null)
         {
@@ -1570,7 +1570,7 @@ public class Pun2network : NetworkEngine, AightBallPoolMessenger, IPunObservable
 
         if (SettingsSetter.isVersusXPFP == false && InventoryManager.Instance.CurrentAvatar != null)
             photonView.RPC("SendAvatarPFPName", opponentPlayer,
-                ((object)InventoryManager.Instance.CurrentAvatar.metadata["image_url"]).ToString());
+                InventoryManager.Instance.CurrentAvatar.metadata["image_url"].ToString());
         if (InventoryManager.Instance.CurrentNFTCue != null)
             photonView.RPC("SendCueName", opponentPlayer, InventoryManager.Instance.CurrentNFTCue.title);
 
