@@ -27,7 +27,7 @@ namespace Host
         /// of its flat collider on the ground, and the width of a Par 3 hole's cup ring.</summary>
         const float Yard = 0.9144f, RingWidth = 16f, RingDepth = 0.1f, CupWidth = 10f;
 
-        /// <summary>Home's golf objects on the persistent canvas: the results panel (J30) and its loading overlay.</summary>
+        /// <summary>Home's golf objects on the persistent canvas: the results panel and its loading overlay.</summary>
         static partial void HomeGolf(Transform ui, Transform menu, Transform canvas)
         {
             foreach (var layer in new[] { "Ball", "InTheHole", "BallInHole", "InTheMoney", "Mask", "SeeThrough" }) Layer(layer);

@@ -23,7 +23,7 @@ namespace Host
             return i;
         }
 
-        /// <summary>The results' loading overlay on the persistent canvas (J30), made once for golf and pool.</summary>
+        /// <summary>The results' loading overlay on the persistent canvas, made once for golf and pool.</summary>
         static void LoadingResultPanel(Transform canvas)
         {
             if (canvas.Find("LoadingResultPanel")) return;

@@ -16,7 +16,7 @@ namespace Host
             Set(network, "JoinTournamentRoom", network.gameObject.AddComponent<JoinTournament>());
         }
 
-        /// <summary>The table's tournament end panel (J24): EndGamePanel finds it by its path, "UI/MainCanvas/TournamentEndGamePanel",
+        /// <summary>The table's tournament end panel: EndGamePanel finds it by its path, "UI/MainCanvas/TournamentEndGamePanel",
         /// so it stands active, its texts blank until a round ends.</summary>
         static void PoolTournamentEnd()
         {
@@ -24,7 +24,7 @@ namespace Host
             Make<TournamentEndGamePanel>("TournamentEndGamePanel", main.transform);
         }
 
-        /// <summary>The pool rooms' tournament panels (J24): the list the launcher's Tournament portal opens, a tournament's
+        /// <summary>The pool rooms' tournament panels: the list the launcher's Tournament portal opens, a tournament's
         /// details with the paid join, the lobby's live entrant list, the wait panel and the 8-4-2-1 roster; and the
         /// TournamentManager the list reads (the room is loaded after login, so its Awake finds the profile and Firestore).</summary>
         static void PoolTournaments(Transform ui, PoolGame.UI.HomeMenuController menu, PoolGame.UI.UIController controller)
