@@ -251,7 +251,9 @@ public class AuthManager : MonoBehaviour
         // with the server instead.
         if (playerManuallySignedIn)
         {
-            yield return new WaitUntil(() => manualSignInCompleted);
+            // A refused backend login signs the user out again, which ends this wait without a login.
+            yield return new WaitUntil(() => manualSignInCompleted || auth.CurrentUser == null);
+            if (!manualSignInCompleted) yield break;
             playerManuallySignedIn = false;
             manualSignInCompleted = false;
         }
@@ -455,7 +457,10 @@ public class AuthManager : MonoBehaviour
             }
             else
             {
+                // The error is already on the login label; the sign-out brings back the login
+                // screen and ends LogIn's wait.
                 manualSignInCompleted = false;
+                auth.SignOut();
             }
             
         }
@@ -576,7 +581,7 @@ public class AuthManager : MonoBehaviour
         signUpEmail = _email;
         signUpPassword = _password;
         signUpUsername = _userName;
-        // Blocks double submission. In the code shown it is re-enabled only on the success path.
+        // Blocks double submission until SignUp ends, whether the account was made or not.
         createAccountButton.GetComponent<Button>().interactable = false;
         StartCoroutine(DisplaySignUpMessage("Creating your account! Please wait!"));
         // Set only once the form has passed its checks, so a refused form never blocks the next
@@ -675,6 +680,10 @@ public class AuthManager : MonoBehaviour
             }
 
         }
+
+        // After a failure too, auth state changes count again and the form can be sent again.
+        isCreatingAccount = false;
+        createAccountButton.GetComponent<Button>().interactable = true;
     }
 
     private string GetDateOfBirth()

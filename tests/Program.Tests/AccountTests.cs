@@ -57,6 +57,10 @@ namespace Program.Tests
             Play($"click {Up}ShowPassword");
             Assert.Contains(Up + "Password: Secret123x\n", Screen());
             Play($"click {Up}BackButton");
+            // An address with a space passes the form's check but Firebase refuses it; the form can be sent again.
+            SignUp(email.Replace("-", " "));
+            Assert.Contains(Up + "WarningBox/Warning: Your Versus-X account was not created.", Screen());
+            Play("wait 4", $"click {Up}BackButton");
             SignUp(email);
             Assert.Contains(Up + "WarningBox/Warning: Welcome to Versus-X!", Screen());
             Play("wait 5");
@@ -124,6 +128,9 @@ namespace Program.Tests
                 Play("wait 6", "click UI/LoadingPanel/DownloadAssetsPanel/DownloadButton", "wait 1", "click AuthManager/LogInScreen/SignInButton");
                 LogIn(email, "Secret123x");
                 Assert.Contains(In + "WarningBox/Warning: You’re logged in on too many devices.", Screen());
+                // The refused login signs out again: the start screen isn't left showing.
+                Assert.Null(AuthManager.Instance.auth.CurrentUser);
+                Assert.False(AuthManager.Instance.startScreen.activeSelf);
                 Game.Backend.SetDisabled(userId);
                 LogIn(email, "Secret123x");
                 Assert.Contains(In + "WarningBox/Warning: Your account has been disabled.", Screen());
