@@ -180,7 +180,7 @@ public class QuestManager : MonoBehaviour
         quest.GetComponent<QuestReward>().nftCollection = quest.questData.NFTCollection;
         quest.GetComponent<QuestReward>().nftType = quest.questData.NFTType;
         quest.GetComponent<QuestReward>().nftName = quest.questData.NFTName;
-        quest.GetComponent<QuestReward>().description = quest.questData.NFTName;
+        quest.GetComponent<QuestReward>().description = quest.questData.QuestReward;
         quest.GetComponent<QuestReward>().xpValue = quest.questData.QuestRewardXP;
 
         switch (quest.questData.QuestImage)

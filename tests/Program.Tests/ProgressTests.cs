@@ -37,6 +37,7 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains(Panel + "/QuestView/QuestCard(Clone)/QuestTitle: Arcade Champion", screen);
             Assert.Contains(Panel + "/QuestView/QuestCard(Clone)/StatusText: Not Started:", screen);
+            Assert.Contains(Panel + "/QuestView/QuestCard(Clone)/RewardDescription: 5000 XP", screen);
             // The arcade card's Play Now (its SELECT button's call) opens the pool hall with pool active.
             QuestUIManager.instance.allQuestCards[1].SelectQuestCard();
             Play("click " + Panel + "/PlayNowButton", "wait 5");
