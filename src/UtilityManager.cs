@@ -51,8 +51,13 @@ public class UtilityManager : MonoBehaviour
             //Pulled from inventory
             AvatarDataNFT avatarUsed = ReturnAvatarWithSkillBoost();
 
+            // avatarUsed is null when no avatar has a boost left, as when an earlier popup claimed it.
+            if (avatarUsed == null)
+            {
+                noti.ForceCloseNotification();
+                return;
+            }
 
-            // avatarUsed is null when no avatar has a boost, which throws here.
             AccountProfile.instance.PlayerStats.SkillPoints += (int)avatarUsed.metadata["skill_boost"];
             AccountProfile.instance.SavePlayerStats(); 
             AccountProfile.instance.SavePlayerAttributes();

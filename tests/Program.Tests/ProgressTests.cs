@@ -193,12 +193,18 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains(popup + "PopupTitleText: Skill Boost", screen);
             Assert.Contains("PopupText:    Your Neon Fox Avatar has 3 points within their 'Skill Boost' Utility.", screen);
+            // Another visit to the hub before OK leaves a second popup for the same boost; its OK, after the first's, closes it.
+            EnterHub();
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3");
             // OK turns the boost into skill points and clears it on that avatar's NFT, so the next login finds none to grant.
             int points = AccountProfile.instance.PlayerStats.SkillPoints;
             Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)/OkButton");
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
             var wallet = Host.Game.Backend.FindAccount(AuthManager.Instance.User.UserId).Wallet;
             Assert.True(RealTime(() => Host.Game.Backend.NftsOf(wallet).Single(n => n.Name == "Neon Fox").Metadata.Contains("\"skill_boost\":0")));
+            Play("click PersistentUI/Canvas/NotificationManager/Notification(Clone)#2/OkButton");
+            Assert.True(RealTime(() => !Screen().Contains("Notification(Clone)")));
+            Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
             LogInAgain();
             Assert.Null(UtilityManager.instance.ReturnAvatarWithSkillBoost());
             Assert.Equal(points + 3, AccountProfile.instance.PlayerStats.SkillPoints);
