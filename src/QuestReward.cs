@@ -71,6 +71,12 @@ public class QuestReward : MonoBehaviour
             
             Debug.LogError("Updated Collections with new NFT: " + linkedQuest.questData.NFTName);
         }
+        else
+        {
+            // A failed mint leaves the reward to be claimed again.
+            linkedQuest.isClaimCompleted = false;
+            linkedQuest.Save();
+        }
     }
 
     private Sprite GetRewardImage(string collection, string type, string name)
