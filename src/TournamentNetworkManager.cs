@@ -170,24 +170,24 @@ public class TournamentNetworkManager : MonoBehaviourPunCallbacks
     {
         UIController.Instance.HomeMenuController.TournamentWaitPanel.OpenPanel();
 
-        // Leaves the room, then disconnects and reconnects, with fixed waits of 3 s and 5 s
-        // instead of waiting on connection callbacks.
+        // Leaves the room, then disconnects and reconnects, waiting until the client is
+        // disconnected and then until it is connected and ready for matchmaking.
         PhotonNetwork.LeaveRoom(true);
         NetworkManagement.NetworkManager.network.LeftRoom();
         PhotonNetwork.AutomaticallySyncScene = true;
         PhotonNetwork.Disconnect();
-        yield return new WaitForSeconds(3f);
+        yield return new WaitUntil(() => !PhotonNetwork.IsConnected);
         PhotonNetwork.ConnectUsingSettings();
-        yield return new WaitForSeconds(5f);
+        yield return new WaitUntil(() => PhotonNetwork.IsConnectedAndReady);
         var activeTournament = TournamentManager.instance.GetActiveTournament();
         var playerIndex = FindPlayerIndex(activeTournament);
 
         // Pairs by adjacent index: 0 plays 1, 2 plays 3. The even player creates the room and the
-        // odd one joins it. With an odd number of entrants, the last one reads past the end of the
-        // list.
+        // odd one joins it. With an odd number of entrants, the last one has no opponent ("") and
+        // creates its room all the same.
         if (playerIndex % 2 == 0)
         {
-            var opponentID = activeTournament.ActiveUsers[playerIndex + 1];
+            var opponentID = playerIndex + 1 < activeTournament.ActiveUsers.Count ? activeTournament.ActiveUsers[playerIndex + 1] : "";
             OpponentID = opponentID;
             SetRosterData(opponentID);
             CreateTournamentRoom.CreateRoom();
@@ -197,10 +197,14 @@ public class TournamentNetworkManager : MonoBehaviourPunCallbacks
         {
             var opponentID = activeTournament.ActiveUsers[playerIndex - 1];
             OpponentID = opponentID;
-            // The extra 2 s gives the even player time to create the room before the odd player
-            // tries to join.
-            yield return new WaitForSeconds(2f);
-            JoinTournamentRoom.JointTournamentRoom(opponentID);
+            // The join fails while the even player's room does not exist yet, so it is tried again
+            // every 2 s until the player is in the room.
+            while (!PhotonNetwork.InRoom)
+            {
+                yield return new WaitForSeconds(2f);
+                JoinTournamentRoom.JointTournamentRoom(opponentID);
+                yield return new WaitWhile(() => PhotonNetwork.NetworkClientState == ClientState.Joining);
+            }
 
         }
 

@@ -57,16 +57,19 @@ namespace Program.Tests
 
         /// <summary>When the cup starts, entrants pair by their place in the list: the first (ann) records the pairing and hosts a
         /// hidden room named after herself; bob's client joins it and, told its opponent, sends its player data: the match is
-        /// set up under the cup's id and the table loads.</summary>
+        /// set up under the cup's id and the table loads. A slow network delays her hosting until she is connected again.</summary>
         [Fact]
         public void AtTheStartTheFirstOfAPairHostsTheRoomTheSecondJoins()
         {
             JoinSpringCup(25m);
             RemoteEntrants("bob");
             Play("start Spring Cup");
+            PhotonNetwork.IsMessageQueueRunning = false; // a slow network: the server's answers come 10 s late
             Play("wait 1");
             Assert.Contains($"{UI}TournamentWaitPanel/Text: Waiting for your opponent", Screen());
             Play("wait 10");
+            PhotonNetwork.IsMessageQueueRunning = true;
+            Play("wait 1");
             Assert.True(PhotonNetwork.InRoom && PhotonNetwork.IsMasterClient && PhotonNetwork.CurrentRoom.Name == Ann && !PhotonNetwork.CurrentRoom.IsVisible, "ann hosts no hidden room of her own");
             var pairing = Await(Tournaments.Collection("Spring Cup Roster").Document(Ann + Id("bob")).GetSnapshotAsync()).ConvertTo<TournamentRosterData>();
             Assert.Equal((Id("bob"), "", false), (pairing.OpponentID, pairing.WinnerID, pairing.IsMatchStarted));
@@ -79,7 +82,7 @@ namespace Program.Tests
         }
 
         /// <summary>Without the fee in the wallet the server refuses the entry: nothing is paid, the player is in no tournament
-        /// and the lobby doesn't open.</summary>
+        /// and the lobby doesn't open. Once in, alone at the start, she has no opponent and hosts her room all the same.</summary>
         [Fact]
         public void TheEntryIsRefusedWithoutTheFee()
         {
@@ -92,6 +95,9 @@ namespace Program.Tests
             // Once the fee has arrived, the same panel's join button takes the entry.
             Play("receive RALVOTIX 10", $"click {UI}TournamentInfoPanel/joinButton", "wait 5");
             Assert.Contains(Ann, Host.Game.Backend.Entrants(7));
+            // Started with her alone, she has no opponent and hosts her room all the same.
+            Play("start Spring Cup", "wait 10");
+            Assert.True(PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.Name == Ann, "the unpaired entrant hosts no room");
         }
 
         /// <summary>Four entrants, counted in the lobby: ann plays bob, carl plays dave. Both play the frame with real strokes
