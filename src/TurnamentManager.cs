@@ -11,7 +11,7 @@ public class TurnamentManager : MonoBehaviour
 	private List<TurnamentPlayers> currentTurPlayers;
 
 	public bool IsStarted { get; private set; }
-	public bool IsReady => !IsStarted && currentTurPlayers != null && currentTurPlayers.Count == turnamentPlayers.Length;
+	public bool IsReady => !IsStarted && currentTurPlayers != null && currentTurPlayers.Count == turnamentPlayers.Length * 2;
 
 	public void Reset()
 	{
@@ -31,12 +31,13 @@ public class TurnamentManager : MonoBehaviour
 		if (currentTurPlayers == null)
 			Reset();
 
-		if (currentTurPlayers.Count == turnamentPlayers.Length)
+		if (currentTurPlayers.Count == turnamentPlayers.Length * 2)
 			return;
 
-		// The next free slot is the one at the current count, so players fill slots in the order
-		// they are added; extra players are dropped once all slots are full.
-		var currTurPlayer = turnamentPlayers[currentTurPlayers.Count];
+		// Each match takes two players, so the next free slot is in the match at half the current
+		// count; players fill slots in the order they are added, and extra players are dropped once
+		// all slots are full.
+		var currTurPlayer = turnamentPlayers[currentTurPlayers.Count / 2];
 		currTurPlayer.Set(playerName, playerTexture);
 		currentTurPlayers.Add(currTurPlayer);
 	}
