@@ -22,7 +22,7 @@ public class TournamentManager : MonoBehaviour
     
     /// <summary>
     /// A second copy destroys itself before touching instance, so only the first one keeps the
-    /// listener and the LoggedOut subscription.
+    /// listener and the LoggedOut and AccountLoaded subscriptions.
     /// </summary>
     void Awake()
     {
@@ -40,11 +40,13 @@ public class TournamentManager : MonoBehaviour
         AuthManager_LoggedIn();
         CreateTournamentListeners();
         AuthManager.LoggedOut += AuthManager_LoggedOut;
+        AccountProfile.AccountLoaded += AuthManager_LoggedIn;
     }
 
     void OnDestroy()
     {
         AuthManager.LoggedOut -= AuthManager_LoggedOut;
+        AccountProfile.AccountLoaded -= AuthManager_LoggedIn;
     }
 
     /// <summary>
@@ -71,6 +73,7 @@ public class TournamentManager : MonoBehaviour
     {
         CollectionReference tournamentsRef = db.Collection("dorvemexpool").Document("Tournaments").Collection("Tournaments");
 
+        tournamentListener?.Stop();
         tournamentListener =  tournamentsRef.Listen((QuerySnapshot snapshot) => {
             // Clearing first means the list holds only the latest snapshot, with no stale or
             // duplicate entries.
@@ -138,7 +141,8 @@ public class TournamentManager : MonoBehaviour
         yield return _doc.SetAsync(rosterData);
     }
     /// <summary>
-    /// Stops snapshot updates, so Tournaments stays frozen at its last state.
+    /// Stops snapshot updates, so Tournaments stays frozen at its last state until the next
+    /// account load.
     /// </summary>
     void AuthManager_LoggedOut()
     {
@@ -146,7 +150,7 @@ public class TournamentManager : MonoBehaviour
     }
     /// <summary>
     /// Reads profile and inventory directly, so AccountProfile and InventoryManager must already
-    /// hold a user and the current chip and cue.
+    /// hold a user and the current chip and cue; it runs again on each account load after a login.
     /// </summary>
     void AuthManager_LoggedIn()
     {

@@ -53,6 +53,20 @@ namespace Program.Tests
             Assert.Equal(new[] { "ann", "bob" }, rows.OrderBy(n => n));
             Assert.Equal(new List<string> { Ann, Id("bob") }, Await(Cup.GetSnapshotAsync()).ConvertTo<TournamentData>().ActiveUsers);
             Assert.Equal(PlayerTournamentStatus.OnTheLobby, TournamentNetworkManager.Instance.PlayerTournamentStatus);
+            // ann goes home and logs out: the tournament list stays as it was through bob's leave. On the same machine dan signs
+            // up: the tournaments' record of the player is his, and the list follows again.
+            var (email, ann) = (NewEmail(), Ann);
+            Play("click PersistentUI/Canvas/PlayerProfileUI/ProfileBar/MainMenuButton", "wait 3", "click UI/MainCanvas/HomeMenu/ProfileButton",
+                "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1", "remote leave bob", "wait 1");
+            Assert.Equal(new List<string> { ann, Id("bob") }, TournamentManager.instance.Tournaments.Find(t => t.TournamentName == "Spring Cup").ActiveUsers);
+            Play("click AuthManager/LogInScreen/SignUpButton", $"type AuthManager/SignUpScreen/Email {email}", "type AuthManager/SignUpScreen/UserName dan",
+                "type AuthManager/SignUpScreen/Password Secret123x", "type AuthManager/SignUpScreen/ConfirmPassword Secret123x", "click AuthManager/SignUpScreen/LegalAgeToggle",
+                "click AuthManager/SignUpScreen/CreateAccountButton", "wait 5", $"confirm {email}", $"type AuthManager/SignInScreen/Email {email}",
+                "type AuthManager/SignInScreen/Password Secret123x", "click AuthManager/SignInScreen/LoginButton");
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance.IsInit, 30), "dan's profile didn't load");
+            Play("wait 1");
+            Assert.Equal((AccountProfile.instance.UserData.userid, "dan"), (TournamentManager.instance.UserData.UserID, TournamentManager.instance.UserData.UserName));
+            Assert.Equal(new List<string> { ann }, TournamentManager.instance.Tournaments.Find(t => t.TournamentName == "Spring Cup").ActiveUsers);
         }
 
         /// <summary>When the cup starts, entrants pair by their place in the list: the first (ann) records the pairing and hosts a
