@@ -153,6 +153,11 @@ namespace Program.Tests
                 Assert.Same(blocks[8 + k].OpponentPart, blocks[2 * k + 1].targetBlock);
             }
             Assert.Null(blocks[14].targetBlock);
+            // Closed and opened again, the roster keeps its one bracket.
+            var roster = PoolGame.UI.UIController.Instance.HomeMenuController.TournamentRosterPanel;
+            roster.ClosePanel();
+            roster.OpenPanel();
+            Assert.Equal(4, content.childCount);
 
             Play("remote leave bob", "wait 11");
             Assert.Contains(TournamentRosterManager.Instance.RosterDatas, r => r.UserID == Ann && r.OpponentID == Id("carl"));

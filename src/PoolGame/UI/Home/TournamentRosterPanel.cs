@@ -75,11 +75,12 @@ namespace PoolGame.UI.Home
         }
 
         /// <summary>
-        /// The bracket is built on each enable and new holders are added to the content each time.
+        /// The bracket is built on the first enable only; a later enable shows the same one.
         /// </summary>
         private void OnEnable()
         {
-            SetRosterBrackets();
+            if (blocks.Count == 0)
+                SetRosterBrackets();
         }
     }
 }
