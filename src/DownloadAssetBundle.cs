@@ -79,7 +79,7 @@ public class DownloadAssetBundle : MonoBehaviour
         AccountProfile.instance.gameIndex = gameIndex;
         yield return new WaitUntil(() =>
         {
-            return (version != 0);
+            return (abvc != null);
         });
 
         // Passing the version lets Unity's cache return the stored bundle when that version is
@@ -116,6 +116,10 @@ public class DownloadAssetBundle : MonoBehaviour
             if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
             {
                 Debug.LogError("Error on the get request at: " + url + " " + www.error);
+                isDownloading = false;
+                // Ends LoadSceneFromAssetBundlesCO's wait for this bundle, so a later try does not
+                // open the scene twice.
+                StopAllCoroutines();
             }
             else
             {
@@ -267,8 +271,7 @@ public class DownloadAssetBundle : MonoBehaviour
     }
 
     /// <summary>
-    /// Same two games as GetUrl; other indexes return 0, which DownloadAssetBundleFromServer then
-    /// waits on.
+    /// Same two games as GetUrl; other indexes return 0.
     /// </summary>
     uint GetVersion(int gameIndex, int sceneIndex)
     {

@@ -172,6 +172,9 @@ namespace Program.Tests
         public void Par3ShowsTheDistanceToTheHoleAndCelebratesAHoleInOne()
         {
             SignUpAndLogIn();
+            // The server lists the course's bundle at version 0: the launcher still loads it.
+            EngineLoop.Await(FirebaseManager.Instance.FirebaseDb.Collection("VersionControl").Document("AssetBundles").SetAsync(
+                new System.Collections.Generic.Dictionary<string, object> { ["TGolfAssetBundleVersions"] = new[] { 1, 1, 0 } }, Firebase.Firestore.SetOptions.MergeAll));
             StartGolf("Heretic1st", Scenes.HereticScene);
             // The hole is 120 m out: the hole's pitching wedge comes down some 76 m out; then the driver (the bag's first club),
             // swung a little harder, comes down short of the cup and rolls onto it.

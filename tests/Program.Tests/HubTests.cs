@@ -67,7 +67,14 @@ namespace Program.Tests
             Assert.Contains("Press 'E' to play Golf?", Screen());
             Play("key E");
             Assert.Contains("Hub/LauncherUI/AllGolfUI/GolfPracticeButton/Text: GolfPractice", Screen());
-            Play("click Hub/LauncherUI/AllGolfUI/GolfPracticeButton", "wait 5");
+            // A download the server fails leaves the launcher free: the portal prompts again, and the next try plays.
+            var bundle = Host.Game.Backend.Files["bundles/golf0"];
+            Host.Game.Backend.Files.Remove("bundles/golf0");
+            Play("click Hub/LauncherUI/AllGolfUI/GolfPracticeButton", "wait 2");
+            Host.Game.Backend.Files["bundles/golf0"] = bundle;
+            Play($"leave {Launcher}Golf/AllGolfLauncherTrigger", $"enter {Launcher}Golf/AllGolfLauncherTrigger");
+            Assert.Contains("Press 'E' to play Golf?", Screen());
+            Play("key E", "click Hub/LauncherUI/AllGolfUI/GolfPracticeButton", "wait 5");
             Assert.Contains("Scene: TargetGolfMain", Screen());
             Assert.Equal(1, PlayerPrefs.GetInt("Game0Scene0Version"));
             Assert.Equal(MatchTypeSelected.Practice, ModeSelector.MatchType);
