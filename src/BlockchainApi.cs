@@ -464,18 +464,19 @@ public class BlockchainApi : MonoBehaviour
         if (tokenUriString.StartsWith("http"))
             try
             {
-                await NftIntegrate.updateTokenUri(InventoryManager.Instance.CurrentNFTCue.id, tokenUriString,
-                    GetWalletAddress());
+                if (await NftIntegrate.updateTokenUri(InventoryManager.Instance.CurrentNFTCue.id, tokenUriString,
+                    GetWalletAddress()) == "Network is busy. Transaction failed")
+                    throw new Exception("the token URI update transaction failed");
                 Debug.Log("BlockchainApi::OnUpdateNftNeeded nft updated");
 
                 apiUpdateNftSuccess = true;
 
                 AccountProfile.instance.SavePlayerAttributes();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                Debug.Log("BlockchainApi::OnUpdateNftNeeded exception, user cancelled transaction adding " +
-                          str + acc + con + " back to SP balance, and resetting cue properties");
+                Debug.Log("BlockchainApi::OnUpdateNftNeeded failed with exception: " + e.Message +
+                          "; " + str + acc + con + " was not added back to SP balance and cue properties were not reset");
             }
     }
 
