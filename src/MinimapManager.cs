@@ -29,8 +29,9 @@ public class MinimapManager : MonoBehaviour
         if (playerIcon == null || playerCenter == null) { return; }
 
         Vector2 position = playerIcon.localPosition;
-        // Moves the map opposite the icon's offset, so an icon at (40, -10) gives (-40, 10).
+        // Moves the map opposite the icon's offset from the mask's centre, so an icon at (40, -10)
+        // under a 100 x 100 mask gives (10, 60).
         playerCenter.localPosition = -position;
-        playerCenter.anchoredPosition = minimapCenter;
+        playerCenter.anchoredPosition = minimapCenter - position;
     }
 }

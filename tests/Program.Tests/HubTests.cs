@@ -135,7 +135,7 @@ namespace Program.Tests
             Assert.False(scooter.GetComponent<Vehicle2Wheel>().Running);
             Assert.Same(GameObject.Find("Player Holder (male)").transform, player.transform.parent);
             Assert.Equal(new Vector3(-8.5f, 0f, -22f), PlayerPosition);
-            // Quick travel from its terminal; the jogger on its round; the minimap centred under its mask.
+            // Quick travel from its terminal; the jogger on its round; the minimap's map moved opposite the player's pin (40, -10) from its mask's centre.
             Play("enter Hub/QuickTravelTerminal", "key E");
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
             Play("click UI/QuickTravel/PierButton", "wait 0.1");
@@ -143,7 +143,7 @@ namespace Program.Tests
             var jogger = GameObject.Find("Hub/NPCs/Jogger").GetComponent<UnityEngine.AI.NavMeshAgent>();
             Assert.NotEqual(new Vector3(10f, 0f, -40f), jogger.transform.position);
             Assert.Contains(jogger.destination, new[] { new Vector3(20f, 0f, -40f), new Vector3(20f, 0f, -50f), new Vector3(10f, 0f, -40f) });
-            Assert.Equal(new Vector2(50f, 50f), ((RectTransform)GameObject.Find("UI/Minimap/Mask/Map").transform).anchoredPosition);
+            Assert.Equal(new Vector2(10f, 60f), ((RectTransform)GameObject.Find("UI/Minimap/Mask/Map").transform).anchoredPosition);
 
             // M opens the buildings list, and the profile bar (kept across scenes) takes the same key as Main Menu: home from the hub.
             Play("key M");
