@@ -184,7 +184,8 @@ public class SettingsPage : MonoBehaviour
     }
 
     /// <summary>
-    /// GetInt returns 0 when the key is absent, so a fresh install shows the 2D camera.
+    /// GetInt returns 0 when the key is absent, so a fresh install shows the 2D camera and the aim
+    /// bar off.
     /// </summary>
     private void SetPoolGameplayOptions()
     {
@@ -192,11 +193,14 @@ public class SettingsPage : MonoBehaviour
         is3DCamera = currentCamera == 1;
 
         cameraOptionText.StringReference = new LocalizedString("dorveMex_String_Table", is3DCamera ? "SettingsPage 3D Camera" : "SettingsPage 2D Camera");
+
+        currentAimBar = PlayerPrefs.GetInt("isAimBarEnabled");
+        isAimBarEnabled = currentAimBar == 1;
+        aimBarOptionText.StringReference = new LocalizedString("dorveMex_String_Table", isAimBarEnabled ? "SettingsPage On State" : "SettingsPage Off State");
     }
 
     /// <summary>
-    /// isAimBarEnabled is never loaded from PlayerPrefs here, so the first toggle after opening
-    /// always turns it on.
+    /// Flips the value loaded when the page opened, so the first toggle turns a stored "on" off.
     /// </summary>
     public void ToggleAimBar()
     {

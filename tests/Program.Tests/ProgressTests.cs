@@ -117,7 +117,7 @@ namespace Program.Tests
             Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVol"));
             Assert.Equal(0.2f, AudioManager.instance.BackgroundMusic.volume);
             // The resolution steps through the screen's list and the display mode toggles; both are kept when the page opens again.
-            Play("click " + page + "NextResolution", "click " + page + "DisplayModeButton", "click " + page + "CloseButton",
+            Play("click " + page + "NextResolution", "click " + page + "DisplayModeButton", "click " + page + "AimBarButton", "click " + page + "CloseButton",
                 "click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
             Assert.Contains(page + "Resolution: 1600 x 900", Screen());
             Assert.Contains(page + "DisplayModeButton/Text: Fullscreen", Screen());
@@ -127,6 +127,12 @@ namespace Program.Tests
             Restart();
             Play("wait 6");
             Assert.Equal((false, 0.2f), (AudioManager.instance.IsMuted, AudioManager.instance.BackgroundMusic.volume));
+            // The aim bar turned on shows on, and its button turns it off.
+            Assert.True(EngineLoop.RunUntil(() => AccountProfile.instance && AccountProfile.instance.IsInit, 30), "the session wasn't restored");
+            Play("wait 3", "click UI/MainCanvas/HomeMenu/SettingsButton", "wait 1");
+            Assert.Contains(page + "AimBarButton/Text: On", Screen());
+            Play("click " + page + "AimBarButton");
+            Assert.Equal(0, PlayerPrefs.GetInt("isAimBarEnabled"));
         }
 
         [Fact]
