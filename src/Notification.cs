@@ -69,12 +69,13 @@ public class Notification : MonoBehaviour
     {
         if(neverShowAgain == true)
         {
-            // Key is "NeverShowAgain" plus the index, e.g. "NeverShowAgain4", storing 1 or 0.
-            PlayerPrefs.SetInt("NeverShowAgain" + notificationIndex.ToString(), 1);
+            // Key is "NeverShowAgain" (a control map) or "NeverShowNotification" plus the index,
+            // e.g. "NeverShowAgain4", storing 1 or 0.
+            PlayerPrefs.SetInt((isControlMap ? "NeverShowAgain" : "NeverShowNotification") + notificationIndex.ToString(), 1);
         }
         else
         {
-            PlayerPrefs.SetInt("NeverShowAgain" + notificationIndex.ToString(), 0);
+            PlayerPrefs.SetInt((isControlMap ? "NeverShowAgain" : "NeverShowNotification") + notificationIndex.ToString(), 0);
         }
     }
 
