@@ -101,12 +101,12 @@ public class NotificationManager : MonoBehaviour
 
         for (int i = 0; i < notificationTitles.Count; i++)
         {
-            if (PlayerPrefs.HasKey("NeverShowAgain" + i))
+            if (PlayerPrefs.HasKey("NeverShowNotification" + i))
             {
-                if (PlayerPrefs.GetInt("NeverShowAgain" + i) == 0)
+                if (PlayerPrefs.GetInt("NeverShowNotification" + i) == 0)
                     notificationAllowed.Add(true);
 
-                if (PlayerPrefs.GetInt("NeverShowAgain" + i) == 1)
+                if (PlayerPrefs.GetInt("NeverShowNotification" + i) == 1)
                     notificationAllowed.Add(false);
             }
             else
@@ -115,8 +115,8 @@ public class NotificationManager : MonoBehaviour
 
         controlMapAllowed = new List<bool>();
 
-        // Reads the same "NeverShowAgain" + i keys as the notification loop, so index i is one
-        // flag for both lists.
+        // Control maps keep the "NeverShowAgain" + i keys, apart from the notifications'
+        // "NeverShowNotification" + i, so index i is a separate flag in each list.
         for (int i = 0; i < controlMapImages.Count; i++)
         {
             if (PlayerPrefs.HasKey("NeverShowAgain" + i))
@@ -203,8 +203,8 @@ public class NotificationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Deletes keys only up to the title count; an image index at or past that count keeps its
-    /// stored flag. The lists are rebuilt on the next scene change.
+    /// Deletes the notification and control-map keys only up to the title count; an image index at
+    /// or past that count keeps its stored flag. The lists are rebuilt on the next scene change.
     /// </summary>
     public void ClearNeverShowAgain()
     {
@@ -212,6 +212,7 @@ public class NotificationManager : MonoBehaviour
         {
             if (PlayerPrefs.HasKey("NeverShowAgain" + i))
                 PlayerPrefs.DeleteKey("NeverShowAgain" + i);
+            PlayerPrefs.DeleteKey("NeverShowNotification" + i);
         }
     }
 

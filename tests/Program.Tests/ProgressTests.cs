@@ -183,6 +183,8 @@ namespace Program.Tests
             // The player wears the game's non-NFT avatar (a default one); an avatar NFT with 3 skill-boost points arrives in
             // their wallet, the profile lists it at the next login, and the popup shows at the next load of Home (from the hub).
             var email = SignUpAndLogIn("ann");
+            // "Never show again" ticked on the Heretic Course's control map (4) before hides that map only.
+            PlayerPrefs.SetInt("NeverShowAgain4", 1);
             void LogInAgain()
             {
                 Play("click UI/MainCanvas/HomeMenu/ProfileButton", "click UI/MainCanvas/HomeMenu/ProfilePanel/MainPanel/LogOutButton", "wait 1",

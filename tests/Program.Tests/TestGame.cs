@@ -22,7 +22,7 @@ namespace Program.Tests
         protected void Boot()
         {
             Game.Boot(UserFolder);
-            if (!ShowNotices) for (int i = 0; i < 20; i++) PlayerPrefs.SetInt("NeverShowAgain" + i, 1);
+            if (!ShowNotices) for (int i = 0; i < 20; i++) { PlayerPrefs.SetInt("NeverShowAgain" + i, 1); PlayerPrefs.SetInt("NeverShowNotification" + i, 1); }
         }
 
         /// <summary>Runs console commands, one a line, as a player types them.</summary>
