@@ -85,7 +85,8 @@ public class MRMeshCollisionChecker : MonoBehaviour
             // Every SurfaceType used on a mesh needs an entry in both lookups, or the dictionary
             // read throws.
             float bounciness = SurfaceTypeLookup.BouncinessLookup[currentSurfaceData.SurfaceType];
-            ballPhysicMat.bounciness = Mathf.Max(0f, bounciness);
+            // The lookup holds how much a surface takes off the full bounciness, as TerrainCollisionChecker reads it.
+            ballPhysicMat.bounciness = Mathf.Max(0f, 1f - bounciness);
             float drag = SurfaceTypeLookup.DragLookup[currentSurfaceData.SurfaceType];
             ballRigidbody.drag = drag;
         }
@@ -96,7 +97,7 @@ public class MRMeshCollisionChecker : MonoBehaviour
         if(currentSurfaceData != null)
         {
             float bounciness = SurfaceTypeLookup.BouncinessLookup[currentSurfaceData.SurfaceType];
-            ballPhysicMat.bounciness = Mathf.Max(0f, bounciness);
+            ballPhysicMat.bounciness = Mathf.Max(0f, 1f - bounciness);
         }
     }
 
