@@ -67,15 +67,16 @@ public class Notification : MonoBehaviour
 
     public void SaveNotification(bool neverShowAgain)
     {
+        // Key is "NeverShowAgain" (a control map) or "NeverShowNotification" plus the index,
+        // e.g. "NeverShowAgain4", storing 1 or 0.
+        string key = (isControlMap ? "NeverShowAgain" : "NeverShowNotification") + notificationIndex.ToString();
         if(neverShowAgain == true)
         {
-            // Key is "NeverShowAgain" (a control map) or "NeverShowNotification" plus the index,
-            // e.g. "NeverShowAgain4", storing 1 or 0.
-            PlayerPrefs.SetInt((isControlMap ? "NeverShowAgain" : "NeverShowNotification") + notificationIndex.ToString(), 1);
+            PlayerPrefs.SetInt(key, 1);
         }
         else
         {
-            PlayerPrefs.SetInt((isControlMap ? "NeverShowAgain" : "NeverShowNotification") + notificationIndex.ToString(), 0);
+            PlayerPrefs.SetInt(key, 0);
         }
     }
 
